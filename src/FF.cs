@@ -1,0 +1,187 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using TelneBex.Additional;
+using TelneBex.Additional.RalvazoItemsViewModel;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows;
+using Group = Autodesk.Revit.DB.Group;
+
+namespace TelneBex
+{
+    public partial class FF : Window
+    {
+        private readonly UIApplication _uiapp;
+        List<string> fff = new List<string>();
+        List<GalririoItem> chassis = new List<GalririoItem>();
+
+        public FF(UIApplication uiapp)
+        {
+            InitializeComponent();
+            _uiapp = uiapp;
+            // The list is built once, when the window opens, and is not refreshed afterwards.
+            ListOfFrames_Listbox.ItemsSource = GetFramesList();
+        }
+
+        /// <summary>
+        /// Chassis are collected from the drafting views chosen by the setting. Only the first
+        /// chassis with a given Sysname is kept, and names are returned sorted.
+        /// </summary>
+        private List<string> GetFramesList()
+        {
+            var list_of_drafting_view = new List<ViewDrafting>();
+            var types = new List<string>();
+            var groups = new List<ElementId>();
+            chassis.Clear();
+            if (Properties.Settings.Default.UseOnlyActiveDraftingView)
+            {
+                if (_uiapp.ActiveUIDocument.ActiveView is ViewDrafting view) list_of_drafting_view.Add(view);
+            }
+            else
+            {
+                list_of_drafting_view = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document)
+                    .OfClass(typeof(ViewDrafting)).Cast<ViewDrafting>().ToList();
+            }
+
+            foreach (var viewDrafting in list_of_drafting_view)
+            {
+                var gs = GalririoItemsMethods.GetFrames(_uiapp.ActiveUIDocument.Document, viewDrafting);
+                groups.AddRange(gs);
+            }
+
+            foreach (var e in groups)
+            {
+                Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(e);
+                GalririoItem avi = Revit.GroupClass.GetDataGalririoItem(group);
+
+                if (avi.Type.Equals("Chassis"))
+                {
+                    if (!types.Contains(avi.Sysname))
+                    {
+                        types.Add(avi.Sysname);
+                        chassis.Add(avi);
+                    }
+                }
+            }
+
+            var sort = types.OrderBy(x => x).ToList();
+            return sort;
+        }
+        /// <summary>
+        /// Each of these getters throws if nothing is selected in the list.
+        /// </summary>
+        public string getSelectedFrame()
+        {
+            string s = ListOfFrames_Listbox.SelectedItem.ToString();
+            return s;
+        }
+        /// <summary>
+        /// The frame model, slot count, row count and slot arrangement getters always return empty
+        /// strings or zero.
+        /// </summary>
+        public string getFrameModel()
+        {
+            string s = ListOfFrames_Listbox.SelectedItem.ToString();
+            string model = "";
+            return model;
+        }
+        public int getSelectedFrameSlots()
+        {
+            string s = ListOfFrames_Listbox.SelectedItem.ToString();
+            int Slots = 0;
+            return Slots;
+        }
+        public int getSelectedFrameRows()
+        {
+            string s = ListOfFrames_Listbox.SelectedItem.ToString();
+            int Rows = 0;
+            return Rows;
+        }
+        public string getSelectedFrameSA()
+        {
+            string s = ListOfFrames_Listbox.SelectedItem.ToString();
+            string SA = "";
+            return SA;
+        }
+        public int getSelectedSlot()
+        {
+            // Convert throws on empty or non-numeric text in the combo box.
+            int s = Convert.ToInt32(CB_Slot.Text);
+            return s;
+        }
+        public int getSelectedRow()
+        {
+            int r = Convert.ToInt32(CB_Row.Text);
+            return r;
+        }
+
+        private void Add_Click(object sender, RoutedEventArgs e)
+        {         
+            var selected_frame = ListOfFrames_Listbox.SelectedItem.ToString();
+
+            var c = chassis.FirstOrDefault(x => x.Sysname == selected_frame);
+            if (c != null)
+            {
+                Int16 row = Convert.ToInt16(CB_Row.SelectedItem);
+                Int16 slot = Convert.ToInt16(CB_Slot.SelectedItem);
+                // The window is hidden while the card is drawn in Revit and then shown again as a
+                // modal dialog.
+                Hide();
+                var drawFrame = new DrawCardInChassis(c, _uiapp, row, slot);
+                ShowDialog();
+            }
+        }
+
+
+        private void ListOfFrames_Listbox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            CB_Row.Items.Clear();
+            CB_Slot.Items.Clear();
+
+            // This method also runs when the selection is cleared; with no selected item, ToString
+            // throws.
+            var selected_frame = ListOfFrames_Listbox.SelectedItem.ToString();
+
+            int rows = 1;
+            int slots = 1;
+
+            var c = chassis.FirstOrDefault(x => x.Sysname == selected_frame);
+            if (c != null)
+            {
+
+                // The description must read "rows x slots", optionally followed by "|H" or "|V",
+                // e.g. "2x8|H" gives 2 rows and 8 slots. If it does not match, both combo boxes
+                // stay empty.
+                Match match = Regex.Match(c.Description, @"^(?<rows>\d+)x(?<slots>\d+)(?:\|(?<direction>[HV]))?$");
+
+                if (match.Success)
+                {
+                    rows = int.Parse(match.Groups["rows"].Value);
+                    slots = int.Parse(match.Groups["slots"].Value);
+
+
+                    for (int i = 1; i <= rows; i++)
+                    {
+                        CB_Row.Items.Add(Convert.ToString(i));
+                    }
+
+                    for (int j = 1; j <= slots; j++)
+                    {
+                        CB_Slot.Items.Add(Convert.ToString(j));
+                    }
+
+                    // The first row and slot are preselected, so Add is enabled as soon as a valid
+                    // frame is picked.
+                    CB_Row.SelectedIndex = 0;
+                    CB_Slot.SelectedIndex = 0;
+
+                    if ((Convert.ToInt16(CB_Row.Text) > 0) && (Convert.ToInt16(CB_Slot.Text) > 0))
+                    { Add.IsEnabled = true; }
+                }
+            }
+        }
+    }
+
+}

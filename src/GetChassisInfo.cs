@@ -1,0 +1,143 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using TelneBex.Additional;
+using TelneBex.Additional.RalvazoItemsViewModel;
+using TelneBex.Revit;
+using TelneBex.Tables;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows;
+using Group = Autodesk.Revit.DB.Group;
+
+namespace TelneBex
+{
+    public partial class GetChassisInfo : Window
+    {
+        private readonly UIApplication _uiapp;
+        List<string> fff = new List<string>();
+        List<GalririoItem> chassis = new List<GalririoItem>();
+
+        public GetChassisInfo(UIApplication uiapp)
+        {
+            InitializeComponent();
+            _uiapp = uiapp;
+            ListOfFrames_Listbox.ItemsSource = GetFramesList();
+        }
+
+        /// <summary>
+        /// This is built the same way as the frame list in the card-placing window: one entry per
+        /// Chassis Sysname, sorted.
+        /// </summary>
+        private List<string> GetFramesList()
+        {
+            var list_of_drafting_view = new List<ViewDrafting>();
+            var types = new List<string>();
+            var groups = new List<ElementId>();
+            chassis.Clear();
+            if (Properties.Settings.Default.UseOnlyActiveDraftingView)
+            {
+                if (_uiapp.ActiveUIDocument.ActiveView is ViewDrafting view) list_of_drafting_view.Add(view);
+            }
+            else
+            {
+                list_of_drafting_view = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document)
+                    .OfClass(typeof(ViewDrafting)).Cast<ViewDrafting>().ToList();
+            }
+
+            foreach (var viewDrafting in list_of_drafting_view)
+            {
+                var gs = GalririoItemsMethods.GetFrames(_uiapp.ActiveUIDocument.Document, viewDrafting);
+                groups.AddRange(gs);
+            }
+
+            foreach (var e in groups)
+            {
+                Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(e);
+                GalririoItem avi = GroupClass.GetDataGalririoItem(group);
+
+                if (avi.Type.Equals("Chassis"))
+                {
+                    if (!types.Contains(avi.Sysname))
+                    {
+                        types.Add(avi.Sysname);
+                        chassis.Add(avi);
+                    }
+                }
+            }
+
+            var sort = types.OrderBy(x => x).ToList();
+            return sort;
+        }
+        public string getSelectedFrame()
+        {
+            string s = ListOfFrames_Listbox.SelectedItem.ToString();
+            return s;
+        }
+        public string getFrameModel()
+        {
+            string s = ListOfFrames_Listbox.SelectedItem.ToString();
+            string model = "";
+            return model;
+        }
+        public int getSelectedFrameSlots()
+        {
+            string s = ListOfFrames_Listbox.SelectedItem.ToString();
+            int Slots = 0;
+            return Slots;
+        }
+        public int getSelectedFrameRows()
+        {
+            string s = ListOfFrames_Listbox.SelectedItem.ToString();
+            int Rows = 0;
+            return Rows;
+        }
+        public string getSelectedFrameSA()
+        {
+            string s = ListOfFrames_Listbox.SelectedItem.ToString();
+            string SA = "";
+            return SA;
+        }
+        private void Add_Click(object sender, RoutedEventArgs e)
+        {
+            Hide();
+            var selected_frame = ListOfFrames_Listbox.SelectedItem.ToString();
+            var list_of_cards_in_chassis = new List<ElementId>();
+            // Cards are taken from the active view only, whatever the drafting-view setting says.
+            list_of_cards_in_chassis = GalririoItemsMethods.GetCardsInChassis(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView);
+            List<GalririoItem> list_of_avicaditem_device = new List<GalririoItem>();
+            var sysname = new List<string>();
+
+            foreach (var e1 in list_of_cards_in_chassis)
+            {
+                Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(e1);
+                GalririoItem avi = GroupClass.GetDataGalririoItem(group);
+                // Only the first device with each Sysname is kept.
+                if (!sysname.Contains(avi.Sysname))
+                {
+
+                    if (avi.Type == "Device")
+                    {
+                        // The device's location must have three comma-separated parts, and its
+                        // first part must equal the frame name.
+                        if (avi.Location.Split(',').ElementAt(0) == selected_frame && avi.Location.Split(',').Count() == 3)
+                        {
+                            list_of_avicaditem_device.Add(avi);
+                            sysname.Add(avi.Sysname);
+                        }
+                    }
+                }
+            }
+
+            // This assumes the location looks like "Frame, Row N, ..." and sorts by the number
+            // after the first space of the second part, highest first. A location split on "," but
+            // lacking ", " throws here.
+            var chassis_avi = list_of_avicaditem_device.OrderByDescending(x => Convert.ToInt32(x.Location.Split(new[] { ", " }, StringSplitOptions.None).ElementAt(1).Split(' ').ElementAt(1))).ToList();
+
+            Table.DrawTable(selected_frame, chassis_avi, _uiapp.ActiveUIDocument);
+            ShowDialog();
+        }
+    }
+
+}

@@ -1,0 +1,403 @@
+using TelneBex.Additional;
+using TelneBex.Attributes.Classes;
+using TelneBex.SQLite;
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.Globalization;
+using System.IO;
+using System.Windows;
+
+namespace TelneBex.SQLite {
+  /// <summary>
+  /// Thin helpers over SQLite catalogue files. Each call opens and disposes its own connection, so
+  /// no connection is shared between calls.
+  /// </summary>
+  public static class SQLiteMethods {
+    public static List<ProjectAttribute> ReturnProjectAttributes(string connection, string command) {
+      var query_1 = new List<ProjectAttribute>();
+
+      using (var pj = new SQLiteConnection(connection)) {
+        pj.Open();
+
+        using (var cmd = pj.CreateCommand()) {
+          cmd.CommandText = command;
+          cmd.CommandType = System.Data.CommandType.Text;
+
+          using (var reader = cmd.ExecuteReader()) {
+            while (reader.Read()) {
+              var eq = new ProjectAttribute();
+              eq.Sysname = reader["sysname"].ToString();
+              eq.Manufacturer = reader["manufacturer"].ToString();
+              eq.Model = reader["model"].ToString();
+              eq.Value = reader["value"].ToString();
+              // A second connection is opened per row to resolve the parameter id into its name,
+              // so N rows cost N extra queries. A failed lookup yields an empty name rather than
+              // an exception.
+              eq.ParameterForeign = ReturnValue(connection, string.Format("SELECT parameter FROM Parameters WHERE id='{0}'", reader["parameter"].ToString().Replace("'", "''")));
+
+              query_1.Add(eq);
+            }
+          }
+
+          pj.Close();
+        }
+
+        return query_1;
+      }
+    }
+
+    /// <summary>
+    /// Возвращает размер таблицы, SQlite.
+    /// </summary>
+    /// <param name="Database"></param>
+    /// <param name="commandText"></param> 
+    public static string GetSizeSQLite(string Database, string commandText) {
+      string result;
+      // The existence check runs first because opening a connection on a path that does not exist
+      // would create a new empty file there.
+      if (!File.Exists("C:\\Users\\Public\\\\SharedLibrary\\" + Database + ".xml")) {
+        return null;
+      }
+      using (SQLiteConnection sQLiteConnection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3")) {
+        sQLiteConnection.Open();
+        using (SQLiteCommand sQLiteCommand = sQLiteConnection.CreateCommand()) {
+          sQLiteCommand.CommandText = commandText;
+          sQLiteCommand.CommandType = System.Data.CommandType.Text;
+          // ExecuteScalar returns null when the query yields no row, so ToString throws here. The
+          // same command then runs a second time as a non-query.
+          result = sQLiteCommand.ExecuteScalar().ToString();
+          sQLiteCommand.ExecuteNonQuery();
+        }
+        sQLiteConnection.Close();
+      }
+      return result;
+    }
+
+    /// <summary>
+    /// Запросы к sqlite из списков формирующийся в разных модулях программы.
+    /// </summary>
+    /// <param name="connection"></param>
+    /// <param name="command"></param> 
+    public static void RunQuery(string connection, string command) {
+      using (var sql = new SQLiteConnection(connection)) {
+        sql.Open();
+
+        using (var cmd = sql.CreateCommand()) {
+          cmd.CommandText = command;
+          cmd.CommandType = System.Data.CommandType.Text;
+          cmd.ExecuteNonQuery();
+        }
+
+        sql.Close();
+      }
+    }
+
+    /// <summary>
+    /// Returns the first column of the first row as text. No row, a null result, or any exception
+    /// all collapse to an empty string, so callers cannot tell a failure from an empty value.
+    /// </summary>
+    public static string ReturnValue(string connection, string command) {
+      string query_1 = "";
+
+      try {
+        using (var sql = new SQLiteConnection(connection)) {
+          sql.Open();
+
+          using (var cmd = sql.CreateCommand()) {
+            cmd.CommandText = command;
+            cmd.CommandType = System.Data.CommandType.Text;
+            var scalar = cmd.ExecuteScalar();
+            query_1 = scalar == null ? string.Empty : scalar.ToString();
+          }
+
+          sql.Close();
+        }
+
+        return query_1;
+      } catch (Exception) { return ""; }
+    }
+
+    /// <summary>
+    /// Same contract as ReturnValue, but the fallback is the literal "Description" instead of an
+    /// empty string.
+    /// </summary>
+    public static string GetDecription(string connection, string command) {
+      string query_1 = "Description";
+
+      try {
+        using (var sql = new SQLiteConnection(connection)) {
+          sql.Open();
+
+          using (var cmd = sql.CreateCommand()) {
+            cmd.CommandText = command;
+            cmd.CommandType = System.Data.CommandType.Text;
+            var scalar = cmd.ExecuteScalar();
+            query_1 = scalar == null ? "Description" : scalar.ToString();
+          }
+
+          sql.Close();
+        }
+
+        return query_1;
+      } catch (Exception) { return "Description"; }
+    }
+
+    /// <summary>
+    /// query to SQlite base with non query
+    /// </summary>
+    /// <param name="Database"></param>
+    /// <param name="commandText"></param> 
+    public static string GetInfoSQLite(string Database, string commandText) {
+      string null_string;
+
+      //check if library is available, if not - return empty string
+      if (File.Exists("C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml")) {
+        using (SQLiteConnection scrConnection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3")) {
+          scrConnection.Open();
+
+          using (SQLiteCommand scrCommand = scrConnection.CreateCommand()) {
+            scrCommand.CommandText = commandText;
+            scrCommand.CommandType = System.Data.CommandType.Text;
+
+            try {
+              // Only SQLiteException and NullReferenceException are mapped to an empty string.
+              // Errors raised while opening the connection still propagate.
+              var scalar = scrCommand.ExecuteScalar();
+              null_string = scalar == null ? "" : scalar.ToString();
+              scrCommand.ExecuteNonQuery();
+            }
+            catch (SQLiteException) { null_string = ""; 
+            } catch (NullReferenceException) { null_string = ""; }
+          }
+          scrConnection.Close();
+        }
+      }
+      else { null_string = ""; }
+      return null_string;
+    }
+
+    /// <summary>
+    /// Возвращает список параметров для Listbox.
+    /// </summary>
+    /// <param name="connection"></param>
+    /// <param name="command"></param>
+    /// <param name="whatToParse"></param>
+    /// <returns></returns>
+    public static List<string> ReturnList(string connection, string command, string whatToParse) {
+      var query_1 = new List<string>();
+
+      using (var sql = new SQLiteConnection(connection)) {
+        sql.Open();
+
+        using (var cmd = sql.CreateCommand()) {
+          cmd.CommandText = command;
+          cmd.CommandType = System.Data.CommandType.Text;
+
+          using (var reader = cmd.ExecuteReader()) {
+            // Convert.ToString turns a DBNull cell into an empty string, so null columns appear as
+            // blank entries rather than being skipped.
+            while (reader.Read()) { query_1.Add(Convert.ToString(reader[whatToParse])); }
+          }
+
+          sql.Close();
+        }
+
+        return query_1;
+      }
+    }
+
+    /// <summary>
+    /// The catalogue file is named after the database argument. The device is found by a
+    /// case-insensitive match on Model. Only the first matching row is used.
+    /// </summary>
+    public static Device GetDeviceInfo(string database, string table, string manufacturer, string model) {
+      var dev = new Device();
+
+      using (SQLiteConnection scrConnection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + database + ".xml;Version=3")) {
+        scrConnection.Open();
+
+        using (SQLiteCommand scrCommand = scrConnection.CreateCommand()) {
+          // All eleven columns are joined with '?' into one scalar and split again below. A '?'
+          // inside any column shifts every later field. A NULL column makes the whole
+          // concatenation NULL, and ToString then throws.
+          scrCommand.CommandText = @"SELECT Manuf || '?' || Mod || '?' || Sysname || '?' || INs || '?' || OUTs || '?' || Power || '?' || Options || '?' || Type || '?' || Options_Hard || '?' || User || '?' || Comment FROM '" + table.Replace("'", "''") + "' WHERE upper(Model) = @model";
+          scrCommand.Parameters.AddWithValue("@model", model.ToUpper());
+          scrCommand.CommandType = System.Data.CommandType.Text;
+          string response = scrCommand.ExecuteScalar().ToString();
+          scrCommand.ExecuteNonQuery();
+          string[] value = response.Split('?');
+
+          dev.Manufacturer = value[0];
+          dev.Model = value[1];
+          dev.Sysname = value[2];
+          dev.INs = value[3];
+          dev.OUTs = value[4];
+          dev.Power = GetDouble(value[5], 0);
+          dev.SoftOptions = value[6];
+          dev.BlockForm = value[7];
+          dev.HardOptions = value[8];
+
+          // FullName is built from the caller's arguments, while BlockName uses the values stored
+          // in the database. The two differ whenever the case or spelling differs.
+          dev.FullName = manufacturer + model + "_1";
+          dev.BlockName = dev.Manufacturer + dev.Model + "_1";
+
+          dev.User = value[9];
+          dev.Comment = value[10];
+        }
+
+        scrConnection.Close();
+      }
+
+      return dev;
+    }
+
+    /// <summary>
+    /// Accepts either separator. For example, "1,5" and "1.5" both give 1.5, and unparsable text
+    /// gives defaultValue.
+    /// </summary>
+    public static double GetDouble(string value, double defaultValue) {
+      // With NumberStyles.Any, a value such as "1,234.5" turns into "1.234.5" after this
+      // replacement. That string fails to parse, so the default is returned.
+      value = value.Replace(",", ".");
+      if (!double.TryParse(value, NumberStyles.Any, new NumberFormatInfo { NumberDecimalSeparator = "." }, out double result)) {
+        return defaultValue;
+      }
+      return result;
+    }
+
+    public static List<HardOption> GetHardOptions(string manufacturer, string model) {
+      var query_1 = new List<HardOption>();
+
+      // The catalogue file is chosen by manufacturer name, so each manufacturer has its own
+      // database.
+      using (var scrConnection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + manufacturer + ".xml;Version=3")) {
+        scrConnection.Open();
+
+        using (var scrCommand = scrConnection.CreateCommand()) {
+          scrCommand.CommandText = @"select * from Options_Hard WHERE upper(Manufacturer) = @manufacturer AND upper(Model) = @model ORDER BY Manufacturer";
+          scrCommand.Parameters.AddWithValue("@manufacturer", manufacturer.ToUpper());
+          scrCommand.Parameters.AddWithValue("@model", model.ToUpper());
+          scrCommand.CommandType = System.Data.CommandType.Text;
+
+          using (var reader = scrCommand.ExecuteReader()) {
+            while (reader.Read()) {
+              var lsp = new HardOption();
+              lsp.Manufacturer = reader["Manufacturer"].ToString();
+              lsp.Model = reader["Model"].ToString();
+              lsp.INs = reader["INs"].ToString();
+              lsp.OUTs = reader["OUTs"].ToString();
+              lsp.Comment = reader["Comment"].ToString();
+              lsp.Power = reader["Power"].ToString();
+              lsp.OptName = reader["OptName"].ToString();
+              query_1.Add(lsp);
+            }
+          }
+        }
+
+        scrConnection.Close();
+      }
+
+      return query_1;
+    }
+
+    /// <summary>
+    /// Despite the parameter name, model is matched against OptName. When several rows match, the
+    /// last one read wins. When none match, the returned option has all fields unset.
+    /// </summary>
+    public static HardOption GetHardOption(string manufacturer, string model) {
+      var query_1 = new HardOption();
+
+      using (var scrConnection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + manufacturer + ".xml;Version=3")) {
+        scrConnection.Open();
+
+        using (var scrCommand = scrConnection.CreateCommand()) {
+          scrCommand.CommandText = @"select * from Options_Hard WHERE upper(OptName) = @optName";
+          scrCommand.Parameters.AddWithValue("@optName", model.ToUpper());
+          scrCommand.CommandType = System.Data.CommandType.Text;
+
+          using (var reader = scrCommand.ExecuteReader()) {
+            while (reader.Read()) {
+              query_1.Manufacturer = reader["Manufacturer"].ToString();
+              query_1.Model = reader["Model"].ToString();
+              query_1.INs = reader["INs"].ToString();
+              query_1.OUTs = reader["OUTs"].ToString();
+              query_1.Comment = reader["Comment"].ToString();
+              query_1.Power = reader["Power"].ToString();
+              query_1.OptName = reader["OptName"].ToString();
+            }
+          }
+        }
+
+        scrConnection.Close();
+      }
+
+      return query_1;
+    }
+
+    public static List<SoftOption> GetSoftOptions(string manufacturer, string model) {
+      var query_1 = new List<SoftOption>();
+
+      using (var scrConnection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + manufacturer + ".xml;Version=3")) {
+        scrConnection.Open();
+
+        using (var scrCommand = scrConnection.CreateCommand()) {
+          scrCommand.CommandText = @"select * from Options WHERE upper(Manufacturer) = @manufacturer AND upper(Model) = @model ORDER BY Manufacturer";
+          scrCommand.Parameters.AddWithValue("@manufacturer", manufacturer.ToUpper());
+          scrCommand.Parameters.AddWithValue("@model", model.ToUpper());
+          scrCommand.CommandType = System.Data.CommandType.Text;
+
+          using (var reader = scrCommand.ExecuteReader()) {
+            while (reader.Read()) {
+              var lsp = new SoftOption();
+              lsp.Manufacturer = reader["Manufacturer"].ToString();
+              lsp.Model = reader["Model"].ToString();
+              lsp.Comment = reader["Comment"].ToString();
+              lsp.OptName = reader["OptName"].ToString();
+              query_1.Add(lsp);
+            }
+          }
+        }
+        scrConnection.Close();
+      }
+
+      return query_1;
+    }
+
+    /// <summary>
+    /// Возвращает список параметров для Listbox.
+    /// </summary>
+    /// <param name="connection"></param>
+    /// <param name="command"></param>
+    /// <returns></returns>
+    public static List<GalririoItemParameter> ReturnGalririoItemParameters(string connection, string command) {
+      var query_1 = new List<GalririoItemParameter>();
+
+      using (var sql = new SQLiteConnection(connection)) {
+        sql.Open();
+
+        using (var cmd = sql.CreateCommand()) {
+          cmd.CommandText = command;
+          cmd.CommandType = System.Data.CommandType.Text;
+
+          using (var reader = cmd.ExecuteReader()) {
+            while (reader.Read()) {
+              var eq = new GalririoItemParameter();
+              eq.Manufacturer = reader["manufacturer"].ToString();
+              eq.Model = reader["model"].ToString();
+              eq.Value = reader["value"].ToString();
+              // Same per-row parameter lookup as in ReturnProjectAttributes.
+              eq.ParameterForeign = ReturnValue(connection, string.Format("SELECT parameter FROM Parameters WHERE id='{0}'", reader["parameter"].ToString().Replace("'", "''")));
+              query_1.Add(eq);
+            }
+          }
+
+          sql.Close();
+        }
+
+        return query_1;
+      }
+    }
+  }
+}
