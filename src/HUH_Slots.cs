@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using TelneBex.Additional;
-using TelneBex.Additional.RalvazoItemsViewModel;
 using TelneBex.Revit;
 using TelneBex.SQLite;
 using TelneBex.Tables;

@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Mechanical;
 using System.Collections.Generic;
 using View = Autodesk.Revit.DB.View;
 using Document = Autodesk.Revit.DB.Document;

@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Structure;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;

@@ -21,6 +21,15 @@ namespace TelneBex.Additional
         public string CableColor { get; set; }
 
         /// <summary>
+        /// The end of the cable a label is drawn at.
+        /// </summary>
+        public static class LocationOnCable
+        {
+            public const string Start = "Start";
+            public const string End = "End";
+        }
+
+        /// <summary>
         /// Only this constructor sets CableColor to "White". The connector constructor leaves it
         /// null and sets CableType and CableLength to empty.
         /// </summary>

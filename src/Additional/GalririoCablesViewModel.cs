@@ -151,14 +151,11 @@ namespace TelneBex.Additional
                 {
                     try
                     {
-                        // Keys are built again here without the Panel exception. A Panel end has
-                        // no dictionary entry, so the indexer throws and the catch skips the
-                        // cable. This happens even when the other end is reused.
+                        // A Panel end has no dictionary entry, so only the other end can mark
+                        // the cable.
                         string sysOut = $"{cab.SysnameOut} {cab.DescriptionOut} {cab.ConnectorOut}";
                         string sysIn = $"{cab.SysnameIn} {cab.DescriptionIn} {cab.ConnectorIn}";
-                        // The Out end is checked first. If it has no entry, the In end is never
-                        // tested.
-                        if ((galririoItemsSys[sysOut] > 1 || galririoItemsSys[sysIn] > 1))
+                        if ((galririoItemsSys.TryGetValue(sysOut, out int countOut) && countOut > 1) || (galririoItemsSys.TryGetValue(sysIn, out int countIn) && countIn > 1))
                         {
                             cab.CableColor = "Yellow";
                         }

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using TelneBex.Additional;
-using TelneBex.Views.ModelViews;
+using static TelneBex.Views.ModelViews;
 using Autodesk.Revit.DB;
 
 namespace TelneBex.Additional

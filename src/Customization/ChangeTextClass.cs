@@ -1,7 +1,6 @@
 using TelneBex.Additional;
 using TelneBex.Revit;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using System;
 using System.Collections.Generic;

@@ -8,6 +8,7 @@ using SpreadsheetLight;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Forms;
+using View = Autodesk.Revit.DB.View;
 
 namespace TelneBex.Excel
 {

@@ -68,7 +68,7 @@ namespace TelneBex.Options {
     /// </summary>
     /// <param name="group"></param>
     /// <returns></returns>
-    public static KeyValuePair<string, List<string>> GetHardOptionsData(Autodesk.Revit.DB.Group group) {
+    public static KeyValuePair<string, List<string>> GetHardOptionsData(this Autodesk.Revit.DB.Group group) {
       // A missing entity, a missing schema or an unset field all produce an empty sysname and an
       // empty list.
       try {
@@ -153,7 +153,7 @@ namespace TelneBex.Options {
     /// </summary>
     /// <param name="group"></param>
     /// <returns></returns>
-    public static KeyValuePair<string, List<string>> GetSoftOptionsData(Autodesk.Revit.DB.Group group) {
+    public static KeyValuePair<string, List<string>> GetSoftOptionsData(this Autodesk.Revit.DB.Group group) {
       try {
         var schema = CreateSoftOptionsSchema("GALRIRIOSoftOptionsSchema");
         var entity = group.GetEntity(schema);

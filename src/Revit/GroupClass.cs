@@ -4,11 +4,10 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using TelneBex.Additional;
-using TelneBex.Handlers;
 
 namespace TelneBex.Revit
 {
-    class GroupClass
+    static class GroupClass
     {
         /// <summary>
         ///  Создание группы
@@ -350,7 +349,7 @@ namespace TelneBex.Revit
         /// </summary>
         /// <param name="group"></param>
         /// <returns></returns>
-        public static GalririoItem GetDataGalririoItem(Group group)
+        public static GalririoItem GetDataGalririoItem(this Group group)
         {
             Schema schema = CreateGalririoItemSchema("GALRIRIO_Device");
 
@@ -409,9 +408,8 @@ namespace TelneBex.Revit
 
             builder.SetSchemaName(schemaName);
 
-            // There is no fallback for an already registered schema here, so a second call in one
-            // session throws unless Revit returns the existing one.
-            Schema schema = builder.Finish();
+            // An already registered schema is looked up first, as Finish throws for it.
+            Schema schema = Schema.Lookup(Guid.Parse("3C2B2EC4-5398-4b7d-AB5D-C4E1B96ECFFB")) ?? builder.Finish();
 
             return schema;
         }
@@ -450,7 +448,7 @@ namespace TelneBex.Revit
         /// </summary>
         /// <param name="tn"></param>
         /// <returns></returns>
-        public static GalririoCable GetDataGalririoCable(TextNote tn)
+        public static GalririoCable GetDataGalririoCable(this TextNote tn)
         {
             Schema schema = CreateGalririoCableSchema("GALRIRIO_CableItem");
 
@@ -484,7 +482,7 @@ namespace TelneBex.Revit
         /// </summary>
         /// <param name="gr"></param>
         /// <returns></returns>
-        public static string GetDataGalririoAdvancedCabling(Group gr)
+        public static string GetDataGalririoAdvancedCabling(this Group gr)
         {
             Schema schema = CreateAdvancedCablingSchema("GALRIRIO_AdvancedCabling");
 

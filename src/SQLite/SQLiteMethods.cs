@@ -257,7 +257,7 @@ namespace TelneBex.SQLite {
     /// Accepts either separator. For example, "1,5" and "1.5" both give 1.5, and unparsable text
     /// gives defaultValue.
     /// </summary>
-    public static double GetDouble(string value, double defaultValue) {
+    public static double GetDouble(this string value, double defaultValue) {
       // With NumberStyles.Any, a value such as "1,234.5" turns into "1.234.5" after this
       // replacement. That string fails to parse, so the default is returned.
       value = value.Replace(",", ".");

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Electrical;
 using TelneBex.Attributes.Classes;
 using TelneBex.Additional;
 using TelneBex.Revit;
 using TelneBex.Tables.GUI;
-using TelneBex.Revit.Selection;
 using TelneBex.SQLite;
 using Autodesk.Revit.UI;
 

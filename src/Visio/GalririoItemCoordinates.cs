@@ -19,6 +19,10 @@ namespace TelneBex.Visio
         public double X { get; set; }
         public double Y { get; set; }
         public string Location { get; set; }
+        public string IP { get; set; }
+        public string Note { get; set; }
+        public string Power { get; set; }
+        public string Quantity { get; set; }
         public double BlockWidth { get; set; }
         public double PanelWidth { get; set; }
         public List<string> ConnectorsIn { get; set; }

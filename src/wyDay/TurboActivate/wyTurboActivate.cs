@@ -54,6 +54,11 @@ namespace wyDay.TurboActivate {
         TA_CB_EXPIRED_FRAUD = 1
     }
 
+    public class StatusArgs : EventArgs
+    {
+        public TA_TrialStatus Status { get; set; }
+    }
+
     public delegate void TrialCallbackHandler(object sender, StatusArgs e);
     #endregion
 }
