@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using Autodesk.Revit.DB;
 using TelneBex.Additional;
 using TelneBex.Excel;
+using TelneBex.Excel_SM;
 using TelneBex.GUI;
 using TelneBex.Revit;
 using TelneBex.SQLite;

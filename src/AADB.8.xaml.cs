@@ -6,7 +6,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using TelneBex.AddSpace;
+using AddSpace;
 using TelneBex.Additional;
 using TelneBex.Additional.GalririoCablesViewModel;
 using TelneBex.Additional.Module;
