@@ -1,6 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
+using System.Linq;
+using System.Windows.Controls;
 using TelneBex.Additional;
+using TelneBex.Attributes.GUI;
+using TelneBex.Parameters.VM;
+using TelneBex.SQLite;
 
 namespace TelneBex.Parameters.Static
 {
@@ -44,6 +50,54 @@ namespace TelneBex.Parameters.Static
             }
 
             return parameters;
+        }
+
+        /// <summary>
+        /// Rebuilds the canvas for the grid's selected manufacturer and model, as
+        /// ProjectAttributesMethods.DrawOnCanvas does for a device: one Value row per library
+        /// parameter name, 30 px apart, with the model's value ("" when it has none). Any exception
+        /// is swallowed and leaves the canvas cleared or partly filled.
+        /// </summary>
+        public static void DrawParametersOnCanvas(Canvas MainCanvas, Label ManufacturerLabel, string filePath, DataGrid ParametersDataGrid)
+        {
+            try
+            {
+                MainCanvas.Children.Clear();
+                MainCanvas.Height = 0;
+
+                var selItem = (ParametersItem)ParametersDataGrid.SelectedItem;
+                ManufacturerLabel.Content = selItem.Manufacturer + " " + selItem.Model;
+
+                List<GalririoItemParameter> countedParameters = GetParameters(filePath, selItem.Manufacturer, selItem.Model);
+
+                List<string> parameters = SQLiteMethods.ReturnList("Data Source=" + filePath + "\\Parameters.sqlite3",
+                    "SELECT * FROM Parameters", "parameter"
+                );
+
+                //draw on canvas
+                int y = 0;
+                foreach (string parameter in parameters)
+                {
+                    MainCanvas.Height += 30;
+
+                    Value v = new Value(parameter, countedParameters.FirstOrDefault(x => x.Name == parameter)?.Value ?? "");
+                    MainCanvas.Children.Add(v);
+                    Canvas.SetLeft(v, 20);
+                    Canvas.SetTop(v, y * 30);
+
+                    y++;
+                }
+
+                MainCanvas.Height += 30;
+                if (MainCanvas.Height < 450)
+                {
+                    MainCanvas.Height = 450;
+                }
+            }
+            catch (Exception)
+            {
+
+            }
         }
     }
 }
