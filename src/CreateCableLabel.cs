@@ -6,7 +6,6 @@ using Autodesk.Revit.DB;
 using TelneBex.Additional;
 using TelneBex.Revit;
 using System.Windows;
-using TelneBex.CableManagment;
 using TelneBex.SHARED;
 using TelneBex.Visio;
 

@@ -9,7 +9,6 @@ using Autodesk.Revit.UI;
 
 
 using TelneBex.Additional;
-using TelneBex.CustomMessageBox;
 using TelneBex.Revit;
 using TelneBex.SQLite;
 using TelneBex.Visio;

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using System.Text.RegularExpressions;
+using Group = Autodesk.Revit.DB.Group;
 
 namespace TelneBex
 {
@@ -107,6 +108,7 @@ namespace TelneBex
                 // everything back.
                 for (int i = 0; i < Convert.ToInt32(panel.Quantity); i+=1)
                 {
+                    select = new List<ElementId>();
                     // Each row sits _betweenConnectors (4 mm) below the previous one. For example,
                     // row i = 2 is offset 8 mm, about 0.0262 ft, below the picked point.
                     XYZ upleftPointCurrent = new XYZ(upleftPoint.X, upleftPoint.Y - i * MmToFoot(_betweenConnectors), 0);

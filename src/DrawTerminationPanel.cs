@@ -109,6 +109,7 @@ namespace TelneBex
                 // example, the third connector (i = 2) sits 8 mm below the picked point.
                 for (int i = 0; i < Convert.ToInt32(panel.Connectors.Count); i++)
                 {
+                    lines = new List<ElementId>();
                     //first line point for first group
                     XYZ P1 = new XYZ((pt1).X, (pt1).Y - (i * MmToFoot(_betweenConnectors)), 0); //X0
                     //second line point
@@ -201,7 +202,7 @@ namespace TelneBex
                         panel.Connectors.ElementAt(i), optionsNb2);
                     lines.Add(letter.Id);
 
-                    // A group is made on every pass from the ids collected in lines so far, and
+                    // A group is made on every pass from this row's ids in lines, and
                     // each group is tagged with the panel data.
                     var group = GroupClass.MakeGroup(doc, "GALRIRIO_TerminationPanel", lines);
 

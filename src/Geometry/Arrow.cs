@@ -1,14 +1,12 @@
-using TelneBex.Additional.Connectors;
+using static TelneBex.Additional.Connectors;
 using TelneBex.Additional;
 using TelneBex.Revit;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using TelneBex.Additional.Cable;
 
 namespace TelneBex.Geometry
 {

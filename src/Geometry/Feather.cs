@@ -1,13 +1,8 @@
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
-using TelneBex.AgumentedSpace;
 using TelneBex.Additional;
-using TelneBex.Additional.Connectors;
-using TelneBex.DataBase;
-using TelneBex.GPD;
+using static TelneBex.Additional.Connectors;
 using TelneBex.Revit;
-using TelneBex.Revit.GalririoTag;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TelneBex.Additional;
-using TelneBex.Additional.Connectors;
+using static TelneBex.Additional.Connectors;
 using Autodesk.Revit.DB;
 using TelneBex.Revit;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using TelneBex.Additional.Connectors;
+using static TelneBex.Additional.Connectors;
 using TelneBex.Additional;
 using TelneBex.Revit;
 

@@ -1,7 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using TelneBex.Additional;
-using TelneBex.Additional.Connectors;
+using static TelneBex.Additional.Connectors;
 using TelneBex.Revit;
 using System;
 using System.Collections.Generic;

@@ -1,0 +1,273 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using TelneBex.Additional;
+using TelneBex.Geometry;
+using TelneBex.Options;
+using TelneBex.Revit;
+using TelneBex.SQLite;
+using TelneBex.Visio;
+using Xunit;
+using static TelneBex.Additional.Connectors;
+
+namespace TelneBex.Tests
+{
+    /// <summary>
+    /// Each drawing job run on the stand-in document as the program calls it. DrawDevice's picking
+    /// constructor, DrawFrame, DrawCardInChassis and DrawChassis's import constructor name WPF types,
+    /// which Mono can't load, so they are not run here.
+    /// </summary>
+    public class DrawingTests : TestData
+    {
+        const double Mm = 1 / 304.8;
+
+        static List<Group> Groups(Document doc, string name) =>
+            new FilteredElementCollector(doc).OfClass(typeof(Group)).Cast<Group>().Where(g => g.Name == name).ToList();
+
+        static List<T> Members<T>(Group g) => g.GetMemberIds().Select(g.Document.GetElement).OfType<T>().ToList();
+
+        static List<string> Texts(Group g) => Members<TextNote>(g).Select(t => t.Text).ToList();
+
+        /// <summary>
+        /// A device block of the catalogue device, drawn with its top-left corner at x mm, as the
+        /// Add Space window redraws a block.
+        /// </summary>
+        static Group DrawDevice(UIDocument uidoc, string sysname, double x)
+        {
+            Catalogue("Acme", "Mx-10", "Video:2_HDMI(HDMI In\\", "Network:1_RJ45(LAN\\");
+            Device dv = SQLiteMethods.GetDeviceInfo("Acme", "Full_Table", "Acme", "Mx-10");
+            dv.Sysname = sysname;
+            return new DrawDevice(dv, uidoc, new List<string>(), true, new List<string> { "CARD-1" }, new List<string>(), x, 0).ReturnGroup();
+        }
+
+        [Fact]
+        public void DrawDeviceDrawsTheBlockOfTheCatalogueDevice()
+        {
+            var uidoc = NewDocument();
+
+            Group group = DrawDevice(uidoc, "SW01", 0);
+
+            Assert.Same(group, Groups(uidoc.Document, "GALRIRIO_Device").Single());
+            Assert.Equal(7, Members<DetailLine>(group).Count);
+            Assert.Equal(new[] { "HDMI", "HDMI In 01", "HDMI", "HDMI In 02", "RJ45", "LAN", "SW01", "Acme", "Mx-10", "12.5 W" }, Texts(group));
+            GalririoItem item = group.GetDataGalririoItem();
+            Assert.Equal(new[] { "Device", "SW01", "Acme", "Mx-10", "12.5" }, new[] { item.Type, item.Sysname, item.Manufacturer, item.Model, item.Power });
+            Assert.Equal("CARD-1", group.GetHardOptionsData().Value.Single());
+        }
+
+        [Fact]
+        public void DrawRackDrawsEachViewOfTheRack()
+        {
+            var uidoc = NewDocument();
+            foreach (string view in new[] { "Front", "Side", "Rear" })
+            {
+                uidoc.Selection.PointsToPick.Enqueue(new XYZ(0, 0, 0));
+                new DrawRack(new Rack { Rackname = "R1", Height = "3", Width = "483", Depth = "800", View = view }, uidoc, view);
+            }
+
+            var racks = Groups(uidoc.Document, "GALRIRIO_Rack");
+
+            Assert.Equal(new[] { "Front", "Side", "Rear" }, racks.Select(r => r.GetDataGalririoItem().Model));
+            Assert.All(racks, r => Assert.Equal("Rack, width 483, 3 units, depth 800", r.GetDataGalririoItem().Description));
+            Assert.Equal(new[] { "01", "02", "03", "R1", "Side" }, Texts(racks[1]));
+            Assert.Equal(new[] { 48.3, 80, 48.3 }, racks.Select(r => System.Math.Round(Members<DetailLine>(r)[1].GeometryCurve.Length / Mm, 1)));
+            Assert.Equal(7, Members<DetailLine>(racks[0]).Count);
+        }
+
+        [Fact]
+        public void DrawPatchPanelMakesAGroupOfItsOwnPerRow()
+        {
+            var uidoc = NewDocument();
+            uidoc.Selection.PointsToPick.Enqueue(new XYZ(0, 0, 0));
+
+            new DrawPatchPanel(new PatchPanel { Sysname = "PP1", Quantity = "2", Connector = "RJ45", Number = "1", A = "A", B = "B", Height = "44", Width = "483", Depth = "100" }, uidoc, new List<string>(), true);
+
+            var rows = Groups(uidoc.Document, "GALRIRIO_PatchPanel");
+            Assert.Equal(2, rows.Count);
+            Assert.Equal(new[] { "PP1", "01", "01", "RJ45" }, Texts(rows[0]));
+            Assert.Equal(new[] { "PP1", "02", "02", "RJ45" }, Texts(rows[1]));
+            Assert.All(rows, r => Assert.Equal(13, Members<DetailLine>(r).Count));
+            Assert.Equal("Size is 2, connectors type RJ45", rows[1].GetDataGalririoItem().Description);
+        }
+
+        [Fact]
+        public void DrawTerminationPanelMakesAGroupOfItsOwnPerConnector()
+        {
+            var uidoc = NewDocument();
+            uidoc.Selection.PointsToPick.Enqueue(new XYZ(0, 0, 0));
+
+            new DrawTerminationPanel(new TerminationPanel { Sysname = "TP1", Connectors = new List<string> { "XLR", "BNC" }, Width = "483", Height = "44", Depth = "50" }, uidoc);
+
+            var rows = Groups(uidoc.Document, "GALRIRIO_TerminationPanel");
+            Assert.Equal(2, rows.Count);
+            Assert.Equal(new[] { "TP1", "01", "01", "XLR" }, Texts(rows[0]));
+            Assert.Equal(new[] { "TP1", "02", "02", "BNC" }, Texts(rows[1]));
+            Assert.All(rows, r => Assert.Equal(13, Members<DetailLine>(r).Count));
+            Assert.Equal("Termination Panel", rows[0].GetDataGalririoItem().Type);
+            Assert.Equal("Connectors: XLR, BNC", rows[0].GetDataGalririoItem().Description);
+        }
+
+        [Fact]
+        public void DrawDeviceInRackDrawsTheDeviceAtItsUnitAndMovesItsCables()
+        {
+            var uidoc = NewDocument();
+            uidoc.Selection.PointsToPick.Enqueue(new XYZ(0, 0, 0));
+            new DrawRack(new Rack { Rackname = "R1", Height = "10", Width = "483", Depth = "800", View = "Front" }, uidoc, "Front");
+            Group rack = Groups(uidoc.Document, "GALRIRIO_Rack").Single();
+            var cable = new GalririoCable("C01", new ConnectorInfo { Sysname = "SW01", Connector = "RJ45", Description = "LAN", Location = "", Model = "Mx-10" }, new ConnectorInfo { Sysname = "PC1", Connector = "RJ45", Description = "LAN", Location = "", Model = "Pc" });
+            new CreateLabelText(uidoc, cable, "C01", true, new XYZ(0, 0, 0), "Start");
+            var device = new GalririoItem { Type = "Device", Sysname = "SW01", Manufacturer = "Acme", Model = "Mx-10", Description = "", Power = "12.5", IP = "", Location = "" };
+
+            new DrawDeviceInRack(device, uidoc, 44, 483, rack, 3, false, true, "R1, Unit 03, Front");
+
+            Group inRack = Groups(uidoc.Document, "GALRIRIO_DeviceInRack").Single();
+            Assert.Equal(new[] { "SW01" }, Texts(inRack));
+            Assert.Equal(4, Members<DetailLine>(inRack).Count);
+            BoundingBoxXYZ box = inRack.get_BoundingBox(uidoc.ActiveView), rackBox = rack.get_BoundingBox(uidoc.ActiveView);
+            Assert.Equal(10.3, System.Math.Round((box.Min.Y - rackBox.Min.Y) / Mm, 3));
+            Assert.Equal("SW01", inRack.GetDataGalririoItem().Sysname);
+            TextNote label = new FilteredElementCollector(uidoc.Document).OfClass(typeof(TextNote)).Cast<TextNote>().Single(t => t.Text == "C01");
+            Assert.Equal("R1, Unit 03, Front", label.GetDataGalririoCable().LocationOut);
+        }
+
+        [Fact]
+        public void DrawDeviceChangeConnectorsDrawsABlockOfThePickedConnectors()
+        {
+            var uidoc = NewDocument();
+            SHARED.Settings.BlockWidth = Properties.Settings.Default.BlockWidth;
+            Group old = DrawDevice(uidoc, "SW01", 0);
+            var stubs = Members<DetailLine>(old).Where(l => System.Math.Round(l.GeometryCurve.Length / Mm) == 6).ToList();
+            var selected = new List<ElementId>();
+            var filter = new SelectionFilterConnectors();
+            uidoc.Selection.RectanglesToPick.Enqueue(new List<Element> { stubs[1] });
+            var ins = Connectors.Select(filter, uidoc.Application, selected, "Select input connectors", new Color(0, 255, 40));
+            uidoc.Selection.RectanglesToPick.Enqueue(new List<Element> { stubs[2] });
+            var outs = Connectors.Select(filter, uidoc.Application, selected, "Select output connectors", new Color(255, 20, 255));
+            Group group = (Group)uidoc.Document.GetElement(uidoc.Document.GetElement(selected[0]).GroupId);
+            uidoc.Selection.PointsToPick.Enqueue(new XYZ(1, 0, 0));
+
+            new DrawDeviceChangeConnectors(group.GetDataGalririoItem(), uidoc, ins, outs, group.GetHardOptionsData().Value, group.GetSoftOptionsData().Value);
+
+            Group block = Groups(uidoc.Document, "GALRIRIO_Device").Single(g => g != old);
+            Assert.Equal(6, Members<DetailLine>(block).Count);
+            Assert.Equal(new[] { "HDMI", "HDMI In 02", "RJ45", "LAN", "SW01", "Acme", "Mx-10", "12.5 W" }, Texts(block));
+            Assert.Equal("SW01", block.GetDataGalririoItem().Sysname);
+            Assert.Equal("CARD-1", block.GetHardOptionsData().Value.Single());
+        }
+
+        [Fact]
+        public void DrawChassisDrawsTheFrameWithRowAndSlotNumbers()
+        {
+            var uidoc = NewDocument();
+            uidoc.Selection.PointsToPick.Enqueue(new XYZ(0, 0, 0));
+            var avi = new GalririoItem { Sysname = "CH1", Manufacturer = "Acme", Model = "Frame", Power = "", IP = "", Location = "" };
+
+            // As DrawFrame calls it, with the catalogue's 4830 x 1330 x 3000 turned into feet.
+            new DrawChassis(uidoc, 483 * Mm, 133 * Mm, 300 * Mm, new List<string>(), new List<string>(), 4, 2, "V", avi);
+
+            Group chassis = Groups(uidoc.Document, "GALRIRIO_Chassis").Single();
+            Assert.Equal(17, Members<DetailLine>(chassis).Count);
+            Assert.Equal(new[] { "1", "1", "2", "3", "4", "2", "1", "2", "3", "4", "CH1" }, Texts(chassis));
+            GalririoItem item = chassis.GetDataGalririoItem();
+            Assert.Equal(new[] { "Chassis", "2x4|V", "CH1" }, new[] { item.Type, item.Description, item.Sysname });
+        }
+
+        [Fact]
+        public void CableEndMarkersAreDrawnBetweenTwoConnectors()
+        {
+            var uidoc = NewDocument();
+            var stubsA = Members<DetailLine>(DrawDevice(uidoc, "A01", 0));
+            var stubsB = Members<DetailLine>(DrawDevice(uidoc, "B01", 200));
+            var filter = new SelectionFilterConnectors();
+            var selected = new List<ElementId>();
+            uidoc.Selection.RectanglesToPick.Enqueue(new List<Element> { stubsA[6] });
+            GalririoPoint output = Connectors.Select(filter, uidoc.Application, selected, "Select output connectors", new Color(255, 20, 255), true).Single();
+            uidoc.Selection.RectanglesToPick.Enqueue(new List<Element> { stubsB[4] });
+            GalririoPoint input = Connectors.Select(filter, uidoc.Application, selected, "Select input connectors", new Color(0, 255, 40), true).Single();
+            var uiapp = uidoc.Application;
+
+            new Rectangle(uiapp, input, false, input.CI, output.CI, "IN", "C01");
+            new Rectangle(uiapp, output, false, input.CI, output.CI, "OUT", "C01");
+            new Hexagon(uiapp, input, false, input.CI, output.CI, "IN", "C02");
+            new Hexagon(uiapp, output, false, input.CI, output.CI, "OUT", "C02");
+            new Feather(uiapp, output, "Right", input.CI, output.CI, "OUT", "C03");
+            new Arrow(uiapp, input, "Right", input.CI, output.CI, "IN", "C04");
+
+            var markers = Groups(uidoc.Document, "GALRIRIO_AdvancedCabling");
+            Assert.Equal(new[] { "C01", "C01", "C02", "C02", "C03", "C04" }, markers.Select(m => m.GetDataGalririoAdvancedCabling()));
+            Assert.Equal(new[] { "A01 LAN", "B01 HDMI In 01", "A01 LAN", "B01 HDMI In 01", "B01 HDMI In 01", "" }, markers.Select(m => string.Join("", Texts(m))));
+            Assert.Equal(new[] { 6, 6, 7, 7, 7, 7 }, markers.Select(m => Members<DetailLine>(m).Count));
+            var ends = new[] { input, output, input, output, output, input };
+            Assert.All(markers.Zip(ends, (m, end) => Members<DetailLine>(m)[0].GeometryCurve.GetEndPoint(0).IsAlmostEqualTo(end.Point)), Assert.True);
+        }
+
+        [Fact]
+        public void MaskClassDrawsAnOutlineAroundThePickedBlock()
+        {
+            var uidoc = NewDocument();
+            SHARED.Settings.BlockWidth = Properties.Settings.Default.BlockWidth;
+            Group block = DrawDevice(uidoc, "SW01", 0);
+            int before = new FilteredElementCollector(uidoc.Document).OfClass(typeof(DetailLine)).Count();
+
+            uidoc.Selection.ObjectsToPick.Enqueue(new Reference(block));
+            new MaskClass("Rectangle", false, "Single", uidoc.Application);
+            uidoc.Selection.ObjectsToPick.Enqueue(new Reference(block));
+            new MaskClass("Hexagon", false, "Single", uidoc.Application);
+
+            var mask = new FilteredElementCollector(uidoc.Document).OfClass(typeof(DetailLine)).Cast<DetailLine>().Skip(before).ToList();
+            Assert.Equal(5 + 9, mask.Count);
+            Assert.All(mask, l => Assert.Equal(ElementId.InvalidElementId, l.GroupId));
+            Assert.Equal(6, System.Math.Round(mask.Max(l => l.GeometryCurve.GetEndPoint(0).Y) / Mm, 3));
+        }
+
+        [Fact]
+        public void CreateCableLabelWritesTheCableOfTheImportedRow()
+        {
+            var uidoc = NewDocument();
+
+            new CreateCableLabel(uidoc, new GalririoItemCoordinates { Sysname = "C01", X = 10, Y = 20, Model = "A01|RJ45|LAN||Room 1|Mx-10", Description = "B01|HDMI|HDMI In 01||Room 2|Mx-20" });
+
+            TextNote label = new FilteredElementCollector(uidoc.Document).OfClass(typeof(TextNote)).Cast<TextNote>().Single();
+            Assert.Equal("C01", label.Text);
+            Assert.True(label.Coord.IsAlmostEqualTo(new XYZ(10 * Mm, 20 * Mm, 0)));
+            GalririoCable cable = label.GetDataGalririoCable();
+            Assert.Equal(new[] { "A01", "RJ45", "LAN", "Room 1", "Mx-10", "B01", "HDMI In 01", "Room 2", "Mx-20" },
+                new[] { cable.SysnameOut, cable.ConnectorOut, cable.DescriptionOut, cable.LocationOut, cable.ModelOut, cable.SysnameIn, cable.DescriptionIn, cable.LocationIn, cable.ModelIn });
+        }
+
+        [Fact]
+        public void CreateLabelTextPlacesTheLabelBesideEachEnd()
+        {
+            var uidoc = NewDocument();
+            var cable = new GalririoCable("C01", new ConnectorInfo { Sysname = "A01", Connector = "RJ45", Description = "LAN", Location = "", Model = "Mx-10" }, new ConnectorInfo { Sysname = "B01", Connector = "RJ45", Description = "LAN", Location = "", Model = "Mx-10" });
+
+            new CreateLabelText(uidoc, cable, "C01", true, new XYZ(0, 0, 0), "Start");
+            new CreateLabelText(uidoc, cable, "C01", true, new XYZ(1, 0, 0), "End");
+
+            var labels = new FilteredElementCollector(uidoc.Document).OfClass(typeof(TextNote)).Cast<TextNote>().ToList();
+            Assert.True(labels[0].Coord.IsAlmostEqualTo(new XYZ(6 * Mm, 1.5 * Mm, 0)));
+            Assert.True(labels[1].Coord.IsAlmostEqualTo(new XYZ(1 - 13 * Mm, 1.5 * Mm, 0)));
+            Assert.All(labels, l => Assert.Equal("C01", l.Text));
+            Assert.Equal("B01", labels[1].GetDataGalririoCable().SysnameIn);
+        }
+
+        [Fact]
+        public void DrawTableListsTheDevicesOfTheRack()
+        {
+            var uidoc = NewDocument();
+            uidoc.Selection.PointsToPick.Enqueue(new XYZ(0, 0, 0));
+            var devices = new List<GalririoItem>
+            {
+                new GalririoItem { Type = "Device", Sysname = "SW01", Manufacturer = "Acme", Model = "Mx-10", Location = "R1, Unit 05, Front" },
+                new GalririoItem { Type = "Patch Panel", Sysname = "PP1", Location = "R1, Unit 01, Front" },
+            };
+
+            Tables.Table.DrawTable("R1", devices, uidoc);
+
+            Group table = Groups(uidoc.Document, "GALRIRIO_Table").Single();
+            Assert.Equal(new[] { "R1", "R1, Unit 05, Front", "SW01", "Acme Mx-10", "1", "R1, Unit 01, Front", "PP1", "Patch Panel", "1" }, Texts(table));
+            Assert.Equal(3 + 2 * 13, Members<DetailLine>(table).Count);
+        }
+    }
+}
