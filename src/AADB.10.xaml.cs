@@ -1,10 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using TelneBex.Additional;
-using TelneBex.Additional.Connectors;
 using TelneBex.Properties;
-using TelneBex.TerminalCreation_Modifing;
-using TelneBex.Validations;
 using DotNetKit.Windows.Controls;
 using System;
 using System.ComponentModel;

@@ -2,7 +2,6 @@ using TelneBex.Additional;
 using TelneBex.Revit;
 using TelneBex.SQLite;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Color = Autodesk.Revit.DB.Color;

@@ -4,6 +4,7 @@ using TelneBex.Revit;
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Group = Autodesk.Revit.DB.Group;
 
 namespace TelneBex
 {

@@ -1,7 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using TelneBex.Additional;
-using TelneBex.Additional.RalvazoItemsViewModel;
+using static TelneBex.Additional.RalvazoItemsViewModel;
 using TelneBex.Revit;
 using TelneBex.Tables;
 using System;

@@ -1,10 +1,9 @@
-using AADB;
+using static TelneBex.AADB;
 using TelneBex.Additional;
 using TelneBex.Assignments;
 using TelneBex.GUI;
 using TelneBex.SQLite;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
@@ -687,5 +686,30 @@ namespace TelneBex
         {
             return this.KitTitle + " - " + this.KitVersion;
         }
+    }
+
+    /// <summary>
+    /// A row of KitsDevices. State is "Not In Database" when Full_Table has no such device.
+    /// </summary>
+    public class KitDevice
+    {
+        public string ID { get; set; }
+        public string KitID { get; set; }
+        public string Manufacturer { get; set; }
+        public string Model { get; set; }
+        public string Quantity { get; set; }
+        public string State { get; set; }
+    }
+
+    /// <summary>
+    /// A row of KitsAdditional.
+    /// </summary>
+    public class KitAdditional
+    {
+        public string ID { get; set; }
+        public string KitID { get; set; }
+        public string Description { get; set; }
+        public string Quantity { get; set; }
+        public string State { get; set; }
     }
 }

@@ -1,4 +1,4 @@
-using AADB;
+using static TelneBex.AADB;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Collections.Generic;

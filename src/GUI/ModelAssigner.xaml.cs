@@ -1,7 +1,6 @@
 using TelneBex.Additional;
 using TelneBex.Extract;
 using TelneBex.SQLite;
-using TelneBex.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;

@@ -27,7 +27,7 @@ namespace TelneBex.GUI
             _eac.Description = DescriptionTextBox.Text;
             _eac.Quantity = QuantityTextBox.Text;
 
-            XML.WriteToXML(Properties.Settings.Default.xmlLocation, _eac);
+            XML.WriteToXML(Properties.Settings.Default.AssignmentFile, _eac);
         }
 
         private void QuantityTextBox_PreviewTextInput(object sender, System.Windows.Input.TextCompositionEventArgs e)
