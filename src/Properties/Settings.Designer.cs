@@ -193,16 +193,5 @@ namespace TelneBex.Properties {
                 this["AssignmentFolder"] = value;
             }
         }
-
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute(@"")]
-        public global::System.String xmlLocation {
-            get {
-                return ((global::System.String)(this["xmlLocation"]));
-            }
-            set {
-                this["xmlLocation"] = value;
-            }
-        }
     }
 }
