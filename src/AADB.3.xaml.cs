@@ -3,14 +3,12 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using TelneBex.Options;
-using TelneBex.Revit.Update;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using TelneBex.Sql;
 using TelneBex.Additional;
 
 using Result = Autodesk.Revit.UI.Result;

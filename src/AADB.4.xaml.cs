@@ -1,7 +1,6 @@
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
-using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using System;
@@ -9,7 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TelneBex.Additional;
 using System.Windows.Controls;
-using TelneBex.CSharpCode;
 using System.Collections.ObjectModel;
 using TelneBex.Revit;
 using Autodesk.Revit.ApplicationServices;
@@ -19,7 +17,6 @@ using System.Windows.Shapes;
 using TelneBex.Exceptions;
 using static TelneBex.Additional.Connectors;
 using TelneBex.Properties;
-using TelneBex.Additional.ConnectionsViewModel;
 using System.IO;
 using Microsoft.Win32;
 

@@ -14,34 +14,23 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using TelneBex;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Electrical;
-using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using TelneBex.Additional;
-using TelneBex.Additional.RalvazoItemsViewModel;
-using TelneBex.Additional.Connectors;
+using static TelneBex.Additional.RalvazoItemsViewModel;
+using static TelneBex.Additional.Connectors;
 using TelneBex.Geometry;
-using TelneBex.Geometry.Connector;
 using TelneBex.Revit;
 using TelneBex.SQLite;
 using Microsoft.Win32;
-using SL;
-using SL.AdditionalClasses.Report;
-using SL.SpreadsheetLightApp;
-using SL.SpreadsheetLightApp.Display;
-using SL.SpreadsheetLightApp.FileManager;
 using ElementId = Autodesk.Revit.DB.ElementId;
 using Group = Autodesk.Revit.DB.Group;
 using UIApplication = Autodesk.Revit.UI.UIApplication;
 using XYZ = Autodesk.Revit.DB.XYZ;
 using TelneBex.Visio;
 using Transaction = Autodesk.Revit.DB.Transaction;
-using TelneBex.Additional.Report;
-using SL.AdditionalClasses.HelpClasses;
 using System.Xml;
 using DataTable = System.Data.DataTable;
-using TelneBex.UI;
 
 namespace TelneBex
 {

@@ -8,16 +8,13 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using AddSpace;
 using TelneBex.Additional;
-using TelneBex.Additional.GalririoCablesViewModel;
-using TelneBex.Additional.Module;
+using static TelneBex.Additional.GalririoCablesViewModel;
 using TelneBex.Customization;
 using TelneBex.Exceptions;
 using TelneBex.Geometry;
 using TelneBex.Options;
 using TelneBex.Properties;
 using TelneBex.Revit;
-using TelneBex.Schematic;
-using TelneBex.Schematic.CustomCommunicationObjects;
 using TelneBex.SQLite;
 using Forms = System.Windows.Forms;
 

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Autodesk.Revit.DB;
 using TelneBex.Additional;
-using TelneBex.Additional.GalririoCablesViewModel;
+using static TelneBex.Additional.GalririoCablesViewModel;
 using TelneBex.Customization;
 using TelneBex.GUI;
 using TelneBex.Options;

@@ -2,7 +2,6 @@ using Autodesk.Revit.UI;
 using System;
 
 using TelneBex.Additional;
-using TelneBex.Additional.SetParameters;
 using TelneBex.Extract;
 using TelneBex.GUI;
 using System.Collections.Generic;
@@ -13,35 +12,18 @@ using System.Windows.Controls;
 using TelneBex.SQLite;
 using TelneBex.Excel;
 using Autodesk.Revit.DB;
-using TelneBex.DuctNetwork;
-using Autodesk.Revit.DB.Electrical;
-using TelneBex.Revit.Cabling.Cabling3x;
 using Application = Autodesk.Revit.ApplicationServices.Application;
 using Parameter = Autodesk.Revit.DB.Parameter;
-using AutoCAD_Drawing;
 using System.Windows.Forms;
-using TelneBex.DoWork;
-using Autodesk.Revit.DB.Lighting;
 using System.Windows.Controls.Primitives;
 using DotNetKit.Windows.Controls;
 using RadioButton = System.Windows.Controls.RadioButton;
 using TabControl = System.Windows.Controls.TabControl;
 using TextBox = System.Windows.Controls.TextBox;
 using Options = TelneBex.GUI.Options;
-using TelneBex.Account;
 using Newtonsoft.Json;
-using TelneBex.Revit.Connectors;
-using TelneBex.Revit.Frames;
 using View = Autodesk.Revit.DB.View;
-using TelneBex.Revit.Filter;
-using TelneBex.Terminal_Panel;
-using TelneBex.Patch_Panel;
-using TelneBex.Updates;
-using TelneBex.Texts;
 using TelneBex.Excel_SM;
-using Autodesk.Revit.Utility;
-using TelneBex.ExternalFileReport;
-using Autodesk.Revit.UI.Events;
 using System.Data.SQLite;
 
 namespace TelneBex
@@ -179,7 +161,7 @@ namespace TelneBex
             if (_dv.HardOptions == "Yes")
             {
                 List<HardOption> Hard_options2 = SQLiteMethods.GetHardOptions(ManufacturerComboBox.SelectedItem.ToString(), DevicesListBox.SelectedItem.ToString());
-                Options hardOptions = new Options(Hard_options2, "Hard Options");
+                GUI.Options hardOptions = new GUI.Options(Hard_options2, "Hard Options");
                 if (hardOptions.ShowDialog() == true)
                 {
                     checkListHard.AddRange(hardOptions.GetSelectedHardOptions());
@@ -202,7 +184,7 @@ namespace TelneBex
             if (_dv.SoftOptions == "Yes")
             {
                 List<SoftOption> Soft_Options2 = SQLiteMethods.GetSoftOptions(ManufacturerComboBox.SelectedItem.ToString(), DevicesListBox.SelectedItem.ToString());
-                Options softOtions = new Options(Soft_Options2, "Soft Options");
+                GUI.Options softOtions = new GUI.Options(Soft_Options2, "Soft Options");
                 if (softOtions.ShowDialog() == true)
                 {
                     checkListSoft.AddRange(softOtions.GetSelectedSoftOptions());
