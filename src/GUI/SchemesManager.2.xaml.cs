@@ -1,5 +1,5 @@
 using TelneBex.Additional;
-using TelneBex.Additional.GalririoModelObjectsViewModel;
+using static TelneBex.Additional.GalririoModelObjectsViewModel;
 using TelneBex.Attributes.Classes;
 using TelneBex.Attributes.GUI;
 using TelneBex.Attributes.Static;

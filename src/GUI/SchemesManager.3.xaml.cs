@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using Autodesk.Revit.DB;
 
 using TelneBex.Additional;
-using TelneBex.Additional.Connectors;
+using static TelneBex.Additional.Connectors;
 using TelneBex.Revit;
 using TelneBex.Attributes.Static;
 

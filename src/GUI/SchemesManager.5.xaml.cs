@@ -6,27 +6,18 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using AutoCompleteComboBoxExample;
 using TelneBex.Additional;
-using TelneBex.Additional.GalririoCablesViewModel;
-using TelneBex.Additional.Connectors;
-using TelneBex.Additional.MepElementCounter;
-using TelneBex.Database.CablesDatabase;
-using TelneBex.Database.OptionsDatabase;
+using static TelneBex.Additional.GalririoCablesViewModel;
+using static TelneBex.Additional.Connectors;
 using TelneBex.Excel;
 using TelneBex.Geometry;
-using TelneBex.GUI.Database.CablesGUI;
-using TelneBex.GUI.Database.OptionsGUI;
 using TelneBex.Options;
 using TelneBex.Revit;
-using TelneBex.Revit.FamilyOptions;
-using TelneBex.Revit.Selection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using DotNetKit.Windows.Controls;
-using MessageForm.WPF;
 
 namespace TelneBex.GUI
 {
@@ -132,8 +123,8 @@ namespace TelneBex.GUI
                             }
 
                             var galririoItemCoordinates = new GalririoItemCoordinates();
-                            string connectorIn;
-                            string connectorOut;
+                            List<string> connectorIn;
+                            List<string> connectorOut;
                             List<GalririoPoint> ConnectorsInPoint;
                             List<GalririoPoint> ConnectorsOutPoint;
                             GalririoPoint Point00;
@@ -527,7 +518,7 @@ namespace TelneBex.GUI
                 using (var t = new Transaction(_uiapp.ActiveUIDocument.Document, "GetFAS"))
                 {
                     t.Start();
-                    var groupIds = _uiapp.ActiveUIDocument.Document.GetCablesGroupsIds(_uiapp.ActiveUIDocument.ActiveView);
+                    var groupIds = GalririoCablesMethods.GetCablesGroupsIds(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView);
                     foreach (var groupid in groupIds)
                     {
                         var lines = new List<DetailLine>();
@@ -707,7 +698,7 @@ namespace TelneBex.GUI
                 // Each cable label text note becomes one row. Any failure while reading a label is
                 // swallowed: the rows already added for it stay, and its remaining arrow rows are
                 // skipped.
-                var cableIds = _uiapp.ActiveUIDocument.Document.GetCables(_uiapp.ActiveUIDocument.ActiveView);
+                var cableIds = GalririoCablesMethods.GetCables(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView);
                 foreach (var cableId in cableIds)
                 {
                     var textNote = (TextNote)_uiapp.ActiveUIDocument.Document.GetElement(cableId);

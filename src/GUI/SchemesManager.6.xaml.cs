@@ -124,7 +124,7 @@ namespace TelneBex.GUI
             GalririoItem avi = (GalririoItem)ModelObjectsDatagrid.SelectedItem;
             if (column.Header.ToString().Equals("Sysname"))
             {
-                if (tb.Text != _oldSysname)
+                if (tb.Text != _oldSysnameModelObject)
                 {
                     // The new name is written to the model first, then the list is reloaded so the
                     // grid shows what the model now holds.
