@@ -132,12 +132,6 @@ namespace Autodesk.Revit.DB
             status = Status.Committed;
         }
 
-        public void RollBack()
-        {
-            if (status != Status.Started) throw new Exceptions.InvalidOperationException("The transaction has not been started.");
-            status = Status.RolledBack;
-        }
-
         public void Dispose()
         {
             if (status == Status.Started) status = Status.RolledBack;

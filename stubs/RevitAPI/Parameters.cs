@@ -171,7 +171,5 @@ namespace Autodesk.Revit.DB
 
         public FormatOptions GetFormatOptions(ForgeTypeId specTypeId) =>
             formats.TryGetValue(specTypeId, out var options) ? options : throw new Exceptions.ArgumentException("Unknown spec " + specTypeId + ".");
-
-        public void SetFormatOptions(ForgeTypeId specTypeId, FormatOptions options) => formats[specTypeId] = options;
     }
 }

@@ -26,8 +26,6 @@ namespace Autodesk.Revit.UI.Selection
         public Queue<IList<Reference>> ObjectListsToPick { get; } = new Queue<IList<Reference>>();
         public Queue<IList<Element>> RectanglesToPick { get; } = new Queue<IList<Element>>();
 
-        public ICollection<ElementId> GetElementIds() => selected.ToList();
-
         public void SetElementIds(ICollection<ElementId> elementIds) => selected = elementIds.ToList();
 
         public XYZ PickPoint(string statusPrompt) => Take(PointsToPick);
