@@ -269,5 +269,19 @@ namespace TelneBex.Tests
             Assert.Equal(new[] { "R1", "R1, Unit 05, Front", "SW01", "Acme Mx-10", "1", "R1, Unit 01, Front", "PP1", "Patch Panel", "1" }, Texts(table));
             Assert.Equal(3 + 2 * 13, Members<DetailLine>(table).Count);
         }
+
+        [Fact]
+        public void DrawTableWritesTheChosenColumnsOfEachDevice()
+        {
+            var uidoc = NewDocument();
+            uidoc.Selection.PointsToPick.Enqueue(new XYZ(0, 0, 0));
+            var headers = new List<Tables.GUI.GalririoItemHeader> { new Tables.GUI.GalririoItemHeader { HeaderText = "Sysname" }, new Tables.GUI.GalririoItemHeader { HeaderText = "Model" } };
+
+            Tables.Table.DrawTable(headers, true, new List<GalririoItem> { new GalririoItem { Sysname = "SW01", Model = "Mx-10" } }, uidoc);
+
+            Group table = Groups(uidoc.Document, "GALRIRIO_Table").Single();
+            Assert.Equal(new[] { "Sysname", "Model", "SW01", "Mx-10" }, Texts(table));
+            Assert.Equal(2 * 2 * 4, Members<DetailLine>(table).Count);
+        }
     }
 }
