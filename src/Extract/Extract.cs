@@ -1,30 +1,16 @@
 using System.IO;
-using System.Reflection;
 
 namespace TelneBex.Extract
 {
     public static class Extract
     {
         /// <summary>
-        /// Makes sure the shared library folder exists and copies into it the database files
-        /// shipped in the Databases folder beside the add-in that it lacks.
+        /// Makes sure the shared library folder exists. The catalogues and the library's parameter
+        /// data in it come from the Database Manager program.
         /// </summary>
         public static void ExtractDatabases()
         {
-            string library = @"C:\Users\Public\SharedLibrary";
-            string shipped = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Databases");
-
-            Directory.CreateDirectory(library);
-            if (!Directory.Exists(shipped)) return;
-
-            foreach (string file in Directory.GetFiles(shipped))
-            {
-                string target = library + "\\" + Path.GetFileName(file);
-                if (!File.Exists(target))
-                {
-                    File.Copy(file, target);
-                }
-            }
+            Directory.CreateDirectory(@"C:\Users\Public\SharedLibrary");
         }
     }
 }

@@ -1,5 +1,7 @@
+using System.IO;
 using System.Linq;
 using TelneBex.Additional;
+using TelneBex.Attributes.Static;
 using TelneBex.Parameters.Static;
 using TelneBex.SQLite;
 using Xunit;
@@ -71,13 +73,26 @@ namespace TelneBex.Tests
         }
 
         [Fact]
-        public void GetParametersJoinsTheDeviceRowsToTheirNames()
+        public void TheProjectFolderIsEmptyUntilTheProjectIsSaved()
         {
+            var uidoc = NewDocument();
+
+            Assert.Equal("", ProjectAttributesMethods.GetActiveFilePath(uidoc.Application));
+            uidoc.Document.PathName = Path.Combine("project", "Plan.rvt");
+            Assert.Equal("project", ProjectAttributesMethods.GetActiveFilePath(uidoc.Application));
+        }
+
+        [Fact]
+        public void GetParametersReadsALibraryThatStartsWithoutItsTables()
+        {
+            Assert.Empty(ParametersMethods.GetParameters("parameters", "Acme", "Mx-10"));
+
+            // The rows as SchemesManager.SaveParameter writes them.
             Run("parameters\\Parameters.sqlite3",
-                "CREATE TABLE Parameters (id INTEGER PRIMARY KEY AUTOINCREMENT, parameter VARCHAR(200))",
-                "CREATE TABLE Devices (id INTEGER PRIMARY KEY AUTOINCREMENT, manufacturer TEXT, model TEXT, value TEXT, parameter INTEGER)",
                 "INSERT INTO Parameters (parameter) VALUES ('Slot'), ('Weight')",
-                "INSERT INTO Devices (manufacturer, model, value, parameter) VALUES ('Acme', 'Mx-10', '4', 1), ('Acme', 'Mx-10', '2 kg', 2), ('Acme', 'Other', '9', 1)");
+                "REPLACE INTO Devices(manufacturer, model, value, parameter) VALUES ('Acme','Mx-10','4','1')",
+                "REPLACE INTO Devices(manufacturer, model, value, parameter) VALUES ('Acme','Mx-10','2 kg','2')",
+                "REPLACE INTO Devices(manufacturer, model, value, parameter) VALUES ('Acme','Other','9','1')");
 
             var parameters = ParametersMethods.GetParameters("parameters", "ACME", "mx-10");
 

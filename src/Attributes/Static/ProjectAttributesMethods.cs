@@ -24,11 +24,12 @@ namespace TelneBex.Attributes.Static
     {
         /// <summary>
         /// Returns the folder of the active document rather than its file path, because the
-        /// database sits beside the drawing.
+        /// database sits beside the drawing; "" for a project that was never saved.
         /// </summary>
         public static string GetActiveFilePath(UIApplication uiapp)
         {
-            return Path.GetDirectoryName(uiapp.ActiveUIDocument.Document.PathName);
+            string pathName = uiapp.ActiveUIDocument.Document.PathName;
+            return pathName == "" ? "" : Path.GetDirectoryName(pathName);
         }
 
         /// <summary>

@@ -17,10 +17,15 @@ namespace TelneBex.Parameters.Static
     {
         /// <summary>
         /// One item per Devices row of the manufacturer and model, named after its Parameters row.
+        /// Both tables are created first when the library lacks them.
         /// </summary>
         public static List<GalririoItemParameter> GetParameters(string filePath, string manufacturer, string model)
         {
             var parameters = new List<GalririoItemParameter>();
+
+            SQLiteMethods.RunQuery("Data Source=" + filePath + "\\Parameters.sqlite3", "CREATE TABLE IF NOT EXISTS Parameters ( id INTEGER PRIMARY KEY AUTOINCREMENT, parameter VARCHAR(200))");
+            SQLiteMethods.RunQuery("Data Source=" + filePath + "\\Parameters.sqlite3",
+                "CREATE TABLE IF NOT EXISTS Devices ( id INTEGER PRIMARY KEY AUTOINCREMENT, manufacturer STRING, model STRING, value STRING, parameter INTEGER, FOREIGN KEY(parameter) REFERENCES Parameters(id))");
 
             using (var connection = new SQLiteConnection("Data Source=" + filePath + "\\Parameters.sqlite3"))
             {
