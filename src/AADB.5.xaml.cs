@@ -213,6 +213,11 @@ namespace TelneBex
             if (r.IsChecked == true) { selectedTypes.Add("RF"); }
             if (hy.IsChecked == true) { selectedTypes.Add("Hybrid"); }
             if (i.IsChecked == true) { selectedTypes.Add("Intercom"); }
+            // The tab's own custom layers follow, as in GetSelectedTypes.
+            foreach (CustomLayer cl in (pattern == "Excel" ? CustomLayerComboBox1 : CustomLayerComboBox2).Items)
+            {
+                if (cl.IsSelected) { selectedTypes.Add(cl.Layer); }
+            }
 
 
             return selectedTypes;

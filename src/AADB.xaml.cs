@@ -523,8 +523,8 @@ namespace TelneBex
                 _typeOfSignal.Add("Intercom");
             }
 
-            // Only the first custom layer combo box feeds the signal types; the other two hold
-            // independent copies.
+            // The other two custom layer combo boxes hold independent copies, which the import
+            // tabs read in GetSelectedTypesReflection.
             foreach (CustomLayer cl in CustomLayerComboBox.Items)
             {
                 if (cl.IsSelected)
