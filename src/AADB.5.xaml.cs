@@ -348,7 +348,11 @@ namespace TelneBex
         }
         private void ExternalSourcesCheckExcelSMBTN_Click(object sender, RoutedEventArgs e)
         {
-
+            // Compares the opened list with the drawing again.
+            if (_excelFileSM != "")
+            {
+                seivm.ExcelItemUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, _excelFileSM);
+            }
         }
 
         private void GalririoBmBTN_Click(object sender, RoutedEventArgs e)
