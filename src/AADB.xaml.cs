@@ -536,7 +536,12 @@ namespace TelneBex
 
         private void TablesComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            GetModelsFromDatabase();
+            // Reloading the tables clears the selection; the device list, which may hold the
+            // results of a search in all manufacturers, is then left alone.
+            if (TablesComboBox.SelectedItem != null)
+            {
+                GetModelsFromDatabase();
+            }
         }
     }
 }
