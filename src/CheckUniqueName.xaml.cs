@@ -37,6 +37,7 @@ namespace TelneBex
 
             SysnameTextBox.Text = ex_sysname;
             _check = check;
+            CheckSysnamesCheckBox.IsChecked = check;
 
             _uiapp = uiapp;
         }

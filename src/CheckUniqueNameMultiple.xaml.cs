@@ -37,6 +37,7 @@ namespace TelneBex
 
             SysnameTextBox.Text = ex_sysname;
             _check = check;
+            CheckSysnamesCheckBox.IsChecked = check;
 
             _uiapp = uiapp;
         }
@@ -51,6 +52,7 @@ namespace TelneBex
 
             SysnameTextBox.Text = ex_sysname;
             _check = check;
+            CheckSysnamesCheckBox.IsChecked = check;
             _quantity = quantity;
             QuantityTextBox.Text = quantity;
             QuantityTextBox.IsReadOnly = true;
