@@ -9,8 +9,8 @@ namespace TelneBex.Geometry
 {
     /// <summary>
     /// The constructor does all the work. It asks the user to pick a group, finds its two detail
-    /// lines whose length equals the block width, and draws a rectangular or hexagonal outline
-    /// around the block in the active view.
+    /// lines whose length equals the block width, and draws a rectangular, rounded or hexagonal
+    /// outline around the block in the active view.
     /// </summary>
     class MaskClass
     {
@@ -111,6 +111,23 @@ namespace TelneBex.Geometry
                             CreateLine(_uiapp.ActiveUIDocument.Document, new XYZ((startpoint.X + MmToFoot(_blockWidth) - MmToFoot(3)), endpoint.Y - MmToFoot(6), 0), new XYZ((startpoint.X + MmToFoot(3)), endpoint.Y - MmToFoot(6), 0), _uiapp.ActiveUIDocument.ActiveView);
                             CreateLine(_uiapp.ActiveUIDocument.Document, new XYZ((startpoint.X + MmToFoot(3)), endpoint.Y - MmToFoot(6), 0), new XYZ(startpoint.X, endpoint.Y - MmToFoot(3), 0), _uiapp.ActiveUIDocument.ActiveView);
                             CreateLine(_uiapp.ActiveUIDocument.Document, new XYZ(startpoint.X, endpoint.Y - MmToFoot(3), 0), new XYZ(startpoint.X, startpoint.Y, 0), _uiapp.ActiveUIDocument.ActiveView);
+                        }
+                        else if (type == "Rounded")
+                        {
+                            // The rectangle's outline, each corner rounded by a quarter arc of
+                            // _slice (3 mm) radius.
+                            double left = startpoint.X, right = startpoint.X + MmToFoot(_blockWidth), top = startpoint.Y + MmToFoot(6), bottom = endpoint.Y - MmToFoot(6), r = MmToFoot(_slice);
+                            CreateLine(_uiapp.ActiveUIDocument.Document, new XYZ(left + r, top, 0), new XYZ(right - r, top, 0), _uiapp.ActiveUIDocument.ActiveView);
+                            CreateLine(_uiapp.ActiveUIDocument.Document, new XYZ(right, top - r, 0), new XYZ(right, bottom + r, 0), _uiapp.ActiveUIDocument.ActiveView);
+                            CreateLine(_uiapp.ActiveUIDocument.Document, new XYZ(right - r, bottom, 0), new XYZ(left + r, bottom, 0), _uiapp.ActiveUIDocument.ActiveView);
+                            CreateLine(_uiapp.ActiveUIDocument.Document, new XYZ(left, bottom + r, 0), new XYZ(left, top - r, 0), _uiapp.ActiveUIDocument.ActiveView);
+                            // The centres run anticlockwise from the top right corner, as do the
+                            // quarter turns.
+                            XYZ[] centres = { new XYZ(right - r, top - r, 0), new XYZ(left + r, top - r, 0), new XYZ(left + r, bottom + r, 0), new XYZ(right - r, bottom + r, 0) };
+                            for (int i = 0; i < 4; i++)
+                            {
+                                _uiapp.ActiveUIDocument.Document.Create.NewDetailCurve(_uiapp.ActiveUIDocument.ActiveView, Arc.Create(centres[i], r, i * Math.PI / 2, (i + 1) * Math.PI / 2, new XYZ(1, 0, 0), new XYZ(0, 1, 0)));
+                            }
                         }
                         // All outline lines are committed in one transaction, so a failure on any
                         // of them leaves none drawn.

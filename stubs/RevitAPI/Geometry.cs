@@ -89,6 +89,46 @@ namespace Autodesk.Revit.DB
         internal override Curve Moved(XYZ offset) => new Line(start.Add(offset), end.Add(offset));
     }
 
+    public class Arc : Curve
+    {
+        readonly XYZ center, xAxis, yAxis;
+        readonly double radius, startAngle, endAngle;
+
+        Arc(XYZ center, double radius, double startAngle, double endAngle, XYZ xAxis, XYZ yAxis)
+        {
+            this.center = center; this.radius = radius; this.startAngle = startAngle; this.endAngle = endAngle; this.xAxis = xAxis; this.yAxis = yAxis;
+        }
+
+        public static Arc Create(XYZ center, double radius, double startAngle, double endAngle, XYZ xAxis, XYZ yAxis)
+        {
+            if (center == null || xAxis == null || yAxis == null)
+                throw new Exceptions.ArgumentNullException("Arc center or axis is null.");
+            if (radius * (endAngle - startAngle) < Line.ShortCurveTolerance)
+                throw new Exceptions.ArgumentException("Curve length is too small for Revit's tolerance.");
+            return new Arc(center, radius, startAngle, endAngle, xAxis, yAxis);
+        }
+
+        XYZ At(double angle)
+        {
+            double x = radius * Math.Cos(angle), y = radius * Math.Sin(angle);
+            return new XYZ(center.X + x * xAxis.X + y * yAxis.X, center.Y + x * xAxis.Y + y * yAxis.Y, center.Z + x * xAxis.Z + y * yAxis.Z);
+        }
+
+        public override double Length => radius * (endAngle - startAngle);
+
+        public override XYZ GetEndPoint(int index)
+        {
+            if (index == 0) return At(startAngle);
+            if (index == 1) return At(endAngle);
+            throw new Exceptions.ArgumentException("The end point index must be 0 or 1.");
+        }
+
+        // A point every sixteenth of the sweep.
+        public override IList<XYZ> Tessellate() => Enumerable.Range(0, 17).Select(i => At(startAngle + (endAngle - startAngle) * i / 16)).ToList();
+
+        internal override Curve Moved(XYZ offset) => new Arc(center.Add(offset), radius, startAngle, endAngle, xAxis, yAxis);
+    }
+
     public class PolyLine
     {
         readonly List<XYZ> coordinates;

@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using TelneBex.Additional;
+using TelneBex.Geometry;
+using TelneBex.Revit;
+using TelneBex.SQLite;
+using Xunit;
+
+namespace TelneBex.Tests
+{
+    /// <summary>
+    /// The masks, the rename and the rack placement of AADB's dialogs, through the classes their
+    /// windows call.
+    /// </summary>
+    public class AadbMendTests : TestData
+    {
+        /// <summary>
+        /// A device block with the hard option CARD-1 and the given soft options.
+        /// </summary>
+        static Group DrawDevice(UIDocument uidoc, string sysname, double x, params string[] softOptions)
+        {
+            Catalogue("Acme", "Mx-10", "Video:2_HDMI(HDMI In\\", "Network:1_RJ45(LAN\\");
+            Device dv = SQLiteMethods.GetDeviceInfo("Acme", "Full_Table", "Acme", "Mx-10");
+            dv.Sysname = sysname;
+            return new DrawDevice(dv, uidoc, new List<string>(), true, new List<string> { "CARD-1" }, softOptions.ToList(), x, 0).ReturnGroup();
+        }
+
+        [Fact]
+        public void TheRoundedMaskOutlinesTheBlockWithArcsAtItsCorners()
+        {
+            var uidoc = NewDocument();
+            SHARED.Settings.BlockWidth = Properties.Settings.Default.BlockWidth;
+            Group block = DrawDevice(uidoc, "SW01", 0);
+            int before = new FilteredElementCollector(uidoc.Document).OfClass(typeof(DetailCurve)).Count();
+
+            uidoc.Selection.ObjectsToPick.Enqueue(new Reference(block));
+            new MaskClass("Rounded", false, "Single", uidoc.Application);
+
+            var mask = new FilteredElementCollector(uidoc.Document).OfClass(typeof(DetailCurve)).Cast<DetailCurve>().Skip(before).ToList();
+            Assert.Equal(new[] { 4, 4 }, new[] { mask.Count(c => c.GeometryCurve is Arc), mask.Count(c => c.GeometryCurve is Line) });
+            var ends = mask.SelectMany(c => new[] { c.GeometryCurve.GetEndPoint(0), c.GeometryCurve.GetEndPoint(1) }).ToList();
+            Assert.All(ends, p => Assert.Equal(2, ends.Count(q => q.IsAlmostEqualTo(p))));
+        }
+    }
+}
