@@ -253,7 +253,7 @@ namespace TelneBex.GUI
         foreach (var vDraft in ViewDraftingList)
         {
           var groups = GalririoItemsMethods.GetDevices(_uiapp.ActiveUIDocument.Document, vDraft);
-          ReconfigureGroups(groups, "GALRIRIO_Device", _avi, _avi);
+          GroupClass.ReconfigureGroups(_uiapp.ActiveUIDocument.Document, groups, "GALRIRIO_Device", _avi, _avi, _hoList, _soList);
         }
       }
 
@@ -263,7 +263,7 @@ namespace TelneBex.GUI
         foreach (var vDraft in ViewDraftingList)
         {
           var groups = GalririoItemsMethods.GetPatchPanels(_uiapp.ActiveUIDocument.Document, vDraft);
-          ReconfigureGroups(groups, "GALRIRIO_PatchPanel", _avi, _avi);
+          GroupClass.ReconfigureGroups(_uiapp.ActiveUIDocument.Document, groups, "GALRIRIO_PatchPanel", _avi, _avi, _hoList, _soList);
         }
       }
 
@@ -273,7 +273,7 @@ namespace TelneBex.GUI
         foreach (var vDraft in ViewDraftingList)
         {
           var groups = GalririoItemsMethods.GetTerminationPanels(_uiapp.ActiveUIDocument.Document, vDraft);
-          ReconfigureGroups(groups, "GALRIRIO_TerminationPanel", _avi, _avi);
+          GroupClass.ReconfigureGroups(_uiapp.ActiveUIDocument.Document, groups, "GALRIRIO_TerminationPanel", _avi, _avi, _hoList, _soList);
         }
       }
 
@@ -282,7 +282,7 @@ namespace TelneBex.GUI
       foreach (var vDraft in ViewDraftingList)
       {
         var groupsInRacks = GalririoItemsMethods.GetDevicesInRacks(_uiapp.ActiveUIDocument.Document, vDraft);
-        ReconfigureGroups(groupsInRacks, "GALRIRIO_DeviceInRack", _avi, _avi);
+        GroupClass.ReconfigureGroups(_uiapp.ActiveUIDocument.Document, groupsInRacks, "GALRIRIO_DeviceInRack", _avi, _avi, _hoList, _soList);
 
         var cables = GalririoCablesMethods.GetCables(_uiapp.ActiveUIDocument.Document, vDraft);
 
@@ -333,77 +333,6 @@ namespace TelneBex.GUI
     public static void CreateRack()
     {
 
-    }
-
-    /// <summary>
-    /// Rebuilds each group matching avi's Sysname as a new group with newAvi's data; groups without
-    /// Galririo data are not skipped by the first check.
-    /// </summary>
-    private void ReconfigureGroups(List<ElementId> groups, String groupName, GalririoItem avi, GalririoItem newAvi)
-    {
-
-
-      foreach (var g in groups)
-      {
-        var gr = (Group)_uiapp.ActiveUIDocument.Document.GetElement(g);
-        var a = GroupClass.GetDataGalririoItem(gr);
-
-        // Comprobamos que ese group es un dispositivo de tipo galririo.
-        if (a != null)
-        {
-          // Si es un galririo group, comprobamos el sysname.
-          if (a.Sysname != avi.Sysname)
-          {
-            continue;
-          }
-        }
-
-        // Lista de ids que forman un grupo nuevo
-        List<ElementId> elementIdsNew = new List<ElementId>();
-
-        // The group is reread inside the transaction because deleting a stale element fails.
-        using (var t = new Transaction(_uiapp.ActiveUIDocument.Document, "Change Galririo Item"))
-        {
-
-          t.Start();
-
-          // Hago una segunda comprobación porque si no da error al borrar.
-          var gr2 = (Group)_uiapp.ActiveUIDocument.Document.GetElement(g);
-          var a2 = GroupClass.GetDataGalririoItem(gr2);
-
-          if (a2.Sysname == avi.Sysname)
-          {
-            // Cambiamos el sysname y borramos el group.
-            elementIdsNew = GroupClass.ChangeGroupSysname(_uiapp.ActiveUIDocument.Document, gr2, a2, newAvi).ToList();
-
-            // Lo dejamos aqui ya que se guarda en un transaction distinto al añadir puntos de conexión.
-          }
-
-          t.Commit();
-        }
-
-        // Creamos un grupo nuevo
-        using (var t = new Transaction(_uiapp.ActiveUIDocument.Document, "Create new groups"))
-        {
-          t.Start();
-          // The regroup runs in its own transaction after the old group is dissolved; groups that
-          // did not match leave the id list empty.
-          if (elementIdsNew.Count > 0)
-          {
-            var grNew = _uiapp.ActiveUIDocument.Document.Create.NewGroup(elementIdsNew);
-            grNew.GroupType.Name = groupName;
-            GroupClass.StoreData(grNew, newAvi);
-
-            // Comprobamos si existen dispositivos de red para añadir o eliminar hard opciones del dispositivo.
-            if (_hoList.Count > 0)
-            {
-              RevitOptionsClass.StoreHardOptionsData(grNew, newAvi.Sysname, _hoList);
-            }
-
-          }
-          t.Commit();
-        }
-      }
     }
 
     private void StartUnitTextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)

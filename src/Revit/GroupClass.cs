@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using TelneBex.Additional;
+using TelneBex.Options;
 
 namespace TelneBex.Revit
 {
@@ -245,6 +247,80 @@ namespace TelneBex.Revit
             }
 
             return members;
+        }
+
+        /// <summary>
+        /// Rebuilds each group matching avi's Sysname as a new group with newAvi's data and the
+        /// given hard and soft options; groups without Galririo data are not skipped by the first
+        /// check. Placing a device in a rack regroups through it.
+        /// </summary>
+        public static void ReconfigureGroups(Document doc, List<ElementId> groups, String groupName, GalririoItem avi, GalririoItem newAvi, List<string> hoList, List<string> soList)
+        {
+            foreach (var g in groups)
+            {
+                var gr = (Group)doc.GetElement(g);
+                var a = GroupClass.GetDataGalririoItem(gr);
+
+                // Comprobamos que ese group es un dispositivo de tipo galririo.
+                if (a != null)
+                {
+                    // Si es un galririo group, comprobamos el sysname.
+                    if (a.Sysname != avi.Sysname)
+                    {
+                        continue;
+                    }
+                }
+
+                // Lista de ids que forman un grupo nuevo
+                List<ElementId> elementIdsNew = new List<ElementId>();
+
+                // The group is reread inside the transaction because deleting a stale element fails.
+                using (var t = new Transaction(doc, "Change Galririo Item"))
+                {
+
+                    t.Start();
+
+                    // Hago una segunda comprobación porque si no da error al borrar.
+                    var gr2 = (Group)doc.GetElement(g);
+                    var a2 = GroupClass.GetDataGalririoItem(gr2);
+
+                    if (a2.Sysname == avi.Sysname)
+                    {
+                        // Cambiamos el sysname y borramos el group.
+                        elementIdsNew = GroupClass.ChangeGroupSysname(doc, gr2, a2, newAvi).ToList();
+
+                        // Lo dejamos aqui ya que se guarda en un transaction distinto al añadir puntos de conexión.
+                    }
+
+                    t.Commit();
+                }
+
+                // Creamos un grupo nuevo
+                using (var t = new Transaction(doc, "Create new groups"))
+                {
+                    t.Start();
+                    // The regroup runs in its own transaction after the old group is dissolved; groups that
+                    // did not match leave the id list empty.
+                    if (elementIdsNew.Count > 0)
+                    {
+                        var grNew = doc.Create.NewGroup(elementIdsNew);
+                        grNew.GroupType.Name = groupName;
+                        GroupClass.StoreData(grNew, newAvi);
+
+                        // Comprobamos si existen dispositivos de red para añadir o eliminar hard opciones del dispositivo.
+                        if (hoList.Count > 0)
+                        {
+                            RevitOptionsClass.StoreHardOptionsData(grNew, newAvi.Sysname, hoList);
+                        }
+                        if (soList.Count > 0)
+                        {
+                            RevitOptionsClass.StoreSoftOptionsData(grNew, newAvi.Sysname, soList);
+                        }
+
+                    }
+                    t.Commit();
+                }
+            }
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using TelneBex.Additional;
 using TelneBex.Geometry;
+using TelneBex.Options;
 using TelneBex.Revit;
 using TelneBex.SQLite;
 using Xunit;
@@ -16,6 +17,9 @@ namespace TelneBex.Tests
     /// </summary>
     public class AadbMendTests : TestData
     {
+        static List<Group> Devices(Document doc) =>
+            new FilteredElementCollector(doc).OfClass(typeof(Group)).Cast<Group>().Where(g => g.Name == "GALRIRIO_Device").ToList();
+
         /// <summary>
         /// A device block with the hard option CARD-1 and the given soft options.
         /// </summary>
@@ -42,6 +46,23 @@ namespace TelneBex.Tests
             Assert.Equal(new[] { 4, 4 }, new[] { mask.Count(c => c.GeometryCurve is Arc), mask.Count(c => c.GeometryCurve is Line) });
             var ends = mask.SelectMany(c => new[] { c.GeometryCurve.GetEndPoint(0), c.GeometryCurve.GetEndPoint(1) }).ToList();
             Assert.All(ends, p => Assert.Equal(2, ends.Count(q => q.IsAlmostEqualTo(p))));
+        }
+
+        [Fact]
+        public void PlacingADeviceInARackKeepsItsSoftOptions()
+        {
+            var uidoc = NewDocument();
+            var doc = uidoc.Document;
+            Group picked = DrawDevice(uidoc, "SW01", 0, "SOFT-1");
+            GalririoItem item = picked.GetDataGalririoItem();
+            item.Location = "R1, Unit 03, Front";
+
+            // The regroup that the Racks window runs on the schematic's devices once the device is placed.
+            GroupClass.ReconfigureGroups(doc, RalvazoItemsViewModel.GalririoItemsMethods.GetDevices(doc, doc.ActiveView), "GALRIRIO_Device", item, item,
+                picked.GetHardOptionsData().Value, picked.GetSoftOptionsData().Value);
+
+            Group rebuilt = Devices(doc).Single();
+            Assert.Equal(new[] { "R1, Unit 03, Front", "SOFT-1" }, new[] { rebuilt.GetDataGalririoItem().Location, rebuilt.GetSoftOptionsData().Value.Single() });
         }
     }
 }
