@@ -252,7 +252,7 @@ namespace TelneBex.Revit
         /// <summary>
         /// Rebuilds each group matching avi's Sysname as a new group with newAvi's data and the
         /// given hard and soft options; groups without Galririo data are not skipped by the first
-        /// check. Placing a device in a rack regroups through it.
+        /// check. Placing a device in a rack and renaming devices both regroup through it.
         /// </summary>
         public static void ReconfigureGroups(Document doc, List<ElementId> groups, String groupName, GalririoItem avi, GalririoItem newAvi, List<string> hoList, List<string> soList)
         {
@@ -320,6 +320,54 @@ namespace TelneBex.Revit
                     }
                     t.Commit();
                 }
+            }
+        }
+
+        /// <summary>
+        /// For each edited row, every group of the view that holds the old Sysname is regrouped
+        /// with the new Sysname and IP and its own hard and soft options, and the view's cable ends
+        /// that name an old Sysname take the new one, as the Schemes Manager's rename does. The
+        /// groups are read before any change, so names can be swapped.
+        /// </summary>
+        public static void RenameItems(Document doc, Autodesk.Revit.DB.View view, List<GalririoItem> oldItems, IList<GalririoItem> items)
+        {
+            var groups = RalvazoItemsViewModel.GalririoItemsMethods.GetDevices(doc, view)
+                .Select(id => (Group)doc.GetElement(id)).ToDictionary(g => g, g => g.GetDataGalririoItem());
+            var names = new Dictionary<string, string>();
+
+            for (int i = 0; i < oldItems.Count; i++)
+            {
+                GalririoItem item = items[i];
+                if (item.Sysname == oldItems[i].Sysname && item.IP == oldItems[i].IP) continue;
+                names[oldItems[i].Sysname] = item.Sysname;
+
+                foreach (var pair in groups.Where(x => x.Value.Sysname == oldItems[i].Sysname))
+                {
+                    GalririoItem newItem = RalvazoItemsViewModel.GalririoItemsMethods.CopyGalririoItem(pair.Value);
+                    newItem.Sysname = item.Sysname;
+                    newItem.IP = item.IP;
+                    ReconfigureGroups(doc, new List<ElementId> { pair.Key.Id }, pair.Key.Name, pair.Value, newItem,
+                        pair.Key.GetHardOptionsData().Value, pair.Key.GetSoftOptionsData().Value);
+                }
+            }
+
+            using (Transaction t = new Transaction(doc, "ChangeData"))
+            {
+                t.Start();
+                foreach (ElementId id in GalririoCablesViewModel.GalririoCablesMethods.GetCables(doc, view))
+                {
+                    // A note with no cable data is skipped.
+                    try
+                    {
+                        TextNote tn = (TextNote)doc.GetElement(id);
+                        GalririoCable cable = tn.GetDataGalririoCable();
+                        if (names.ContainsKey(cable.SysnameIn)) cable.SysnameIn = names[cable.SysnameIn];
+                        if (names.ContainsKey(cable.SysnameOut)) cable.SysnameOut = names[cable.SysnameOut];
+                        StoreDataGalririoCable(tn, cable);
+                    }
+                    catch (Exception) { }
+                }
+                t.Commit();
             }
         }
 

@@ -49,6 +49,30 @@ namespace TelneBex.Tests
         }
 
         [Fact]
+        public void RenamedDevicesKeepTheirOptionsAndTheCablesFollowTheirNames()
+        {
+            var uidoc = NewDocument();
+            var doc = uidoc.Document;
+            DrawDevice(uidoc, "SW01", 0, "SOFT-1");
+            DrawDevice(uidoc, "SW02", 100);
+            var options = new TextNoteOptions { TypeId = new FilteredElementCollector(doc).OfClass(typeof(TextNoteType)).FirstElement().Id };
+            TextNote label = TextNote.Create(doc, doc.ActiveView.Id, new XYZ(0, 0, 0), "C1", options);
+            GroupClass.StoreDataGalririoCable(label, new GalririoCable("C1", new ConnectorInfo { Sysname = "SW01", Connector = "RJ45", Description = "LAN", Model = "Mx-10" },
+                new ConnectorInfo { Sysname = "SW02", Connector = "HDMI", Description = "HDMI In 01", Model = "Mx-10" }));
+
+            // The two names are swapped, as the window's rows would be edited.
+            var rows = new List<GalririoItem> { new GalririoItem { Sysname = "SW01" }, new GalririoItem { Sysname = "SW02" } };
+            GroupClass.RenameItems(doc, doc.ActiveView, rows, new List<GalririoItem> { new GalririoItem { Sysname = "SW02", IP = "" }, new GalririoItem { Sysname = "SW01", IP = "" } });
+
+            Group renamed = Devices(doc).Single(g => g.GetDataGalririoItem().Sysname == "SW02");
+            var hard = renamed.GetHardOptionsData();
+            var soft = renamed.GetSoftOptionsData();
+            Assert.Equal(new[] { "SW02", "CARD-1", "SW02", "SOFT-1" }, new[] { hard.Key, hard.Value.Single(), soft.Key, soft.Value.Single() });
+            GalririoCable cable = label.GetDataGalririoCable();
+            Assert.Equal(new[] { "SW02", "SW01" }, new[] { cable.SysnameOut, cable.SysnameIn });
+        }
+
+        [Fact]
         public void PlacingADeviceInARackKeepsItsSoftOptions()
         {
             var uidoc = NewDocument();
