@@ -213,6 +213,11 @@ namespace TelneBex
             if (r.IsChecked == true) { selectedTypes.Add("RF"); }
             if (hy.IsChecked == true) { selectedTypes.Add("Hybrid"); }
             if (i.IsChecked == true) { selectedTypes.Add("Intercom"); }
+            // The tab's own custom layers follow, as in GetSelectedTypes.
+            foreach (CustomLayer cl in (pattern == "Excel" ? CustomLayerComboBox1 : CustomLayerComboBox2).Items)
+            {
+                if (cl.IsSelected) { selectedTypes.Add(cl.Layer); }
+            }
 
 
             return selectedTypes;
@@ -343,7 +348,11 @@ namespace TelneBex
         }
         private void ExternalSourcesCheckExcelSMBTN_Click(object sender, RoutedEventArgs e)
         {
-
+            // Compares the opened list with the drawing again.
+            if (_excelFileSM != "")
+            {
+                seivm.ExcelItemUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, _excelFileSM);
+            }
         }
 
         private void GalririoBmBTN_Click(object sender, RoutedEventArgs e)
