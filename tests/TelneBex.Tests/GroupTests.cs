@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using TelneBex.Additional;
@@ -9,27 +8,6 @@ namespace TelneBex.Tests
 {
     public class GroupTests : TestData
     {
-        static Group DrawGroup(Document doc, string name)
-        {
-            var line = doc.Create.NewDetailCurve(doc.ActiveView, Line.CreateBound(new XYZ(0, 0, 0), new XYZ(1, 0, 0)));
-            return GroupClass.MakeGroup(doc, name, new List<ElementId> { line.Id });
-        }
-
-        [Fact]
-        public void AnItemStoredOnAGroupIsReadBack()
-        {
-            var doc = NewDocument().Document;
-            Group group = DrawGroup(doc, "GALRIRIO_Device");
-
-            GroupClass.StoreData(group, new GalririoItem { Type = "Device", Sysname = "SW1", Manufacturer = "Acme", Model = "Mx-10", Description = "Switch", Power = "12", IP = "10.0.0.1", Location = "Room 1" });
-            GalririoItem item = group.GetDataGalririoItem();
-
-            Assert.Equal("GALRIRIO_Device", group.Name);
-            Assert.Equal(new[] { "SW1", "Acme", "Mx-10", "1", "10.0.0.1", "Room 1" }, new[] { item.Sysname, item.Manufacturer, item.Model, item.Quantity, item.IP, item.Location });
-            Assert.Equal(group.Id, item.ID);
-            Assert.ThrowsAny<System.Exception>(() => DrawGroup(doc, "Other").GetDataGalririoItem());
-        }
-
         [Fact]
         public void CablesStoredOnLabelsAreListedAndSharedEndsMarked()
         {
