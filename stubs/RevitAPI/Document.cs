@@ -86,16 +86,17 @@ namespace Autodesk.Revit.DB
         public Element GetElement(ElementId id) =>
             id != null && elements.TryGetValue(id, out var element) ? element : null;
 
-        // Removes the element only: members of a deleted group stay, ungrouped.
+        // Removes the element; a deleted group takes its members with it, as in Revit.
         public ICollection<ElementId> Delete(ElementId elementId)
         {
             var element = GetElement(elementId) ?? throw new Exceptions.ArgumentException("Element " + elementId + " is not in the document.");
+            var deleted = new List<ElementId> { elementId };
             elements.Remove(elementId);
             if (element is Group group)
                 foreach (var id in group.Members)
-                    if (GetElement(id) is Element member) member.GroupId = ElementId.InvalidElementId;
+                    if (GetElement(id) != null) deleted.AddRange(Delete(id));
             if (GetElement(element.GroupId) is Group owner) owner.Members.Remove(elementId);
-            return new List<ElementId> { elementId };
+            return deleted;
         }
 
         public Units GetUnits() => units;

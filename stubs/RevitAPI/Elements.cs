@@ -157,9 +157,13 @@ namespace Autodesk.Revit.DB
 
         public IList<ElementId> GetMemberIds() => Members.ToList();
 
+        // Removes only the group: its members stay, ungrouped.
         public ICollection<ElementId> UngroupMembers()
         {
             var ids = Members.ToList();
+            foreach (var id in ids)
+                if (Document.GetElement(id) is Element member) member.GroupId = ElementId.InvalidElementId;
+            Members.Clear();
             Document.Delete(Id);
             return ids;
         }
