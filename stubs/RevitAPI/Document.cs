@@ -29,6 +29,7 @@ namespace Autodesk.Revit.Creation
             if (view == null || geometryCurve == null) throw new Exceptions.ArgumentNullException("NewDetailCurve got a null argument.");
             DetailCurve curve = geometryCurve is Line line ? new DetailLine(line) : new DetailCurve(geometryCurve);
             curve.OwnerViewId = view.Id;
+            curve.GraphicsStyleId = document.Elements.OfType<GraphicsStyle>().First().Id;
             return document.AddElement(curve);
         }
 
@@ -64,6 +65,7 @@ namespace Autodesk.Revit.DB
             Create = new Creation.Document(this);
             Application = new Application();
             AddElement(new TextNoteType { Name = "Text" });
+            AddElement(new GraphicsStyle { Name = "Lines" });
         }
 
         public string PathName { get; set; } = "";

@@ -137,6 +137,12 @@ namespace Autodesk.Revit.DB
         internal TextNoteType() { }
     }
 
+    // A line style; the document holds a default one, which new detail curves take.
+    internal class GraphicsStyle : Element
+    {
+        internal GraphicsStyle() { }
+    }
+
     public class Group : Element
     {
         internal readonly List<ElementId> Members;
@@ -236,7 +242,7 @@ namespace Autodesk.Revit.DB
         internal CurveElement(Curve curve) { GeometryCurve = curve; }
 
         public Curve GeometryCurve { get; private set; }
-        public ElementId GraphicsStyleId { get; set; } = ElementId.InvalidElementId;
+        public ElementId GraphicsStyleId { get; internal set; }
 
         public override Location Location => new LocationCurve(GeometryCurve);
 
