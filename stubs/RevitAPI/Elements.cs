@@ -48,8 +48,8 @@ namespace Autodesk.Revit.DB
         public ElementId GroupId { get; internal set; } = ElementId.InvalidElementId;
         // The view that owns a view-specific element (detail lines, text notes, their groups).
         public ElementId OwnerViewId { get; set; } = ElementId.InvalidElementId;
-        public ElementId CreatedPhaseId { get; internal set; } = ElementId.InvalidElementId;
-        public WorksetId WorksetId { get; internal set; } = new WorksetId(0);
+        public ElementId CreatedPhaseId { get; } = ElementId.InvalidElementId;
+        public WorksetId WorksetId { get; } = new WorksetId(0);
         public ParameterSet Parameters { get; private set; } = new ParameterSet();
 
         public virtual string Name
@@ -200,7 +200,6 @@ namespace Autodesk.Revit.DB
         TextNote() { }
 
         public XYZ Coord { get; private set; }
-        public ElementId TypeId { get; private set; }
         public double Width { get; set; }
 
         public string Text
@@ -217,7 +216,7 @@ namespace Autodesk.Revit.DB
                 throw new Exceptions.ArgumentException("viewId is not a view of this document.");
             if (!(document.GetElement(options.TypeId) is TextNoteType))
                 throw new Exceptions.ArgumentException("options.TypeId is not a text note type of this document.");
-            return document.AddElement(new TextNote { Text = text, Coord = position, TypeId = options.TypeId, OwnerViewId = viewId });
+            return document.AddElement(new TextNote { Text = text, Coord = position, OwnerViewId = viewId });
         }
 
         public override BoundingBoxXYZ get_BoundingBox(View view) => BoundingBoxXYZ.Around(new[] { Coord });

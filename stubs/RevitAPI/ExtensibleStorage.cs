@@ -125,8 +125,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             values[field.Name] = field.Stored(value);
         }
 
-        public FieldType Get<FieldType>(string fieldName) => Get<FieldType>(FieldOf(fieldName));
-
         public FieldType Get<FieldType>(Field field)
         {
             CheckField(field);

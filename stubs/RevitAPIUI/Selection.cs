@@ -10,7 +10,6 @@ namespace Autodesk.Revit.UI.Selection
     public interface ISelectionFilter
     {
         bool AllowElement(Element elem);
-        bool AllowReference(Reference reference, XYZ position);
     }
 
     // What the user picks is queued beforehand; a Pick* call with nothing left to take acts as Esc.
@@ -43,8 +42,6 @@ namespace Autodesk.Revit.UI.Selection
         }
 
         public IList<Reference> PickObjects(ObjectType objectType) => Take(ObjectListsToPick).ToList();
-
-        public IList<Reference> PickObjects(ObjectType objectType, string statusPrompt) => Take(ObjectListsToPick).ToList();
 
         public IList<Element> PickElementsByRectangle(ISelectionFilter filter, string statusPrompt) =>
             Take(RectanglesToPick).Where(filter.AllowElement).ToList();

@@ -8,8 +8,6 @@ namespace Autodesk.Revit.UI
 {
     public enum Result { Succeeded, Failed, Cancelled }
 
-    public enum TaskDialogResult { Close }
-
     public interface IExternalCommand
     {
         Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements);
@@ -64,10 +62,9 @@ namespace Autodesk.Revit.UI
 
     public static class TaskDialog
     {
-        public static TaskDialogResult Show(string title, string mainInstruction)
+        public static void Show(string title, string mainInstruction)
         {
             Console.WriteLine("[TaskDialog] " + title + ": " + mainInstruction);
-            return TaskDialogResult.Close;
         }
     }
 }
