@@ -56,7 +56,6 @@ namespace wyDay.TurboActivate {
 
     public class StatusArgs : EventArgs
     {
-        public TA_TrialStatus Status { get; set; }
     }
 
     public delegate void TrialCallbackHandler(object sender, StatusArgs e);
