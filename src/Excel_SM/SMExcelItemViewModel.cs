@@ -79,18 +79,24 @@ namespace TelneBex.Excel_SM
                 var drawn = drawingItems.FirstOrDefault(x => x.Sysname == equipment.Sysname);
 
                 // The same lookup the import makes before drawing the device.
-                try
-                {
-                    if (!File.Exists(@"C:\Users\Public\SharedLibrary\" + manufacturer + ".xml")) throw new Exception();
-                    SQLiteMethods.GetDeviceInfo(manufacturer, "Full_Table", manufacturer, model);
-                    if (drawn != null)
-                    {
-                        equipment.State = drawn.Manufacturer + " " + drawn.Model == equipment.Model ? "OK" : "Different";
-                    }
-                }
-                catch (Exception)
+                if (!File.Exists(@"C:\Users\Public\SharedLibrary\" + manufacturer + ".xml"))
                 {
                     equipment.State = "Not In Database";
+                }
+                else
+                {
+                    try
+                    {
+                        SQLiteMethods.GetDeviceInfo(manufacturer, "Full_Table", manufacturer, model);
+                        if (drawn != null)
+                        {
+                            equipment.State = drawn.Manufacturer + " " + drawn.Model == equipment.Model ? "OK" : "Different";
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        equipment.State = "Not In Database";
+                    }
                 }
                 smExcelItems.Add(equipment);
             }
