@@ -21,18 +21,14 @@ namespace TelneBex.Tests
                 GroupClass.StoreData(GroupClass.MakeGroup(doc, "GALRIRIO_Device", new List<ElementId> { line.Id }),
                     new GalririoItem { Type = "Device", Sysname = drawn.Item1, Manufacturer = "Acme", Model = drawn.Item2, Description = "", Power = "", IP = "", Location = "" });
             }
-            string file = Workbook("sm.xlsx", new[]
-            {
-                new object[] { "Type", "Number", "Sysname", "Manufacturer", "Model" },
-                new object[] { "Device", "1", "SW1", "Acme", "Mx-10" },
-                new object[] { "Device", "2", "SW2", "Acme", "Mx-10" },
-                new object[] { "Device", "3", "SW3", "Acme", "Mx-99" },
-                new object[] { "Device", "4", "SW4", "Acme", "Mx-10" },
-                new object[] { "Hard Option", "5", "", "Acme", "CARD-1" }
-            });
+            var listed = new[] { ("SW1", "Mx-10"), ("SW2", "Mx-10"), ("SW3", "Mx-99"), ("SW4", "Mx-10") }
+                .Select(x => new GalririoItem { Type = "Device", Sysname = x.Item1, Manufacturer = "Acme", Model = x.Item2 }).ToList();
+            listed.Add(new GalririoItem { Type = "Hard Option", Sysname = "", Manufacturer = "Acme", Model = "CARD-1" });
+            // The columns of the Schemes Manager's equipment export.
+            Excel.Excel.WriteEquipment(listed, new List<string> { "Type", "Number", "Sysname", "Manufacturer", "Model", "Description", "Quantity", "Location", "Power", "IP" }, "Equipment List", "sm.xlsx");
 
             var vm = new SMExcelItemViewModel();
-            vm.ExcelItemUpdate(doc, doc.ActiveView, file);
+            vm.ExcelItemUpdate(doc, doc.ActiveView, "sm.xlsx");
 
             Assert.Equal(new[] { "SW1 Acme Mx-10:OK", "SW2 Acme Mx-10:", "SW3 Acme Mx-99:Not In Database", "SW4 Acme Mx-10:Different" },
                 vm.SMExcelItems.Select(x => $"{x.Sysname} {x.Model}:{x.State}"));
