@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using TelneBex.Additional;
+using TelneBex.Customization;
 using TelneBex.Excel_SM;
+using TelneBex.Geometry;
 using TelneBex.Revit;
 using Xunit;
 
@@ -32,6 +34,28 @@ namespace TelneBex.Tests
 
             Assert.Equal(new[] { "SW1 Acme Mx-10:OK", "SW2 Acme Mx-10:", "SW3 Acme Mx-99:Not In Database", "SW4 Acme Mx-10:Different" },
                 vm.SMExcelItems.Select(x => $"{x.Sysname} {x.Model}:{x.State}"));
+        }
+
+        [Fact]
+        public void ACopiedCableMarkerIsRelabelledWithTheNewSysnames()
+        {
+            var uidoc = NewDocument();
+            var doc = uidoc.Document;
+            var ciOut = new ConnectorInfo { Sysname = "A01", Connector = "RJ45", Description = "LAN", Model = "Mx-10" };
+            var ciIn = new ConnectorInfo { Sysname = "B01", Connector = "HDMI", Description = "HDMI In 01", Model = "Mx-20" };
+            new CreateLabelText(uidoc, new GalririoCable("C01", ciOut, ciIn), "C01", true, new XYZ(0, 0, 0), "Start");
+            new Feather(uidoc.Application, new Connectors.GalririoPoint(0, 0), "Right", ciIn, ciOut, "OUT", "C01");
+            Group marker = new FilteredElementCollector(doc).OfClass(typeof(Group)).Cast<Group>().Single();
+
+            // As AADB copies the picked elements with a prefix.
+            ElementId copy = ElementTransformUtils.CopyElements(doc.ActiveView, new List<ElementId> { marker.Id }, doc.ActiveView, Transform.CreateTranslation(new XYZ(1, 0, 0)), new CopyPasteOptions()).Single();
+            GalririoCable cable = GalririoCablesViewModel.GalririoCablesMethods.GetGalririoCables(doc, doc.ActiveView).Single(x => x.CableNumber == "C01");
+            TextReplacement.ChangeText((Group)doc.GetElement(copy), uidoc.Application, "N-", "", cable);
+
+            var markers = new FilteredElementCollector(doc).OfClass(typeof(Group)).Cast<Group>().ToList();
+            Assert.Equal(new[] { "C01", "N-C01" }, markers.Select(m => m.GetDataGalririoAdvancedCabling()));
+            Assert.Equal(new[] { "B01 HDMI In 01", "N-B01 HDMI In 01" }, markers.Select(m => string.Join("", m.GetMemberIds().Select(doc.GetElement).OfType<TextNote>().Select(t => t.Text))));
+            Assert.Equal(marker.GetMemberIds().Count, markers[1].GetMemberIds().Count);
         }
     }
 }
