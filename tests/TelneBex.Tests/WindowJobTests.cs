@@ -11,7 +11,8 @@ using Xunit;
 namespace TelneBex.Tests
 {
     /// <summary>
-    /// What the smaller windows' handlers leave in the document, through the classes beneath them.
+    /// What the smaller windows' handlers and the Schemes Manager's grids leave in the document, through the
+    /// classes beneath them.
     /// </summary>
     public class WindowJobTests : TestData
     {
@@ -33,16 +34,38 @@ namespace TelneBex.Tests
         }
 
         [Fact]
-        public void AKitAssignmentIsListedForTheView()
+        public void AModelObjectIsRenamedAndItsDataDeleted()
+        {
+            var doc = NewDocument().Document;
+            var element = doc.AddElement(new FamilyInstance());
+            GalririoModelObjectClass.StoreDataGalririoModelObject(element, "GalririoModelObjects", new Device { Sysname = "CAM1", Manufacturer = "Acme", Model = "Mx-10", IP = "10.0.0.5" });
+            GalririoItem avi = GalririoModelObjectClass.GetDataGalririoModelObject(element);
+
+            // As the Schemes Manager's model-object grid renames and deletes a row.
+            GalririoModelObjectClass.RenameGalririoModelObjects(doc, doc.ActiveView, "CAM2", avi.ModelObjectId, avi);
+            GalririoItem renamed = GalririoModelObjectClass.GetDataGalririoModelObject(element);
+            GalririoModelObjectClass.DeleteGalririoModelObjects(doc, doc.ActiveView, renamed.ModelObjectId);
+
+            Assert.Equal(new[] { "CAM2", "Acme", "Mx-10", "10.0.0.5" }, new[] { renamed.Sysname, renamed.Manufacturer, renamed.Model, renamed.IP });
+            Assert.Null(GalririoModelObjectClass.GetDataGalririoModelObject(element));
+            Assert.Same(element, doc.GetElement(avi.ModelObjectId));
+        }
+
+        [Fact]
+        public void AKitAssignmentIsListedForTheViewAndRemoved()
         {
             var doc = NewDocument().Document;
             var element = doc.AddElement(new FamilyInstance { OwnerViewId = doc.ActiveView.Id });
             doc.AddElement(new FamilyInstance { OwnerViewId = doc.ActiveView.Id });
 
             RevitAssignmentClass.StoreData("", new EquipmentAssignmentClass { Description = "HDMI 2 m", Quantity = "4", Family = "" }, element);
-            EquipmentAssignmentClass listed = new AssignmentsViewModel(doc, doc.ActiveView).Assignments.Single();
+            var assignments = new AssignmentsViewModel(doc, doc.ActiveView);
+            EquipmentAssignmentClass listed = assignments.Assignments.Single();
+            RevitAssignmentClass.RemoveAssignment(doc, doc.GetElement(listed.Id));
+            assignments.AssignmentsViewModelUpdate(doc, doc.ActiveView);
 
             Assert.Equal(new object[] { "HDMI 2 m", "4", element.Id }, new object[] { listed.Description, listed.Quantity, listed.Id });
+            Assert.Empty(assignments.Assignments);
         }
 
         [Fact]
