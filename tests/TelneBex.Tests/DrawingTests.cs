@@ -306,5 +306,37 @@ namespace TelneBex.Tests
             Assert.Equal(new[] { "Sysname", "Model", "SW01", "Mx-10" }, Texts(table));
             Assert.Equal(2 * 2 * 4, Members<DetailLine>(table).Count);
         }
+
+        [Fact]
+        public void DrawTableWritesTheChosenFieldsOfEachCable()
+        {
+            var uidoc = NewDocument();
+            uidoc.Selection.PointsToPick.Enqueue(new XYZ(0, 0, 0));
+            var cable = new GalririoCable("C01", new ConnectorInfo { Sysname = "SW01", Connector = "RJ45", Description = "LAN", Model = "Mx-10" }, new ConnectorInfo { Sysname = "PC1", Connector = "RJ45", Description = "LAN", Model = "Pc" });
+
+            Tables.Table.DrawTable(new List<string> { "CableNumber", "SysnameOut", "SysnameIn" }, new List<GalririoCable> { cable }, uidoc);
+
+            Group table = Groups(uidoc.Document, "GALRIRIO_Table").Single();
+            Assert.Equal(new[] { "CableNumber", "SysnameOut", "SysnameIn", "C01", "SW01", "PC1" }, Texts(table));
+            Assert.Equal(2 * 3 * 4, Members<DetailLine>(table).Count);
+        }
+
+        [Fact]
+        public void DrawTableWritesTheProjectAttributesOfEachDevice()
+        {
+            var uidoc = NewDocument();
+            uidoc.Selection.PointsToPick.Enqueue(new XYZ(0, 0, 0));
+            Run("table\\GalririoParameters.sqlite3",
+                "CREATE TABLE Parameters (id INTEGER PRIMARY KEY AUTOINCREMENT, parameter VARCHAR(200))",
+                "INSERT INTO Parameters (parameter) VALUES ('Slot'), ('Weight')",
+                "CREATE TABLE Devices (id INTEGER PRIMARY KEY AUTOINCREMENT, sysname STRING, manufacturer STRING, model STRING, value STRING, parameter INTEGER)",
+                "INSERT INTO Devices (sysname, manufacturer, model, value, parameter) VALUES ('SW1', 'Acme', 'Mx-10', '2 kg', 2), ('SW2', 'Acme', 'Mx-10', '4', 1)");
+
+            Tables.Table.DrawTable(new List<string> { "Slot", "Weight" }, new List<string> { "SW1", "SW2" }, "table", uidoc);
+
+            Group table = Groups(uidoc.Document, "GALRIRIO_Table").Single();
+            Assert.Equal(new[] { "Slot", "Weight", "SW1", "2 kg", "SW2", "4" }, Texts(table));
+            Assert.Equal(3 * (3 * 2 + 2), Members<DetailLine>(table).Count);
+        }
     }
 }
