@@ -226,6 +226,47 @@ namespace TelneBex.Tests
         }
 
         [Fact]
+        public void TheSchematicImportDrawsEachRowAtItsCoordinates()
+        {
+            var uidoc = NewDocument();
+            Catalogue("Acme", "Mx-10", "", "");
+            string none = "";
+            string file = Workbook("schematic.xlsx", new[]
+            {
+                new object[] { "Type", "Counter", "Sysname", "Manufacturer", "Model", "Description", "Filters", "X", "Y", "Location", "BlockWidth", "PanelWidth", "ConnectorsIn", "ConnectorsInDistances", "ConnectorsOut", "ConnectorsOutDistances", "BlockHeight" },
+                new object[] { "Rack", "1", "R1", none, "Front", "R1, width 483, 3 units, depth 800", none, 0.0, 0.0, none, 0.0, 0.0, none, none, none, none, 0.0 },
+                new object[] { "Device", "2", "SW1", "Acme", "Mx-10", "Switch", "Video", 100.0, 50.0, "Room 1", 32.0, 8.0, "Video:1_HDMI(HDMI In\\", "4", "Network:1_RJ45(LAN\\----Network:1_RJ45(WAN\\", "4----8", 12.0 },
+                new object[] { "Patch Panel", "3", "PP1|||01|||RJ45", none, "Width 483, Depth 100, Height 44", "Size is 1, connectors type RJ45", none, 200.0, 0.0, none, 0.0, 8.0, none, none, none, none, 0.0 },
+                new object[] { "Termination Panel", "4", "TP1|||01|||XLR", none, "Width 483, Depth 50, Height 44", "Connectors: XLR,BNC", none, 300.0, 0.0, none, 0.0, 8.0, none, none, none, none, 0.0 },
+            });
+
+            // As AADB's schematic import draws each row it reads.
+            foreach (GalririoItemCoordinates item in Visio.Visio.GetVisioData(file))
+            {
+                if (item.Type == "Rack")
+                    new DrawRack(new Rack { Rackname = item.Sysname, Width = "483", Height = "3", Depth = "800", View = item.Model }, uidoc, item.Model, item);
+                if (item.Type == "Device")
+                {
+                    Device dv = SQLiteMethods.GetDeviceInfo(item.Manufacturer, "Full_Table", item.Manufacturer, item.Model);
+                    dv.Sysname = item.Sysname;
+                    dv.Location = item.Location;
+                    new DrawDevice(item, dv, uidoc, new List<string>(), new List<string>(), item.X - 16, item.Y - 4);
+                }
+                if (item.Type == "Patch Panel") { item.X -= 21; new DrawPatchPanel(item, uidoc); }
+                if (item.Type == "Termination Panel") { item.X -= 21; new DrawTerminationPanel(item, uidoc); }
+            }
+
+            var groups = new[] { "GALRIRIO_Rack", "GALRIRIO_Device", "GALRIRIO_PatchPanel", "GALRIRIO_TerminationPanel" }.Select(name => Groups(uidoc.Document, name).Single()).ToList();
+            Assert.Equal(new[] { "01", "02", "03", "R1", "Front" }, Texts(groups[0]));
+            Assert.Equal(new[] { "HDMI", "HDMI In", "RJ45", "LAN", "RJ45", "WAN", "SW1", "Acme", "Mx-10", "12.5 W" }, Texts(groups[1]));
+            Assert.Equal(new[] { "PP1", "01", "01", "RJ45" }, Texts(groups[2]));
+            Assert.Equal(new[] { "TP1", "01", "01", "XLR" }, Texts(groups[3]));
+            Assert.Equal("Room 1", groups[1].GetDataGalririoItem().Location);
+            // The rack's unit numbers stand 4 mm left of it; the device's input stubs 6 mm left of its block at X - 16.
+            Assert.Equal(new[] { -4.0, 78, 179, 279 }, groups.Select(g => System.Math.Round(g.get_BoundingBox(uidoc.ActiveView).Min.X / Mm, 3)));
+        }
+
+        [Fact]
         public void MaskClassDrawsAnOutlineAroundThePickedBlock()
         {
             var uidoc = NewDocument();
