@@ -48,8 +48,8 @@ namespace Autodesk.Revit.DB
         public ElementId GroupId { get; internal set; } = ElementId.InvalidElementId;
         // The view that owns a view-specific element (detail lines, text notes, their groups).
         public ElementId OwnerViewId { get; set; } = ElementId.InvalidElementId;
-        public ElementId CreatedPhaseId { get; internal set; } = ElementId.InvalidElementId;
-        public WorksetId WorksetId { get; internal set; } = new WorksetId(0);
+        public ElementId CreatedPhaseId { get; } = ElementId.InvalidElementId;
+        public WorksetId WorksetId { get; } = new WorksetId(0);
         public ParameterSet Parameters { get; private set; } = new ParameterSet();
 
         public virtual string Name
@@ -137,6 +137,12 @@ namespace Autodesk.Revit.DB
         internal TextNoteType() { }
     }
 
+    // A line style; the document holds a default one, which new detail curves take.
+    internal class GraphicsStyle : Element
+    {
+        internal GraphicsStyle() { }
+    }
+
     public class Group : Element
     {
         internal readonly List<ElementId> Members;
@@ -157,9 +163,13 @@ namespace Autodesk.Revit.DB
 
         public IList<ElementId> GetMemberIds() => Members.ToList();
 
+        // Removes only the group: its members stay, ungrouped.
         public ICollection<ElementId> UngroupMembers()
         {
             var ids = Members.ToList();
+            foreach (var id in ids)
+                if (Document.GetElement(id) is Element member) member.GroupId = ElementId.InvalidElementId;
+            Members.Clear();
             Document.Delete(Id);
             return ids;
         }
@@ -190,7 +200,6 @@ namespace Autodesk.Revit.DB
         TextNote() { }
 
         public XYZ Coord { get; private set; }
-        public ElementId TypeId { get; private set; }
         public double Width { get; set; }
 
         public string Text
@@ -207,7 +216,7 @@ namespace Autodesk.Revit.DB
                 throw new Exceptions.ArgumentException("viewId is not a view of this document.");
             if (!(document.GetElement(options.TypeId) is TextNoteType))
                 throw new Exceptions.ArgumentException("options.TypeId is not a text note type of this document.");
-            return document.AddElement(new TextNote { Text = text, Coord = position, TypeId = options.TypeId, OwnerViewId = viewId });
+            return document.AddElement(new TextNote { Text = text, Coord = position, OwnerViewId = viewId });
         }
 
         public override BoundingBoxXYZ get_BoundingBox(View view) => BoundingBoxXYZ.Around(new[] { Coord });
@@ -232,7 +241,7 @@ namespace Autodesk.Revit.DB
         internal CurveElement(Curve curve) { GeometryCurve = curve; }
 
         public Curve GeometryCurve { get; private set; }
-        public ElementId GraphicsStyleId { get; set; } = ElementId.InvalidElementId;
+        public ElementId GraphicsStyleId { get; internal set; }
 
         public override Location Location => new LocationCurve(GeometryCurve);
 

@@ -157,6 +157,29 @@ namespace TelneBex.Tests
         }
 
         [Fact]
+        public void ARenamedDeviceIsRegroupedUnderItsNewSysname()
+        {
+            var uidoc = NewDocument();
+            var doc = uidoc.Document;
+            Group old = DrawDevice(uidoc, "SW01", 0);
+            GalririoItem item = old.GetDataGalririoItem();
+            GalririoItem renamed = RalvazoItemsViewModel.GalririoItemsMethods.CopyGalririoItem(item);
+            renamed.Sysname = "SW02";
+
+            // As the Schemes Manager's ReconfigureGroups does: the members regrouped, the item and hard options stored anew.
+            var hardOptions = old.GetHardOptionsData().Value;
+            ICollection<ElementId> members = GroupClass.ChangeGroupSysname(doc, old, item, renamed);
+            Group group = GroupClass.MakeGroup(doc, "GALRIRIO_Device", members);
+            GroupClass.StoreData(group, renamed);
+            RevitOptionsClass.StoreHardOptionsData(group, renamed.Sysname, hardOptions);
+
+            Assert.Same(group, doc.GetElement(RalvazoItemsViewModel.GalririoItemsMethods.GetDevices(doc, doc.ActiveView).Single()));
+            Assert.Equal(new[] { "HDMI", "HDMI In 01", "HDMI", "HDMI In 02", "RJ45", "LAN", "SW02", "Acme", "Mx-10", "12.5 W" }, Texts(group));
+            Assert.Equal(7, Members<DetailLine>(group).Count);
+            Assert.Equal(new[] { "SW02", "Mx-10", "SW02", "CARD-1" }, new[] { group.GetDataGalririoItem().Sysname, group.GetDataGalririoItem().Model, group.GetHardOptionsData().Key, group.GetHardOptionsData().Value.Single() });
+        }
+
+        [Fact]
         public void DrawChassisDrawsTheFrameWithRowAndSlotNumbers()
         {
             var uidoc = NewDocument();
@@ -200,6 +223,47 @@ namespace TelneBex.Tests
             Assert.Equal(new[] { 6, 6, 7, 7, 7, 7 }, markers.Select(m => Members<DetailLine>(m).Count));
             var ends = new[] { input, output, input, output, output, input };
             Assert.All(markers.Zip(ends, (m, end) => Members<DetailLine>(m)[0].GeometryCurve.GetEndPoint(0).IsAlmostEqualTo(end.Point)), Assert.True);
+        }
+
+        [Fact]
+        public void TheSchematicImportDrawsEachRowAtItsCoordinates()
+        {
+            var uidoc = NewDocument();
+            Catalogue("Acme", "Mx-10", "", "");
+            string none = "";
+            string file = Workbook("schematic.xlsx", new[]
+            {
+                new object[] { "Type", "Counter", "Sysname", "Manufacturer", "Model", "Description", "Filters", "X", "Y", "Location", "BlockWidth", "PanelWidth", "ConnectorsIn", "ConnectorsInDistances", "ConnectorsOut", "ConnectorsOutDistances", "BlockHeight" },
+                new object[] { "Rack", "1", "R1", none, "Front", "R1, width 483, 3 units, depth 800", none, 0.0, 0.0, none, 0.0, 0.0, none, none, none, none, 0.0 },
+                new object[] { "Device", "2", "SW1", "Acme", "Mx-10", "Switch", "Video", 100.0, 50.0, "Room 1", 32.0, 8.0, "Video:1_HDMI(HDMI In\\", "4", "Network:1_RJ45(LAN\\----Network:1_RJ45(WAN\\", "4----8", 12.0 },
+                new object[] { "Patch Panel", "3", "PP1|||01|||RJ45", none, "Width 483, Depth 100, Height 44", "Size is 1, connectors type RJ45", none, 200.0, 0.0, none, 0.0, 8.0, none, none, none, none, 0.0 },
+                new object[] { "Termination Panel", "4", "TP1|||01|||XLR", none, "Width 483, Depth 50, Height 44", "Connectors: XLR,BNC", none, 300.0, 0.0, none, 0.0, 8.0, none, none, none, none, 0.0 },
+            });
+
+            // As AADB's schematic import draws each row it reads.
+            foreach (GalririoItemCoordinates item in Visio.Visio.GetVisioData(file))
+            {
+                if (item.Type == "Rack")
+                    new DrawRack(new Rack { Rackname = item.Sysname, Width = "483", Height = "3", Depth = "800", View = item.Model }, uidoc, item.Model, item);
+                if (item.Type == "Device")
+                {
+                    Device dv = SQLiteMethods.GetDeviceInfo(item.Manufacturer, "Full_Table", item.Manufacturer, item.Model);
+                    dv.Sysname = item.Sysname;
+                    dv.Location = item.Location;
+                    new DrawDevice(item, dv, uidoc, new List<string>(), new List<string>(), item.X - 16, item.Y - 4);
+                }
+                if (item.Type == "Patch Panel") { item.X -= 21; new DrawPatchPanel(item, uidoc); }
+                if (item.Type == "Termination Panel") { item.X -= 21; new DrawTerminationPanel(item, uidoc); }
+            }
+
+            var groups = new[] { "GALRIRIO_Rack", "GALRIRIO_Device", "GALRIRIO_PatchPanel", "GALRIRIO_TerminationPanel" }.Select(name => Groups(uidoc.Document, name).Single()).ToList();
+            Assert.Equal(new[] { "01", "02", "03", "R1", "Front" }, Texts(groups[0]));
+            Assert.Equal(new[] { "HDMI", "HDMI In", "RJ45", "LAN", "RJ45", "WAN", "SW1", "Acme", "Mx-10", "12.5 W" }, Texts(groups[1]));
+            Assert.Equal(new[] { "PP1", "01", "01", "RJ45" }, Texts(groups[2]));
+            Assert.Equal(new[] { "TP1", "01", "01", "XLR" }, Texts(groups[3]));
+            Assert.Equal("Room 1", groups[1].GetDataGalririoItem().Location);
+            // The rack's unit numbers stand 4 mm left of it; the device's input stubs 6 mm left of its block at X - 16.
+            Assert.Equal(new[] { -4.0, 78, 179, 279 }, groups.Select(g => System.Math.Round(g.get_BoundingBox(uidoc.ActiveView).Min.X / Mm, 3)));
         }
 
         [Fact]
@@ -282,6 +346,38 @@ namespace TelneBex.Tests
             Group table = Groups(uidoc.Document, "GALRIRIO_Table").Single();
             Assert.Equal(new[] { "Sysname", "Model", "SW01", "Mx-10" }, Texts(table));
             Assert.Equal(2 * 2 * 4, Members<DetailLine>(table).Count);
+        }
+
+        [Fact]
+        public void DrawTableWritesTheChosenFieldsOfEachCable()
+        {
+            var uidoc = NewDocument();
+            uidoc.Selection.PointsToPick.Enqueue(new XYZ(0, 0, 0));
+            var cable = new GalririoCable("C01", new ConnectorInfo { Sysname = "SW01", Connector = "RJ45", Description = "LAN", Model = "Mx-10" }, new ConnectorInfo { Sysname = "PC1", Connector = "RJ45", Description = "LAN", Model = "Pc" });
+
+            Tables.Table.DrawTable(new List<string> { "CableNumber", "SysnameOut", "SysnameIn" }, new List<GalririoCable> { cable }, uidoc);
+
+            Group table = Groups(uidoc.Document, "GALRIRIO_Table").Single();
+            Assert.Equal(new[] { "CableNumber", "SysnameOut", "SysnameIn", "C01", "SW01", "PC1" }, Texts(table));
+            Assert.Equal(2 * 3 * 4, Members<DetailLine>(table).Count);
+        }
+
+        [Fact]
+        public void DrawTableWritesTheProjectAttributesOfEachDevice()
+        {
+            var uidoc = NewDocument();
+            uidoc.Selection.PointsToPick.Enqueue(new XYZ(0, 0, 0));
+            Run("table\\GalririoParameters.sqlite3",
+                "CREATE TABLE Parameters (id INTEGER PRIMARY KEY AUTOINCREMENT, parameter VARCHAR(200))",
+                "INSERT INTO Parameters (parameter) VALUES ('Slot'), ('Weight')",
+                "CREATE TABLE Devices (id INTEGER PRIMARY KEY AUTOINCREMENT, sysname STRING, manufacturer STRING, model STRING, value STRING, parameter INTEGER)",
+                "INSERT INTO Devices (sysname, manufacturer, model, value, parameter) VALUES ('SW1', 'Acme', 'Mx-10', '2 kg', 2), ('SW2', 'Acme', 'Mx-10', '4', 1)");
+
+            Tables.Table.DrawTable(new List<string> { "Slot", "Weight" }, new List<string> { "SW1", "SW2" }, "table", uidoc);
+
+            Group table = Groups(uidoc.Document, "GALRIRIO_Table").Single();
+            Assert.Equal(new[] { "Slot", "Weight", "SW1", "2 kg", "SW2", "4" }, Texts(table));
+            Assert.Equal(3 * (3 * 2 + 2), Members<DetailLine>(table).Count);
         }
     }
 }
