@@ -68,6 +68,9 @@ namespace TelneBex.Tests
             var hard = renamed.GetHardOptionsData();
             var soft = renamed.GetSoftOptionsData();
             Assert.Equal(new[] { "SW02", "CARD-1", "SW02", "SOFT-1" }, new[] { hard.Key, hard.Value.Single(), soft.Key, soft.Value.Single() });
+            var texts = renamed.GetMemberIds().Select(doc.GetElement).OfType<TextNote>().Select(t => t.Text).ToList();
+            Assert.Contains("SW02", texts);
+            Assert.DoesNotContain("SW01", texts);
             GalririoCable cable = label.GetDataGalririoCable();
             Assert.Equal(new[] { "SW02", "SW01" }, new[] { cable.SysnameOut, cable.SysnameIn });
         }

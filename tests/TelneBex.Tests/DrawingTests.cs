@@ -157,29 +157,6 @@ namespace TelneBex.Tests
         }
 
         [Fact]
-        public void ARenamedDeviceIsRegroupedUnderItsNewSysname()
-        {
-            var uidoc = NewDocument();
-            var doc = uidoc.Document;
-            Group old = DrawDevice(uidoc, "SW01", 0);
-            GalririoItem item = old.GetDataGalririoItem();
-            GalririoItem renamed = RalvazoItemsViewModel.GalririoItemsMethods.CopyGalririoItem(item);
-            renamed.Sysname = "SW02";
-
-            // As the Schemes Manager's ReconfigureGroups does: the members regrouped, the item and hard options stored anew.
-            var hardOptions = old.GetHardOptionsData().Value;
-            ICollection<ElementId> members = GroupClass.ChangeGroupSysname(doc, old, item, renamed);
-            Group group = GroupClass.MakeGroup(doc, "GALRIRIO_Device", members);
-            GroupClass.StoreData(group, renamed);
-            RevitOptionsClass.StoreHardOptionsData(group, renamed.Sysname, hardOptions);
-
-            Assert.Same(group, doc.GetElement(RalvazoItemsViewModel.GalririoItemsMethods.GetDevices(doc, doc.ActiveView).Single()));
-            Assert.Equal(new[] { "HDMI", "HDMI In 01", "HDMI", "HDMI In 02", "RJ45", "LAN", "SW02", "Acme", "Mx-10", "12.5 W" }, Texts(group));
-            Assert.Equal(7, Members<DetailLine>(group).Count);
-            Assert.Equal(new[] { "SW02", "Mx-10", "SW02", "CARD-1" }, new[] { group.GetDataGalririoItem().Sysname, group.GetDataGalririoItem().Model, group.GetHardOptionsData().Key, group.GetHardOptionsData().Value.Single() });
-        }
-
-        [Fact]
         public void DrawChassisDrawsTheFrameWithRowAndSlotNumbers()
         {
             var uidoc = NewDocument();
