@@ -29,18 +29,6 @@ namespace TelneBex.Tests
 
         static List<string> Texts(Group g) => Members<TextNote>(g).Select(t => t.Text).ToList();
 
-        /// <summary>
-        /// A device block of the catalogue device, drawn with its top-left corner at x mm, as the
-        /// Add Space window redraws a block.
-        /// </summary>
-        static Group DrawDevice(UIDocument uidoc, string sysname, double x)
-        {
-            Catalogue("Acme", "Mx-10", "Video:2_HDMI(HDMI In\\", "Network:1_RJ45(LAN\\");
-            Device dv = SQLiteMethods.GetDeviceInfo("Acme", "Full_Table", "Acme", "Mx-10");
-            dv.Sysname = sysname;
-            return new DrawDevice(dv, uidoc, new List<string>(), true, new List<string> { "CARD-1" }, new List<string>(), x, 0).ReturnGroup();
-        }
-
         [Fact]
         public void DrawDeviceDrawsTheBlockOfTheCatalogueDevice()
         {
@@ -260,6 +248,16 @@ namespace TelneBex.Tests
             Assert.Equal(5 + 9, mask.Count);
             Assert.All(mask, l => Assert.Equal(ElementId.InvalidElementId, l.GroupId));
             Assert.Equal(6, System.Math.Round(mask.Max(l => l.GeometryCurve.GetEndPoint(0).Y) / Mm, 3));
+
+            // The rounded rectangle: four sides and four corner arcs, joined into one outline.
+            int drawn = new FilteredElementCollector(uidoc.Document).OfClass(typeof(DetailCurve)).Count();
+            uidoc.Selection.ObjectsToPick.Enqueue(new Reference(block));
+            new MaskClass("Rounded", false, "Single", uidoc.Application);
+
+            var rounded = new FilteredElementCollector(uidoc.Document).OfClass(typeof(DetailCurve)).Cast<DetailCurve>().Skip(drawn).ToList();
+            Assert.Equal(new[] { 4, 4 }, new[] { rounded.Count(c => c.GeometryCurve is Arc), rounded.Count(c => c.GeometryCurve is Line) });
+            var ends = rounded.SelectMany(c => new[] { c.GeometryCurve.GetEndPoint(0), c.GeometryCurve.GetEndPoint(1) }).ToList();
+            Assert.All(ends, p => Assert.Equal(2, ends.Count(q => q.IsAlmostEqualTo(p))));
         }
 
         [Fact]

@@ -5,6 +5,8 @@ using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using TelneBex.Additional;
+using TelneBex.SQLite;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
@@ -66,6 +68,18 @@ namespace TelneBex.Tests
                 $"INSERT INTO Options VALUES ('{manufacturer}', '{model}', 'Licence key', 'SOFT-1')",
                 $"INSERT INTO Options_Hard VALUES ('{manufacturer}', '{model}', 'Video:1_SDI(SDI In\\', '', 'Input card', '5', 'CARD-1')");
             return file;
+        }
+
+        /// <summary>
+        /// A device block of the catalogue device with the hard option CARD-1 and the given soft
+        /// options, drawn with its top-left corner at x mm, as the Add Space window redraws a block.
+        /// </summary>
+        protected static Autodesk.Revit.DB.Group DrawDevice(UIDocument uidoc, string sysname, double x, params string[] softOptions)
+        {
+            Catalogue("Acme", "Mx-10", "Video:2_HDMI(HDMI In\\", "Network:1_RJ45(LAN\\");
+            Device dv = SQLiteMethods.GetDeviceInfo("Acme", "Full_Table", "Acme", "Mx-10");
+            dv.Sysname = sysname;
+            return new DrawDevice(dv, uidoc, new List<string>(), true, new List<string> { "CARD-1" }, softOptions.ToList(), x, 0).ReturnGroup();
         }
 
         /// <summary>
