@@ -47,8 +47,9 @@ namespace TelneBex.Assignments {
     public static ObservableCollection<EquipmentAssignmentClass> GetAssignments(Autodesk.Revit.DB.Document doc, Autodesk.Revit.DB.View view) {
 
       try {
-        // Collects every element visible in the view, not only the annotated ones.
-        var element_collection = new Autodesk.Revit.DB.FilteredElementCollector(doc, view.Id);
+        // Collects every element visible in the view, not only the annotated ones. Revit iterates
+        // no collector without a filter, so element types, which no view shows, are filtered out.
+        var element_collection = new Autodesk.Revit.DB.FilteredElementCollector(doc, view.Id).WhereElementIsNotElementType();
         var ids = element_collection.ToList().Select(v => v.Id).ToList();
         var ls = new ObservableCollection<EquipmentAssignmentClass>();
 

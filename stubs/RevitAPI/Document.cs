@@ -161,6 +161,8 @@ namespace Autodesk.Revit.DB
     {
         readonly Document document;
         readonly List<Func<Element, bool>> filters = new List<Func<Element, bool>>();
+        // As in Revit, a collector (even one of a view) must have a filter applied before it is iterated.
+        bool filtered;
 
         public FilteredElementCollector(Document document)
         {
@@ -176,19 +178,29 @@ namespace Autodesk.Revit.DB
         public FilteredElementCollector OfClass(Type type)
         {
             filters.Add(type.IsInstanceOfType);
+            filtered = true;
+            return this;
+        }
+
+        public FilteredElementCollector WhereElementIsNotElementType()
+        {
+            filters.Add(e => !(e is ElementType));
+            filtered = true;
             return this;
         }
 
         public FilteredElementCollector WherePasses(ElementFilter filter)
         {
             filters.Add(filter.Passes);
+            filtered = true;
             return this;
         }
 
         public Element FirstElement() => this.FirstOrDefault();
 
-        public IEnumerator<Element> GetEnumerator() =>
-            document.Elements.Where(e => filters.All(f => f(e))).GetEnumerator();
+        public IEnumerator<Element> GetEnumerator() => filtered
+            ? document.Elements.Where(e => filters.All(f => f(e))).GetEnumerator()
+            : throw new Exceptions.InvalidOperationException("The collector does not have a filter applied. Extraction or iteration of elements is not permitted without a filter.");
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
