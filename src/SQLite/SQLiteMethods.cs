@@ -163,9 +163,9 @@ namespace TelneBex.SQLite {
             try {
               // Only SQLiteException and NullReferenceException are mapped to an empty string.
               // Errors raised while opening the connection still propagate.
+              // ExecuteScalar runs the statement once, whatever its kind.
               var scalar = scrCommand.ExecuteScalar();
               null_string = scalar == null ? "" : scalar.ToString();
-              scrCommand.ExecuteNonQuery();
             }
             catch (SQLiteException) { null_string = ""; 
             } catch (NullReferenceException) { null_string = ""; }
@@ -219,11 +219,12 @@ namespace TelneBex.SQLite {
 
         using (SQLiteCommand scrCommand = scrConnection.CreateCommand()) {
           // All eleven columns are joined with '?' into one scalar and split again below. A '?'
-          // inside any column shifts every later field. A NULL column makes the whole
-          // concatenation NULL, and ToString then throws.
-          scrCommand.CommandText = @"SELECT Manuf || '?' || Mod || '?' || Sysname || '?' || INs || '?' || OUTs || '?' || Power || '?' || Options || '?' || Type || '?' || Options_Hard || '?' || User || '?' || Comment FROM '" + table.Replace("'", "''") + "' WHERE upper(Model) = @model";
+          // inside any column shifts every later field. A NULL column is read as empty text.
+          scrCommand.CommandText = @"SELECT ifnull(Manuf, '') || '?' || ifnull(Mod, '') || '?' || ifnull(Sysname, '') || '?' || ifnull(INs, '') || '?' || ifnull(OUTs, '') || '?' || ifnull(Power, '') || '?' || ifnull(Options, '') || '?' || ifnull(Type, '') || '?' || ifnull(Options_Hard, '') || '?' || ifnull(User, '') || '?' || ifnull(Comment, '') FROM '" + table.Replace("'", "''") + "' WHERE upper(Model) = @model";
           scrCommand.Parameters.AddWithValue("@model", model.ToUpper());
           scrCommand.CommandType = System.Data.CommandType.Text;
+          // With no device of this model ExecuteScalar returns null and ToString throws; callers
+          // catch that to tell a model missing from the catalogue.
           string response = scrCommand.ExecuteScalar().ToString();
           scrCommand.ExecuteNonQuery();
           string[] value = response.Split('?');
