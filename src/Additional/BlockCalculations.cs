@@ -14,7 +14,7 @@ namespace TelneBex.Additional
         /// ending in a backslash; group 2 is the layer, 4 the count, 6 the info, 10 the
         /// description.
         /// </summary>
-        private static Regex _connectorsRegex = new Regex(@"((.[^:]+)(:)(\d+)(_)((^$)|([^(]*))?([(])(.[^\\]*)?([\\])?)");
+        private static Regex _connectorsRegex = new Regex(@"((.[^:]+)(:)(\d+)(_)((^$)|([^(]*))?([(])([^\\]+)?([\\])?)");
 
         /// <summary>
         /// An empty typesOfSignal keeps every connector; otherwise only connectors whose layer is
