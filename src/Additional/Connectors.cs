@@ -151,6 +151,7 @@ namespace TelneBex.Additional
                         ConnectorInfo ci =  
                             StaticGeometry.GetConnectorInfo(_uiapp.ActiveUIDocument.Document,
                             avci, group, dl.GeometryCurve.GetEndPoint(nearPoint));
+                        var highlighted = true;
                         using (Transaction t = new Transaction(_uiapp.ActiveUIDocument.Document, "Highlight"))
                         {
                             t.Start();
@@ -168,6 +169,10 @@ namespace TelneBex.Additional
                             {
                                 oGSBlack.SetProjectionLineColor(fillColor); 
                                 listSelected.Remove(dl.Id);
+                                // Drops the point of this line, as the first overload drops its
+                                // connector.
+                                point.RemoveAll(x => x.Point.IsAlmostEqualTo(dl.GeometryCurve.GetEndPoint(nearPoint)));
+                                highlighted = false;
                             }
                             else 
                             {
@@ -177,14 +182,13 @@ namespace TelneBex.Additional
                             _uiapp.ActiveUIDocument.Document.ActiveView.SetElementOverrides(dl.Id, oGSBlack); 
                             t.Commit();
                         }
-                        // Appended on every pick, including picks that clear the highlight, so a
-                        // line toggled off still appears here and a repeated pick appears twice.
+                        // Appended only for a pick that highlights the line.
                         var av = new GalririoPoint(); 
                         av.Point = dl.GeometryCurve.GetEndPoint(nearPoint); 
                         // Either 0 or 1, the curve end stored in Point.
                         av.Index = nearPoint; 
                         av.CI = ci; 
-                        point.Add(av); 
+                        if (highlighted) point.Add(av);
                     }
                 }
                 catch (OperationCanceledException)
