@@ -58,8 +58,9 @@ namespace TelneBex.Revit
         {
             Schema schema = CreateCableBindSchema("GALRIRIO_CableBind");
 
-            // A line without this entity yields an invalid entity, and the Get call throws.
+            // A line without this entity yields an invalid entity: it has no cable number.
             Entity entity = dl.GetEntity(schema);
+            if (!entity.IsValid()) return "";
 
             string result = entity.Get<string>(schema.GetField("GALRIRIOCableBind")).Trim();
 
