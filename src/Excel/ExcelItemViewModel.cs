@@ -168,7 +168,7 @@ namespace TelneBex.Excel
             var aliases = LoadManufacturerAliases();
 
             // takes exist equipment from excel file
-            SLDocument excelDoc = new SLDocument(filePath);
+            using SLDocument excelDoc = new SLDocument(filePath);
 
             var quantityDict = GetQuantityDict(drawingItems);
             var xlStats = excelDoc.GetWorksheetStatistics();
@@ -271,9 +271,9 @@ namespace TelneBex.Excel
                         excelItems.Add(equipment);
                     }
                 }
-                catch (Exception)
+                catch (Exception err)
                 {
-
+                    MessageBox.Show($"Row {i}: {err.Message}");
                 }
             }
             // Materialize as a List so .Sum / direct iteration is unambiguous against
@@ -290,9 +290,9 @@ namespace TelneBex.Excel
                     if (item.Model == itemDict.Key && quantity >= 0)
                     {
                         // Convert.ToInt32 throws on non-numeric text. Kit rows have empty
-                        // Quantity, which becomes 0, so a kit row whose Model equals a drawing key
-                        // is also marked OK.
-                        quantity -= Convert.ToInt32(item.Quantity);
+                        // Quantity, which counts as 0, so a kit row whose Model equals a drawing
+                        // key is also marked OK.
+                        quantity -= item.Quantity == "" ? 0 : Convert.ToInt32(item.Quantity);
                         if (quantity < 0) continue;
                         item.State = "OK";
                     }
@@ -305,7 +305,7 @@ namespace TelneBex.Excel
             {
                 int excelItemQuantity = excelItems.
                                         Where(x => x.Model == drawingItem.Key).
-                                        Sum(x => Convert.ToInt32(x.Quantity));
+                                        Sum(x => x.Quantity == "" ? 0 : Convert.ToInt32(x.Quantity));
                 int drawItemQuantity = quantityDict[drawingItem.Key];
                 if (excelItemQuantity < drawItemQuantity)
                 {
