@@ -134,7 +134,7 @@ namespace TelneBex.Additional
             {
                 if (!AllLMAGAViewsId.Contains(v.Id)) continue;
 
-                var collector = new FilteredElementCollector(doc, v.Id);
+                var collector = new FilteredElementCollector(doc, v.Id).WhereElementIsNotElementType();
 
                 foreach (Element e in collector)
                 {
@@ -169,7 +169,7 @@ namespace TelneBex.Additional
 
             foreach (View v in views)
             {
-                var collector = new FilteredElementCollector(doc, v.Id);
+                var collector = new FilteredElementCollector(doc, v.Id).WhereElementIsNotElementType();
 
                 foreach (Element e in collector)
                 {
@@ -266,6 +266,7 @@ namespace TelneBex.Additional
             }
             catch (Exception ex)
             {
+                TaskDialog.Show("Information", ex.Message);
             }
         }
     }
