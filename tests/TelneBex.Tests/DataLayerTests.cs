@@ -1,8 +1,11 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Autodesk.Revit.DB;
 using TelneBex.Additional;
 using TelneBex.Attributes.Static;
 using TelneBex.Parameters.Static;
+using TelneBex.Revit;
 using TelneBex.SQLite;
 using Xunit;
 
@@ -23,6 +26,10 @@ namespace TelneBex.Tests
             Assert.Equal("Network:1_RJ45(LAN\\", device.OUTs);
             Assert.Equal(12.5, device.Power);
             Assert.Equal("A test device", device.Comment);
+
+            // A NULL column is read as empty text.
+            Run(Library + "\\Acme.xml", "UPDATE Full_Table SET User = NULL");
+            Assert.Equal("A test device", SQLiteMethods.GetDeviceInfo("Acme", "Full_Table", "Acme", "Mx-10").Comment);
         }
 
         [Fact]
@@ -97,6 +104,49 @@ namespace TelneBex.Tests
             var parameters = ParametersMethods.GetParameters("parameters", "ACME", "mx-10");
 
             Assert.Equal(new[] { "Slot=4", "Weight=2 kg" }, parameters.Select(x => x.Name + "=" + x.Value).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void GetConnectorsReadsAConnectorWithNoDescription()
+        {
+            var connectors = BlockCalculations.GetConnectors("Video:1_HDMI(\\Audio:2_XLR(Mic\\", new List<string>());
+
+            Assert.Equal(new[] { "Video 1 HDMI ", "Audio 2 XLR Mic" }, connectors.Select(c => $"{c.Layer} {c.Quantity} {c.ConnectorInfo} {c.Description}"));
+        }
+
+        [Fact]
+        public void APickedConnectorPickedAgainIsLeftOut()
+        {
+            var uidoc = NewDocument();
+            Group group = DrawDevice(uidoc, "SW01", 0);
+            var lines = group.GetMemberIds().Select(uidoc.Document.GetElement).OfType<DetailLine>().ToList();
+            foreach (var line in new[] { lines[6], lines[4], lines[6] })
+                uidoc.Selection.RectanglesToPick.Enqueue(new List<Element> { line });
+
+            var points = Connectors.Select(new SelectionFilterConnectors(), uidoc.Application, new List<ElementId>(), "Select output connectors", new Color(255, 20, 255), true);
+
+            Assert.Equal("HDMI In 01", points.Single().CI.Description);
+        }
+
+        [Fact]
+        public void GetInfoSQLiteRunsAStatementOnce()
+        {
+            Catalogue("Acme", "Mx-10", "", "");
+
+            SQLiteMethods.GetInfoSQLite("Acme", "INSERT INTO Options VALUES ('Acme', 'Mx-10', 'Second key', 'SOFT-2')");
+
+            Assert.Equal(2, SQLiteMethods.GetSoftOptions("Acme", "Mx-10").Count);
+        }
+
+        [Fact]
+        public void ALineWithNoCableNumberGivesAnEmptyOne()
+        {
+            var doc = NewDocument().Document;
+            var line = (DetailLine)doc.Create.NewDetailCurve(doc.ActiveView, Line.CreateBound(new XYZ(0, 0, 0), new XYZ(1, 0, 0)));
+
+            Assert.Equal("", RevitSchemaClass.GetDataGALRIRIOCableBind(line));
+            RevitSchemaClass.StoreData("", "C01", line);
+            Assert.Equal("C01", RevitSchemaClass.GetDataGALRIRIOCableBind(line));
         }
     }
 }
