@@ -549,9 +549,9 @@ namespace TelneBex
         }
 
         /// <summary>
-        /// This creates a text note type at the requested size. If creation throws, it retries with
-        /// the names "GALRIRIO_Cardname_1", "_2" and so on until one succeeds, so each call can add a
-        /// new type.
+        /// This creates a text note type at the requested size. While the name is already taken, it
+        /// tries the names "GALRIRIO_Cardname_1", "_2" and so on until one is free, so each call can
+        /// add a new type. Any other failure, such as a size Revit refuses, goes to the caller.
         /// </summary>
         private TextNoteOptions CreateTextOptions(double size, string configuration, Document doc, Transaction tr)
         {
@@ -564,6 +564,7 @@ namespace TelneBex
 
             while(true)
             {
+                bool taken = new FilteredElementCollector(doc).OfClass(typeof(TextNoteType)).Cast<TextNoteType>().Any(q => q.Name == currentName);
                 try
                 {
                     TextNoteTypeMethods.CreateTextNoteType(doc, tr, currentName, size);
@@ -572,7 +573,7 @@ namespace TelneBex
                     .OfClass(typeof(TextNoteType)).Cast<TextNoteType>()
                     .FirstOrDefault(q => q.Name == currentName);
                 }
-                catch (Exception ex)
+                catch (Exception ex) when (taken)
                 {
                     currentName = $"{oldName}_{n}";
                     n++;
