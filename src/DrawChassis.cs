@@ -465,12 +465,12 @@ namespace TelneBex
                 var sizeStr = SQLiteMethods.GetSizeSQLite(item.Manufacturer, "SELECT Width || '?' || Height || '?' || Depth from Full_Table WHERE upper(Manufacturer) =  '" + item.Manufacturer.ToUpper().Replace("'", "''") + "' AND upper(Model) = '" + item.Model.ToUpper().Replace("'", "''") + "'");
                 size = sizeStr.Split(new char[] { '?' }).ToList();
 
-                // manualcable is initialised to string.Empty and never null, so this power lookup
-                // is never reached and Power is stored as empty.
-                if (manualcable == null)
+                // manualcable starts empty, so the power is looked up and stored as the catalogue
+                // value, as every other item keeps its Power.
+                if (string.IsNullOrEmpty(manualcable))
                 {
                     var power = SQLiteMethods.GetSizeSQLite(item.Manufacturer, "SELECT Power from Full_Table WHERE upper(Manufacturer) =  '" + item.Manufacturer.ToUpper().Replace("'", "''") + "' AND upper(Model) = '" + item.Model.ToUpper().Replace("'", "''") + "'");
-                    manualcable = power.ToString() + " W";
+                    manualcable = power.ToString();
                 }
             }
             catch (Exception e)
