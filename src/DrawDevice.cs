@@ -504,17 +504,18 @@ namespace TelneBex
                 //Connectors
                 int connNo = 0;
 
-                // No SPACE check here, so every parsed entry is drawn at its own stored offset.
+                // No SPACE check here, so every drawn row takes its own stored offset.
                 for (int i = 0; i < inputConnectors.Count; i++)
                 {
                     var connector = inputConnectors.ElementAt(i);
                     for (int j = 0; j < Convert.ToInt32(connector.Quantity); j++)
                     {
-                        // The offset is indexed per list entry i, so ConnectorsInDistances needs
-                        // at least as many items as inputConnectors or indexing throws. Example:
-                        // height 40 and distance 10 give a stub 30 mm above the bottom edge.
-                        var s1 = new XYZ(start.X - MmToFoot(_connectorLength), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsInDistances[i]), 0);
-                        var s2 = new XYZ(start.X, start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsInDistances[i]), 0);
+                        // The offset is indexed per drawn row connNo, so ConnectorsInDistances
+                        // needs one item per row, each copy of an entry included, or indexing
+                        // throws. Example: height 40 and distance 10 give a stub 30 mm above the
+                        // bottom edge.
+                        var s1 = new XYZ(start.X - MmToFoot(_connectorLength), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsInDistances[connNo]), 0);
+                        var s2 = new XYZ(start.X, start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsInDistances[connNo]), 0);
                         elements.Add(CreateLine(doc, s1, s2, activeView));
                         if (Convert.ToInt32(connector.Quantity) > 1)
                         {
@@ -522,8 +523,8 @@ namespace TelneBex
                             var connectorInfo = string.IsNullOrWhiteSpace(connector.ConnectorInfo) ? "-" : connector.ConnectorInfo;
                             connector.Description = string.IsNullOrWhiteSpace(connector.Description) ? "-" : connector.Description;
                             var descriptionWithNumber = connector.Description + " " + number;
-                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ(start.X - (MmToFoot(2.0)), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsInDistances[i] - 2), 0), connectorInfo, optsHorizRight);
-                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsInDistances[i]), 0), descriptionWithNumber, optsHorizLeft);
+                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ(start.X - (MmToFoot(2.0)), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsInDistances[connNo] - 2), 0), connectorInfo, optsHorizRight);
+                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsInDistances[connNo]), 0), descriptionWithNumber, optsHorizLeft);
                             elements.Add(textNote.Id);
                             elements.Add(textNote2.Id);
                         }
@@ -531,8 +532,8 @@ namespace TelneBex
                         {
                             var connectorInfo = string.IsNullOrWhiteSpace(connector.ConnectorInfo) ? "-" : connector.ConnectorInfo;
                             connector.Description = string.IsNullOrWhiteSpace(connector.Description) ? "-" : connector.Description;
-                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ(start.X - (MmToFoot(2.0)), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsInDistances[i] - 2), 0), connectorInfo, optsHorizRight);
-                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsInDistances[i]), 0), connector.Description, optsHorizLeft);
+                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ(start.X - (MmToFoot(2.0)), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsInDistances[connNo] - 2), 0), connectorInfo, optsHorizRight);
+                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsInDistances[connNo]), 0), connector.Description, optsHorizLeft);
                             elements.Add(textNote.Id);
                             elements.Add(textNote2.Id);
                         }
@@ -548,10 +549,10 @@ namespace TelneBex
                     for (int j = 0; j < Convert.ToInt32(connector.Quantity); j++)
                     {
 
-                        // ConnectorsOutDistances must likewise have at least one value per parsed
-                        // output entry.
-                        var s1 = new XYZ(start.X + MmToFoot(_blockWidth), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsOutDistances[i]), 0);
-                        var s2 = new XYZ(start.X + MmToFoot(_blockWidth) + MmToFoot(_connectorLength), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsOutDistances[i]), 0);
+                        // ConnectorsOutDistances must likewise have one value per drawn output
+                        // row.
+                        var s1 = new XYZ(start.X + MmToFoot(_blockWidth), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsOutDistances[outConnNo]), 0);
+                        var s2 = new XYZ(start.X + MmToFoot(_blockWidth) + MmToFoot(_connectorLength), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsOutDistances[outConnNo]), 0);
                         elements.Add(CreateLine(doc, s1, s2, activeView));
                         if (Convert.ToInt32(connector.Quantity) > 1)
                         {
@@ -559,8 +560,8 @@ namespace TelneBex
                             var connectorInfo = string.IsNullOrWhiteSpace(connector.ConnectorInfo) ? "-" : connector.ConnectorInfo;
                             connector.Description = string.IsNullOrWhiteSpace(connector.Description) ? "-" : connector.Description;
                             var descriptionWithNumber = connector.Description + " " + number;
-                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(_blockWidth) + MmToFoot(2.0), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsOutDistances[i] - 2), 0), connectorInfo, optsHorizLeft);
-                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(_blockWidth) - MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsOutDistances[i]), 0), descriptionWithNumber, optsHorizRight);
+                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(_blockWidth) + MmToFoot(2.0), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsOutDistances[outConnNo] - 2), 0), connectorInfo, optsHorizLeft);
+                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(_blockWidth) - MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsOutDistances[outConnNo]), 0), descriptionWithNumber, optsHorizRight);
                             elements.Add(textNote.Id);
                             elements.Add(textNote2.Id);
                         }
@@ -568,8 +569,8 @@ namespace TelneBex
                         {
                             var connectorInfo = string.IsNullOrWhiteSpace(connector.ConnectorInfo) ? "-" : connector.ConnectorInfo;
                             connector.Description = string.IsNullOrWhiteSpace(connector.Description) ? "-" : connector.Description;
-                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(_blockWidth) + MmToFoot(2.0), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsOutDistances[i] - 2), 0), connectorInfo, optsHorizLeft);
-                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(_blockWidth) - MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsOutDistances[i]), 0), connector.Description, optsHorizRight);
+                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(_blockWidth) + MmToFoot(2.0), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsOutDistances[outConnNo] - 2), 0), connectorInfo, optsHorizLeft);
+                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(_blockWidth) - MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(item.ConnectorsOutDistances[outConnNo]), 0), connector.Description, optsHorizRight);
                             elements.Add(textNote.Id);
                             elements.Add(textNote2.Id);
                         }
