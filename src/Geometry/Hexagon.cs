@@ -343,14 +343,14 @@ namespace TelneBex.Geometry
                         {
                             length = StaticGeometry.MmToFoot(text.Length) + StaticGeometry.MmToFoot(15);
                         }
-                        // This branch uses the same offsets and text placement as the "Left"
-                        // branch above, so the label is drawn to the right of the point.
-                        XYZ center = new XYZ(closestPoint.Point.X + StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
-                        XYZ leftUp = new XYZ(center.X + hor, center.Y + ver, 0);
-                        XYZ rightUp = new XYZ(center.X + length, center.Y + ver, 0);
-                        XYZ right = new XYZ(center.X + length + hor, center.Y, 0);
-                        XYZ rightDown = new XYZ(center.X + length, center.Y - ver, 0);
-                        XYZ leftDown = new XYZ(center.X + hor, center.Y - ver, 0);
+                        // Any other direction mirrors the "Left" branch above: the shape is built
+                        // 25 mm to the left of the point, and "right" is its leftmost tip.
+                        XYZ center = new XYZ(closestPoint.Point.X - StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
+                        XYZ leftUp = new XYZ(center.X - hor, center.Y + ver, 0);
+                        XYZ rightUp = new XYZ(center.X - length, center.Y + ver, 0);
+                        XYZ right = new XYZ(center.X - hor - length, center.Y, 0);
+                        XYZ rightDown = new XYZ(center.X - length, center.Y - ver, 0);
+                        XYZ leftDown = new XYZ(center.X - hor, center.Y - ver, 0);
 
                         ElementId d1 = CreateLine(uiapp.ActiveUIDocument.Document, closestPoint.Point, center, uiapp.ActiveUIDocument.ActiveView);
                         ElementId d2 = CreateLine(uiapp.ActiveUIDocument.Document, center, leftUp, uiapp.ActiveUIDocument.ActiveView);
@@ -359,7 +359,7 @@ namespace TelneBex.Geometry
                         ElementId d5 = CreateLine(uiapp.ActiveUIDocument.Document, right, rightDown, uiapp.ActiveUIDocument.ActiveView);
                         ElementId d6 = CreateLine(uiapp.ActiveUIDocument.Document, rightDown, leftDown, uiapp.ActiveUIDocument.ActiveView);
                         ElementId d7 = CreateLine(uiapp.ActiveUIDocument.Document, leftDown, center, uiapp.ActiveUIDocument.ActiveView);
-                        TextNote newTextNote = TextNote.Create(uiapp.ActiveUIDocument.Document, uiapp.ActiveUIDocument.ActiveView.Id, new XYZ(center.X + StaticGeometry.MmToFoot(2), center.Y, 0), text, textOptionsLeft);
+                        TextNote newTextNote = TextNote.Create(uiapp.ActiveUIDocument.Document, uiapp.ActiveUIDocument.ActiveView.Id, new XYZ(right.X + StaticGeometry.MmToFoot(2), right.Y, 0), text, textOptionsLeft);
 
                         lst.Add(d1);
                         lst.Add(d2);
@@ -380,14 +380,14 @@ namespace TelneBex.Geometry
                         {
                             length = StaticGeometry.MmToFoot(text.Length) + StaticGeometry.MmToFoot(15);
                         }
-                        // For the non-OUT type the shape is built to the left of the point. All X
-                        // offsets are negated, and "right" is the leftmost tip.
-                        XYZ center = new XYZ(closestPoint.Point.X - StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
-                        XYZ leftUp = new XYZ(center.X - hor, center.Y + ver, 0);
-                        XYZ rightUp = new XYZ(center.X - length, center.Y + ver, 0);
-                        XYZ right = new XYZ(center.X - hor - length, center.Y, 0);
-                        XYZ rightDown = new XYZ(center.X - length, center.Y - ver, 0);
-                        XYZ leftDown = new XYZ(center.X - hor, center.Y - ver, 0);
+                        // "Left" draws the shape to the right of the point, as for OUT; the
+                        // schematic export writes "Left" for a marker drawn that way.
+                        XYZ center = new XYZ(closestPoint.Point.X + StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
+                        XYZ leftUp = new XYZ(center.X + hor, center.Y + ver, 0);
+                        XYZ rightUp = new XYZ(center.X + length, center.Y + ver, 0);
+                        XYZ right = new XYZ(center.X + length + hor, center.Y, 0);
+                        XYZ rightDown = new XYZ(center.X + length, center.Y - ver, 0);
+                        XYZ leftDown = new XYZ(center.X + hor, center.Y - ver, 0);
 
                         ElementId d1 = CreateLine(uiapp.ActiveUIDocument.Document, closestPoint.Point, center, uiapp.ActiveUIDocument.ActiveView);
                         ElementId d2 = CreateLine(uiapp.ActiveUIDocument.Document, center, leftUp, uiapp.ActiveUIDocument.ActiveView);
@@ -396,9 +396,8 @@ namespace TelneBex.Geometry
                         ElementId d5 = CreateLine(uiapp.ActiveUIDocument.Document, right, rightDown, uiapp.ActiveUIDocument.ActiveView);
                         ElementId d6 = CreateLine(uiapp.ActiveUIDocument.Document, rightDown, leftDown, uiapp.ActiveUIDocument.ActiveView);
                         ElementId d7 = CreateLine(uiapp.ActiveUIDocument.Document, leftDown, center, uiapp.ActiveUIDocument.ActiveView);
-                        // The text starts 2 mm inside the leftmost tip so that the left-aligned
-                        // text lies inside the outline.
-                        TextNote newTextNote = TextNote.Create(uiapp.ActiveUIDocument.Document, uiapp.ActiveUIDocument.ActiveView.Id, new XYZ(right.X + StaticGeometry.MmToFoot(2), right.Y, 0), text, textOptionsLeft);
+                        // The text goes 2 mm inside the near tip, left aligned.
+                        TextNote newTextNote = TextNote.Create(uiapp.ActiveUIDocument.Document, uiapp.ActiveUIDocument.ActiveView.Id, new XYZ(center.X + StaticGeometry.MmToFoot(2), center.Y, 0), text, textOptionsLeft);
 
                         lst.Add(d1);
                         lst.Add(d2);
@@ -416,8 +415,8 @@ namespace TelneBex.Geometry
                         {
                             length = StaticGeometry.MmToFoot(text.Length) + StaticGeometry.MmToFoot(15);
                         }
-                        // This branch uses the same left-side geometry and text placement as the
-                        // "Left" branch above.
+                        // For the non-OUT type any other direction builds the shape to the left
+                        // of the point. All X offsets are negated, and "right" is the leftmost tip.
                         XYZ center = new XYZ(closestPoint.Point.X - StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
                         XYZ leftUp = new XYZ(center.X - hor, center.Y + ver, 0);
                         XYZ rightUp = new XYZ(center.X - length, center.Y + ver, 0);
