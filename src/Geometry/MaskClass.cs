@@ -4,6 +4,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace TelneBex.Geometry
 {
@@ -76,11 +77,12 @@ namespace TelneBex.Geometry
                     Curve c1 = lst[0];
                     Curve c2 = lst[1];
 
-                    // The corners come from list order, which follows the order of GetMemberIds.
-                    // The start of the first line and the end of the second span the block
-                    // vertically.
-                    XYZ startpoint = c1.GetEndPoint(0);
-                    XYZ endpoint = c2.GetEndPoint(1);
+                    // The corners come from the four end points, whatever the member order or the
+                    // direction the lines were drawn in: startpoint is the top-left corner and
+                    // endpoint the bottom-right.
+                    var ends = new[] { c1.GetEndPoint(0), c1.GetEndPoint(1), c2.GetEndPoint(0), c2.GetEndPoint(1) };
+                    XYZ startpoint = new XYZ(ends.Min(p => p.X), ends.Max(p => p.Y), 0);
+                    XYZ endpoint = new XYZ(ends.Max(p => p.X), ends.Min(p => p.Y), 0);
                     BoundingBoxXYZ boundingBox = group.get_BoundingBox(_uiapp.ActiveUIDocument.ActiveView);
 
                     using (Transaction tr = new Transaction(_uiapp.ActiveUIDocument.Document, "DrawLine"))
