@@ -258,6 +258,17 @@ namespace TelneBex.Tests
             Assert.Equal(new[] { 4, 4 }, new[] { rounded.Count(c => c.GeometryCurve is Arc), rounded.Count(c => c.GeometryCurve is Line) });
             var ends = rounded.SelectMany(c => new[] { c.GeometryCurve.GetEndPoint(0), c.GeometryCurve.GetEndPoint(1) }).ToList();
             Assert.All(ends, p => Assert.Equal(2, ends.Count(q => q.IsAlmostEqualTo(p))));
+
+            // A block whose members come back bottom line first, as after a regroup: the mask still
+            // starts at the block's top-left corner.
+            Group regrouped = GroupClass.MakeGroup(uidoc.Document, "GALRIRIO_Device", block.UngroupMembers().Reverse().ToList());
+            int masked = new FilteredElementCollector(uidoc.Document).OfClass(typeof(DetailLine)).Count();
+            uidoc.Selection.ObjectsToPick.Enqueue(new Reference(regrouped));
+            new MaskClass("Rectangle", false, "Single", uidoc.Application);
+
+            var points = new FilteredElementCollector(uidoc.Document).OfClass(typeof(DetailLine)).Cast<DetailLine>().Skip(masked)
+                .SelectMany(l => new[] { l.GeometryCurve.GetEndPoint(0), l.GeometryCurve.GetEndPoint(1) }).ToList();
+            Assert.Equal(new[] { 0.0, 6 }, new[] { points.Min(q => q.X), points.Max(q => q.Y) }.Select(v => System.Math.Round(v / Mm, 3)));
         }
 
         [Fact]
@@ -353,6 +364,37 @@ namespace TelneBex.Tests
             Group table = Groups(uidoc.Document, "GALRIRIO_Table").Single();
             Assert.Equal(new[] { "Slot", "Weight", "SW1", "2 kg", "SW2", "4" }, Texts(table));
             Assert.Equal(3 * (3 * 2 + 2), Members<DetailLine>(table).Count);
+        }
+
+        [Fact]
+        public void DrawDeviceFromTheImportDrawsEachCopyOfAConnectorAtItsOwnHeight()
+        {
+            var uidoc = NewDocument();
+            var item = new GalririoItemCoordinates { Sysname = "SW1", BlockWidth = 32, BlockHeight = 12, ConnectorsIn = new List<string> { "Video:2_HDMI(HDMI In\\" }, ConnectorsInDistances = new List<double> { 4, 8 }, ConnectorsOut = new List<string> { "" }, ConnectorsOutDistances = new List<double>() };
+            var dv = new Device { Sysname = "SW1", Manufacturer = "Acme", Model = "Mx-10", Power = 12.5 };
+
+            // As AADB's schematic import draws a device row.
+            Group group = new DrawDevice(item, dv, uidoc, new List<string>(), new List<string>(), 0, 0).ReturnGroup();
+
+            var stubs = Members<DetailLine>(group).Where(l => System.Math.Round(l.GeometryCurve.Length / Mm) == 6);
+            Assert.Equal(new[] { -4.0, -8 }, stubs.Select(l => System.Math.Round(l.GeometryCurve.GetEndPoint(0).Y / Mm, 3)));
+        }
+
+        [Fact]
+        public void HexagonFromTheImportIsDrawnOnTheSideItsDirectionGives()
+        {
+            var uidoc = NewDocument();
+            var ci = new ConnectorInfo { Sysname = "A01", Connector = "RJ45", Description = "LAN", Location = "", Model = "Mx-10" };
+
+            // As AADB's schematic import draws each end: the export writes "Left" for a marker drawn
+            // to the right of its point and "Right" for one drawn to its left.
+            foreach (var (type, direction) in new[] { ("OUT", "Left"), ("OUT", "Right"), ("IN", "Left"), ("IN", "Right") })
+                new Hexagon(uidoc.Application, new GalririoPoint(0, 0), direction, ci, ci, type, "C01", "B01 LAN");
+
+            var markers = Groups(uidoc.Document, "GALRIRIO_AdvancedCabling");
+            Assert.Equal(new[] { 25.0, -25, 25, -25 }, markers.Select(m => System.Math.Round(Members<DetailLine>(m)[0].GeometryCurve.GetEndPoint(1).X / Mm, 3)));
+            // The 7 characters make the box 17 mm long; the text starts 2 mm inside its left tip.
+            Assert.Equal(new[] { 27.0, -41.6, 27, -41.6 }, markers.Select(m => System.Math.Round(Members<TextNote>(m).Single().Coord.X / Mm, 3)));
         }
     }
 }
