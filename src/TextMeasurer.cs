@@ -18,13 +18,13 @@ namespace TelneBex
             // typeface
             var typeface = new Typeface(new FontFamily(fontFamily), FontStyles.Normal, FontWeights.Normal, FontStretches.Normal);
 
-            // FormattedText uses DIPs (1/96 inch)
+            // FormattedText uses DIPs (1/96 inch), so the size in points (1/72 inch) is converted
             var formatted = new FormattedText(
                 text,
                 System.Globalization.CultureInfo.CurrentCulture,
                 FlowDirection.LeftToRight,
                 typeface,
-                fontSizePt,
+                fontSizePt * 96.0 / 72.0,
                 Brushes.Black,
                 VisualTreeHelper.GetDpi(new System.Windows.Controls.TextBlock()).PixelsPerDip);
 
@@ -36,8 +36,7 @@ namespace TelneBex
 
             // convert inches to millimeters
             double mm = inches * 25.4;
-            // For example, 48 DIPs is 0.5 inch, which is 12.7 mm. FormattedText treats fontSizePt
-            // as DIPs, not points.
+            // For example, 48 DIPs is 0.5 inch, which is 12.7 mm.
             return mm;
         }
     }
