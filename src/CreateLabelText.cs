@@ -116,7 +116,7 @@ namespace TelneBex
                 opts_C_GALRIRIO1.TypeId = textNoteType_GALRIRIO1.Id;
 
                 // Offsets are 6 mm to the right or 13 mm to the left of the end point and 1.5 mm
-                // above it; the note is right-aligned at this point.
+                // above it; a note on the right starts at this point, one on the left ends there.
                 XYZ txtTopPoint = new XYZ();
 
                 // For the end side the meaning of position is reversed, so that a label keeps to
@@ -125,8 +125,6 @@ namespace TelneBex
                 {
                     if (position)
                     {
-                        // With right alignment the text ends 6 mm right of cp, so its left part
-                        // can reach back over the cable end when the label is long.
                         txtTopPoint = new XYZ(cp.X + MmToFoot(6), cp.Y + MmToFoot(1.5), 0);
                     }
                     else
@@ -148,7 +146,7 @@ namespace TelneBex
 
                 // The label text comes from the caller, while avc is attached unchanged as the
                 // note's data.
-                TextNote txt = TextNote.Create(doc, vd.Id, txtTopPoint, cableLabel, opts_R_GALRIRIO15);
+                TextNote txt = TextNote.Create(doc, vd.Id, txtTopPoint, cableLabel, txtTopPoint.X > cp.X ? opts_L_GALRIRIO15 : opts_R_GALRIRIO15);
                 listId.Add(txt.Id);
                 GroupClass.StoreDataGalririoCable(txt, avc);
 

@@ -87,11 +87,11 @@ namespace TelneBex
                 right.TypeId = TextNoteType15mm.Id;
 
                 TextNoteOptions midBold = new TextNoteOptions();
-                midBold.HorizontalAlignment = HorizontalTextAlignment.Right;
+                midBold.HorizontalAlignment = HorizontalTextAlignment.Center;
                 midBold.VerticalAlignment = VerticalTextAlignment.Bottom;
                 midBold.TypeId = TextNoteType1mm.Id;
                 TextNoteOptions leftBold = new TextNoteOptions();
-                leftBold.HorizontalAlignment = HorizontalTextAlignment.Center;
+                leftBold.HorizontalAlignment = HorizontalTextAlignment.Left;
                 leftBold.VerticalAlignment = VerticalTextAlignment.Bottom;
                 leftBold.TypeId = TextNoteType1mm.Id;
 
@@ -335,11 +335,11 @@ namespace TelneBex
                 right.TypeId = TextNoteType15mm.Id;
 
                 TextNoteOptions midBold = new TextNoteOptions();
-                midBold.HorizontalAlignment = HorizontalTextAlignment.Right;
+                midBold.HorizontalAlignment = HorizontalTextAlignment.Center;
                 midBold.VerticalAlignment = VerticalTextAlignment.Bottom;
                 midBold.TypeId = TextNoteType1mm.Id;
                 TextNoteOptions leftBold = new TextNoteOptions();
-                leftBold.HorizontalAlignment = HorizontalTextAlignment.Center;
+                leftBold.HorizontalAlignment = HorizontalTextAlignment.Left;
                 leftBold.VerticalAlignment = VerticalTextAlignment.Bottom;
                 leftBold.TypeId = TextNoteType1mm.Id;
 

@@ -241,8 +241,8 @@ namespace TelneBex
 
             TerminationPanel panel = new TerminationPanel();
             panel.Sysname = sysn;
-            // Splitting on ',' alone keeps any surrounding spaces, so "A, B" becomes "A" and " B".
-            panel.Connectors = connectors.Split(',').ToList();
+            // Each name is trimmed, so "A, B" as the panel data writes it becomes "A" and "B".
+            panel.Connectors = connectors.Split(',').Select(c => c.Trim()).ToList();
             // The A and B designations are fixed here rather than read from the item.
             panel.A = "A";
             panel.B = "B";

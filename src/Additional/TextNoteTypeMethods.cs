@@ -38,7 +38,7 @@ namespace TelneBex.Additional
                         newTextNoteType.get_Parameter(BuiltInParameter.TEXT_FONT).Set("Arial Black"); 
                         // size is taken in millimetres, so 3 becomes about 0.00984 ft.
                         newTextNoteType.get_Parameter(BuiltInParameter.TEXT_SIZE).Set(MmToFoot(size)); 
-                        newTextNoteType.get_Parameter(BuiltInParameter.LINE_PEN).Set(MmToFoot(10)); 
+                        newTextNoteType.get_Parameter(BuiltInParameter.LINE_PEN).Set(10); 
                         newTextNoteType.get_Parameter(BuiltInParameter.TEXT_STYLE_BOLD).Set(0); 
                         newTextNoteType.get_Parameter(BuiltInParameter.TEXT_STYLE_ITALIC).Set(0); 
                         newTextNoteType.get_Parameter(BuiltInParameter.TEXT_STYLE_UNDERLINE).Set(0); 

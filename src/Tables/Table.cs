@@ -271,7 +271,7 @@ namespace TelneBex.Tables
                     // Type is printed as it is.
                     if (devices.ElementAt(i).Type == "Device")
                     {
-                        if (string.Format("{0} {1}", devices.ElementAt(i).Manufacturer, devices.ElementAt(i).Model) != "")
+                        if (string.Format("{0} {1}", devices.ElementAt(i).Manufacturer, devices.ElementAt(i).Model).Trim() != "")
                         {
                             text1 = TextNote.Create(uidoc.Document, a.Id, new XYZ((P1.X + P4.X) / 2, (P1.Y + P4.Y) / 2, 0), string.Format("{0} {1}", devices.ElementAt(i).Manufacturer, devices.ElementAt(i).Model), tno);
                             Ids.Add(text1.Id);
