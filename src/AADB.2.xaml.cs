@@ -296,7 +296,16 @@ public partial class AADB : Window
         // The window is hidden while the rack is drawn in the model, then shown again as a modal
         // dialog.
         this.Hide();
-        DrawRack drawRack = new DrawRack(r, _uiapp.ActiveUIDocument, "Front");
+        try
+        {
+            DrawRack drawRack = new DrawRack(r, _uiapp.ActiveUIDocument, "Front");
+        }
+        catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+        { }
+        catch (Exception ex)
+        {
+            TaskDialog.Show("Information", ex.Message);
+        }
         ShowDialog();
     }
 
@@ -323,7 +332,16 @@ public partial class AADB : Window
             }
         }
         this.Hide();
-        DrawRack drawRack = new DrawRack(r, _uiapp.ActiveUIDocument, "Side");
+        try
+        {
+            DrawRack drawRack = new DrawRack(r, _uiapp.ActiveUIDocument, "Side");
+        }
+        catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+        { }
+        catch (Exception ex)
+        {
+            TaskDialog.Show("Information", ex.Message);
+        }
         ShowDialog();
     }
 
@@ -350,7 +368,16 @@ public partial class AADB : Window
             }
         }
         this.Hide();
-        DrawRack drawRack = new DrawRack(r, _uiapp.ActiveUIDocument, "Rear");
+        try
+        {
+            DrawRack drawRack = new DrawRack(r, _uiapp.ActiveUIDocument, "Rear");
+        }
+        catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+        { }
+        catch (Exception ex)
+        {
+            TaskDialog.Show("Information", ex.Message);
+        }
         ShowDialog();
     }
 
@@ -429,20 +456,29 @@ public partial class AADB : Window
     private void CreatePatch_BTN_Click(object sender, RoutedEventArgs e)
     {
         Hide();
-        TelneBex.Additional.PatchPanel patchPanel = new TelneBex.Additional.PatchPanel();
-        patchPanel.Sysname = PatchName_TextBox.Text;
-        patchPanel.Quantity = Quantity_TextBox.Text;
-        patchPanel.Connector = ConnectorType_TextBox.Text;
-        patchPanel.Number = StartNumber_TextBox.Text;
-        patchPanel.A = Patch_TB_A.Text;
-        patchPanel.B = Patch_TB_B.Text;
-        // Height is rack units times 44 mm, so 3 units gives "132". Convert.ToInt32 throws
-        // FormatException on empty or non-numeric text, and nothing here catches it.
-        patchPanel.Height = (Convert.ToInt32(NumberOfUnits_TextBox.Text) * 44).ToString();
-        // "483" is the 19-inch width in millimetres, rounded (19 × 25.4 = 482.6).
-        patchPanel.Width = (bool)FullRack_Radio.IsChecked ? "483" : "254";
-        patchPanel.Depth = DepthOfRack_TextBox.Text;
-        DrawPatchPanel drawPatchPanel = new DrawPatchPanel(patchPanel, _uiapp.ActiveUIDocument,new List<string>(), true);
+        try
+        {
+            TelneBex.Additional.PatchPanel patchPanel = new TelneBex.Additional.PatchPanel();
+            patchPanel.Sysname = PatchName_TextBox.Text;
+            patchPanel.Quantity = Quantity_TextBox.Text;
+            patchPanel.Connector = ConnectorType_TextBox.Text;
+            patchPanel.Number = StartNumber_TextBox.Text;
+            patchPanel.A = Patch_TB_A.Text;
+            patchPanel.B = Patch_TB_B.Text;
+            // Height is rack units times 44 mm, so 3 units gives "132". Convert.ToInt32 throws
+            // FormatException on empty or non-numeric text, which the catch below reports.
+            patchPanel.Height = (Convert.ToInt32(NumberOfUnits_TextBox.Text) * 44).ToString();
+            // "483" is the 19-inch width in millimetres, rounded (19 × 25.4 = 482.6).
+            patchPanel.Width = (bool)FullRack_Radio.IsChecked ? "483" : "254";
+            patchPanel.Depth = DepthOfRack_TextBox.Text;
+            DrawPatchPanel drawPatchPanel = new DrawPatchPanel(patchPanel, _uiapp.ActiveUIDocument,new List<string>(), true);
+        }
+        catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+        { }
+        catch (Exception ex)
+        {
+            TaskDialog.Show("Information", ex.Message);
+        }
         ShowDialog();
     }
 
@@ -559,38 +595,47 @@ public partial class AADB : Window
     private void Create_BTN_Click(object sender, RoutedEventArgs e)
     {
         Hide();
-        TerminationPanel terminationPanel = new TerminationPanel();
-        terminationPanel.Sysname = TerminationPanelTitleTextBox.Text;
-        // Connectors are passed in the order they appear in the selected list, so the Up and Down
-        // moves set the panel layout order.
-        terminationPanel.Connectors = GetSelectedConnectors();
-
-        int customWidth;
-        // A custom width is used only when it parses as an integer. Otherwise the full-rack or
-        // half-rack preset applies.
-        if (!string.IsNullOrEmpty(CustomWidthTermPanelTextBox.Text) && int.TryParse(CustomWidthTermPanelTextBox.Text, out customWidth))
+        try
         {
-            if (InchesRbtn.IsChecked == true)
+            TerminationPanel terminationPanel = new TerminationPanel();
+            terminationPanel.Sysname = TerminationPanelTitleTextBox.Text;
+            // Connectors are passed in the order they appear in the selected list, so the Up and Down
+            // moves set the panel layout order.
+            terminationPanel.Connectors = GetSelectedConnectors();
+
+            int customWidth;
+            // A custom width is used only when it parses as an integer. Otherwise the full-rack or
+            // half-rack preset applies.
+            if (!string.IsNullOrEmpty(CustomWidthTermPanelTextBox.Text) && int.TryParse(CustomWidthTermPanelTextBox.Text, out customWidth))
             {
-                // Inches are converted to millimetres, and the int cast truncates the fraction.
-                // For example, 482.6 becomes 482.
-                double inch = customWidth * _inchToMm;
-                customWidth = (int)inch;
+                if (InchesRbtn.IsChecked == true)
+                {
+                    // Inches are converted to millimetres, and the int cast truncates the fraction.
+                    // For example, 482.6 becomes 482.
+                    double inch = customWidth * _inchToMm;
+                    customWidth = (int)inch;
                 
+                }
+                terminationPanel.Width = customWidth.ToString();
+
             }
-            terminationPanel.Width = customWidth.ToString();
+            else
+            {
+                terminationPanel.Width = (bool)FullRack_Radio_Term.IsChecked ? "483" : "254";
+            }
 
+            terminationPanel.Depth = DepthOfTerm.Text;
+            // Height is panel units times 44 mm, so 2 units gives "88". Non-numeric text throws
+            // FormatException, which the catch below reports.
+            terminationPanel.Height = (Convert.ToInt32(TerminationPanelHeightTextBox.Text) * 44).ToString();
+            DrawTerminationPanel drawPatchPanel = new DrawTerminationPanel(terminationPanel, _uiapp.ActiveUIDocument);
         }
-        else
+        catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+        { }
+        catch (Exception ex)
         {
-            terminationPanel.Width = (bool)FullRack_Radio_Term.IsChecked ? "483" : "254";
+            TaskDialog.Show("Information", ex.Message);
         }
-
-        terminationPanel.Depth = DepthOfTerm.Text;
-        // Height is panel units times 44 mm, so 2 units gives "88". Non-numeric text throws
-        // FormatException here.
-        terminationPanel.Height = (Convert.ToInt32(TerminationPanelHeightTextBox.Text) * 44).ToString();
-        DrawTerminationPanel drawPatchPanel = new DrawTerminationPanel(terminationPanel, _uiapp.ActiveUIDocument);
         ShowDialog();
     }
 
@@ -656,11 +701,20 @@ public partial class AADB : Window
         {
             string path = openFileDialog.FileName;
             List<string> lines = new List<string>();
-            // The saved list is cleared and saved before the file is read. If ReadAllLines throws,
-            // the cleared list stays saved.
+            string[] fileLines;
+            try
+            {
+                // The file is read before the saved list is cleared, so a file that can't be read
+                // leaves the saved list as it was.
+                fileLines = File.ReadAllLines(path);
+            }
+            catch (Exception ex)
+            {
+                System.Windows.MessageBox.Show(ex.Message);
+                return;
+            }
             Settings.Default.Connectors_collection = new StringCollection();
             Settings.Default.Save();
-            var fileLines = File.ReadAllLines(path);
             // Every line becomes an entry as it stands, including blank lines and duplicates.
             foreach (var line in fileLines.ToList())
             {
