@@ -29,13 +29,14 @@ namespace TelneBex
         {
             Hide();
 
-            int startNumber = Convert.ToInt32(StartNumberTextBox.Text);
-
             try
             {
+                int startNumber = Convert.ToInt32(StartNumberTextBox.Text);
+
                 // This loop has no exit condition of its own. It ends when the next number already
-                // exists, or when any exception reaches the outer catch. Cancelling PickObject
-                // with Esc throws OperationCanceledException, so that is the normal way out.
+                // exists, or when any exception reaches the outer catch, which reports all but a
+                // cancel. Cancelling PickObject with Esc throws OperationCanceledException, so that
+                // is the normal way out.
                 while (true)
                 {
                     // D2 pads to at least two digits. For example, prefix "C", number 7 and
@@ -90,6 +91,10 @@ namespace TelneBex
                     // the start end along index 0 and the end end along index 1.
                     DetailLine startCurve = detailLine;
                     DetailLine endCurve = detailLine;
+                    // Lines each walk has passed; a walk never steps onto one again, so a line
+                    // drawn the other way or a closed loop can't turn it back forever.
+                    List<ElementId> passedStart = new List<ElementId> { detailLine.Id };
+                    List<ElementId> passedEnd = new List<ElementId> { detailLine.Id };
 
                     var connectorStart = new ConnectorInfo();
                     var connectorEnd = new ConnectorInfo();
@@ -124,9 +129,11 @@ namespace TelneBex
                             while (!isStartPointInBoundingBox)
                             {
                                 var adjoinedPointsStart = startCurve.GetAdjoinedCurveElements(0);
-                                // A free end with nothing joined stops the walk. The start then
-                                // stays unresolved and no start label is placed.
+                                // A free end with nothing joined, or with no line left to step
+                                // onto, stops the walk. The start then stays unresolved and no
+                                // start label is placed.
                                 if (adjoinedPointsStart.Count == 0) break;
+                                DetailLine stepFromStart = startCurve;
 
                                 foreach (var adjPoint in adjoinedPointsStart)
                                 {
@@ -140,6 +147,8 @@ namespace TelneBex
                                     // Only a joined line with the same created phase continues the
                                     // chain, and the first such line wins.
                                     if (startCurve.CreatedPhaseId != detLine.CreatedPhaseId) continue;
+                                    if (passedStart.Contains(detLine.Id)) continue;
+                                    passedStart.Add(detLine.Id);
 
                                     startCurve = detLine;
 
@@ -157,6 +166,7 @@ namespace TelneBex
                                     }
                                     if (isStartPointInBoundingBox) break;
                                 }
+                                if (startCurve == stepFromStart) break;
                             }
                         }
                         // This walk mirrors the start walk but follows joined lines from end 1 of
@@ -167,6 +177,7 @@ namespace TelneBex
                             {
                                 var adjoinedPointsEnd = endCurve.GetAdjoinedCurveElements(1);
                                 if (adjoinedPointsEnd.Count == 0) break;
+                                DetailLine stepFromEnd = endCurve;
                                 foreach (var adjPoint in adjoinedPointsEnd)
                                 {
                                     var element = _uiapp.ActiveUIDocument.Document.GetElement(adjPoint);
@@ -174,7 +185,9 @@ namespace TelneBex
                                     if (element.GetType() != typeof(DetailLine)) continue;
                                     DetailLine detLine = (DetailLine)element;
 
-                                    if (startCurve.WorksetId != detLine.WorksetId) continue;
+                                    if (endCurve.CreatedPhaseId != detLine.CreatedPhaseId) continue;
+                                    if (passedEnd.Contains(detLine.Id)) continue;
+                                    passedEnd.Add(detLine.Id);
 
                                     endCurve = detLine;
 
@@ -189,6 +202,7 @@ namespace TelneBex
                                     }
                                     if (isEndPointInBoundingBox) break;
                                 }
+                                if (endCurve == stepFromEnd) break;
                             }
                         }
 
@@ -238,8 +252,12 @@ namespace TelneBex
                     }
                 }
             }
-            catch (Exception)
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
             {
+            }
+            catch (Exception err)
+            {
+                TaskDialog.Show("Information", err.Message);
             }
 
             ShowDialog();
