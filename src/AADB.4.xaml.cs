@@ -143,6 +143,14 @@ namespace TelneBex
             {
                 Additional.Connectors.RemoveSelection(containerIds, _uiapp);
             }
+            catch (BlockConfiguratorAppliedException)
+            {
+                Autodesk.Revit.UI.TaskDialog.Show("Information", "This operation cannot be continued because the device has been modified by the Block Configurator. Restore text elements and try again.");
+            }
+            catch (Exception ex)
+            {
+                Autodesk.Revit.UI.TaskDialog.Show("Information", ex.Message);
+            }
 
             Additional.Connectors.RemoveSelection(containerIds, _uiapp);
             // The dialog is reopened modally after each pick session; Hide alone keeps the window
@@ -178,8 +186,10 @@ namespace TelneBex
             List<XYZ> ls = new List<XYZ>();
             ls.Add(dl.GeometryCurve.GetEndPoint(0));
             // Walks backward from end 0, prepending each adjoining ungrouped detail line's start
-            // point; the loop stops when no such neighbour is found. A closed loop of lines has no
-            // such stop.
+            // point; the loop stops when no such neighbour is found. A neighbour is followed only
+            // where its end 1 meets this end 0, and only once, so a line drawn the other way or a
+            // closed loop of lines ends the walk.
+            List<ElementId> passed = new List<ElementId> { dl.Id };
             while (dl.GetAdjoinedCurveElements(0) != null)
             {
                 ISet<ElementId> adjoinedStart0 = dl.GetAdjoinedCurveElements(0);
@@ -193,11 +203,13 @@ namespace TelneBex
                         DetailLine detailLine = (DetailLine)el;
                         // A GroupId of -1 means the line is in no group; grouped lines are not
                         // followed.
-                        if (detailLine.GroupId.IntegerValue == -1)
+                        if (detailLine.GroupId.IntegerValue == -1 && !passed.Contains(detailLine.Id) &&
+                            detailLine.GeometryCurve.GetEndPoint(1).IsAlmostEqualTo(dl.GeometryCurve.GetEndPoint(0)))
                         {
                             ls.Insert(0, detailLine.GeometryCurve.GetEndPoint(0));
                             b = true;
                             dl = detailLine;
+                            passed.Add(dl.Id);
                         }
                     }
                 }
@@ -208,6 +220,7 @@ namespace TelneBex
             }
             ls.Add(dl.GeometryCurve.GetEndPoint(1));
             // Walks forward from end 1 the same way, appending end points.
+            passed = new List<ElementId> { dl.Id };
             while (dl.GetAdjoinedCurveElements(1) != null)
             {
                 ISet<ElementId> adjoinedzstart0 = dl.GetAdjoinedCurveElements(1);
@@ -218,11 +231,13 @@ namespace TelneBex
                     if (el is DetailLine)
                     {
                         DetailLine detailLine = (DetailLine)el;
-                        if (detailLine.GroupId.IntegerValue == -1)
+                        if (detailLine.GroupId.IntegerValue == -1 && !passed.Contains(detailLine.Id) &&
+                            detailLine.GeometryCurve.GetEndPoint(0).IsAlmostEqualTo(dl.GeometryCurve.GetEndPoint(1)))
                         {
                             ls.Add(detailLine.GeometryCurve.GetEndPoint(1));
                             b = true;
                             dl = detailLine;
+                            passed.Add(dl.Id);
                         }
                     }
                 }
@@ -239,29 +254,38 @@ namespace TelneBex
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             Hide();
-            SelectionMainRouteLine selectionFilterMainRouteLine = new SelectionMainRouteLine();
-            Reference reference = _uiapp.ActiveUIDocument.Selection.PickObject(
-                ObjectType.Element,
-                selectionFilterMainRouteLine,
-                "Select the main route line");
-            DetailLine element = (DetailLine)_uiapp.ActiveUIDocument.Document.GetElement(reference.ElementId);
-            using (Transaction trans = new Transaction(_uiapp.ActiveUIDocument.Document, "DrawLines"))
+            try
             {
-                trans.Start();
-                Polyline p = new Polyline();
-                List<XYZ> points = new List<XYZ>();
-                points.Add(new XYZ(element.GeometryCurve.GetEndPoint(0).X, element.GeometryCurve.GetEndPoint(0).Y + 1, 0));
-                points.Add(new XYZ(element.GeometryCurve.GetEndPoint(1).X, element.GeometryCurve.GetEndPoint(1).Y + 1, 0));
-                points.Add(new XYZ(2, 2, 2));
-                points.Add(new XYZ(3, 3, 3));
-                PolyLine polyline = PolyLine.Create(points);
+                SelectionMainRouteLine selectionFilterMainRouteLine = new SelectionMainRouteLine();
+                Reference reference = _uiapp.ActiveUIDocument.Selection.PickObject(
+                    ObjectType.Element,
+                    selectionFilterMainRouteLine,
+                    "Select the main route line");
+                DetailLine element = (DetailLine)_uiapp.ActiveUIDocument.Document.GetElement(reference.ElementId);
+                using (Transaction trans = new Transaction(_uiapp.ActiveUIDocument.Document, "DrawLines"))
+                {
+                    trans.Start();
+                    Polyline p = new Polyline();
+                    List<XYZ> points = new List<XYZ>();
+                    points.Add(new XYZ(element.GeometryCurve.GetEndPoint(0).X, element.GeometryCurve.GetEndPoint(0).Y + 1, 0));
+                    points.Add(new XYZ(element.GeometryCurve.GetEndPoint(1).X, element.GeometryCurve.GetEndPoint(1).Y + 1, 0));
+                    points.Add(new XYZ(2, 2, 2));
+                    points.Add(new XYZ(3, 3, 3));
+                    PolyLine polyline = PolyLine.Create(points);
 
                 
-                trans.Commit();
+                    trans.Commit();
+                }
+                Curve c = ((CurveElement)element).GeometryCurve;
+                IList<XYZ> ss = c.Tessellate();
+                MessageBox.Show(element.Id.ToString());
             }
-            Curve c = ((CurveElement)element).GeometryCurve;
-            IList<XYZ> ss = c.Tessellate();
-            MessageBox.Show(element.Id.ToString());
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+            { }
+            catch (Exception err)
+            {
+                TaskDialog.Show("Information", err.Message);
+            }
             ShowDialog();
         }
         private void AddLabelsBTN_Click(object sender, RoutedEventArgs e)
@@ -412,8 +436,13 @@ namespace TelneBex
         }
         private void ChangeFiltersBTN_Copy_Click(object sender, RoutedEventArgs e)
         {
-            Reference selectedElement = _uiapp.ActiveUIDocument.Selection.PickObject(ObjectType.Element, "Select the device to insert");
-            MessageBox.Show(string.Format("ReferenceId={0}", selectedElement.ElementId));
+            try
+            {
+                Reference selectedElement = _uiapp.ActiveUIDocument.Selection.PickObject(ObjectType.Element, "Select the device to insert");
+                MessageBox.Show(string.Format("ReferenceId={0}", selectedElement.ElementId));
+            }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+            { }
         }
 
         private void Hyperlink_RequestNavigate(object sender, System.Windows.Navigation.RequestNavigateEventArgs e)
