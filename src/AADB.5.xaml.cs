@@ -161,11 +161,11 @@ namespace TelneBex
                     catch (Exception)
                     {
                         // Any failure in the lookup, the dialogs or drawing stops the whole batch.
-                        // The rows are reloaded from the file and the dialog comes back, so
+                        // The rows are reloaded from the file and the dialog comes back once, so
                         // devices drawn before the failure stay in the model.
                         eivm.ExcelItemUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, _excelFile);
                         ShowDialog();
-                        break;
+                        return;
                     }
                 }
             }
@@ -315,11 +315,11 @@ namespace TelneBex
                     }
                     catch (Exception)
                     {
-                        // On failure the rows are reloaded from the SM file and the batch stops;
-                        // devices drawn earlier stay in the model.
+                        // On failure the rows are reloaded from the SM file once and the batch
+                        // stops; devices drawn earlier stay in the model.
                         seivm.ExcelItemUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, _excelFileSM);
                         ShowDialog();
-                        break;
+                        return;
                     }
                 }
             }
@@ -390,47 +390,56 @@ namespace TelneBex
         {
             
             Hide();
-            // Needs a rack selected in the list; with none selected, SelectedItem is null and this
-            // line throws.
-            var selectedRack = RacksListBox.SelectedItem.ToString();
-            var elIds = RalvazoItemsViewModel.GalririoItemsMethods.GetDevicesInRacks(_uiapp.ActiveUIDocument.
-                Document, _uiapp.ActiveUIDocument.ActiveView);
-            List<GalririoItem> galririoItemsInRacks = new List<GalririoItem>();
-            List<string> usedItems = new List<string>();
-            foreach (ElementId item in elIds)
+            try
             {
-                // Every returned id is cast to Group, so the lookup must return group elements
-                // only.
-                var group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(item);
-                var avItem = GroupClass.GetDataGalririoItem(group);
-                // A system name counts only once, so duplicate groups that share a name add a
-                // single table row.
-                if (!usedItems.Contains(avItem.Sysname))
+                // Needs a rack selected in the list; with none selected, SelectedItem is null and this
+                // line throws, which the catch below reports.
+                var selectedRack = RacksListBox.SelectedItem.ToString();
+                var elIds = RalvazoItemsViewModel.GalririoItemsMethods.GetDevicesInRacks(_uiapp.ActiveUIDocument.
+                    Document, _uiapp.ActiveUIDocument.ActiveView);
+                List<GalririoItem> galririoItemsInRacks = new List<GalririoItem>();
+                List<string> usedItems = new List<string>();
+                foreach (ElementId item in elIds)
                 {
-                    if (avItem.Type != "Rack")
+                    // Every returned id is cast to Group, so the lookup must return group elements
+                    // only.
+                    var group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(item);
+                    var avItem = GroupClass.GetDataGalririoItem(group);
+                    // A system name counts only once, so duplicate groups that share a name add a
+                    // single table row.
+                    if (!usedItems.Contains(avItem.Sysname))
                     {
-                        // The location must split into exactly three comma-separated parts and the
-                        // first part must equal the chosen rack name; devices elsewhere are
-                        // skipped.
-                        if (avItem.Location.Split(',').ElementAt(0) == selectedRack &&
-                        avItem.Location.Split(',').Count() == 3)
+                        if (avItem.Type != "Rack")
                         {
-                            galririoItemsInRacks.Add(avItem);
-                            usedItems.Add(avItem.Sysname);
+                            // The location must split into exactly three comma-separated parts and the
+                            // first part must equal the chosen rack name; devices elsewhere are
+                            // skipped.
+                            if (avItem.Location.Split(',').ElementAt(0) == selectedRack &&
+                            avItem.Location.Split(',').Count() == 3)
+                            {
+                                galririoItemsInRacks.Add(avItem);
+                                usedItems.Add(avItem.Sysname);
 
+                            }
                         }
+
                     }
 
                 }
 
-            }
 
-
-            TelneBex.Tables.Table.
-                DrawTable(selectedRack, galririoItemsInRacks.OrderByDescending(x => Convert.ToInt32(x.Location.Split(new string[] { ", " }, StringSplitOptions.None).
-                ElementAt(1).Split(' ').ElementAt(1)))
-                .ToList(), _uiapp.ActiveUIDocument );
+                TelneBex.Tables.Table.
+                    DrawTable(selectedRack, galririoItemsInRacks.OrderByDescending(x => Convert.ToInt32(x.Location.Split(new string[] { ", " }, StringSplitOptions.None).
+                    ElementAt(1).Split(' ').ElementAt(1)))
+                    .ToList(), _uiapp.ActiveUIDocument );
             
+            }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+            { }
+            catch (Exception err)
+            {
+                Autodesk.Revit.UI.TaskDialog.Show("Information", err.Message);
+            }
 
             ShowDialog();
         }
