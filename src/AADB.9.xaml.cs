@@ -68,8 +68,8 @@ namespace TelneBex
 
                 var color1 = new Color(30, 144, 255);
                 var color2 = new Color(0, 0, 0);
-                // Picking repeats until the user cancels; every other exception is swallowed and
-                // the loop asks for another rectangle.
+                // Picking repeats until the user cancels; any other exception is reported and
+                // ends the picking too.
                 while (true)
                 {
                     try
@@ -103,9 +103,10 @@ namespace TelneBex
                         Selection(refs3.Select(x => x.Id).ToList(), _uiapp, color2);
                         break;
                     }
-                    catch
+                    catch (Exception err)
                     {
-                        // ignored
+                        TaskDialog.Show("Information", err.Message);
+                        break;
                     }
                 }
 
@@ -239,7 +240,7 @@ namespace TelneBex
 
                                             // An empty note text makes the original length zero
                                             // and the division gives an infinite width; the outer
-                                            // catch then swallows what Revit throws.
+                                            // catch then reports what Revit throws.
                                             newTextNote.Width = 1.5 * newTextNote.Width * newTextLength / originalTextLength;
 
                                             GroupClass.StoreDataGalririoCable(newTextNote, galririoCable);
@@ -252,9 +253,12 @@ namespace TelneBex
                         }
                     }
                 }
-                catch (Exception)
+                catch (Autodesk.Revit.Exceptions.OperationCanceledException)
                 {
-                    // ignored
+                }
+                catch (Exception err)
+                {
+                    TaskDialog.Show("Information", err.Message);
                 }
                 finally
                 {
