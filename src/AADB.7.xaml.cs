@@ -150,9 +150,7 @@ namespace TelneBex
                                 deviceInfo.Location = item.Location;
                                 deviceInfo.Manufacturer = item.Manufacturer;
                                 deviceInfo.Model = item.Model;
-                                // The comment field is set to the literal text "Description", not
-                                // to the item's own description.
-                                deviceInfo.Comment = "Description";
+                                deviceInfo.Comment = item.Description;
                                 deviceInfo.IP = item.IP;
 
                                 deviceInfo.HardOptions = "No";
@@ -267,24 +265,19 @@ namespace TelneBex
                                 {
                                     t.Start();
 
-                                    try
+                                    // One segment per pair of neighbouring rows; a segment
+                                    // that can't be created, e.g. two rows at the same point, is
+                                    // skipped and the rest of the cable is still drawn.
+                                    for (int i = 0; i < iteminfo.Count - 1; i++)
                                     {
-                                        // The loop reads index i + 1. On the last pass this
-                                        // throws, and the catch below ends the loop after the
-                                        // final real segment has been drawn. The commit after the
-                                        // catch still keeps every segment created before that
-                                        // point.
-                                        for (int i = 0; i < iteminfo.Count; i++)
+                                        try
                                         {
                                             CreateLine(_uiapp.ActiveUIDocument.Document, iteminfo.ElementAt(i),
                                                 iteminfo.ElementAt(i + 1), _uiapp.ActiveUIDocument.ActiveView);
                                         }
-
-                                    }
-                                    catch (Exception)
-                                    {
-
-
+                                        catch (Exception)
+                                        {
+                                        }
                                     }
 
 
@@ -328,12 +321,12 @@ namespace TelneBex
                                 GalririoItemCoordinates itemIn = galririoItemCoordinates.ElementAt(Convert.ToInt32(item.Counter));
                                 GalririoItemCoordinates itemOut = galririoItemCoordinates.ElementAt(Convert.ToInt32(item.Counter) + 1);
                                 // Distances are measured from the marker to each end, with the
-                                // marker's Y lowered by MmToFoot(0.5). The marker is then attached
+                                // marker's Y lowered by 0.5 mm. The marker is then attached
                                 // to the nearer end.
                                 double distanceIn =
-                                    Math.Sqrt(Math.Pow(item.X - (itemIn.X), 2) + (Math.Pow(item.Y - MmToFoot(0.5) - (itemIn.Y), 2)));
+                                    Math.Sqrt(Math.Pow(item.X - (itemIn.X), 2) + (Math.Pow(item.Y - 0.5 - (itemIn.Y), 2)));
                                 double distanceOut =
-                                    Math.Sqrt(Math.Pow((item.X) - (itemOut.X), 2) + (Math.Pow(item.Y - MmToFoot(0.5) - (itemOut.Y), 2)));
+                                    Math.Sqrt(Math.Pow((item.X) - (itemOut.X), 2) + (Math.Pow(item.Y - 0.5 - (itemOut.Y), 2)));
                                 ConnectorInfo conn = new ConnectorInfo();
                                 // Description and Model each hold a pipe-separated connector
                                 // record. Field 0 is the system name, 1 the connector, 2 the
@@ -419,9 +412,9 @@ namespace TelneBex
                                 GalririoItemCoordinates itemIn = galririoItemCoordinates.ElementAt(Convert.ToInt32(item.Counter));
                                 GalririoItemCoordinates itemOut = galririoItemCoordinates.ElementAt(Convert.ToInt32(item.Counter) + 1);
                                 double distanceIn =
-                                    Math.Sqrt(Math.Pow(item.X - (itemIn.X), 2) + (Math.Pow(item.Y - MmToFoot(0.5) - (itemIn.Y), 2)));
+                                    Math.Sqrt(Math.Pow(item.X - (itemIn.X), 2) + (Math.Pow(item.Y - 0.5 - (itemIn.Y), 2)));
                                 double distanceOut =
-                                    Math.Sqrt(Math.Pow((item.X) - (itemOut.X), 2) + (Math.Pow(item.Y - MmToFoot(0.5) - (itemOut.Y), 2)));
+                                    Math.Sqrt(Math.Pow((item.X) - (itemOut.X), 2) + (Math.Pow(item.Y - 0.5 - (itemOut.Y), 2)));
 
                                 ConnectorInfo conn = new ConnectorInfo();
                                 conn.Sysname = item.Description.Split('|')[0];
@@ -528,9 +521,9 @@ namespace TelneBex
                                 GalririoItemCoordinates itemIn = galririoItemCoordinates.ElementAt(Convert.ToInt32(item.Counter));
                                 GalririoItemCoordinates itemOut = galririoItemCoordinates.ElementAt(Convert.ToInt32(item.Counter) + 1);
                                 double distanceIn =
-                                    Math.Sqrt(Math.Pow(item.X - (itemIn.X), 2) + (Math.Pow(item.Y - MmToFoot(0.5) - (itemIn.Y), 2)));
+                                    Math.Sqrt(Math.Pow(item.X - (itemIn.X), 2) + (Math.Pow(item.Y - 0.5 - (itemIn.Y), 2)));
                                 double distanceOut =
-                                    Math.Sqrt(Math.Pow((item.X) - (itemOut.X), 2) + (Math.Pow(item.Y - MmToFoot(0.5) - (itemOut.Y), 2)));
+                                    Math.Sqrt(Math.Pow((item.X) - (itemOut.X), 2) + (Math.Pow(item.Y - 0.5 - (itemOut.Y), 2)));
 
 
                                 ConnectorInfo conn = new ConnectorInfo();
@@ -623,9 +616,9 @@ namespace TelneBex
                                 GalririoItemCoordinates itemIn = galririoItemCoordinates.ElementAt(Convert.ToInt32(item.Counter));
                                 GalririoItemCoordinates itemOut = galririoItemCoordinates.ElementAt(Convert.ToInt32(item.Counter) + 1);
                                 double distanceIn =
-                                    Math.Sqrt(Math.Pow(item.X - (itemIn.X), 2) + (Math.Pow(item.Y - MmToFoot(0.5) - (itemIn.Y), 2)));
+                                    Math.Sqrt(Math.Pow(item.X - (itemIn.X), 2) + (Math.Pow(item.Y - 0.5 - (itemIn.Y), 2)));
                                 double distanceOut =
-                                    Math.Sqrt(Math.Pow((item.X) - (itemOut.X), 2) + (Math.Pow(item.Y - MmToFoot(0.5) - (itemOut.Y), 2)));
+                                    Math.Sqrt(Math.Pow((item.X) - (itemOut.X), 2) + (Math.Pow(item.Y - 0.5 - (itemOut.Y), 2)));
                                 ConnectorInfo conn = new ConnectorInfo();
                                 conn.Sysname = item.Description.Split('|')[0];
                                 conn.Connector = item.Description.Split('|')[1];
