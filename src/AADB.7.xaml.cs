@@ -60,6 +60,8 @@ namespace TelneBex
                     int counter = 0;
 
                     List<string> featherNotes = new List<string>();
+                    // Rows that failed in either pass, named in the closing message.
+                    List<string> failedRows = new List<string>();
 
                     foreach (GalririoItemCoordinates item in galririoItemCoordinates)
                     {
@@ -686,7 +688,7 @@ namespace TelneBex
                         }
                         catch (Exception ex)
                         {
-
+                            failedRows.Add($"{item.Type} {item.Sysname}: {ex.Message}");
                         }
                     }
 
@@ -1032,12 +1034,13 @@ namespace TelneBex
                         catch (Exception ex)
                         {
 
-                            // A failure on one row is dropped, and processing moves on to the next
+                            // A failure on one row is noted, and processing moves on to the next
                             // item.
-                            string error = ex.Message;
+                            failedRows.Add($"{item.Type} {item.Sysname}: {ex.Message}");
                         }
                     }
-                    MessageBox.Show("Schematic was imported");
+                    MessageBox.Show(failedRows.Count == 0 ? "Schematic was imported" :
+                        "Schematic was imported, except:\n" + string.Join("\n", failedRows));
 
                 }
 
