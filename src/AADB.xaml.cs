@@ -151,86 +151,100 @@ namespace TelneBex
             // again modally afterwards whether the user confirms or cancels.
             Hide();
 
-            // The device is read again from Full_Table so that the options appended below start
-            // from the stored IN/OUT strings and do not stack on an earlier submit.
-            _dv = SQLiteMethods.GetDeviceInfo(ManufacturerComboBox.SelectedItem.ToString(), "Full_Table", ManufacturerComboBox.SelectedItem.ToString(), DevicesListBox.SelectedItem.ToString());
-
-            List<HardOption> checkListHard = new List<HardOption>();
-            List<SoftOption> checkListSoft = new List<SoftOption>();
-
-            if (_dv.HardOptions == "Yes")
+            try
             {
-                List<HardOption> Hard_options2 = SQLiteMethods.GetHardOptions(ManufacturerComboBox.SelectedItem.ToString(), DevicesListBox.SelectedItem.ToString());
-                GUI.Options hardOptions = new GUI.Options(Hard_options2, "Hard Options");
-                if (hardOptions.ShowDialog() == true)
-                {
-                    checkListHard.AddRange(hardOptions.GetSelectedHardOptions());
-                }
+                // The device is read again from Full_Table so that the options appended below start
+                // from the stored IN/OUT strings and do not stack on an earlier submit.
+                _dv = SQLiteMethods.GetDeviceInfo(ManufacturerComboBox.SelectedItem.ToString(), "Full_Table", ManufacturerComboBox.SelectedItem.ToString(), DevicesListBox.SelectedItem.ToString());
 
-                if (checkListHard.Count > 0)
+                List<HardOption> checkListHard = new List<HardOption>();
+                List<SoftOption> checkListSoft = new List<SoftOption>();
+
+                if (_dv.HardOptions == "Yes")
                 {
-                    foreach (HardOption hardOption in checkListHard)
+                    List<HardOption> Hard_options2 = SQLiteMethods.GetHardOptions(ManufacturerComboBox.SelectedItem.ToString(), DevicesListBox.SelectedItem.ToString());
+                    GUI.Options hardOptions = new GUI.Options(Hard_options2, "Hard Options");
+                    if (hardOptions.ShowDialog() == true)
                     {
-                        // Each chosen hard option appends its inputs with a backslash separator;
-                        // "No" means that the option adds none. For example, INs "HDMI" plus an
-                        // option "SDI" gives "HDMI\SDI".
-                        if(hardOption.INs != "No") // if not "no" then add if
-                            _dv.INs += $@"\{hardOption.INs}";
-                        if (hardOption.OUTs != "No") // if not "no" then add if
-                            _dv.OUTs += $@"\{hardOption.OUTs}";
+                        checkListHard.AddRange(hardOptions.GetSelectedHardOptions());
+                    }
+
+                    if (checkListHard.Count > 0)
+                    {
+                        foreach (HardOption hardOption in checkListHard)
+                        {
+                            // Each chosen hard option appends its inputs with a backslash separator;
+                            // "No" means that the option adds none. For example, INs "HDMI" plus an
+                            // option "SDI" gives "HDMI\SDI".
+                            if(hardOption.INs != "No") // if not "no" then add if
+                                _dv.INs += $@"\{hardOption.INs}";
+                            if (hardOption.OUTs != "No") // if not "no" then add if
+                                _dv.OUTs += $@"\{hardOption.OUTs}";
+                        }
                     }
                 }
-            }
-            if (_dv.SoftOptions == "Yes")
-            {
-                List<SoftOption> Soft_Options2 = SQLiteMethods.GetSoftOptions(ManufacturerComboBox.SelectedItem.ToString(), DevicesListBox.SelectedItem.ToString());
-                GUI.Options softOtions = new GUI.Options(Soft_Options2, "Soft Options");
-                if (softOtions.ShowDialog() == true)
+                if (_dv.SoftOptions == "Yes")
                 {
-                    checkListSoft.AddRange(softOtions.GetSelectedSoftOptions());
+                    List<SoftOption> Soft_Options2 = SQLiteMethods.GetSoftOptions(ManufacturerComboBox.SelectedItem.ToString(), DevicesListBox.SelectedItem.ToString());
+                    GUI.Options softOtions = new GUI.Options(Soft_Options2, "Soft Options");
+                    if (softOtions.ShowDialog() == true)
+                    {
+                        checkListSoft.AddRange(softOtions.GetSelectedSoftOptions());
+                    }
+                }
+
+                CheckUniqueNameMultiple cunm = new CheckUniqueNameMultiple(_dv.Sysname, true, _uiapp);
+                bool? result = cunm.ShowDialog();
+
+                // A cancelled naming dialog places nothing and reopens this window.
+                if (cunm.DialogResult != true)
+                {
+                    this.ShowDialog();
+                }
+                else
+                {
+                    int quantity = Convert.ToInt32(cunm.ReturnQuantity());
+
+                    // The signal layers are read again here because the user may have changed the
+                    // checkboxes since selecting the device.
+                    GetSelectedTypes();
+
+                    for (int i = 0; i < quantity; i++)
+                    {
+                        string result2 = "01";
+                        try
+                        {
+                            // The start number comes from the dialog and is offset by the loop index,
+                            // padded to two digits. For example, start 7 and quantity 3 give 07, 08
+                            // and 09; 100 stays 100.
+                            result2 = (Convert.ToInt32(cunm.ReturnNumber()) + i).ToString("D2");
+                        }
+                        catch (Exception x)
+                        {
+                            // If the start number cannot be parsed, numbering starts at 01.
+                            result2 = (Convert.ToInt32(result2) + i).ToString("D2");
+                        }
+
+                        // The same _dv instance is renamed on each pass, so every DrawDevice receives
+                        // this iteration's Sysname.
+                        _dv.Sysname = $"{cunm.ReturnSysname()}{result2}";
+
+                        DrawDevice drawDevice = new DrawDevice(_dv, _uiapp.ActiveUIDocument, _typeOfSignal, true, 
+                        checkListHard.Select(x => x.OptName).ToList(), checkListSoft.Select(x => x.OptName).ToList());
+                    }
+
+                    this.ShowDialog();
                 }
             }
-
-            CheckUniqueNameMultiple cunm = new CheckUniqueNameMultiple(_dv.Sysname, true, _uiapp);
-            bool? result = cunm.ShowDialog();
-
-            // A cancelled naming dialog places nothing and reopens this window.
-            if (cunm.DialogResult != true)
+            // A cancelled point pick or an error (e.g. no device chosen) stops the placing; the
+            // window is shown again.
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
             {
                 this.ShowDialog();
             }
-            else
+            catch (Exception err)
             {
-                int quantity = Convert.ToInt32(cunm.ReturnQuantity());
-
-                // The signal layers are read again here because the user may have changed the
-                // checkboxes since selecting the device.
-                GetSelectedTypes();
-
-                for (int i = 0; i < quantity; i++)
-                {
-                    string result2 = "01";
-                    try
-                    {
-                        // The start number comes from the dialog and is offset by the loop index,
-                        // padded to two digits. For example, start 7 and quantity 3 give 07, 08
-                        // and 09; 100 stays 100.
-                        result2 = (Convert.ToInt32(cunm.ReturnNumber()) + i).ToString("D2");
-                    }
-                    catch (Exception x)
-                    {
-                        // If the start number cannot be parsed, numbering starts at 01.
-                        result2 = (Convert.ToInt32(result2) + i).ToString("D2");
-                    }
-
-                    // The same _dv instance is renamed on each pass, so every DrawDevice receives
-                    // this iteration's Sysname.
-                    _dv.Sysname = $"{cunm.ReturnSysname()}{result2}";
-
-                    DrawDevice drawDevice = new DrawDevice(_dv, _uiapp.ActiveUIDocument, _typeOfSignal, true, 
-                    checkListHard.Select(x => x.OptName).ToList(), checkListSoft.Select(x => x.OptName).ToList());
-                }
-
+                TaskDialog.Show("Information", err.Message);
                 this.ShowDialog();
             }
         }
