@@ -104,8 +104,7 @@ namespace TelneBex
                 foreach (ViewDrafting view in views)
                 {
                     var modelLines = RalvazoItemsViewModel.GalririoItemsMethods.GetGalririoItems(_uiapp.ActiveUIDocument.Document, view, null, false);
-                    // Existing names are upper-cased, so a sysname typed in lower case is never
-                    // matched against them.
+                    // Both sides are upper-cased, so the match ignores case.
                     currentSysnames.AddRange(modelLines.Select(x => x.Sysname.ToUpper()).ToList());
                 }
 
@@ -129,7 +128,7 @@ namespace TelneBex
 
                 if (CheckSysnamesCheckBox.IsChecked == true)
                 {
-                    if (CheckIfNameExists(sysnameLocal, _sysnames))
+                    if (CheckIfNameExists(sysnameLocal.ToUpper(), _sysnames))
                     {
                         errors.Add(sysnameLocal);
                     }
@@ -250,12 +249,11 @@ namespace TelneBex
                 currentSysnames.AddRange(modelLines.Select(x => x.Sysname.ToUpper()).ToList());
             }
 
-            string prefix = SysnameTextBox.Text;
+            string prefix = SysnameTextBox.Text.ToUpper();
 
             // Takes the highest integer suffix after the typed prefix, e.g. names ABC01, ABC07
-            // give 7 and suggest 8; with no match the result is 0 and 1 is suggested. The prefix
-            // match is case-sensitive against upper-cased names, and gaps in the numbering are not
-            // filled.
+            // give 7 and suggest 8; with no match the result is 0 and 1 is suggested. Both sides
+            // are upper-cased, and gaps in the numbering are not filled.
             int maxNumber = currentSysnames
             .Where(s => s.StartsWith(prefix))
             .Select(s => s.Substring(prefix.Length, s.Length - prefix.Length))
