@@ -59,73 +59,82 @@ namespace TelneBex.GUI
         {
             Hide();
 
-            if (DeviceRBTN.IsChecked == true)
+            try
             {
-                // The manufacturer name serves as both the database and the table-owner argument.
-                // Full_Table is the table every lookup reads device details from.
-                var Device = SQLiteMethods.GetDeviceInfo(ManufacturerComboBox.SelectedItem.ToString(), "Full_Table", ManufacturerComboBox.SelectedItem.ToString(), DevicesListBox.SelectedItem.ToString());
-
-
-
-                var CUN = new CheckUniqueName(Device.Sysname, true, _uiapp);
-                // If the name dialog is cancelled, the window reopens without picking an element
-                // or writing anything.
-                if (!CUN.ShowDialog().GetValueOrDefault())
+                if (DeviceRBTN.IsChecked == true)
                 {
-                    ShowDialog();
-                    return;
+                    // The manufacturer name serves as both the database and the table-owner argument.
+                    // Full_Table is the table every lookup reads device details from.
+                    var Device = SQLiteMethods.GetDeviceInfo(ManufacturerComboBox.SelectedItem.ToString(), "Full_Table", ManufacturerComboBox.SelectedItem.ToString(), DevicesListBox.SelectedItem.ToString());
+
+
+
+                    var CUN = new CheckUniqueName(Device.Sysname, true, _uiapp);
+                    // If the name dialog is cancelled, the window reopens without picking an element
+                    // or writing anything.
+                    if (!CUN.ShowDialog().GetValueOrDefault())
+                    {
+                        ShowDialog();
+                        return;
+                    }
+
+                    string Number = CUN.ReturnNumber();
+
+
+                    // PickObject throws if the user cancels the pick; the catch below lets the
+                    // ShowDialog at the end of this method reopen the dialog.
+                    var r = _uiapp.ActiveUIDocument.Selection.PickObject(ObjectType.Element, "Select model object");
+                    var elementId = _uiapp.ActiveUIDocument.Document.GetElement(r.ElementId);
+
+                    // The stored sysname is the base name from the dialog with its number appended.
+                    Device.Sysname = $"{CUN.ReturnSysname()}{Number}";
+
+                    // Writing data to an element changes the document, so it must happen inside a
+                    // started and committed transaction.
+                    using (var tr = new Transaction(_uiapp.ActiveUIDocument.Document, "GalririoModelObjects"))
+                    {
+                        tr.Start();
+                        GalririoModelObjectClass.StoreDataGalririoModelObject(elementId, "GalririoModelObjects", Device);
+                        tr.Commit();
+                    }
                 }
-
-                string Number = CUN.ReturnNumber();
-
-
-                // PickObject throws if the user cancels the pick. The dialog is hidden at that
-                // point and is only reopened by the ShowDialog at the end of this method.
-                var r = _uiapp.ActiveUIDocument.Selection.PickObject(ObjectType.Element, "Select model object");
-                var elementId = _uiapp.ActiveUIDocument.Document.GetElement(r.ElementId);
-
-                // The stored sysname is the base name from the dialog with its number appended.
-                Device.Sysname = $"{CUN.ReturnSysname()}{Number}";
-
-                // Writing data to an element changes the document, so it must happen inside a
-                // started and committed transaction.
-                using (var tr = new Transaction(_uiapp.ActiveUIDocument.Document, "GalririoModelObjects"))
+                else
                 {
-                    tr.Start();
-                    GalririoModelObjectClass.StoreDataGalririoModelObject(elementId, "GalririoModelObjects", Device);
-                    tr.Commit();
+                    // The Other branch uses only the sysname of the last device selected in the list.
+                    // That is an empty Device if nothing was selected or the lookup failed.
+                    var CUN = new CheckUniqueName(_dv.Sysname, true, _uiapp);
+                    if (!CUN.ShowDialog().GetValueOrDefault())
+                    {
+                        ShowDialog();
+                        return;
+                    }
+
+                    string Number = CUN.ReturnNumber();
+
+                    Device Device = new Device
+                    {
+                        Sysname = $"{CUN.ReturnSysname()}{Number}",
+                    };
+
+                    var r = _uiapp.ActiveUIDocument.Selection.PickObject(ObjectType.Element, "Select model object");
+                    var elementId = _uiapp.ActiveUIDocument.Document.GetElement(r.ElementId);
+
+                    using (var tr = new Transaction(_uiapp.ActiveUIDocument.Document, "GalririoModelObjects"))
+                    {
+                        tr.Start();
+                        GalririoModelObjectClass.StoreDataGalririoModelObject(elementId, "GalririoModelObjects", Device);
+                        tr.Commit();
+                    }
                 }
             }
-            else
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException) { }
+            catch (Exception err)
             {
-                // The Other branch uses only the sysname of the last device selected in the list.
-                // That is an empty Device if nothing was selected or the lookup failed.
-                var CUN = new CheckUniqueName(_dv.Sysname, true, _uiapp);
-                if (!CUN.ShowDialog().GetValueOrDefault())
-                {
-                    ShowDialog();
-                    return;
-                }
-
-                string Number = CUN.ReturnNumber();
-
-                Device Device = new Device
-                {
-                    Sysname = $"{CUN.ReturnSysname()}{Number}",
-                };
-
-                var r = _uiapp.ActiveUIDocument.Selection.PickObject(ObjectType.Element, "Select model object");
-                var elementId = _uiapp.ActiveUIDocument.Document.GetElement(r.ElementId);
-
-                using (var tr = new Transaction(_uiapp.ActiveUIDocument.Document, "GalririoModelObjects"))
-                {
-                    tr.Start();
-                    GalririoModelObjectClass.StoreDataGalririoModelObject(elementId, "GalririoModelObjects", Device);
-                    tr.Commit();
-                }
+                TaskDialog.Show("Information", err.Message);
             }
 
-            // The window was hidden at the start, so it reopens here to allow further assignments.
+            // The window was hidden at the start, so it reopens here to allow further assignments,
+            // also after a cancelled pick or a failure.
             ShowDialog();
         }
 
@@ -170,7 +179,7 @@ namespace TelneBex.GUI
                 }
                 catch (Exception)
                 {
-                    _tables.Clear();
+                    _tables = new List<string>();
                     TablesComboBox.ItemsSource = _tables;
 
 
@@ -213,7 +222,9 @@ namespace TelneBex.GUI
 
         private void TablesComboBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
-            GetModelsFromDatabase();
+            // A new table list clears the selection; the device list, which may hold
+            // search-everywhere results, is then left as it is.
+            if (TablesComboBox.SelectedItem != null) GetModelsFromDatabase();
         }
 
         private void GetModelsFromDatabase()
@@ -233,7 +244,7 @@ namespace TelneBex.GUI
                 }
                 catch (Exception)
                 {
-                    _models.Clear();
+                    _models = new List<string>();
                     DevicesListBox.ItemsSource = _models;
                 }
 
@@ -294,7 +305,7 @@ namespace TelneBex.GUI
             }
             catch (Exception)
             {
-                _models.Clear();
+                _models = new List<string>();
                 DevicesListBox.ItemsSource = _models;
             }
 
@@ -316,7 +327,7 @@ namespace TelneBex.GUI
                 }
                 catch (Exception)
                 {
-                    _models.Clear();
+                    _models = new List<string>();
                     DevicesListBox.ItemsSource = _models;
                 }
 
