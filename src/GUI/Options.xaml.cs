@@ -53,16 +53,17 @@ namespace TelneBex.GUI
 
     /// <summary>
     /// Looks up the description by the selected name; with duplicate names the first match wins.
+    /// With nothing selected no name matches and the description is cleared.
     /// </summary>
     private void PossibleOptionsListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
       if (_hard)
       {
-        DescriptionTextBox.Text = _hol.Where(x => x.OptName == PossibleOptionsListBox.SelectedItem.ToString()).Select(x => x.Comment).FirstOrDefault();
+        DescriptionTextBox.Text = _hol.Where(x => x.OptName == PossibleOptionsListBox.SelectedItem?.ToString()).Select(x => x.Comment).FirstOrDefault();
       }
       else
       {
-        DescriptionTextBox.Text = _sol.Where(x => x.OptName == PossibleOptionsListBox.SelectedItem.ToString()).Select(x => x.Comment).FirstOrDefault();
+        DescriptionTextBox.Text = _sol.Where(x => x.OptName == PossibleOptionsListBox.SelectedItem?.ToString()).Select(x => x.Comment).FirstOrDefault();
       }
 
     }
