@@ -118,209 +118,216 @@ namespace TelneBex.GUI
     }
 
     /// <summary>
-    /// Order matters: old placements are deleted, size is read, the window closes, the device is
-    /// drawn per face, and then the views are refreshed.
+    /// Order matters: the input and size are read, old placements are deleted, the window closes,
+    /// the device is drawn per face, and then the views are refreshed. An input or size that
+    /// can't be read is reported before anything is deleted, and the window stays open.
     /// </summary>
     private void SubmitBTN_Click(object sender, RoutedEventArgs e)
     {
-
-      // Cogemos el valor del Rack seleccionado.
-      var rackInput = RacksListBox.SelectedItem.ToString();
-
-      // Cogemos el valor de Unit.
-      int unitInput = Convert.ToInt32(StartUnitTextBox.Text);
-
-
-      // Antes de hacer nada realizaremos un borrado de los grupos que coincidan
-      // con el equipo para simular el comportamiento de un Reconfigure
-      DeleteGroups(_avi);
-
-      double width = 0;
-      double height = 0;
-      double depth = 0;
-
-      // Nos guardamos las posiciones de los checkboxes en una lista.
-      List<string> positions = new List<string>();
-      if (FrontCheckBox.IsChecked==true) positions.Add("Front");
-      if (SideCheckBox.IsChecked == true) positions.Add("Side");
-      if (RearCheckBox.IsChecked == true) positions.Add("Rear");
-
-      // Devices and chassis take their size from the manufacturer's database, returned as "W?H?D"
-      // and read with invariant culture; for example "19?1.75?12" gives width 19, height 1.75,
-      // depth 12.
-      if (_avi.Type == "Device" || _avi.Type == "Chassis")
+      try
       {
-        // Cogemos el valor del dispositvo, que nos dirá que Width, Height y Depth tiene.
-        var size = SQLiteMethods.ReturnValue("Data Source=" + _addressOfBases + "\\" + _avi.Manufacturer + ".xml;Version=3",
-          "SELECT Width || '?' || Height || '?' || Depth from Full_Table WHERE upper(Manufacturer) =  '" + _avi.Manufacturer.ToUpper().Replace("'", "''") + "' AND upper(Model) = '" + _avi.Model.ToUpper().Replace("'", "''") + "'");
+        // Cogemos el valor del Rack seleccionado.
+        var rackInput = RacksListBox.SelectedItem.ToString();
 
-        var sizeSplit = size.Split('?');
-        width = XmlConvert.ToDouble(sizeSplit[0]);
-        height = XmlConvert.ToDouble(sizeSplit[1]);
-        depth = XmlConvert.ToDouble(sizeSplit[2]);
-      }
-
-      else if (_avi.Type == "Patch Panel" || _avi.Type == "Termination Panel")
-      {
-        // Panels carry their size in the model text, as in "Width 19, Depth 4, Height 2"; the
-        // order must be Width, Depth, Height.
-        const string regex = "(Width )(\\d+)(, )(Depth )(\\d+)(, )(Height )(\\d+)";
-        Regex rx = new Regex(regex, RegexOptions.IgnoreCase);
-
-        // Find matches.
-        Match match = rx.Match(_avi.Model);
-
-        width = XmlConvert.ToDouble(match.Groups[2].Value);
-        depth = XmlConvert.ToDouble(match.Groups[5].Value);
-        height = XmlConvert.ToDouble(match.Groups[8].Value);
-
-      }
+        // Cogemos el valor de Unit.
+        int unitInput = Convert.ToInt32(StartUnitTextBox.Text);
 
 
+        double width = 0;
+        double height = 0;
+        double depth = 0;
 
+        // Nos guardamos las posiciones de los checkboxes en una lista.
+        List<string> positions = new List<string>();
+        if (FrontCheckBox.IsChecked==true) positions.Add("Front");
+        if (SideCheckBox.IsChecked == true) positions.Add("Side");
+        if (RearCheckBox.IsChecked == true) positions.Add("Rear");
 
-
-      // Cerramos la ventana ya
-      Close();
-
-
-      // Recorremos las posiciones seleccionas y para cada una de ellas dibujamos en la posición
-      // Que marca la slide en la posición height que le corresponde.
-      foreach (var g in _racks)
-      {
-        // Each rack group is one face (Front, Side or Rear) of a named rack, held in its Model
-        // field.
-        var gr = (Group)_uiapp.ActiveUIDocument.Document.GetElement(g);
-        var a = GroupClass.GetDataGalririoItem(gr);
-
-        // Miramos si front está activado o no, para pasAr el valor correcto as la clase.
-        bool front = positions.Contains("Front") ? true : false;
-
-        // If para recorrer solo el rack seleccionado.
-        if (a.Sysname == rackInput)
+        // Devices and chassis take their size from the manufacturer's database, returned as "W?H?D"
+        // and read with invariant culture; for example "19?1.75?12" gives width 19, height 1.75,
+        // depth 12.
+        if (_avi.Type == "Device" || _avi.Type == "Chassis")
         {
-          // Recorremos las posiciones y si coincide con el rack que queremos, dibujamos el equipo en la posición seleccionada.
-          if (positions.Contains(a.Model))
+          // Cogemos el valor del dispositvo, que nos dirá que Width, Height y Depth tiene.
+          var size = SQLiteMethods.ReturnValue("Data Source=" + _addressOfBases + "\\" + _avi.Manufacturer + ".xml;Version=3",
+            "SELECT Width || '?' || Height || '?' || Depth from Full_Table WHERE upper(Manufacturer) =  '" + _avi.Manufacturer.ToUpper().Replace("'", "''") + "' AND upper(Model) = '" + _avi.Model.ToUpper().Replace("'", "''") + "'");
+
+          var sizeSplit = size.Split('?');
+          width = XmlConvert.ToDouble(sizeSplit[0]);
+          height = XmlConvert.ToDouble(sizeSplit[1]);
+          depth = XmlConvert.ToDouble(sizeSplit[2]);
+        }
+
+        else if (_avi.Type == "Patch Panel" || _avi.Type == "Termination Panel")
+        {
+          // Panels carry their size in the model text, as in "Width 19, Depth 4, Height 2"; the
+          // order must be Width, Depth, Height.
+          const string regex = "(Width )(\\d+)(, )(Depth )(\\d+)(, )(Height )(\\d+)";
+          Regex rx = new Regex(regex, RegexOptions.IgnoreCase);
+
+          // Find matches.
+          Match match = rx.Match(_avi.Model);
+
+          width = XmlConvert.ToDouble(match.Groups[2].Value);
+          depth = XmlConvert.ToDouble(match.Groups[5].Value);
+          height = XmlConvert.ToDouble(match.Groups[8].Value);
+
+        }
+
+
+
+
+
+        // Once the input and the size are read, the groups that match the device are deleted,
+        // as a Reconfigure does.
+        DeleteGroups(_avi);
+
+        // Cerramos la ventana ya
+        Close();
+
+
+        // Recorremos las posiciones seleccionas y para cada una de ellas dibujamos en la posición
+        // Que marca la slide en la posición height que le corresponde.
+        foreach (var g in _racks)
+        {
+          // Each rack group is one face (Front, Side or Rear) of a named rack, held in its Model
+          // field.
+          var gr = (Group)_uiapp.ActiveUIDocument.Document.GetElement(g);
+          var a = GroupClass.GetDataGalririoItem(gr);
+
+          // Miramos si front está activado o no, para pasAr el valor correcto as la clase.
+          bool front = positions.Contains("Front") ? true : false;
+
+          // If para recorrer solo el rack seleccionado.
+          if (a.Sysname == rackInput)
           {
-            // Side faces get depth instead of width and an empty location label.
-            if (a.Model == "Side")
+            // Recorremos las posiciones y si coincide con el rack que queremos, dibujamos el equipo en la posición seleccionada.
+            if (positions.Contains(a.Model))
             {
-              // No le pasamos el unit si es un side.
-              DrawDeviceInRack drawSide = new DrawDeviceInRack(_avi, _uiapp.ActiveUIDocument, height, depth, gr, unitInput, true, front, "");
-            }
-            else
-            {
+              // Side faces get depth instead of width and an empty location label.
+              if (a.Model == "Side")
+              {
+                // No le pasamos el unit si es un side.
+                DrawDeviceInRack drawSide = new DrawDeviceInRack(_avi, _uiapp.ActiveUIDocument, height, depth, gr, unitInput, true, front, "");
+              }
+              else
+              {
 
-              // Unit is padded to two digits, e.g. rack "R1", unit 3, face Front gives "R1, Unit
-              // 03, Front".
-              string unit = String.Format("{0}, Unit {1}, {2}", rackInput, unitInput.ToString("D2"), a.Model);
+                // Unit is padded to two digits, e.g. rack "R1", unit 3, face Front gives "R1, Unit
+                // 03, Front".
+                string unit = String.Format("{0}, Unit {1}, {2}", rackInput, unitInput.ToString("D2"), a.Model);
 
-              DrawDeviceInRack drawFrontBack = new DrawDeviceInRack(_avi, _uiapp.ActiveUIDocument, height, width, gr, unitInput, false, front, unit);
-              // This label is later copied into cable ends that point to this device.
-              _avi.Location = unit;
+                DrawDeviceInRack drawFrontBack = new DrawDeviceInRack(_avi, _uiapp.ActiveUIDocument, height, width, gr, unitInput, false, front, unit);
+                // This label is later copied into cable ends that point to this device.
+                _avi.Location = unit;
+              }
             }
           }
         }
-      }
 
-      // Despues de que se haya reconfigurado hay que reconfigurar
-      // todos los cables, dispositivos y racks.
-      var ViewDraftingList = new List<ViewDrafting>();
+        // Despues de que se haya reconfigurado hay que reconfigurar
+        // todos los cables, dispositivos y racks.
+        var ViewDraftingList = new List<ViewDrafting>();
 
-      // Compprobamos si use only active view esta activo, para pintar solamente
-      // en la vista activa o en todas las existentes.
-      if (Properties.Settings.Default.UseOnlyActiveDraftingView)
-      {
-        // If the active view is not a drafting view, the list stays empty and nothing is
-        // refreshed.
-        if (_uiapp.ActiveUIDocument.ActiveView is ViewDrafting activeView) 
+        // Compprobamos si use only active view esta activo, para pintar solamente
+        // en la vista activa o en todas las existentes.
+        if (Properties.Settings.Default.UseOnlyActiveDraftingView)
+        {
+          // If the active view is not a drafting view, the list stays empty and nothing is
+          // refreshed.
+          if (_uiapp.ActiveUIDocument.ActiveView is ViewDrafting activeView) 
+            {
+              ViewDraftingList.Add(activeView);
+          }
+        }
+        else
+        {
+          ViewDraftingList = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document)
+            .OfClass(typeof(ViewDrafting))
+            .Cast<ViewDrafting>().ToList();
+        }
+
+
+
+        // Si lo que estamos reconfigurando es un dispositivo.
+        if (_avi.Type == "Device" || _avi.Type == "Chassis")
+        {
+          foreach (var vDraft in ViewDraftingList)
           {
-            ViewDraftingList.Add(activeView);
+            var groups = GalririoItemsMethods.GetDevices(_uiapp.ActiveUIDocument.Document, vDraft);
+            GroupClass.ReconfigureGroups(_uiapp.ActiveUIDocument.Document, groups, "GALRIRIO_Device", _avi, _avi, _hoList, _soList);
+          }
         }
-      }
-      else
-      {
-        ViewDraftingList = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document)
-          .OfClass(typeof(ViewDrafting))
-          .Cast<ViewDrafting>().ToList();
-      }
 
-
-
-      // Si lo que estamos reconfigurando es un dispositivo.
-      if (_avi.Type == "Device" || _avi.Type == "Chassis")
-      {
-        foreach (var vDraft in ViewDraftingList)
+        // Si lo que estamos reconfigurando es un patch panel
+        else if (_avi.Type == "Patch Panel")
         {
-          var groups = GalririoItemsMethods.GetDevices(_uiapp.ActiveUIDocument.Document, vDraft);
-          GroupClass.ReconfigureGroups(_uiapp.ActiveUIDocument.Document, groups, "GALRIRIO_Device", _avi, _avi, _hoList, _soList);
-        }
-      }
-
-      // Si lo que estamos reconfigurando es un patch panel
-      else if (_avi.Type == "Patch Panel")
-      {
-        foreach (var vDraft in ViewDraftingList)
-        {
-          var groups = GalririoItemsMethods.GetPatchPanels(_uiapp.ActiveUIDocument.Document, vDraft);
-          GroupClass.ReconfigureGroups(_uiapp.ActiveUIDocument.Document, groups, "GALRIRIO_PatchPanel", _avi, _avi, _hoList, _soList);
-        }
-      }
-
-      // Si lo que estamos reconfigurando es un termination panel
-      else if (_avi.Type == "Termination Panel")
-      {
-        foreach (var vDraft in ViewDraftingList)
-        {
-          var groups = GalririoItemsMethods.GetTerminationPanels(_uiapp.ActiveUIDocument.Document, vDraft);
-          GroupClass.ReconfigureGroups(_uiapp.ActiveUIDocument.Document, groups, "GALRIRIO_TerminationPanel", _avi, _avi, _hoList, _soList);
-        }
-      }
-
-      // Hay que reconfigurar el devicesInRacks, por si contenian algo escrito.
-      // Si ha sido posible hay que cambiar también los que estaban colocados en el rack con el location.
-      foreach (var vDraft in ViewDraftingList)
-      {
-        var groupsInRacks = GalririoItemsMethods.GetDevicesInRacks(_uiapp.ActiveUIDocument.Document, vDraft);
-        GroupClass.ReconfigureGroups(_uiapp.ActiveUIDocument.Document, groupsInRacks, "GALRIRIO_DeviceInRack", _avi, _avi, _hoList, _soList);
-
-        var cables = GalririoCablesMethods.GetCables(_uiapp.ActiveUIDocument.Document, vDraft);
-
-        // Ahora recorremos todos los cables y si coincide el sysname hay que cambiar la location.
-        foreach (var c in cables)
-        {
-
-          // A cable that has no stored cable data throws and is skipped by the empty catch.
-          var gr = (TextNote)_uiapp.ActiveUIDocument.Document.GetElement(c);
-          try
+          foreach (var vDraft in ViewDraftingList)
           {
-            var avc = GroupClass.GetDataGalririoCable(gr);
-            if (avc.SysnameIn == _avi.Sysname)
+            var groups = GalririoItemsMethods.GetPatchPanels(_uiapp.ActiveUIDocument.Document, vDraft);
+            GroupClass.ReconfigureGroups(_uiapp.ActiveUIDocument.Document, groups, "GALRIRIO_PatchPanel", _avi, _avi, _hoList, _soList);
+          }
+        }
+
+        // Si lo que estamos reconfigurando es un termination panel
+        else if (_avi.Type == "Termination Panel")
+        {
+          foreach (var vDraft in ViewDraftingList)
+          {
+            var groups = GalririoItemsMethods.GetTerminationPanels(_uiapp.ActiveUIDocument.Document, vDraft);
+            GroupClass.ReconfigureGroups(_uiapp.ActiveUIDocument.Document, groups, "GALRIRIO_TerminationPanel", _avi, _avi, _hoList, _soList);
+          }
+        }
+
+        // Hay que reconfigurar el devicesInRacks, por si contenian algo escrito.
+        // Si ha sido posible hay que cambiar también los que estaban colocados en el rack con el location.
+        foreach (var vDraft in ViewDraftingList)
+        {
+          var groupsInRacks = GalririoItemsMethods.GetDevicesInRacks(_uiapp.ActiveUIDocument.Document, vDraft);
+          GroupClass.ReconfigureGroups(_uiapp.ActiveUIDocument.Document, groupsInRacks, "GALRIRIO_DeviceInRack", _avi, _avi, _hoList, _soList);
+
+          var cables = GalririoCablesMethods.GetCables(_uiapp.ActiveUIDocument.Document, vDraft);
+
+          // Ahora recorremos todos los cables y si coincide el sysname hay que cambiar la location.
+          foreach (var c in cables)
+          {
+
+            // A cable that has no stored cable data throws and is skipped by the empty catch.
+            var gr = (TextNote)_uiapp.ActiveUIDocument.Document.GetElement(c);
+            try
             {
-              avc.LocationIn = _avi.Location;
+              var avc = GroupClass.GetDataGalririoCable(gr);
+              if (avc.SysnameIn == _avi.Sysname)
+              {
+                avc.LocationIn = _avi.Location;
+
+              }
+              if (avc.SysnameOut == _avi.Sysname)
+              {
+                avc.LocationOut = _avi.Location;
+              }
+
+              // Guardamos los datos ya cambiados
+              using (var t = new Transaction(_uiapp.ActiveUIDocument.Document, "DrawLines"))
+              {
+                t.Start();
+                GroupClass.StoreDataGalririoCable(gr, avc);
+                t.Commit();
+              }
+
 
             }
-            if (avc.SysnameOut == _avi.Sysname)
-            {
-              avc.LocationOut = _avi.Location;
-            }
-
-            // Guardamos los datos ya cambiados
-            using (var t = new Transaction(_uiapp.ActiveUIDocument.Document, "DrawLines"))
-            {
-              t.Start();
-              GroupClass.StoreDataGalririoCable(gr, avc);
-              t.Commit();
-            }
-
+            catch (Exception) { }
 
           }
-          catch (Exception) { }
-
         }
+
+
       }
-
-
+      catch (Exception err)
+      {
+        TaskDialog.Show("Information", err.Message);
+      }
     }
 
     public bool IsCurrentViewDrafting(View currentView)
