@@ -246,9 +246,10 @@ namespace TelneBex
 
         private void KitsComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // The placement counts are tied to row positions in the previous kit's grid, so they
-            // are cleared when a new kit is chosen. The assignments counts are not cleared here.
+            // The placement and assignment counts are tied to row positions in the previous kit's
+            // grids, so they are cleared when a new kit is chosen.
             this.devices.Clear();
+            this.assignments.Clear();
             var selected = KitsComboBox.SelectedItem as Kit;
             // There is no null check here. A selection change that leaves no kit selected would
             // throw at this line.
@@ -468,13 +469,12 @@ namespace TelneBex
         private void AddDevicesBTN_Click(object sender, RoutedEventArgs e)
         {
             // The window is hidden while the user works in the model and in the follow-up dialogs.
-            // It comes back on every exit path: through Show when there is nothing to place, and
-            // through ShowDialog otherwise.
+            // It comes back modal through ShowDialog on every exit path.
             this.Hide();
             KitDevice selectedKitDevice = KitDevicesDataGrid.SelectedItem as KitDevice;
             if(selectedKitDevice == null || selectedKitDevice.State == "Not In Database")
             {
-                this.Show();
+                this.ShowDialog();
                 return;
             }
             int index = KitDevicesDataGrid.SelectedIndex;
@@ -571,10 +571,13 @@ namespace TelneBex
             }
             // Redrawing the one row by hand makes its colour reflect the new count straight away.
             // ContainerFromIndex gives null when the row has no generated container, for instance
-            // when it is scrolled out of view.
+            // when it is scrolled out of view; LoadingRow colours that row when it is generated.
             var row = (DataGridRow)KitDevicesDataGrid.ItemContainerGenerator.ContainerFromIndex(index);
-            var ee = new DataGridRowEventArgs(row);
-            KitDevicesDataGrid_LoadingRow(KitDevicesDataGrid, ee);
+            if (row != null)
+            {
+                var ee = new DataGridRowEventArgs(row);
+                KitDevicesDataGrid_LoadingRow(KitDevicesDataGrid, ee);
+            }
             this.ShowDialog();
         }
 
@@ -627,9 +630,13 @@ namespace TelneBex
                     }
                     transaction.Commit();
                 }
+                // A row with no generated container is coloured by LoadingRow when it is generated.
                 var row = (DataGridRow)AssignmentsDataGrid.ItemContainerGenerator.ContainerFromIndex(index);
-                var ee = new DataGridRowEventArgs(row);
-                AssignmentsDataGrid_LoadingRow(AssignmentsDataGrid, ee);
+                if (row != null)
+                {
+                    var ee = new DataGridRowEventArgs(row);
+                    AssignmentsDataGrid_LoadingRow(AssignmentsDataGrid, ee);
+                }
             }
             this.ShowDialog();
         }
