@@ -139,10 +139,12 @@ namespace TelneBex
         {
             CB_Row.Items.Clear();
             CB_Slot.Items.Clear();
+            // Add stays off until a frame with a readable description fills the boxes.
+            Add.IsEnabled = false;
 
-            // This method also runs when the selection is cleared; with no selected item, ToString
-            // throws.
-            var selected_frame = ListOfFrames_Listbox.SelectedItem.ToString();
+            // This method also runs when the selection is cleared; with no selected item no frame
+            // matches and the boxes stay empty.
+            var selected_frame = ListOfFrames_Listbox.SelectedItem?.ToString();
 
             int rows = 1;
             int slots = 1;
@@ -153,7 +155,7 @@ namespace TelneBex
 
                 // The description must read "rows x slots", optionally followed by "|H" or "|V",
                 // e.g. "2x8|H" gives 2 rows and 8 slots. If it does not match, both combo boxes
-                // stay empty.
+                // stay empty and Add stays off.
                 Match match = Regex.Match(c.Description, @"^(?<rows>\d+)x(?<slots>\d+)(?:\|(?<direction>[HV]))?$");
 
                 if (match.Success)

@@ -18,6 +18,7 @@ namespace TelneBex
         private readonly UIApplication _uiapp;
         List<string> fff = new List<string>();
         List<GalririoItem> chassis = new List<GalririoItem>();
+        List<ViewDrafting> _draftingViews = new List<ViewDrafting>();
 
         public GetChassisInfo(UIApplication uiapp)
         {
@@ -45,6 +46,8 @@ namespace TelneBex
                 list_of_drafting_view = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document)
                     .OfClass(typeof(ViewDrafting)).Cast<ViewDrafting>().ToList();
             }
+            // The cards are later read from these same views.
+            _draftingViews = list_of_drafting_view;
 
             foreach (var viewDrafting in list_of_drafting_view)
             {
@@ -102,40 +105,51 @@ namespace TelneBex
         private void Add_Click(object sender, RoutedEventArgs e)
         {
             Hide();
-            var selected_frame = ListOfFrames_Listbox.SelectedItem.ToString();
-            var list_of_cards_in_chassis = new List<ElementId>();
-            // Cards are taken from the active view only, whatever the drafting-view setting says.
-            list_of_cards_in_chassis = GalririoItemsMethods.GetCardsInChassis(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView);
-            List<GalririoItem> list_of_avicaditem_device = new List<GalririoItem>();
-            var sysname = new List<string>();
-
-            foreach (var e1 in list_of_cards_in_chassis)
+            try
             {
-                Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(e1);
-                GalririoItem avi = GroupClass.GetDataGalririoItem(group);
-                // Only the first device with each Sysname is kept.
-                if (!sysname.Contains(avi.Sysname))
+                var selected_frame = ListOfFrames_Listbox.SelectedItem.ToString();
+                var list_of_cards_in_chassis = new List<ElementId>();
+                // Cards are taken from the drafting views the frame list was built from.
+                foreach (var viewDrafting in _draftingViews)
                 {
+                    list_of_cards_in_chassis.AddRange(GalririoItemsMethods.GetCardsInChassis(_uiapp.ActiveUIDocument.Document, viewDrafting));
+                }
+                List<GalririoItem> list_of_avicaditem_device = new List<GalririoItem>();
+                var sysname = new List<string>();
 
-                    if (avi.Type == "Device")
+                foreach (var e1 in list_of_cards_in_chassis)
+                {
+                    Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(e1);
+                    GalririoItem avi = GroupClass.GetDataGalririoItem(group);
+                    // Only the first device with each Sysname is kept.
+                    if (!sysname.Contains(avi.Sysname))
                     {
-                        // The device's location must have three comma-separated parts, and its
-                        // first part must equal the frame name.
-                        if (avi.Location.Split(',').ElementAt(0) == selected_frame && avi.Location.Split(',').Count() == 3)
+
+                        if (avi.Type == "Device")
                         {
-                            list_of_avicaditem_device.Add(avi);
-                            sysname.Add(avi.Sysname);
+                            // The device's location must have three comma-separated parts, and its
+                            // first part must equal the frame name.
+                            if (avi.Location.Split(',').ElementAt(0) == selected_frame && avi.Location.Split(',').Count() == 3)
+                            {
+                                list_of_avicaditem_device.Add(avi);
+                                sysname.Add(avi.Sysname);
+                            }
                         }
                     }
                 }
+
+                // This assumes the location looks like "Frame, Row N, ..." and sorts by the number
+                // after the first space of the second part, highest first. A location split on "," but
+                // lacking ", " throws here.
+                var chassis_avi = list_of_avicaditem_device.OrderByDescending(x => Convert.ToInt32(x.Location.Split(new[] { ", " }, StringSplitOptions.None).ElementAt(1).Split(' ').ElementAt(1))).ToList();
+
+                Table.DrawTable(selected_frame, chassis_avi, _uiapp.ActiveUIDocument);
             }
-
-            // This assumes the location looks like "Frame, Row N, ..." and sorts by the number
-            // after the first space of the second part, highest first. A location split on "," but
-            // lacking ", " throws here.
-            var chassis_avi = list_of_avicaditem_device.OrderByDescending(x => Convert.ToInt32(x.Location.Split(new[] { ", " }, StringSplitOptions.None).ElementAt(1).Split(' ').ElementAt(1))).ToList();
-
-            Table.DrawTable(selected_frame, chassis_avi, _uiapp.ActiveUIDocument);
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException) { }
+            catch (Exception err)
+            {
+                TaskDialog.Show("Information", err.Message);
+            }
             ShowDialog();
         }
     }
