@@ -285,26 +285,26 @@ namespace AddSpace
                     catch (Exception)
                     { }
                 }
-                using (Transaction tr = new Transaction(_uiapp.ActiveUIDocument.Document, "DrawLine"))
-                {
-                    tr.Start();
-                    // The old group is deleted in its own committed transaction before DrawDevice
-                    // draws the replacement.
-                    _uiapp.ActiveUIDocument.Document.Delete(_gr.Id);
-                    tr.Commit();
-                }
-
                 // Feet are converted to millimetres at 304.8 each, so a 0.5 ft offset becomes
                 // 152.4 mm.
                 var dd = new DrawDevice(_dv, _uiapp.ActiveUIDocument, new List<string>(), true, _hos, _sos, _footToMm * minXRoom, _footToMm * minYRoom);
+
+                using (Transaction tr = new Transaction(_uiapp.ActiveUIDocument.Document, "DrawLine"))
+                {
+                    tr.Start();
+                    // The old group is deleted in its own committed transaction once DrawDevice has
+                    // drawn the replacement, so a failed redraw leaves it in place.
+                    _uiapp.ActiveUIDocument.Document.Delete(_gr.Id);
+                    tr.Commit();
+                }
                 
                 // The new group is kept so a second OK works on the redrawn device, not the
                 // deleted one.
                 _gr = dd.ReturnGroup();
             }
-            catch (Exception)
+            catch (Exception err)
             {
-
+                TaskDialog.Show("Information", err.Message);
             }
 
             ShowDialog();

@@ -99,8 +99,9 @@ namespace TelneBex.GUI
 
                 // Keeps only numbers that start with the prefix and end with the suffix, takes the
                 // middle and parses it. Example: prefix "K-", suffix "a", "K-12a" gives 12, and
-                // "K-x3a" is dropped. With no match the result is 0, so the suggestion is 1.
-                int largestNumber = numbers.Where(s => s.StartsWith(prefix) && s.EndsWith(suffix))
+                // "K-x3a" is dropped, and so is a number too short to hold both. With no match the
+                // result is 0, so the suggestion is 1.
+                int largestNumber = numbers.Where(s => s.StartsWith(prefix) && s.EndsWith(suffix) && s.Length >= prefix.Length + suffix.Length)
                                    .Select(s => s.Substring(prefix.Length, s.Length - prefix.Length - suffix.Length))
                                    .Where(m => int.TryParse(m, out _))
                                    .Select(m => int.Parse(m))

@@ -131,9 +131,11 @@ namespace TelneBex.Views
                             }
                         }
                     }
-                    catch (System.Exception)
+                    catch (System.Exception err)
                     {
-
+                        // A link that can't be removed is reported, and the other groups are
+                        // still processed.
+                        MessageBox.Show(err.Message);
                     }
                 }
             }
