@@ -37,6 +37,7 @@ namespace AddSpace
                 if(i == _ls.Count)
                 {
                     AddsBtnLtoR.IsEnabled = false;
+                    AddS_BTNMinus.IsEnabled = false;
                 }
                 // The first entry cannot move up and the last entry cannot move down, so those
                 // buttons are disabled to keep the Insert calls in range.

@@ -31,6 +31,7 @@ namespace AddSpace
                 if (i == rs.Count())
                 {
                     AddsRghtBtnRtoL.IsEnabled = false;
+                    AddSRightBTNMinus.IsEnabled = false;
                 }
                 if ((i == 0) || (i == rs.Count()))
                 {
