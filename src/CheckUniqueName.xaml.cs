@@ -66,7 +66,7 @@ namespace TelneBex
             {
                 var activeView = _uiapp.ActiveUIDocument.ActiveView;
 
-                FilteredElementCollector collector = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document, activeView.Id);
+                FilteredElementCollector collector = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document, activeView.Id).WhereElementIsNotElementType();
 
                 // Kept for its side effect of enumerating the collector; the list itself is not
                 // used by the check below.

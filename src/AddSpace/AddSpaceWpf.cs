@@ -37,7 +37,7 @@ namespace AddSpace
         /// is the layer, 4 the quantity, 6 the info and 10 the description, as read in
         /// GetConnectors.
         /// </summary>
-        private Regex _connectorsRegex = new Regex(@"((.[^:]+)(:)(\d+)(_)((^$)|([^(]*))?([(])(.[^\\]*)?([\\])?)");
+        private Regex _connectorsRegex = new Regex(@"((.[^:]+)(:)(\d+)(_)((^$)|([^(]*))?([(])([^\\]+)?([\\])?)");
         double _formConstant = 0;
         List<string> _hos = new List<string>();
         List<string> _sos = new List<string>();

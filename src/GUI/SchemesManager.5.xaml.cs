@@ -445,7 +445,7 @@ namespace TelneBex.GUI
 
                 // All elements in the active view are scanned; only free detail lines are used
                 // below.
-                var elements = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView.Id).Cast<Element>().ToList();
+                var elements = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView.Id).WhereElementIsNotElementType().Cast<Element>().ToList();
 
                 int counter = 1;
 

@@ -25,7 +25,7 @@ namespace TelneBex.Views
         public void UpdateDataGrid()
         {
             // Scoped to the active view, so groups placed in other views are not listed.
-            FilteredElementCollector collector = new FilteredElementCollector(this._uiapp.ActiveUIDocument.Document, this._uiapp.ActiveUIDocument.ActiveView.Id);
+            FilteredElementCollector collector = new FilteredElementCollector(this._uiapp.ActiveUIDocument.Document, this._uiapp.ActiveUIDocument.ActiveView.Id).WhereElementIsNotElementType();
             List<GalririoViewConnect> galririoViewConnects = new List<GalririoViewConnect>();
 
             foreach (Element e in collector)
@@ -101,7 +101,7 @@ namespace TelneBex.Views
         /// </summary>
         private void DeleteConnection_Click(object sender, RoutedEventArgs e)
         {
-            FilteredElementCollector collector = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView.Id);
+            FilteredElementCollector collector = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView.Id).WhereElementIsNotElementType();
 
             foreach (Element element in collector)
             {
