@@ -28,7 +28,7 @@ namespace TelneBex.GUI
         /// <summary>
         /// Rebuilds each matching group under a new sysname: the old group's members are changed in
         /// one transaction, then regrouped and tagged in a second. Groups that carry no item data
-        /// are not skipped here, so the check inside the transaction decides for them.
+        /// are left as they are.
         /// </summary>
         private void ReconfigureGroups(List<ElementId> groups, string groupName, GalririoItem avi, GalririoItem newAvi)
         {
@@ -36,7 +36,16 @@ namespace TelneBex.GUI
             {
                 Group g = (Group)_uiapp.ActiveUIDocument.Document.GetElement(gid);
                 
-                GalririoItem aviData = GroupClass.GetDataGalririoItem(g);
+                GalririoItem aviData;
+                // Reading a group that carries no item data throws; such a group is left as it is.
+                try
+                {
+                    aviData = GroupClass.GetDataGalririoItem(g);
+                }
+                catch (Exception)
+                {
+                    continue;
+                }
                 if (aviData != null)
                 {
                     // Only groups whose stored sysname equals the edited item's current sysname
@@ -300,8 +309,8 @@ namespace TelneBex.GUI
         }
         /// <summary>
         /// Deletes the selected equipment in each drafting view in scope, then every cable that has
-        /// either end on a deleted sysname. Any exception stops the remaining work, but changes
-        /// already committed stay.
+        /// either end on a deleted sysname. Any exception stops the remaining work and is shown, but
+        /// changes already committed stay.
         /// </summary>
         private void DeleteDevice_Click(object sender, RoutedEventArgs e)
         {
@@ -440,6 +449,7 @@ namespace TelneBex.GUI
             }
             catch (Exception exp)
             {
+                MessageBox.Show(exp.Message, "Information");
             } 
 
             // The grids are refreshed even after a failure, so they show whatever deletions were
@@ -616,6 +626,9 @@ namespace TelneBex.GUI
                 List<ElementId> cableids = GalririoCablesViewModel.GalririoCablesMethods.GetCables(_uiapp.ActiveUIDocument.Document, _view);
 
                 List<ElementId> cablegroupsIds = GalririoCablesViewModel.GalririoCablesMethods.GetCablesGroupsIds(_uiapp.ActiveUIDocument.Document, _view);
+                // Labels and groups already renumbered are not matched again, so a new number that
+                // equals the old number of a later selected cable is not renumbered twice.
+                List<ElementId> renumbered = new List<ElementId>();
                 foreach (string s in pcout)
                 {
                     foreach (ElementId eid in cableids)
@@ -623,8 +636,9 @@ namespace TelneBex.GUI
                         TextNote tn = (TextNote)_uiapp.ActiveUIDocument.Document.GetElement(eid);
                         // Text notes are matched against the old number, and the label text and
                         // stored cable data are updated together.
-                        if (s == tn.Text.Trim())
+                        if (s == tn.Text.Trim() && !renumbered.Contains(eid))
                         {
+                            renumbered.Add(eid);
                             using (Transaction gtr = new Transaction(_uiapp.ActiveUIDocument.Document, "RemarkGalririoCables"))
                             {
                                 gtr.Start();
@@ -640,8 +654,9 @@ namespace TelneBex.GUI
                     {
                         Group g = (Group)_uiapp.ActiveUIDocument.Document.GetElement(eid2);
                         string gs = GroupClass.GetDataGalririoAdvancedCabling(g);
-                        if (s == gs)
+                        if (s == gs && !renumbered.Contains(eid2))
                         {
+                            renumbered.Add(eid2);
                             using (Transaction gtr = new Transaction(_uiapp.ActiveUIDocument.Document, "RemarkGalririoCables"))
                             {
                                 gtr.Start();
