@@ -166,58 +166,66 @@ namespace TelneBex.GUI
         {
             // store sysname in data storage
             Hide();
-            GalririoItem galririoItem = (GalririoItem)EquipmentDatagrid.SelectedItem;
-            Reference reference =
-                _uiapp.ActiveUIDocument.Selection.PickObject(ObjectType.Element,
-                    "Select the device to connect with the schematic device " + galririoItem.Sysname);
-
-            List<ElementId> elementIds = RalvazoItemsViewModel.GalririoItemsMethods.GetDevices(
-                _uiapp.ActiveUIDocument.Document, _view);
-            foreach (ElementId elementId in elementIds)
+            try
             {
-                Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(elementId);
+                GalririoItem galririoItem = (GalririoItem)EquipmentDatagrid.SelectedItem;
+                Reference reference =
+                    _uiapp.ActiveUIDocument.Selection.PickObject(ObjectType.Element,
+                        "Select the device to connect with the schematic device " + galririoItem.Sysname);
 
-                GalririoItem galririoItemIn = GroupClass.GetDataGalririoItem(group);
-                // Any schematic group already linked to the picked model element loses that link
-                // first, so one model element ends up tied to only one sysname. Groups without
-                // stored link data throw and are skipped.
-                try
+                List<ElementId> elementIds = RalvazoItemsViewModel.GalririoItemsMethods.GetDevices(
+                    _uiapp.ActiveUIDocument.Document, _view);
+                foreach (ElementId elementId in elementIds)
                 {
-                    GalririoViewConnect galririoViewConnect = ViewSchemes.GetViewSchemesData(group);
-                    if (galririoViewConnect.ID == reference.ElementId)
+                    Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(elementId);
+
+                    GalririoItem galririoItemIn = GroupClass.GetDataGalririoItem(group);
+                    // Any schematic group already linked to the picked model element loses that link
+                    // first, so one model element ends up tied to only one sysname. Groups without
+                    // stored link data throw and are skipped.
+                    try
+                    {
+                        GalririoViewConnect galririoViewConnect = ViewSchemes.GetViewSchemesData(group);
+                        if (galririoViewConnect.ID == reference.ElementId)
+                        {
+                            using (Transaction transaction =
+                                   new Transaction(_uiapp.ActiveUIDocument.Document, "ConnectModelAndSchematics"))
+                            {
+                                transaction.Start();
+                                ViewSchemes.RemoveViewSchemesData(_uiapp.ActiveUIDocument.Document, group);
+                                transaction.Commit();
+                            }
+                        }
+                    }
+
+                    catch (Exception)
+                    {
+                        // ignored
+                    }
+
+                    // Every group with the selected sysname gets the link, overwriting any earlier
+                    // one; a group whose data cannot be read has thrown above, which ends the
+                    // loop and is reported.
+                    if (galririoItemIn.Sysname == galririoItem.Sysname)
                     {
                         using (Transaction transaction =
                                new Transaction(_uiapp.ActiveUIDocument.Document, "ConnectModelAndSchematics"))
                         {
                             transaction.Start();
-                            ViewSchemes.RemoveViewSchemesData(_uiapp.ActiveUIDocument.Document, group);
+                            ViewSchemes.StoreViewSchemesData(group, galririoItem.Sysname, reference.ElementId);
                             transaction.Commit();
                         }
-                    }
-                }
-
-                catch (Exception)
-                {
-                    // ignored
-                }
-
-                // Every group with the selected sysname gets the link, overwriting any earlier
-                // one; a group whose data cannot be read throws here, outside the try.
-                if (galririoItemIn.Sysname == galririoItem.Sysname)
-                {
-                    using (Transaction transaction =
-                           new Transaction(_uiapp.ActiveUIDocument.Document, "ConnectModelAndSchematics"))
-                    {
-                        transaction.Start();
-                        ViewSchemes.StoreViewSchemesData(group, galririoItem.Sysname, reference.ElementId);
-                        transaction.Commit();
-                    }
                     
+                    }
                 }
-            }
 
-            // Shown even when no group with this sysname existed and nothing was stored.
-            MessageBox.Show("Schematics and the Model were connected. The device's sysname is " + galririoItem.Sysname);
+                // Shown even when no group with this sysname existed and nothing was stored.
+                MessageBox.Show("Schematics and the Model were connected. The device's sysname is " + galririoItem.Sysname);
+            }
+            // Esc in the pick, or any other failure, brings the window back as well.
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException) { }
+            catch (Exception err) { TaskDialog.Show("Information", err.Message); }
+
             // The window is modal again after Hide, so control returns here only once it closes.
             ShowDialog();
         }
@@ -308,10 +316,10 @@ namespace TelneBex.GUI
             ChangeFilters changeFilters = new ChangeFilters(true);
             changeFilters.ShowDialog();
             List<string> typeSygnalsList;
-            // Cancelling leaves the window hidden, because this return skips the ShowDialog at the
-            // end.
+            // Cancelling shows the window again and copies nothing.
             if (changeFilters.DialogResult == false)
             {
+                ShowDialog();
                 return;
             }
             typeSygnalsList = changeFilters.GetTypesOfSygnal();
@@ -343,9 +351,9 @@ namespace TelneBex.GUI
 
                     if (group == null)
                     {
-                        // A sysname missing from this view ends the whole loop, so later selected
-                        // items are not copied and the window is not shown again.
-                        return;
+                        // A sysname missing from this view is skipped; later selected items are
+                        // still copied.
+                        continue;
                     }
 
                     GalririoItem galririoItemD = GroupClass.GetDataGalririoItem(group);
@@ -400,8 +408,8 @@ namespace TelneBex.GUI
 
         private void AssignDeviceToModel_Click(object sender, RoutedEventArgs e)
         {
-            // The as-cast lets an empty selection fall through to finally, which only reshows the
-            // window.
+            // The as-cast lets an empty selection fall through to finally, which reshows the window
+            // only if it was hidden.
             GalririoItem galririoItem = EquipmentDatagrid.SelectedItem as GalririoItem;
             try
             {
@@ -451,8 +459,11 @@ namespace TelneBex.GUI
             finally
             {
                 // Runs on every path, including a cancelled pick, so the hidden window always
-                // comes back.
-                ShowDialog();
+                // comes back; a window that was never hidden is still shown and is left as it is.
+                if (!IsVisible)
+                {
+                    ShowDialog();
+                }
             }
         }
 
