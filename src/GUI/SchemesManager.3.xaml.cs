@@ -23,6 +23,11 @@ namespace TelneBex.GUI
             var columnStyle = e.EditingElement as System.Windows.Controls.TextBox;
             var col = e.Column;
             GalririoItem oldItem = (GalririoItem)EquipmentDatagrid.SelectedItem;
+            // An edit cancelled with Escape changes nothing.
+            if (e.EditAction != DataGridEditAction.Commit)
+            {
+                return;
+            }
             try
             {
                 if (col.Header.ToString().Equals("Sysname"))
@@ -61,9 +66,9 @@ namespace TelneBex.GUI
                             existingSysnames.AddRange(items.Select(x => x.Sysname.ToUpper()).ToList());
                         }
 
-                        // On a duplicate, the cell text is reverted and the handler returns before
-                        // anything in the document is changed.
-                        if (existingSysnames.Contains(newItem.Sysname))
+                        // On a duplicate, in any letter case, the cell text is reverted and the
+                        // handler returns before anything in the document is changed.
+                        if (existingSysnames.Contains(newItem.Sysname.ToUpper()))
                         {
                             System.Windows.MessageBox.Show(this, string.Format("{0} already exists", newItem.Sysname));
                             columnStyle.Text = _oldSysname;
@@ -239,8 +244,10 @@ namespace TelneBex.GUI
                             try
                             {
                                 // The label text is trimmed first, so leading spaces do not stop a
-                                // match on the old sysname.
-                                if(textNote.Text.Trim().StartsWith(oldItem.Sysname))
+                                // match on the old sysname. A label reads "Sysname Description", so
+                                // the sysname must be followed by a space or end the text: CAM1 does
+                                // not match "CAM10 ...".
+                                if((textNote.Text.Trim() + " ").StartsWith(oldItem.Sysname + " "))
                                 {
                                     List<ElementId> deletedElements = new List<ElementId>();
                                     ElementId groupId = textNote.GroupId;
@@ -403,7 +410,7 @@ namespace TelneBex.GUI
             }
             catch (Exception exeption)
             {
-                
+                System.Windows.MessageBox.Show(this, exeption.Message);
             }
         }
 

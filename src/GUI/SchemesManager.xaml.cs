@@ -261,7 +261,7 @@ namespace TelneBex.GUI
                         }
                         // The check runs before any transaction is opened, so an existing name
                         // leaves every drawing unchanged.
-                        if (galririoItemList.Contains(newGalririoItem.Sysname))
+                        if (galririoItemList.Contains(newGalririoItem.Sysname.ToUpper()))
                         {
                             System.Windows.MessageBox.Show(this, $"{newGalririoItem.Sysname} already exists");
                             newSysname = oldSysname;
@@ -425,8 +425,10 @@ namespace TelneBex.GUI
                                 try
                                 {
                                     // Cable label notes that begin with the old sysname are the
-                                    // ones whose visible text must change.
-                                    if (tn.Text.Trim().StartsWith(galririoItem.Sysname))
+                                    // ones whose visible text must change. A label reads "Sysname
+                                    // Description", so the sysname must be followed by a space or
+                                    // end the text: CAM1 does not match "CAM10 ...".
+                                    if ((tn.Text.Trim() + " ").StartsWith(galririoItem.Sysname + " "))
                                     {
                                         List<ElementId> advancedCablingGroup = new List<ElementId>();
                                         ElementId selectedGroup = tn.GroupId;
