@@ -558,7 +558,7 @@ namespace TelneBex.GUI
         }
         private string GetDeviceForOption(ObservableCollection<GalririoItem> items, int counter)
         {
-            while (counter == 0)
+            while (counter >= 0)
             {
                 if (items[counter].Sysname == "")
                 {
@@ -586,18 +586,20 @@ namespace TelneBex.GUI
             {
                 View drView = _uiapp.ActiveUIDocument.Document.GetElement(j.ID) as View;
                 var viewItems = RalvazoItemsViewModel.GalririoItemsMethods.GetGalririoItems(_uiapp.ActiveUIDocument.Document, drView);
-                // counter counts only the named, newly added items in this view, and it restarts
+                // counter is the index of the current item in this view's list, and it restarts
                 // for each view.
-                int counter = 0;
+                int counter = -1;
                 foreach (var i in viewItems)
                 {
+                    counter++;
                     var itemList = galririoItems.Select(x => x.Sysname);
-                    // An option is skipped when the device it belongs to is already in the export
-                    // list.
+                    // An option follows the device it belongs to, and it is skipped when that
+                    // device's row from this view was not exported because another view's row
+                    // with the same sysname already was.
                     if (i.Type == "Hard Option" || i.Type == "Soft Option")
                     {
                         string deviceSysname = GetDeviceForOption(viewItems, counter);
-                        if (itemList.Contains(deviceSysname))
+                        if (!galririoItems.Contains(viewItems.First(x => x.Sysname == deviceSysname)))
                         {
                             continue;
                         }
@@ -610,7 +612,6 @@ namespace TelneBex.GUI
                     else if (!itemList.Contains(i.Sysname))
                     {
                         galririoItems.Add(i);
-                        counter++;
                     }
                     else { continue; }
                 }
