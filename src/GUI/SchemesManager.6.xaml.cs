@@ -69,10 +69,10 @@ namespace TelneBex.GUI
                 double power = 0;
                 foreach (GalririoItem item in itemlist)
                 {
-                    // Only Power strings longer than one character are added, so a one-character
-                    // value such as "5" is not counted. A null Power throws, the catch swallows
-                    // it, and the label keeps its previous total.
-                    if (item.Power.Length > 1) power += System.Convert.ToDouble(GetDouble(item.Power, 0));
+                    // Every non-empty Power string is added, so a one-character value such as
+                    // "5" is counted. A null Power throws, the catch swallows it, and the label
+                    // keeps its previous total.
+                    if (item.Power.Length > 0) power += System.Convert.ToDouble(GetDouble(item.Power, 0));
                 }
 
                 PowerTextBlock.Text = power.ToString();
