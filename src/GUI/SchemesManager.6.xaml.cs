@@ -122,7 +122,8 @@ namespace TelneBex.GUI
             TextBox tb = e.EditingElement as TextBox;
             DataGridColumn column = e.Column;
             GalririoItem avi = (GalririoItem)ModelObjectsDatagrid.SelectedItem;
-            if (column.Header.ToString().Equals("Sysname"))
+            // An edit cancelled with Escape changes nothing.
+            if (e.EditAction == DataGridEditAction.Commit && column.Header.ToString().Equals("Sysname"))
             {
                 if (tb.Text != _oldSysnameModelObject)
                 {
