@@ -313,9 +313,10 @@ namespace TelneBex.GUI
         private void SetParameterValue(Autodesk.Revit.DB.Parameter parameter, string value)
         {
             Autodesk.Revit.DB.Units units = _uiapp.ActiveUIDocument.Document.GetUnits();
-            // Revit stores lengths in feet, areas in square feet, volumes in cubic feet and angles
-            // in radians. The text is read in the document's display units and converted. Example:
-            // in a millimetre document, "3048" is stored as 10 feet.
+            // Revit stores lengths in feet, areas in square feet, volumes in cubic feet, angles in
+            // radians and slopes in its internal slope unit. The text is read in the document's
+            // display units and converted. Example: in a millimetre document, "3048" is stored as
+            // 10 feet.
             if (parameter.Definition.ParameterType == ParameterType.Length)
             {
                 // Text that cannot be parsed is written as 0, not skipped.
@@ -387,7 +388,7 @@ namespace TelneBex.GUI
                 double val = SQLiteMethods.GetDouble(value, 0);
                 FormatOptions fo = units.GetFormatOptions(SpecTypeId.Slope);
                 ForgeTypeId utid = fo.GetUnitTypeId();
-                parameter.Set(UnitUtils.Convert(val, utid, UnitTypeId.Radians));
+                parameter.Set(UnitUtils.ConvertToInternalUnits(val, utid));
             }
 
         }

@@ -144,6 +144,16 @@ namespace Autodesk.Revit.DB
                 throw new Exceptions.ArgumentException("Cannot convert from " + currentUnitTypeId + " to " + desiredUnitTypeId + ".");
             return value * from.size / to.size;
         }
+
+        // To Revit's internal unit of the unit's dimension: feet, square feet, cubic feet or radians.
+        public static double ConvertToInternalUnits(double value, ForgeTypeId sourceUnitTypeId)
+        {
+            if (sourceUnitTypeId == null) throw new Exceptions.ArgumentNullException("sourceUnitTypeId");
+            if (!units.TryGetValue(sourceUnitTypeId, out var from))
+                throw new Exceptions.ArgumentException("Cannot convert from " + sourceUnitTypeId + ".");
+            var internalUnits = new[] { UnitTypeId.Feet, UnitTypeId.SquareFeet, UnitTypeId.CubicFeet, UnitTypeId.Radians };
+            return Convert(value, sourceUnitTypeId, internalUnits.First(u => units[u].dimension == from.dimension));
+        }
     }
 
     public class FormatOptions
