@@ -618,17 +618,29 @@ namespace TelneBex.GUI
                 if (!string.IsNullOrEmpty(path))
                 {
                     string attribute = par.Name;
-                    // A missing file stops the whole method, so any path after it in the list is
-                    // not written either.
+                    // A missing file is reported and skipped; the paths after it in the list are
+                    // still written.
                     if (!File.Exists(path))
                     {
                         System.Windows.MessageBox.Show("There is no parameters database");
-                        return;
+                        continue;
                     }
                     string parameterIndex = SQLiteMethods.ReturnValue("Data Source=" + path, string.Format("SELECT ID FROM Parameters WHERE parameter='{0}'", EscapeSql(attribute)));
-                    // Here the parameter id is placed in the query without quotes, unlike in the
-                    // project database query.
-                    string updatableIndex = SQLiteMethods.ReturnValue("Data Source=" + path, string.Format("SELECT ID FROM Devices WHERE manufacturer='{0}' and model='{1}' and parameter={2}", EscapeSql(selItem.Manufacturer), EscapeSql(selItem.Model), parameterIndex));
+                    // A name not yet in this database's Parameters table is added first, so the
+                    // Devices row is stored with its id rather than an empty one.
+                    if (parameterIndex == "")
+                    {
+                        using (var connection = new System.Data.SQLite.SQLiteConnection("Data Source=" + path))
+                        using (var command = new System.Data.SQLite.SQLiteCommand("INSERT INTO Parameters(parameter) VALUES (@parameter)", connection))
+                        {
+                            connection.Open();
+                            command.Parameters.AddWithValue("@parameter", attribute);
+                            command.ExecuteNonQuery();
+                        }
+                        parameterIndex = SQLiteMethods.ReturnValue("Data Source=" + path, string.Format("SELECT ID FROM Parameters WHERE parameter='{0}'", EscapeSql(attribute)));
+                    }
+                    // The parameter id is quoted, as in the project database query.
+                    string updatableIndex = SQLiteMethods.ReturnValue("Data Source=" + path, string.Format("SELECT ID FROM Devices WHERE manufacturer='{0}' and model='{1}' and parameter='{2}'", EscapeSql(selItem.Manufacturer), EscapeSql(selItem.Model), EscapeSql(parameterIndex)));
 
 
 
