@@ -302,49 +302,9 @@ namespace TelneBex.GUI
                         // still shown.
                         if (File.Exists(path + "\\GalririoParameters.sqlite3"))
                         {
-                            SQLiteMethods.RunQuery("Data Source=" + path + "\\GalririoParameters.sqlite3", "DELETE from Parameters");
-                            SQLiteMethods.RunQuery("Data Source=" + path + "\\GalririoParameters.sqlite3", "DELETE FROM sqlite_sequence WHERE name='Parameters'");
-
-                            // Columns 1 to 3 hold sysname, manufacturer and model; parameter
-                            // headers start at column 4 of row 1. Example: with EndColumnIndex 6,
-                            // headers in columns 4, 5 and 6 become three parameters.
-                            for (int i = 4; i <= stats.EndColumnIndex; i++)
-                            {
-                                string header = sl.GetCellValueAsString(1, i);
-                                // Doubling single quotes keeps a header like O'Brien valid inside
-                                // the quoted SQL literal; a null header stays null and formats as
-                                // an empty string.
-                                string escapedHeader = header?.Replace("'", "''");
-                                string query1 = string.Format("SELECT ID FROM Parameters WHERE parameter='{0}'", escapedHeader);
-
-                                try
-                                {
-                                    // Parameters was just emptied, so the lookup only finds a
-                                    // header repeated in an earlier column; the repeated header
-                                    // then fails headersIdList.Add and is skipped by the catch.
-                                    string resId = SQLiteMethods.ReturnValue("Data Source=" + path + "\\GalririoParameters.sqlite3", query1);
-                                    if (resId == "")
-                                    {
-                                        // NOT EXISTS keeps the text unique even without a unique
-                                        // constraint; the id is read back because the insert
-                                        // returns none.
-                                        SQLiteMethods.RunQuery("Data Source=" + path + "\\GalririoParameters.sqlite3", string.Format("INSERT INTO Parameters(parameter) SELECT '{0}' WHERE NOT EXISTS(SELECT 1 FROM Parameters WHERE parameter = '{0}');", escapedHeader));
-                                        resId = SQLiteMethods.ReturnValue("Data Source=" + path + "\\GalririoParameters.sqlite3", query1);
-                                    }
-                                    headersIdList.Add(header, resId);
-                                }
-                                catch (Exception ex)
-                                {
-                                    // ignored
-                                }
-                            }
-
-                            SQLiteMethods.RunQuery("Data Source=" + path + "\\GalririoParameters.sqlite3", "DELETE from Devices");
-                            // Zeroing the 'Devices' counter in sqlite_sequence restarts
-                            // AUTOINCREMENT ids from 1 for the rows inserted below; the same is
-                            // done for Parameters above, so header ids are renumbered on every
-                            // import.
-                            SQLiteMethods.RunQuery("Data Source=" + path + "\\GalririoParameters.sqlite3", "DELETE FROM sqlite_sequence WHERE name='Devices'");
+                            // Emptying and refilling both tables run in the one transaction on
+                            // this connection, so a failure anywhere leaves the old parameter and
+                            // device data as it was.
                             using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + path + "\\GalririoParameters.sqlite3"))
                             {
                                 connection.Open();
@@ -354,6 +314,50 @@ namespace TelneBex.GUI
                                 // visible until Commit.
                                 using (var transaction = connection.BeginTransaction())
                                 {
+                                    using (var query = new SQLiteCommand("DELETE from Parameters", connection)) query.ExecuteNonQuery();
+                                    using (var query = new SQLiteCommand("DELETE FROM sqlite_sequence WHERE name='Parameters'", connection)) query.ExecuteNonQuery();
+
+                                    // Columns 1 to 3 hold sysname, manufacturer and model; parameter
+                                    // headers start at column 4 of row 1. Example: with EndColumnIndex 6,
+                                    // headers in columns 4, 5 and 6 become three parameters.
+                                    for (int i = 4; i <= stats.EndColumnIndex; i++)
+                                    {
+                                        string header = sl.GetCellValueAsString(1, i);
+                                        // Doubling single quotes keeps a header like O'Brien valid inside
+                                        // the quoted SQL literal; a null header stays null and formats as
+                                        // an empty string.
+                                        string escapedHeader = header?.Replace("'", "''");
+                                        string query1 = string.Format("SELECT ID FROM Parameters WHERE parameter='{0}'", escapedHeader);
+
+                                        try
+                                        {
+                                            // Parameters was just emptied, so the lookup only finds a
+                                            // header repeated in an earlier column; the repeated header
+                                            // then fails headersIdList.Add and is skipped by the catch.
+                                            string resId;
+                                            using (var query = new SQLiteCommand(query1, connection)) resId = Convert.ToString(query.ExecuteScalar());
+                                            if (resId == "")
+                                            {
+                                                // NOT EXISTS keeps the text unique even without a unique
+                                                // constraint; the id is read back because the insert
+                                                // returns none.
+                                                using (var query = new SQLiteCommand(string.Format("INSERT INTO Parameters(parameter) SELECT '{0}' WHERE NOT EXISTS(SELECT 1 FROM Parameters WHERE parameter = '{0}');", escapedHeader), connection)) query.ExecuteNonQuery();
+                                                using (var query = new SQLiteCommand(query1, connection)) resId = Convert.ToString(query.ExecuteScalar());
+                                            }
+                                            headersIdList.Add(header, resId);
+                                        }
+                                        catch (Exception ex)
+                                        {
+                                            // ignored
+                                        }
+                                    }
+
+                                    using (var query = new SQLiteCommand("DELETE from Devices", connection)) query.ExecuteNonQuery();
+                                    // Zeroing the 'Devices' counter in sqlite_sequence restarts
+                                    // AUTOINCREMENT ids from 1 for the rows inserted below; the same is
+                                    // done for Parameters above, so header ids are renumbered on every
+                                    // import.
+                                    using (var query = new SQLiteCommand("DELETE FROM sqlite_sequence WHERE name='Devices'", connection)) query.ExecuteNonQuery();
                                     // The command and its five parameters are created once and
                                     // only their values change per row, which avoids rebuilding
                                     // the statement inside the loops.
@@ -375,8 +379,8 @@ namespace TelneBex.GUI
                                             // Throws KeyNotFoundException if this header was
                                             // skipped by the catch in the header loop, which
                                             // aborts the whole import before Commit; the
-                                            // transaction then rolls back, but Parameters and
-                                            // Devices have already been emptied.
+                                            // transaction then rolls back, and Parameters and
+                                            // Devices keep their old rows.
                                             string idFromHeader = headersIdList[currentHeader];
 
                                             for (int i = 2; i <= stats.EndRowIndex; i++)
