@@ -280,9 +280,10 @@ namespace TelneBex.GUI
                 
                 if (dialog.ShowDialog() == true)
                 {
+                    SpreadsheetLight.SLDocument sl = null;
                     try
                     {
-                        var sl = new SpreadsheetLight.SLDocument(dialog.FileName);
+                        sl = new SpreadsheetLight.SLDocument(dialog.FileName);
                         Dictionary<string, string> headersIdList = new Dictionary<string, string>();
                         // The project attributes database is created before the empty-path check,
                         // so the call must accept an empty path.
@@ -422,8 +423,6 @@ namespace TelneBex.GUI
                             }
 
                         }
-                        // Disposed only on the success path; an exception skips this line.
-                        sl.Dispose();
                         MessageBox.Show("Done");
                     }
                     catch (Exception exception)
@@ -432,6 +431,8 @@ namespace TelneBex.GUI
                     }
                     finally
                     {
+                        // Disposed on every path, including the early return and an exception.
+                        sl?.Dispose();
                         Mouse.OverrideCursor = null;
                     }
                 }
