@@ -69,10 +69,10 @@ namespace TelneBex.GUI
                 double power = 0;
                 foreach (GalririoItem item in itemlist)
                 {
-                    // Only Power strings longer than one character are added, so a one-character
-                    // value such as "5" is not counted. A null Power throws, the catch swallows
-                    // it, and the label keeps its previous total.
-                    if (item.Power.Length > 1) power += System.Convert.ToDouble(GetDouble(item.Power, 0));
+                    // Every non-empty Power string is added, so a one-character value such as
+                    // "5" is counted. A null Power throws, the catch swallows it, and the label
+                    // keeps its previous total.
+                    if (item.Power.Length > 0) power += System.Convert.ToDouble(GetDouble(item.Power, 0));
                 }
 
                 PowerTextBlock.Text = power.ToString();
@@ -122,7 +122,8 @@ namespace TelneBex.GUI
             TextBox tb = e.EditingElement as TextBox;
             DataGridColumn column = e.Column;
             GalririoItem avi = (GalririoItem)ModelObjectsDatagrid.SelectedItem;
-            if (column.Header.ToString().Equals("Sysname"))
+            // An edit cancelled with Escape changes nothing.
+            if (e.EditAction == DataGridEditAction.Commit && column.Header.ToString().Equals("Sysname"))
             {
                 if (tb.Text != _oldSysnameModelObject)
                 {
@@ -312,9 +313,10 @@ namespace TelneBex.GUI
         private void SetParameterValue(Autodesk.Revit.DB.Parameter parameter, string value)
         {
             Autodesk.Revit.DB.Units units = _uiapp.ActiveUIDocument.Document.GetUnits();
-            // Revit stores lengths in feet, areas in square feet, volumes in cubic feet and angles
-            // in radians. The text is read in the document's display units and converted. Example:
-            // in a millimetre document, "3048" is stored as 10 feet.
+            // Revit stores lengths in feet, areas in square feet, volumes in cubic feet, angles in
+            // radians and slopes in its internal slope unit. The text is read in the document's
+            // display units and converted. Example: in a millimetre document, "3048" is stored as
+            // 10 feet.
             if (parameter.Definition.ParameterType == ParameterType.Length)
             {
                 // Text that cannot be parsed is written as 0, not skipped.
@@ -386,7 +388,7 @@ namespace TelneBex.GUI
                 double val = SQLiteMethods.GetDouble(value, 0);
                 FormatOptions fo = units.GetFormatOptions(SpecTypeId.Slope);
                 ForgeTypeId utid = fo.GetUnitTypeId();
-                parameter.Set(UnitUtils.Convert(val, utid, UnitTypeId.Radians));
+                parameter.Set(UnitUtils.ConvertToInternalUnits(val, utid));
             }
 
         }
@@ -616,17 +618,29 @@ namespace TelneBex.GUI
                 if (!string.IsNullOrEmpty(path))
                 {
                     string attribute = par.Name;
-                    // A missing file stops the whole method, so any path after it in the list is
-                    // not written either.
+                    // A missing file is reported and skipped; the paths after it in the list are
+                    // still written.
                     if (!File.Exists(path))
                     {
                         System.Windows.MessageBox.Show("There is no parameters database");
-                        return;
+                        continue;
                     }
                     string parameterIndex = SQLiteMethods.ReturnValue("Data Source=" + path, string.Format("SELECT ID FROM Parameters WHERE parameter='{0}'", EscapeSql(attribute)));
-                    // Here the parameter id is placed in the query without quotes, unlike in the
-                    // project database query.
-                    string updatableIndex = SQLiteMethods.ReturnValue("Data Source=" + path, string.Format("SELECT ID FROM Devices WHERE manufacturer='{0}' and model='{1}' and parameter={2}", EscapeSql(selItem.Manufacturer), EscapeSql(selItem.Model), parameterIndex));
+                    // A name not yet in this database's Parameters table is added first, so the
+                    // Devices row is stored with its id rather than an empty one.
+                    if (parameterIndex == "")
+                    {
+                        using (var connection = new System.Data.SQLite.SQLiteConnection("Data Source=" + path))
+                        using (var command = new System.Data.SQLite.SQLiteCommand("INSERT INTO Parameters(parameter) VALUES (@parameter)", connection))
+                        {
+                            connection.Open();
+                            command.Parameters.AddWithValue("@parameter", attribute);
+                            command.ExecuteNonQuery();
+                        }
+                        parameterIndex = SQLiteMethods.ReturnValue("Data Source=" + path, string.Format("SELECT ID FROM Parameters WHERE parameter='{0}'", EscapeSql(attribute)));
+                    }
+                    // The parameter id is quoted, as in the project database query.
+                    string updatableIndex = SQLiteMethods.ReturnValue("Data Source=" + path, string.Format("SELECT ID FROM Devices WHERE manufacturer='{0}' and model='{1}' and parameter='{2}'", EscapeSql(selItem.Manufacturer), EscapeSql(selItem.Model), EscapeSql(parameterIndex)));
 
 
 
