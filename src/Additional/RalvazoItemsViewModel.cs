@@ -377,7 +377,7 @@ namespace TelneBex.Additional
                             Location = "",
                             Type = "Hard Option",
                             Quantity = "1",
-                            Description = SQLite.SQLiteMethods.GetDecription($@"Data Source={_addressOfBases + @"\" + galririoItems.Where(x => x.Sysname == pair.Key).First().Manufacturer + @".xml;Version=3"}", string.Format("SELECT Comment FROM Options_Hard WHERE upper(OptName) = '{0}'", opt.ToUpper().Replace("'", "''")))
+                            Description = SQLite.SQLiteMethods.GetDescription($@"Data Source={_addressOfBases + @"\" + galririoItems.Where(x => x.Sysname == pair.Key).First().Manufacturer + @".xml;Version=3"}", string.Format("SELECT Comment FROM Options_Hard WHERE upper(OptName) = '{0}'", opt.ToUpper().Replace("'", "''")))
                         });
                     }
                    
@@ -398,7 +398,7 @@ namespace TelneBex.Additional
                             Location = "",
                             Type = "Soft Option",
                             Quantity = "1",
-                            Description = SQLite.SQLiteMethods.GetDecription($@"Data Source={_addressOfBases + @"\" + galririoItems.Where(x => x.Sysname == pair.Key).First().Manufacturer + @".xml;Version=3"}", string.Format("SELECT Comment FROM Options WHERE upper(OptName) = '{0}'", opt.ToUpper().Replace("'", "''")))
+                            Description = SQLite.SQLiteMethods.GetDescription($@"Data Source={_addressOfBases + @"\" + galririoItems.Where(x => x.Sysname == pair.Key).First().Manufacturer + @".xml;Version=3"}", string.Format("SELECT Comment FROM Options WHERE upper(OptName) = '{0}'", opt.ToUpper().Replace("'", "''")))
                         });
                     }
                 }
@@ -543,7 +543,7 @@ namespace TelneBex.Additional
                         throw new Exception();
                     }
 
-                    string answer = SQLite.SQLiteMethods.GetDecription(
+                    string answer = SQLite.SQLiteMethods.GetDescription(
                         @"Data Source=" + _addressOfBases + @"\" + Manufacturer + @".xml;Version=3",
                         string.Format(
                             "SELECT Comment FROM Full_Table WHERE upper(Manufacturer) = '{0}' AND upper(Model) = '{1}'",

@@ -122,7 +122,7 @@ namespace TelneBex.SQLite {
     /// Same contract as ReturnValue, but the fallback is the literal "Description" instead of an
     /// empty string.
     /// </summary>
-    public static string GetDecription(string connection, string command) {
+    public static string GetDescription(string connection, string command) {
       string query_1 = "Description";
 
       try {
