@@ -49,7 +49,7 @@ namespace TelneBex.Additional
             /// <summary>
             /// CheckModel and ls are ignored; the refresh always scans only the given view.
             /// </summary>
-            public void RalvazoItemsUpdate(Document doc, View view, bool CheckModel = false, List<GalririoDraftingView> ls = null)
+            public void ModelObjectsUpdate(Document doc, View view, bool CheckModel = false, List<GalririoDraftingView> ls = null)
             {
                 var lavi = GalririoModelObjectClass.GetGalririoModelObjects(doc, view, new List<GalririoDraftingView> { new GalririoDraftingView(view) });
 

@@ -130,7 +130,7 @@ namespace TelneBex.GUI
                     // The new name is written to the model first, then the list is reloaded so the
                     // grid shows what the model now holds.
                     GalririoModelObjectClass.RenameGalririoModelObjects(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, tb.Text, avi.ModelObjectId, avi);
-                    movm.RalvazoItemsUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, false, null);
+                    movm.ModelObjectsUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, false, null);
                 }
             }
         }
@@ -175,7 +175,7 @@ namespace TelneBex.GUI
                 }
             }
             aivm.RalvazoItemsUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, false, null);
-            movm.RalvazoItemsUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, false, null);
+            movm.ModelObjectsUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, false, null);
         }
 
         private void ShowOldCheckBox_Click(object sender, RoutedEventArgs e)
