@@ -37,8 +37,7 @@ namespace TelneBex.Additional
                         // The cast relies on SelectionFilterConnectors passing only DetailLine
                         // elements.
                         var dl = (DetailLine)e; 
-                        var i = dl.GroupId;
-                        var group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(i);
+                        var group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(dl.GroupId);
                         var isTextHidden = CheckIfTextIsHidden.IsTextHidden(group, _uiapp);
                         if (isTextHidden)
                         {
@@ -48,7 +47,7 @@ namespace TelneBex.Additional
                             RemoveSelection(listSelected, _uiapp);
                             throw new BlockConfiguratorAppliedException();
                         }
-                        var avci = GroupClass.GetDataGalririoItem(group); 
+                        var item = GroupClass.GetDataGalririoItem(group); 
                         var bb = group.get_BoundingBox(_uiapp.ActiveUIDocument.ActiveView); 
                         // Uses end 0 when it is closer to lt (min X, max Y) than to rb, otherwise
                         // end 1. For example, end 0 at 1 ft from lt and 3 ft from rb gives 0, and
@@ -63,7 +62,7 @@ namespace TelneBex.Additional
                         }
                         ConnectorInfo ci =  //get info from point
                             StaticGeometry.GetConnectorInfo(_uiapp.ActiveUIDocument.Document,
-                                avci, group, dl.GeometryCurve.GetEndPoint(nearPoint));
+                                item, group, dl.GeometryCurve.GetEndPoint(nearPoint));
                         //Applying highlight
                         using (Transaction t = new Transaction(_uiapp.ActiveUIDocument.Document, "Highlight")) 
                         {
@@ -72,7 +71,7 @@ namespace TelneBex.Additional
                             var fillColor = new Color(0x00, 0x00, 0x00); 
                             // A fresh settings object replaces every override on the line, not
                             // only its colour.
-                            var oGSBlack = new OverrideGraphicSettings(); 
+                            var overrides = new OverrideGraphicSettings(); 
                             var ogs = _uiapp.ActiveUIDocument.Document.ActiveView.
                                 GetElementOverrides(dl.Id); 
                             // There are three cases by current colour. No override: highlight and
@@ -80,7 +79,7 @@ namespace TelneBex.Additional
                             // highlight and add. Picking a line twice therefore undoes it.
                             if (ogs == null || !ogs.ProjectionLineColor.IsValid) 
                             {
-                                oGSBlack.SetProjectionLineColor(color); 
+                                overrides.SetProjectionLineColor(color); 
                                 listSelected.Add(dl.Id);
                                 connectors.Add( new Connector(ci){Id = e.Id});
                             }                   
@@ -91,7 +90,7 @@ namespace TelneBex.Additional
                                 // Reset uses an explicit black override rather than removing it.
                                 // The colour stays valid, so a later pick falls into the
                                 // other-colour branch and highlights again.
-                                oGSBlack.SetProjectionLineColor(fillColor); 
+                                overrides.SetProjectionLineColor(fillColor); 
                                 listSelected.Remove(dl.Id);
                                 // Drops every entry for this line, even if it was added more than
                                 // once.
@@ -99,11 +98,11 @@ namespace TelneBex.Additional
                             }
                             else 
                             {
-                                oGSBlack.SetProjectionLineColor(color); 
+                                overrides.SetProjectionLineColor(color); 
                                 listSelected.Add(dl.Id);
                                 connectors.Add( new Connector(ci){Id = e.Id});
                             }
-                            _uiapp.ActiveUIDocument.Document.ActiveView.SetElementOverrides(dl.Id, oGSBlack); 
+                            _uiapp.ActiveUIDocument.Document.ActiveView.SetElementOverrides(dl.Id, overrides); 
                             t.Commit();
                         }
                     }
@@ -120,7 +119,7 @@ namespace TelneBex.Additional
         {
             // Same pick-and-toggle loop as above, but returns the chosen end point, its index and
             // the connector info.
-            List<GalririoPoint> point = new List<GalririoPoint>();
+            List<GalririoPoint> points = new List<GalririoPoint>();
             while (true)
             {
                 try
@@ -130,15 +129,14 @@ namespace TelneBex.Additional
                     foreach (var e in eSelection)
                     {
                         var dl = (DetailLine)e; 
-                        var i = dl.GroupId;
-                        var group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(i);
+                        var group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(dl.GroupId);
                         var isTextHidden = CheckIfTextIsHidden.IsTextHidden(group, _uiapp);
                         if (isTextHidden)
                         {
                             RemoveSelection(listSelected, _uiapp);
                             throw new BlockConfiguratorAppliedException();
                         }
-                        var avci = GroupClass.GetDataGalririoItem(group); 
+                        var item = GroupClass.GetDataGalririoItem(group); 
                         var bb = group.get_BoundingBox(_uiapp.ActiveUIDocument.ActiveView); 
                         var nearPoint = 1; 
                         var lt = new XYZ(bb.Min.X, bb.Max.Y, 0); 
@@ -150,45 +148,45 @@ namespace TelneBex.Additional
                         }
                         ConnectorInfo ci =  
                             StaticGeometry.GetConnectorInfo(_uiapp.ActiveUIDocument.Document,
-                            avci, group, dl.GeometryCurve.GetEndPoint(nearPoint));
+                            item, group, dl.GeometryCurve.GetEndPoint(nearPoint));
                         var highlighted = true;
                         using (Transaction t = new Transaction(_uiapp.ActiveUIDocument.Document, "Highlight"))
                         {
                             t.Start();
                             var fillColor = new Color(0x00, 0x00, 0x00);
-                            var oGSBlack = new OverrideGraphicSettings(); 
+                            var overrides = new OverrideGraphicSettings(); 
                             var ogs = _uiapp.ActiveUIDocument.Document.ActiveView.GetElementOverrides(dl.Id); 
                             if (ogs == null || !ogs.ProjectionLineColor.IsValid) 
                             {
-                                oGSBlack.SetProjectionLineColor(color); 
+                                overrides.SetProjectionLineColor(color); 
                             listSelected.Add(dl.Id);
                             }               
                             else if (ogs.ProjectionLineColor.Red == color.Red && 
                                      ogs.ProjectionLineColor.Green == color.Green &&
                                      ogs.ProjectionLineColor.Blue == color.Blue)
                             {
-                                oGSBlack.SetProjectionLineColor(fillColor); 
+                                overrides.SetProjectionLineColor(fillColor); 
                                 listSelected.Remove(dl.Id);
                                 // Drops the point of this line, as the first overload drops its
                                 // connector.
-                                point.RemoveAll(x => x.Point.IsAlmostEqualTo(dl.GeometryCurve.GetEndPoint(nearPoint)));
+                                points.RemoveAll(x => x.Point.IsAlmostEqualTo(dl.GeometryCurve.GetEndPoint(nearPoint)));
                                 highlighted = false;
                             }
                             else 
                             {
-                                oGSBlack.SetProjectionLineColor(color); 
+                                overrides.SetProjectionLineColor(color); 
                                 listSelected.Add(dl.Id);
                             }
-                            _uiapp.ActiveUIDocument.Document.ActiveView.SetElementOverrides(dl.Id, oGSBlack); 
+                            _uiapp.ActiveUIDocument.Document.ActiveView.SetElementOverrides(dl.Id, overrides); 
                             t.Commit();
                         }
                         // Appended only for a pick that highlights the line.
-                        var av = new GalririoPoint(); 
-                        av.Point = dl.GeometryCurve.GetEndPoint(nearPoint); 
+                        var galririoPoint = new GalririoPoint(); 
+                        galririoPoint.Point = dl.GeometryCurve.GetEndPoint(nearPoint); 
                         // Either 0 or 1, the curve end stored in Point.
-                        av.Index = nearPoint; 
-                        av.CI = ci; 
-                        if (highlighted) point.Add(av);
+                        galririoPoint.Index = nearPoint; 
+                        galririoPoint.CI = ci; 
+                        if (highlighted) points.Add(galririoPoint);
                     }
                 }
                 catch (OperationCanceledException)
@@ -196,7 +194,7 @@ namespace TelneBex.Additional
                     break;
                 }
             }
-            return point;
+            return points;
         }
         /// <summary>
         /// Resets the highlighting of the selected lines.
@@ -208,14 +206,14 @@ namespace TelneBex.Additional
                 new Transaction(_uiapp.ActiveUIDocument.Document, "Highlight"))
             {
                 t.Start();
-                foreach (var z in listSelected) 
+                foreach (var id in listSelected) 
                 {
                     // Black, the same reset colour Select uses, so later picks treat these lines
                     // as other-colour and highlight them again.
                     var fillColor = new Color(0x00, 0x00, 0x00); 
                     var oGSBlack = new OverrideGraphicSettings(); 
                     oGSBlack.SetProjectionLineColor(fillColor); 
-                    _uiapp.ActiveUIDocument.Document.ActiveView.SetElementOverrides(z, oGSBlack);
+                    _uiapp.ActiveUIDocument.Document.ActiveView.SetElementOverrides(id, oGSBlack);
 
                 }
                 t.Commit();
