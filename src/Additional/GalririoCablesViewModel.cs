@@ -22,16 +22,16 @@ namespace TelneBex.Additional
 
         public ObservableCollection<GalririoCable> GalririoCables
         {
-            get { return avcadcables; }
+            get { return galririoCables; }
             // Replacing the collection, not its contents, raises a change for the whole list, so
             // bindings rebind instead of tracking single items.
             set
             {
-                avcadcables = value;
+                galririoCables = value;
                 OnPropertyChanged(nameof(GalririoCables));
             }
         }
-        ObservableCollection<GalririoCable> avcadcables = new ObservableCollection<GalririoCable>();
+        ObservableCollection<GalririoCable> galririoCables = new ObservableCollection<GalririoCable>();
         public GalririoCablesViewModel(Document doc, View view)
         {
             GalririoCables = GalririoCablesMethods.GetGalririoCables(doc, view);
@@ -91,7 +91,7 @@ namespace TelneBex.Additional
                 var galririoCablesIds = GetCables(doc, view);
                 foreach (var cableId in galririoCablesIds)
                 {
-                    TextNote v = (TextNote)doc.GetElement(cableId);
+                    TextNote textNote = (TextNote)doc.GetElement(cableId);
                     // The query is lazy and is evaluated when Contains runs, so it sees items
                     // added in earlier passes. Only the first label with a given cable number is
                     // kept.
@@ -99,7 +99,7 @@ namespace TelneBex.Additional
                     try
                     {
                         // A label that fails to parse is skipped by the empty catch.
-                        GalririoCable item = TelneBex.Revit.GroupClass.GetDataGalririoCable(v);
+                        GalririoCable item = TelneBex.Revit.GroupClass.GetDataGalririoCable(textNote);
                         if (itemCableNumbers.Contains(item.CableNumber))
                             continue;
                         items.Add(item);
@@ -108,32 +108,32 @@ namespace TelneBex.Additional
                     { }
                 }
                 Dictionary<string, int> galririoItemsSys = new Dictionary<string, int>();
-                List<string> galririoCablesDuble = new List<string>();
-                foreach (var avci in items)
+                List<string> sharedEndpoints = new List<string>();
+                foreach (var cable in items)
                 {
                     try
                     {
                         // Endpoint key is "sysname description connector". A Panel end gets no
                         // key, so patch panels never count as reused.
-                        string sysIn = $"{avci.SysnameOut} {avci.DescriptionOut} {avci.ConnectorOut}";
-                        if (avci.ModelOut == "Panel")
-                            sysIn = "";
-                        string sysOut = $"{avci.SysnameIn} {avci.DescriptionIn} {avci.ConnectorIn}";
-                        if (avci.ModelIn == "Panel")
+                        string sysOut = $"{cable.SysnameOut} {cable.DescriptionOut} {cable.ConnectorOut}";
+                        if (cable.ModelOut == "Panel")
                             sysOut = "";
-                        if (sysIn != "")
-                        {
-                            if (galririoItemsSys.ContainsKey(sysIn))
-                                galririoItemsSys[sysIn] += 1;
-                            else
-                                galririoItemsSys.Add(sysIn, 1);
-                        }
+                        string sysIn = $"{cable.SysnameIn} {cable.DescriptionIn} {cable.ConnectorIn}";
+                        if (cable.ModelIn == "Panel")
+                            sysIn = "";
                         if (sysOut != "")
                         {
                             if (galririoItemsSys.ContainsKey(sysOut))
                                 galririoItemsSys[sysOut] += 1;
                             else
                                 galririoItemsSys.Add(sysOut, 1);
+                        }
+                        if (sysIn != "")
+                        {
+                            if (galririoItemsSys.ContainsKey(sysIn))
+                                galririoItemsSys[sysIn] += 1;
+                            else
+                                galririoItemsSys.Add(sysIn, 1);
                         }
                     }
                     catch (Exception)
@@ -145,7 +145,7 @@ namespace TelneBex.Additional
                 foreach (var sys in galririoItemsSys)
                 {
                     if (sys.Value > 1)
-                        galririoCablesDuble.Add(sys.Key);
+                        sharedEndpoints.Add(sys.Key);
                 }
                 foreach (var cab in items)
                 {
