@@ -73,8 +73,8 @@ namespace TelneBex.Additional
             {
                 // If no registered schema has this name, null is returned and the callers' Entity
                 // or GetEntity calls will fail.
-                var lschmea = Schema.ListSchemas();
-                foreach (Schema sch in lschmea)
+                var schemas = Schema.ListSchemas();
+                foreach (Schema sch in schemas)
                 {
                     if (sch.SchemaName == schemaName)
                     {
@@ -127,12 +127,12 @@ namespace TelneBex.Additional
         public static List<GalririoItem> GetGalririoModelObjects(Document doc, View view, List<GalririoDraftingView> avc)
         {
             var views = from Element e in new FilteredElementCollector(doc).OfClass(typeof(View)) select e as View;
-            var lavi = new List<GalririoItem>();
+            var items = new List<GalririoItem>();
 
-            var AllLMAGAViewsId = from x in avc select x.ID;
+            var viewIds = from x in avc select x.ID;
             foreach (View v in views)
             {
-                if (!AllLMAGAViewsId.Contains(v.Id)) continue;
+                if (!viewIds.Contains(v.Id)) continue;
 
                 var collector = new FilteredElementCollector(doc, v.Id).WhereElementIsNotElementType();
 
@@ -146,8 +146,8 @@ namespace TelneBex.Additional
                         {
                             // Items are de-duplicated by Sysname, so the first element found with
                             // a given name wins and later ones are dropped.
-                            var lSys = from j in lavi select j.Sysname;
-                            if (!lSys.Contains(avi.Sysname)) lavi.Add(avi);
+                            var sysnames = from j in items select j.Sysname;
+                            if (!sysnames.Contains(avi.Sysname)) items.Add(avi);
                         }
                     }
                     catch (Exception ex)
@@ -156,7 +156,7 @@ namespace TelneBex.Additional
                 }
             }
 
-            return lavi;
+            return items;
         }
 
         /// <summary>

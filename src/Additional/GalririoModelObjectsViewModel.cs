@@ -41,9 +41,9 @@ namespace TelneBex.Additional
 
             public ModelObjectsViewModel(Document doc, View view)
             {
-                var lavi = GalririoModelObjectClass.GetGalririoModelObjects(doc, view, new List<GalririoDraftingView> { new GalririoDraftingView(view) });
+                var items = GalririoModelObjectClass.GetGalririoModelObjects(doc, view, new List<GalririoDraftingView> { new GalririoDraftingView(view) });
 
-                this.ModelObjects = new ObservableCollection<GalririoItem>(lavi.OrderBy(i => i.Sysname));
+                this.ModelObjects = new ObservableCollection<GalririoItem>(items.OrderBy(i => i.Sysname));
             }
 
             /// <summary>
@@ -51,9 +51,9 @@ namespace TelneBex.Additional
             /// </summary>
             public void ModelObjectsUpdate(Document doc, View view, bool CheckModel = false, List<GalririoDraftingView> ls = null)
             {
-                var lavi = GalririoModelObjectClass.GetGalririoModelObjects(doc, view, new List<GalririoDraftingView> { new GalririoDraftingView(view) });
+                var items = GalririoModelObjectClass.GetGalririoModelObjects(doc, view, new List<GalririoDraftingView> { new GalririoDraftingView(view) });
 
-                this.ModelObjects = new ObservableCollection<GalririoItem>(lavi.OrderBy(i => i.Sysname));
+                this.ModelObjects = new ObservableCollection<GalririoItem>(items.OrderBy(i => i.Sysname));
             }
 
             private static string _addressOfBases = @"C:\Users\Public\SharedLibrary";
