@@ -52,19 +52,19 @@ namespace TelneBex.Additional
         {
             public static GalririoItem CopyGalririoItem(GalririoItem it)
             {
-                GalririoItem newCjItem = new GalririoItem();
-                newCjItem.Sysname = it.Sysname;
-                newCjItem.Manufacturer = it.Manufacturer;
-                newCjItem.Model = it.Model;
-                newCjItem.Description = it.Description;
-                newCjItem.Family = it.Family;
-                newCjItem.Location = it.Location;
-                newCjItem.Note = it.Note;
-                newCjItem.IP = it.IP;
-                newCjItem.Power = it.Power;
-                newCjItem.Quantity = it.Quantity;
-                newCjItem.Type = it.Type;
-                return newCjItem;
+                GalririoItem copy = new GalririoItem();
+                copy.Sysname = it.Sysname;
+                copy.Manufacturer = it.Manufacturer;
+                copy.Model = it.Model;
+                copy.Description = it.Description;
+                copy.Family = it.Family;
+                copy.Location = it.Location;
+                copy.Note = it.Note;
+                copy.IP = it.IP;
+                copy.Power = it.Power;
+                copy.Quantity = it.Quantity;
+                copy.Type = it.Type;
+                return copy;
             }
             public static List<ElementId> GetDevices(Document doc, View view)
             {
@@ -196,25 +196,25 @@ namespace TelneBex.Additional
             public static ObservableCollection<GalririoItem> GetGalririoItems(Document doc, View view, List<Views.ModelViews.GalririoDraftingView> avc = null, bool checkModel = false)
             {
                 ObservableCollection<GalririoItem> galririoItems = new ObservableCollection<GalririoItem>();
-                List<ElementId> DeviceCollection = GetDevices(doc, view);
+                List<ElementId> deviceIds = GetDevices(doc, view);
                 Dictionary<string, List<string>> HardOptions = new Dictionary<string, List<string>>();
                 Dictionary<string, List<string>> SoftOptions = new Dictionary<string, List<string>>();
-                foreach (ElementId t in DeviceCollection)
+                foreach (ElementId deviceId in deviceIds)
                 {
-                    Group g = (Group)doc.GetElement(t);
-                    var item = Revit.GroupClass.GetDataGalririoItem(g);
+                    Group group = (Group)doc.GetElement(deviceId);
+                    var item = Revit.GroupClass.GetDataGalririoItem(group);
 
                     try
                     {
                         // Options are keyed by the value returned with them. Only the first set
                         // per key is kept, and any error while reading options is ignored so that
                         // the item itself is still listed.
-                        var hardOpts= Options.RevitOptionsClass.GetHardOptionsData(g);
+                        var hardOpts= Options.RevitOptionsClass.GetHardOptionsData(group);
                         if (!HardOptions.ContainsKey(hardOpts.Key))
                         {
                             HardOptions.Add(hardOpts.Key, hardOpts.Value);
                         }
-                        var softOpts = Options.RevitOptionsClass.GetSoftOptionsData(g);
+                        var softOpts = Options.RevitOptionsClass.GetSoftOptionsData(group);
                         if (!SoftOptions.ContainsKey(softOpts.Key))
                         {
                             SoftOptions.Add(softOpts.Key, softOpts.Value);
@@ -253,12 +253,12 @@ namespace TelneBex.Additional
 
                 if (checkModel && avc!=null)
                 {
-                    var lst = GalririoModelObjectClass.GetGalririoModelObjects(doc, view, avc);
-                    var lstNames = lst.Select(x => x.Sysname);
+                    var modelObjects = GalririoModelObjectClass.GetGalririoModelObjects(doc, view, avc);
+                    var modelObjectNames = modelObjects.Select(x => x.Sysname);
                     var namesAvc = galririoItems.Select(x => x.Sysname);
                     // Items are added to galririoItems while it is being enumerated, so any actual
                     // Add in this loop makes the enumeration throw. The else branch looks for
-                    // av.Sysname in lst after the if has found it absent there, so First() throws
+                    // av.Sysname in modelObjects after the if has found it absent there, so First() throws
                     // and the catch skips the Add.
                     foreach (var av in galririoItems)
                     {
@@ -266,28 +266,28 @@ namespace TelneBex.Additional
                         // "Yes". For a Device the mark changes to "Different" when the
                         // manufacturer or model differs. ExistsInModel is set only when checkModel
                         // is true and avc is not null.
-                        if (lstNames.Contains(av.Sysname))
+                        if (modelObjectNames.Contains(av.Sysname))
                         {
-                            var f = lst.Where(x => x.Sysname == av.Sysname).First();
+                            var modelObject = modelObjects.Where(x => x.Sysname == av.Sysname).First();
                             av.ExistsInModel = "Yes";
-                            if (f!=null)
+                            if (modelObject!=null)
                             {
                                 if (av.Type=="Device")
                                 {
-                                    if (av.Manufacturer!=f.Manufacturer || av.Model!=f.Model)
+                                    if (av.Manufacturer!=modelObject.Manufacturer || av.Model!=modelObject.Model)
                                     {
                                         av.ExistsInModel = "Different";
                                     }
 
                                 }
                             }
-                            av.ModelObjectId = lst.Where(x => x.Sysname == av.Sysname).Select(x => x.ModelObjectId).First();
+                            av.ModelObjectId = modelObjects.Where(x => x.Sysname == av.Sysname).Select(x => x.ModelObjectId).First();
                         }
                         else
                         {
                             try
                             {
-                                galririoItems.Add(lst.Where(x => x.Sysname == av.Sysname).First());
+                                galririoItems.Add(modelObjects.Where(x => x.Sysname == av.Sysname).First());
                             }
                             catch (Exception)
                             {
@@ -297,12 +297,12 @@ namespace TelneBex.Additional
                     // namesAvc is evaluated lazily over galririoItems, so each check sees the items
                     // added in earlier passes of this loop. Because of this, only the first model
                     // object with a given Sysname is added.
-                    foreach (var avc_element in lst)
+                    foreach (var modelObject in modelObjects)
                     {
-                        if (!namesAvc.Contains(avc_element.Sysname))
+                        if (!namesAvc.Contains(modelObject.Sysname))
                         {
-                            avc_element.ExistsInModel = "Yes";
-                            galririoItems.Add(avc_element);
+                            modelObject.ExistsInModel = "Yes";
+                            galririoItems.Add(modelObject);
                         }
                     }
                 }
@@ -333,7 +333,7 @@ namespace TelneBex.Additional
                 string _addressOfBases = @"C:\Users\Public\SharedLibrary";
                 string path = Path.Combine(_addressOfBases, "Parameters.sqlite3");
                 CheckIfTableExists(path);
-                var asgn = GetAssignments(path);
+                var libraryAssignments = GetAssignments(path);
 
                 // The list is sorted by Sysname before assignments and options are added, so
                 // assignments follow the sorted items in their own order, and the options placed
@@ -341,22 +341,22 @@ namespace TelneBex.Additional
                 galririoItems = new ObservableCollection<GalririoItem>(galririoItems.OrderBy(i => i.Sysname));
                
 
-                foreach (var ass in assignmentsMapped)
+                foreach (var assignment in assignmentsMapped)
                 {
                     // Assignment groups are keyed by Description, so a database row only matches
                     // when its "Manufacturer Model Description" joined by single spaces equals
                     // that text exactly. For example, a row with "X", "Y" and "Z" matches only a
                     // description of "X Y Z". A group with no match keeps its description as its
                     // Model and has an empty Manufacturer.
-                    var match = asgn.FirstOrDefault(x => (x.Manufacturer + " " + x.Model + " " + x.Description) == ass.Description);
+                    var match = libraryAssignments.FirstOrDefault(x => (x.Manufacturer + " " + x.Model + " " + x.Description) == assignment.Description);
                     if (match != null)
                     {
-                        ass.Manufacturer = match.Manufacturer;
-                        ass.Model = match.Model;
-                        ass.Description = match.Description;
+                        assignment.Manufacturer = match.Manufacturer;
+                        assignment.Model = match.Model;
+                        assignment.Description = match.Description;
                     }
           
-                    galririoItems.Add(ass);
+                    galririoItems.Add(assignment);
                 }
                 foreach (var pair in HardOptions)
                 {
