@@ -17,10 +17,10 @@ namespace TelneBex.SQLite {
     public static List<ProjectAttribute> ReturnProjectAttributes(string connection, string command) {
       var query_1 = new List<ProjectAttribute>();
 
-      using (var pj = new SQLiteConnection(connection)) {
-        pj.Open();
+      using (var sql = new SQLiteConnection(connection)) {
+        sql.Open();
 
-        using (var cmd = pj.CreateCommand()) {
+        using (var cmd = sql.CreateCommand()) {
           cmd.CommandText = command;
           cmd.CommandType = System.Data.CommandType.Text;
 
@@ -40,7 +40,7 @@ namespace TelneBex.SQLite {
             }
           }
 
-          pj.Close();
+          sql.Close();
         }
 
         return query_1;
@@ -149,7 +149,7 @@ namespace TelneBex.SQLite {
     /// <param name="Database"></param>
     /// <param name="commandText"></param> 
     public static string GetInfoSQLite(string Database, string commandText) {
-      string null_string;
+      string result;
 
       //check if library is available, if not - return empty string
       if (File.Exists("C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml")) {
@@ -165,16 +165,16 @@ namespace TelneBex.SQLite {
               // Errors raised while opening the connection still propagate.
               // ExecuteScalar runs the statement once, whatever its kind.
               var scalar = scrCommand.ExecuteScalar();
-              null_string = scalar == null ? "" : scalar.ToString();
+              result = scalar == null ? "" : scalar.ToString();
             }
-            catch (SQLiteException) { null_string = ""; 
-            } catch (NullReferenceException) { null_string = ""; }
+            catch (SQLiteException) { result = ""; 
+            } catch (NullReferenceException) { result = ""; }
           }
           scrConnection.Close();
         }
       }
-      else { null_string = ""; }
-      return null_string;
+      else { result = ""; }
+      return result;
     }
 
     /// <summary>
