@@ -304,10 +304,10 @@ namespace TelneBex.SQLite {
     }
 
     /// <summary>
-    /// Despite the parameter name, model is matched against OptName. When several rows match, the
+    /// optName is matched against OptName in any case. When several rows match, the
     /// last one read wins. When none match, the returned option has all fields unset.
     /// </summary>
-    public static HardOption GetHardOption(string manufacturer, string model) {
+    public static HardOption GetHardOption(string manufacturer, string optName) {
       var query_1 = new HardOption();
 
       using (var scrConnection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + manufacturer + ".xml;Version=3")) {
@@ -315,7 +315,7 @@ namespace TelneBex.SQLite {
 
         using (var scrCommand = scrConnection.CreateCommand()) {
           scrCommand.CommandText = @"select * from Options_Hard WHERE upper(OptName) = @optName";
-          scrCommand.Parameters.AddWithValue("@optName", model.ToUpper());
+          scrCommand.Parameters.AddWithValue("@optName", optName.ToUpper());
           scrCommand.CommandType = System.Data.CommandType.Text;
 
           using (var reader = scrCommand.ExecuteReader()) {
