@@ -630,11 +630,11 @@ namespace TelneBex.Revit
             // only matters when the fallback lookup runs.
             Schema schema = CreateAdvancedCablingSchema(schemaName);
 
-            Entity customerDetails = new Entity(schema);
+            Entity entity = new Entity(schema);
 
-            customerDetails.Set("GALRIRIOAdvancedCable", cableTitle);
+            entity.Set("GALRIRIOAdvancedCable", cableTitle);
 
-            group.SetEntity(customerDetails);
+            group.SetEntity(entity);
         }
 
     }

@@ -79,11 +79,11 @@ namespace TelneBex.Revit
             // and writes agree.
             Schema schema = CreateCableBindSchema("GALRIRIO_CableBind");
 
-            Entity customerDetails = new Entity(schema);
+            Entity entity = new Entity(schema);
 
-            customerDetails.Set("GALRIRIOCableBind", cableNumber);
+            entity.Set("GALRIRIOCableBind", cableNumber);
 
-            dl.SetEntity(customerDetails);
+            dl.SetEntity(entity);
         }
     }
 
