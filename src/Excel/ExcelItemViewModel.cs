@@ -248,19 +248,19 @@ namespace TelneBex.Excel
                         // the comparison with the drawing.
                         equipment.Model = NormalizeModel(equipment.Model, aliases);
                         equipment.Quantity = excelDoc.GetCellValueAsString(i, 3);
-                        string manufactr = equipment.Model.Split(' ').ElementAt(0);
+                        string manufacturer = equipment.Model.Split(' ').ElementAt(0);
                         // Everything after the first word is the model, so a manufacturer name
                         // with a space splits wrong unless an alias folds it into one word.
                         var model = equipment.Model.Split(' ').ToList().GetRange(1, equipment.Model.Split(' ').Length - 1);
                         string finalName = string.Join(" ", model);
                         // if there in no equipment in database it is marked as
                         // 'not in database'
-                        string query = $"SELECT COUNT(1) FROM Full_Table WHERE Manufacturer = '{manufactr.Replace("'", "''")}' AND Model='{finalName.Replace("'", "''")}'";
-                        string deviceIsNotNull = SQLiteMethods.GetInfoSQLite(manufactr, query);
+                        string query = $"SELECT COUNT(1) FROM Full_Table WHERE Manufacturer = '{manufacturer.Replace("'", "''")}' AND Model='{finalName.Replace("'", "''")}'";
+                        string deviceCount = SQLiteMethods.GetInfoSQLite(manufacturer, query);
 
                         // An empty result is treated like a zero count and also gives "Not In
                         // Database".
-                        if (deviceIsNotNull == "0" || deviceIsNotNull == "")
+                        if (deviceCount == "0" || deviceCount == "")
                         {
                             equipment.State = "Not In Database";
                             excelItems.Add(equipment);

@@ -14,7 +14,7 @@ namespace TelneBex.Visio
         /// </summary>
         public static List<GalririoItemCoordinates> GetVisioData(string excelFile)
         {
-            List<GalririoItemCoordinates> galririoItemCoordinatest = new List<GalririoItemCoordinates>();
+            List<GalririoItemCoordinates> galririoItemCoordinates = new List<GalririoItemCoordinates>();
 
             try
             {
@@ -83,7 +83,7 @@ namespace TelneBex.Visio
                         // remain.
                         itemCoordinates.FeatherNote = slDocument.GetCellValueAsString(i, 18).Trim('\n');
 
-                        galririoItemCoordinatest.Add(itemCoordinates);
+                        galririoItemCoordinates.Add(itemCoordinates);
                     }
                     catch (Exception) { }
                 }
@@ -95,7 +95,7 @@ namespace TelneBex.Visio
             }
 
             // Returns whatever rows were read before any outer failure.
-            return galririoItemCoordinatest;
+            return galririoItemCoordinates;
 
         }
     }
