@@ -328,9 +328,6 @@ namespace TelneBex.Additional
                         .ThenBy(x => x.Type)
                         .ThenBy(x => x.Manufacturer);
 
-                // This local copy hides the static field of the same name, so every path in this
-                // method uses this value.
-                string _addressOfBases = @"C:\Users\Public\SharedLibrary";
                 string path = Path.Combine(_addressOfBases, "Parameters.sqlite3");
                 CheckIfTableExists(path);
                 var libraryAssignments = GetAssignments(path);
