@@ -49,9 +49,9 @@ namespace TelneBex.Assignments {
       try {
         // Collects every element visible in the view, not only the annotated ones. Revit iterates
         // no collector without a filter, so element types, which no view shows, are filtered out.
-        var element_collection = new Autodesk.Revit.DB.FilteredElementCollector(doc, view.Id).WhereElementIsNotElementType();
-        var ids = element_collection.ToList().Select(v => v.Id).ToList();
-        var ls = new ObservableCollection<EquipmentAssignmentClass>();
+        var collector = new Autodesk.Revit.DB.FilteredElementCollector(doc, view.Id).WhereElementIsNotElementType();
+        var ids = collector.ToList().Select(v => v.Id).ToList();
+        var assignments = new ObservableCollection<EquipmentAssignmentClass>();
 
         foreach (var id in ids) {
           var el = doc.GetElement(id);
@@ -59,11 +59,11 @@ namespace TelneBex.Assignments {
           try {
             var assignment = GetData(el);
             assignment.Id = el.Id;
-            ls.Add(assignment);
+            assignments.Add(assignment);
           } catch (Exception) { }
         }
 
-        return ls;
+        return assignments;
       } catch {
         return new ObservableCollection<EquipmentAssignmentClass>();
       }
