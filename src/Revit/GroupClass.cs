@@ -259,13 +259,13 @@ namespace TelneBex.Revit
             foreach (var g in groups)
             {
                 var gr = (Group)doc.GetElement(g);
-                var a = GroupClass.GetDataGalririoItem(gr);
+                var item = GroupClass.GetDataGalririoItem(gr);
 
                 // Comprobamos que ese group es un dispositivo de tipo galririo.
-                if (a != null)
+                if (item != null)
                 {
                     // Si es un galririo group, comprobamos el sysname.
-                    if (a.Sysname != avi.Sysname)
+                    if (item.Sysname != avi.Sysname)
                     {
                         continue;
                     }
@@ -282,12 +282,12 @@ namespace TelneBex.Revit
 
                     // Hago una segunda comprobación porque si no da error al borrar.
                     var gr2 = (Group)doc.GetElement(g);
-                    var a2 = GroupClass.GetDataGalririoItem(gr2);
+                    var rereadItem = GroupClass.GetDataGalririoItem(gr2);
 
-                    if (a2.Sysname == avi.Sysname)
+                    if (rereadItem.Sysname == avi.Sysname)
                     {
                         // Cambiamos el sysname y borramos el group.
-                        elementIdsNew = GroupClass.ChangeGroupSysname(doc, gr2, a2, newAvi).ToList();
+                        elementIdsNew = GroupClass.ChangeGroupSysname(doc, gr2, rereadItem, newAvi).ToList();
 
                         // Lo dejamos aqui ya que se guarda en un transaction distinto al añadir puntos de conexión.
                     }
