@@ -284,15 +284,15 @@ namespace TelneBex.SQLite {
 
           using (var reader = scrCommand.ExecuteReader()) {
             while (reader.Read()) {
-              var lsp = new HardOption();
-              lsp.Manufacturer = reader["Manufacturer"].ToString();
-              lsp.Model = reader["Model"].ToString();
-              lsp.INs = reader["INs"].ToString();
-              lsp.OUTs = reader["OUTs"].ToString();
-              lsp.Comment = reader["Comment"].ToString();
-              lsp.Power = reader["Power"].ToString();
-              lsp.OptName = reader["OptName"].ToString();
-              query_1.Add(lsp);
+              var option = new HardOption();
+              option.Manufacturer = reader["Manufacturer"].ToString();
+              option.Model = reader["Model"].ToString();
+              option.INs = reader["INs"].ToString();
+              option.OUTs = reader["OUTs"].ToString();
+              option.Comment = reader["Comment"].ToString();
+              option.Power = reader["Power"].ToString();
+              option.OptName = reader["OptName"].ToString();
+              query_1.Add(option);
             }
           }
         }
@@ -351,12 +351,12 @@ namespace TelneBex.SQLite {
 
           using (var reader = scrCommand.ExecuteReader()) {
             while (reader.Read()) {
-              var lsp = new SoftOption();
-              lsp.Manufacturer = reader["Manufacturer"].ToString();
-              lsp.Model = reader["Model"].ToString();
-              lsp.Comment = reader["Comment"].ToString();
-              lsp.OptName = reader["OptName"].ToString();
-              query_1.Add(lsp);
+              var option = new SoftOption();
+              option.Manufacturer = reader["Manufacturer"].ToString();
+              option.Model = reader["Model"].ToString();
+              option.Comment = reader["Comment"].ToString();
+              option.OptName = reader["OptName"].ToString();
+              query_1.Add(option);
             }
           }
         }
