@@ -44,35 +44,35 @@ namespace TelneBex.Additional
         /// existence flags stay unset. A missing IP, Note or Power becomes "", and a missing
         /// Quantity becomes "1".
         /// </summary>
-        public GalririoItem(GalririoItem avi)
+        public GalririoItem(GalririoItem item)
         {
-            Description = avi.Description;
-            IP = avi.IP != null ? avi.IP : "";
-            Location = avi.Location;
-            Manufacturer = avi.Manufacturer;
-            Model = avi.Model;
-            Note = avi.Note != null ? avi.Note : "";
-            Power = avi.Power != null ? avi.Power : "";
-            Quantity = avi.Quantity != null ? avi.Quantity : "1";
-            Type = avi.Type;
-            Sysname = avi.Sysname;
+            Description = item.Description;
+            IP = item.IP != null ? item.IP : "";
+            Location = item.Location;
+            Manufacturer = item.Manufacturer;
+            Model = item.Model;
+            Note = item.Note != null ? item.Note : "";
+            Power = item.Power != null ? item.Power : "";
+            Quantity = item.Quantity != null ? item.Quantity : "1";
+            Type = item.Type;
+            Sysname = item.Sysname;
         }
 
         /// <summary>
         /// Same copy rules, applied to a coordinates record.
         /// </summary>
-        public GalririoItem(TelneBex.Visio.GalririoItemCoordinates avc)
+        public GalririoItem(TelneBex.Visio.GalririoItemCoordinates coordinates)
         {
-            Description = avc.Description;
-            IP = avc.IP != null ? avc.IP : "";
-            Location = avc.Location;
-            Manufacturer = avc.Manufacturer;
-            Model = avc.Model;
-            Note = avc.Note != null ? avc.Note : "";
-            Power = avc.Power != null ? avc.Power : "";
-            Quantity = avc.Quantity != null ? avc.Quantity : "1";
-            Type = avc.Type;
-            Sysname = avc.Sysname;
+            Description = coordinates.Description;
+            IP = coordinates.IP != null ? coordinates.IP : "";
+            Location = coordinates.Location;
+            Manufacturer = coordinates.Manufacturer;
+            Model = coordinates.Model;
+            Note = coordinates.Note != null ? coordinates.Note : "";
+            Power = coordinates.Power != null ? coordinates.Power : "";
+            Quantity = coordinates.Quantity != null ? coordinates.Quantity : "1";
+            Type = coordinates.Type;
+            Sysname = coordinates.Sysname;
         }
     }
 }
