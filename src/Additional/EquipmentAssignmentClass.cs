@@ -53,7 +53,7 @@ namespace TelneBex.Additional
                 EquipAssigns = XML.ReadEverythingFrom(Properties.Settings.Default.AssignmentFile);
                 var filteredItem = EquipAssigns.Where(x => x.Family == filter);
                 var newEquipAssign = new ObservableCollection<EquipmentAssignmentClass>();
-                foreach (var equipDrawing in filteredItem) newEquipAssign.Add(equipDrawing);
+                foreach (var assignment in filteredItem) newEquipAssign.Add(assignment);
                 EquipAssigns = newEquipAssign;
             }
             else if (filter == "No Filter" && !string.IsNullOrEmpty(text))
@@ -63,7 +63,7 @@ namespace TelneBex.Additional
                 // Description throws here.
                 var filteredItem = EquipAssigns.Where(x => x.Description.ToLower().Contains(text.ToLower()));
                 var newEquipAssign = new ObservableCollection<EquipmentAssignmentClass>();
-                foreach (var equipDrawing in filteredItem) newEquipAssign.Add(equipDrawing);
+                foreach (var assignment in filteredItem) newEquipAssign.Add(assignment);
                 EquipAssigns = newEquipAssign;
             }
             else
@@ -73,7 +73,7 @@ namespace TelneBex.Additional
                     Where(x => x.Description.ToLower().Contains(text.ToLower()) &&
                                x.Family == filter);
                 var newEquipAssign = new ObservableCollection<EquipmentAssignmentClass>();
-                foreach (var equipDrawing in filteredItem) newEquipAssign.Add(equipDrawing);
+                foreach (var assignment in filteredItem) newEquipAssign.Add(assignment);
                 EquipAssigns = newEquipAssign;
             }
         }
