@@ -17,7 +17,7 @@ namespace TelneBex.Additional
         /// Must be called inside an open transaction, since SetEntity modifies the element; vendor
         /// write access also requires the add-in's vendor id to match.
         /// </summary>
-        public static void StoreDataGalririoModelObject(Element group, string schemaName, Device avi)
+        public static void StoreDataGalririoModelObject(Element group, string schemaName, Device device)
         {
             var schema = CreateSchemaGalririoModelObject(schemaName);
             var entity = new Entity(schema);
@@ -25,16 +25,16 @@ namespace TelneBex.Additional
             // Description, Quantity and Note are always written as fixed values, so any earlier
             // values are lost on every store.
             entity.Set("GALRIRIOType", "Device");
-            entity.Set("GALRIRIOSysname", avi.Sysname);
-            entity.Set("GALRIRIOManufacturer", avi.Manufacturer ?? "");
-            entity.Set("GALRIRIOModel", avi.Model ?? "");
+            entity.Set("GALRIRIOSysname", device.Sysname);
+            entity.Set("GALRIRIOManufacturer", device.Manufacturer ?? "");
+            entity.Set("GALRIRIOModel", device.Model ?? "");
             entity.Set("GALRIRIODescription", "");
             entity.Set("GALRIRIOQuantity", "1");
             // Power is stored as text using the current culture, e.g. 12.5 may become "12,5";
             // reading it back must parse with the same culture.
-            entity.Set("GALRIRIOPower", avi.Power.ToString());
-            entity.Set("AVCADIP", avi.IP ?? "");
-            entity.Set("GALRIRIOLocation", avi.Location ?? "");
+            entity.Set("GALRIRIOPower", device.Power.ToString());
+            entity.Set("AVCADIP", device.IP ?? "");
+            entity.Set("GALRIRIOLocation", device.Location ?? "");
             entity.Set("GALRIRIONote", "");
 
             group.SetEntity(entity);
