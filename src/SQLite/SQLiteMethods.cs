@@ -59,17 +59,17 @@ namespace TelneBex.SQLite {
       if (!File.Exists("C:\\Users\\Public\\\\SharedLibrary\\" + Database + ".xml")) {
         return null;
       }
-      using (SQLiteConnection sQLiteConnection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3")) {
-        sQLiteConnection.Open();
-        using (SQLiteCommand sQLiteCommand = sQLiteConnection.CreateCommand()) {
-          sQLiteCommand.CommandText = commandText;
-          sQLiteCommand.CommandType = System.Data.CommandType.Text;
+      using (SQLiteConnection connection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3")) {
+        connection.Open();
+        using (SQLiteCommand command = connection.CreateCommand()) {
+          command.CommandText = commandText;
+          command.CommandType = System.Data.CommandType.Text;
           // ExecuteScalar returns null when the query yields no row, so ToString throws here. The
           // same command then runs a second time as a non-query.
-          result = sQLiteCommand.ExecuteScalar().ToString();
-          sQLiteCommand.ExecuteNonQuery();
+          result = command.ExecuteScalar().ToString();
+          command.ExecuteNonQuery();
         }
-        sQLiteConnection.Close();
+        connection.Close();
       }
       return result;
     }
