@@ -17,10 +17,10 @@ namespace TelneBex.SQLite {
     public static List<ProjectAttribute> ReturnProjectAttributes(string connection, string command) {
       var query_1 = new List<ProjectAttribute>();
 
-      using (var pj = new SQLiteConnection(connection)) {
-        pj.Open();
+      using (var sql = new SQLiteConnection(connection)) {
+        sql.Open();
 
-        using (var cmd = pj.CreateCommand()) {
+        using (var cmd = sql.CreateCommand()) {
           cmd.CommandText = command;
           cmd.CommandType = System.Data.CommandType.Text;
 
@@ -40,7 +40,7 @@ namespace TelneBex.SQLite {
             }
           }
 
-          pj.Close();
+          sql.Close();
         }
 
         return query_1;
@@ -59,17 +59,17 @@ namespace TelneBex.SQLite {
       if (!File.Exists("C:\\Users\\Public\\\\SharedLibrary\\" + Database + ".xml")) {
         return null;
       }
-      using (SQLiteConnection sQLiteConnection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3")) {
-        sQLiteConnection.Open();
-        using (SQLiteCommand sQLiteCommand = sQLiteConnection.CreateCommand()) {
-          sQLiteCommand.CommandText = commandText;
-          sQLiteCommand.CommandType = System.Data.CommandType.Text;
+      using (SQLiteConnection connection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3")) {
+        connection.Open();
+        using (SQLiteCommand command = connection.CreateCommand()) {
+          command.CommandText = commandText;
+          command.CommandType = System.Data.CommandType.Text;
           // ExecuteScalar returns null when the query yields no row, so ToString throws here. The
           // same command then runs a second time as a non-query.
-          result = sQLiteCommand.ExecuteScalar().ToString();
-          sQLiteCommand.ExecuteNonQuery();
+          result = command.ExecuteScalar().ToString();
+          command.ExecuteNonQuery();
         }
-        sQLiteConnection.Close();
+        connection.Close();
       }
       return result;
     }
@@ -122,7 +122,7 @@ namespace TelneBex.SQLite {
     /// Same contract as ReturnValue, but the fallback is the literal "Description" instead of an
     /// empty string.
     /// </summary>
-    public static string GetDecription(string connection, string command) {
+    public static string GetDescription(string connection, string command) {
       string query_1 = "Description";
 
       try {
@@ -149,7 +149,7 @@ namespace TelneBex.SQLite {
     /// <param name="Database"></param>
     /// <param name="commandText"></param> 
     public static string GetInfoSQLite(string Database, string commandText) {
-      string null_string;
+      string result;
 
       //check if library is available, if not - return empty string
       if (File.Exists("C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml")) {
@@ -165,16 +165,16 @@ namespace TelneBex.SQLite {
               // Errors raised while opening the connection still propagate.
               // ExecuteScalar runs the statement once, whatever its kind.
               var scalar = scrCommand.ExecuteScalar();
-              null_string = scalar == null ? "" : scalar.ToString();
+              result = scalar == null ? "" : scalar.ToString();
             }
-            catch (SQLiteException) { null_string = ""; 
-            } catch (NullReferenceException) { null_string = ""; }
+            catch (SQLiteException) { result = ""; 
+            } catch (NullReferenceException) { result = ""; }
           }
           scrConnection.Close();
         }
       }
-      else { null_string = ""; }
-      return null_string;
+      else { result = ""; }
+      return result;
     }
 
     /// <summary>
@@ -284,15 +284,15 @@ namespace TelneBex.SQLite {
 
           using (var reader = scrCommand.ExecuteReader()) {
             while (reader.Read()) {
-              var lsp = new HardOption();
-              lsp.Manufacturer = reader["Manufacturer"].ToString();
-              lsp.Model = reader["Model"].ToString();
-              lsp.INs = reader["INs"].ToString();
-              lsp.OUTs = reader["OUTs"].ToString();
-              lsp.Comment = reader["Comment"].ToString();
-              lsp.Power = reader["Power"].ToString();
-              lsp.OptName = reader["OptName"].ToString();
-              query_1.Add(lsp);
+              var option = new HardOption();
+              option.Manufacturer = reader["Manufacturer"].ToString();
+              option.Model = reader["Model"].ToString();
+              option.INs = reader["INs"].ToString();
+              option.OUTs = reader["OUTs"].ToString();
+              option.Comment = reader["Comment"].ToString();
+              option.Power = reader["Power"].ToString();
+              option.OptName = reader["OptName"].ToString();
+              query_1.Add(option);
             }
           }
         }
@@ -304,10 +304,10 @@ namespace TelneBex.SQLite {
     }
 
     /// <summary>
-    /// Despite the parameter name, model is matched against OptName. When several rows match, the
+    /// optName is matched against OptName in any case. When several rows match, the
     /// last one read wins. When none match, the returned option has all fields unset.
     /// </summary>
-    public static HardOption GetHardOption(string manufacturer, string model) {
+    public static HardOption GetHardOption(string manufacturer, string optName) {
       var query_1 = new HardOption();
 
       using (var scrConnection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + manufacturer + ".xml;Version=3")) {
@@ -315,7 +315,7 @@ namespace TelneBex.SQLite {
 
         using (var scrCommand = scrConnection.CreateCommand()) {
           scrCommand.CommandText = @"select * from Options_Hard WHERE upper(OptName) = @optName";
-          scrCommand.Parameters.AddWithValue("@optName", model.ToUpper());
+          scrCommand.Parameters.AddWithValue("@optName", optName.ToUpper());
           scrCommand.CommandType = System.Data.CommandType.Text;
 
           using (var reader = scrCommand.ExecuteReader()) {
@@ -351,12 +351,12 @@ namespace TelneBex.SQLite {
 
           using (var reader = scrCommand.ExecuteReader()) {
             while (reader.Read()) {
-              var lsp = new SoftOption();
-              lsp.Manufacturer = reader["Manufacturer"].ToString();
-              lsp.Model = reader["Model"].ToString();
-              lsp.Comment = reader["Comment"].ToString();
-              lsp.OptName = reader["OptName"].ToString();
-              query_1.Add(lsp);
+              var option = new SoftOption();
+              option.Manufacturer = reader["Manufacturer"].ToString();
+              option.Model = reader["Model"].ToString();
+              option.Comment = reader["Comment"].ToString();
+              option.OptName = reader["OptName"].ToString();
+              query_1.Add(option);
             }
           }
         }
