@@ -18,7 +18,7 @@ namespace TelneBex
     class CreateCableLabel
     {
         const double _inchToMm = 25.4;
-        const double _footToMm = 25.4 * 12.0;
+        const double _footToMm = _inchToMm * 12.0;
         const double _connectorLength = 6;
         const double _rackUnit = 4.4; //mm
         const double _unitSign = 2;  //mm

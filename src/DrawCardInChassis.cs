@@ -19,7 +19,7 @@ namespace TelneBex
     class DrawCardInChassis
     {
         const double _inchToMm = 25.4;
-        const double _footToMm = 25.4 * 12;
+        const double _footToMm = _inchToMm * 12;
         const double _blockWidth = 32;
         const double _connectorLength = 6;
         const double _rackUnit = 4.4;
@@ -700,7 +700,7 @@ namespace TelneBex
 
         public static double FeetToMillimeters(double feet)
         {
-            return feet * 304.8; // Convert feet to millimeters
+            return Geometry.StaticGeometry.FootToMM(feet);
         }
 
         /// <summary>

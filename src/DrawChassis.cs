@@ -27,7 +27,7 @@ namespace TelneBex
         /// Always equal to 304.8 mm per foot. MmToFoot divides by it, so 25.4 mm gives one twelfth
         /// of a foot (1 inch).
         /// </summary>
-        private const double _footToMm = 304.79999999999995;
+        private const double _footToMm = _inchToMm * 12;
         private const double _blockWidth = 32;
         private const double _connectorLength = 6;
         private const double _rackUnit = 4.4;
@@ -422,7 +422,7 @@ namespace TelneBex
 
         static public double FeetToMillimeters(double feet)
         {
-            return feet * 304.8;
+            return Geometry.StaticGeometry.FootToMM(feet);
         }
 
         static double MmToFoot(double length)

@@ -46,7 +46,7 @@ namespace TelneBex
         /// <summary>
         /// One foot is 12 inches of 25.4 mm, which is 304.8 mm.
         /// </summary>
-        private const double _footToMm = 25.4 * 12;
+        private const double _footToMm = _inchToMm * 12;
 
 
         public DrawFrame(int slots, int rows, string slot_arragment, Additional.Device dv, UIApplication uiapp, GalririoItem avi)
