@@ -169,9 +169,8 @@ namespace TelneBex
         {
             Line lineIn = Line.CreateBound(P1, P2);
             DetailCurve dcIn = doc.Create.NewDetailCurve(vd, lineIn);
-            ElementId eleIn = dcIn.Id;
 
-            return eleIn;
+            return dcIn.Id;
         }
     }
 }

@@ -171,7 +171,6 @@ namespace TelneBex
                     {
                         int y = int.Parse(m.Groups["rows"].Value);
                         int x = int.Parse(m.Groups["slots"].Value);
-                        int cardsInChassis = y * x;
                         string direction = m.Groups["direction"].Value;
 
                         if (actualItem.Type == "Device")
@@ -379,7 +378,6 @@ namespace TelneBex
                     {
                         int y = int.Parse(m.Groups["rows"].Value);
                         int x = int.Parse(m.Groups["slots"].Value);
-                        int cardsInChassis = y * x;
                         string direction = m.Groups["direction"].Value;
 
                         if (avi.Type == "Device")
@@ -598,9 +596,7 @@ namespace TelneBex
                 TypeId = notetype.Id
             };
 
-            TextNoteOptions result = configuration == "V" ? verticalNoteOption : noteOption;
-
-            return result;
+            return configuration == "V" ? verticalNoteOption : noteOption;
         }
 
         /// <summary>

@@ -174,9 +174,6 @@ namespace TelneBex
                 groupCollection.Add(CreateLine(document, P4, point, activeView));
 
 
-                double slote1 = Convert.ToDouble(slots);
-                double rowe1 = Convert.ToDouble(rows);
-
                 // "V" means slots run left to right inside stacked rows. Any other value stacks
                 // the slots vertically inside side-by-side columns, with rows as the columns.
                 if (slot_arrangement == "V")
@@ -579,9 +576,6 @@ namespace TelneBex
                 groupCollection.Add(CreateLine(document, P3, P4, activeView));
                 groupCollection.Add(CreateLine(document, P4, P1, activeView));
 
-
-                double slote1 = Convert.ToDouble(slots);
-                double rowe1 = Convert.ToDouble(rows);
 
                 if (chassisConfiguration == "V")
                 {

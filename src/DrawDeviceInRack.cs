@@ -118,7 +118,7 @@ namespace TelneBex
 					if (rackSpecific.IsMatch(rackItem.Description))
 					{
 						var m = rackSpecific.Match(rackItem.Description);
-						var depth = Convert.ToDouble(m.Groups[12].Value.ToString());
+						var depth = Convert.ToDouble(m.Groups[12].Value);
 						if (front)
 						{
 							// This branch offsets from the right edge by the rack depth divided by

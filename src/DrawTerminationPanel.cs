@@ -107,7 +107,7 @@ namespace TelneBex
 
                 // One row is drawn per connector, and each row is shifted down by i × 4 mm. For
                 // example, the third connector (i = 2) sits 8 mm below the picked point.
-                for (int i = 0; i < Convert.ToInt32(panel.Connectors.Count); i++)
+                for (int i = 0; i < panel.Connectors.Count; i++)
                 {
                     lines = new List<ElementId>();
                     //first line point for first group

@@ -31,8 +31,6 @@ namespace TelneBex.Additional
                         {newTextNoteType.get_Parameter(BuiltInParameter.TEXT_TAB_SIZE).Set(0.5);
                         newTextNoteType.get_Parameter(BuiltInParameter.TEXT_BACKGROUND).Set(1);
                         newTextNoteType.get_Parameter(BuiltInParameter.TEXT_BOX_VISIBILITY).Set(0);
-                    Application app = doc.Application;
-                    string version = app.VersionNumber;
                         newTextNoteType.get_Parameter(BuiltInParameter.LEADER_OFFSET_SHEET).Set(MmToFoot(0)); 
                         newTextNoteType.get_Parameter(BuiltInParameter.LEADER_ARROWHEAD).Set(ElementId.InvalidElementId); 
                         newTextNoteType.get_Parameter(BuiltInParameter.TEXT_FONT).Set("Arial Black"); 

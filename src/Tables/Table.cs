@@ -54,7 +54,7 @@ namespace TelneBex.Tables
             {
                 if (str[i, column] != null)
                     if (str[i, column].Length > j)
-                        j = str[i, column].Length + 0;
+                        j = str[i, column].Length;
             }
             return j;
         }
