@@ -64,9 +64,9 @@ namespace TelneBex.Geometry
 
                 // Head size is 1.6 mm half-height and 1.6 mm depth, with a 1.5 mm shift for the
                 // tip; assuming MmToFoot is mm / 304.8, 1.6 mm is about 0.00525 ft.
-                double cuadW1 = StaticGeometry.MmToFoot(1.5);
-                double hexW = StaticGeometry.MmToFoot(1.6);
-                double hexH = StaticGeometry.MmToFoot(1.6);
+                double tipShift = StaticGeometry.MmToFoot(1.5);
+                double headDepth = StaticGeometry.MmToFoot(1.6);
+                double headHalfHeight = StaticGeometry.MmToFoot(1.6);
 
                 // A true mirror from the caller is never cleared; index 0 with OUT or index 1 with
                 // IN only forces it on.
@@ -87,11 +87,11 @@ namespace TelneBex.Geometry
                         // The head goes H11 (top back), H12, H13 (tip, 1.5 mm past the center),
                         // H14, H15 (bottom back) and closes at the center, so the tip points away
                         // from the picked point in +X.
-                        XYZ H11 = new XYZ(center1.X - hexW, center1.Y + hexH, 0);
-                        XYZ H12 = new XYZ(center1.X - hexW + cuadW1, center1.Y + hexH, 0);
-                        XYZ H13 = new XYZ(center1.X + cuadW1, center1.Y, 0);
-                        XYZ H14 = new XYZ(center1.X + cuadW1 - hexW, center1.Y - hexH, 0);
-                        XYZ H15 = new XYZ(center1.X - hexW, center1.Y - hexH, 0);
+                        XYZ H11 = new XYZ(center1.X - headDepth, center1.Y + headHalfHeight, 0);
+                        XYZ H12 = new XYZ(center1.X - headDepth + tipShift, center1.Y + headHalfHeight, 0);
+                        XYZ H13 = new XYZ(center1.X + tipShift, center1.Y, 0);
+                        XYZ H14 = new XYZ(center1.X + tipShift - headDepth, center1.Y - headHalfHeight, 0);
+                        XYZ H15 = new XYZ(center1.X - headDepth, center1.Y - headHalfHeight, 0);
 
                         // The lead runs from the picked point to the head's center, so the arrow
                         // is attached to the connector.
@@ -117,11 +117,11 @@ namespace TelneBex.Geometry
                     {
                         //Center
                         XYZ center1 = new XYZ(closestPoint.Point.X - StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
-                        XYZ H11 = new XYZ(center1.X + hexW, center1.Y + hexH, 0);
-                        XYZ H12 = new XYZ(center1.X + hexW - cuadW1, center1.Y + hexH, 0);
-                        XYZ H13 = new XYZ(center1.X - cuadW1, center1.Y, 0);
-                        XYZ H14 = new XYZ(center1.X - cuadW1 + hexW, center1.Y - hexH, 0);
-                        XYZ H15 = new XYZ(center1.X + hexW, center1.Y - hexH, 0);
+                        XYZ H11 = new XYZ(center1.X + headDepth, center1.Y + headHalfHeight, 0);
+                        XYZ H12 = new XYZ(center1.X + headDepth - tipShift, center1.Y + headHalfHeight, 0);
+                        XYZ H13 = new XYZ(center1.X - tipShift, center1.Y, 0);
+                        XYZ H14 = new XYZ(center1.X - tipShift + headDepth, center1.Y - headHalfHeight, 0);
+                        XYZ H15 = new XYZ(center1.X + headDepth, center1.Y - headHalfHeight, 0);
 
                         ElementId l1 = CreateLine(uiapp.ActiveUIDocument.Document, closestPoint.Point, center1, uiapp.ActiveUIDocument.ActiveView);
                         ElementId l2 = CreateLine(uiapp.ActiveUIDocument.Document, center1, H11, uiapp.ActiveUIDocument.ActiveView);
@@ -148,11 +148,11 @@ namespace TelneBex.Geometry
                         // center -1.6 mm, H12 and H14 at -3.1 mm, and H13 at -1.5 mm. This makes a
                         // chevron whose tip is the center, pointing back toward the picked point.
                         XYZ center1 = new XYZ(closestPoint.Point.X - StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
-                        XYZ H11 = new XYZ(center1.X - hexW, center1.Y + hexH, 0);
-                        XYZ H12 = new XYZ(center1.X - hexW - cuadW1, center1.Y + hexH, 0);
-                        XYZ H13 = new XYZ(center1.X - cuadW1, center1.Y, 0);
-                        XYZ H14 = new XYZ(center1.X - hexW - cuadW1, center1.Y - hexH, 0);
-                        XYZ H15 = new XYZ(center1.X - hexW, center1.Y - hexH, 0);
+                        XYZ H11 = new XYZ(center1.X - headDepth, center1.Y + headHalfHeight, 0);
+                        XYZ H12 = new XYZ(center1.X - headDepth - tipShift, center1.Y + headHalfHeight, 0);
+                        XYZ H13 = new XYZ(center1.X - tipShift, center1.Y, 0);
+                        XYZ H14 = new XYZ(center1.X - headDepth - tipShift, center1.Y - headHalfHeight, 0);
+                        XYZ H15 = new XYZ(center1.X - headDepth, center1.Y - headHalfHeight, 0);
 
                         ElementId l1 = CreateLine(uiapp.ActiveUIDocument.Document, closestPoint.Point, center1, uiapp.ActiveUIDocument.ActiveView);
                         ElementId l2 = CreateLine(uiapp.ActiveUIDocument.Document, center1, H11, uiapp.ActiveUIDocument.ActiveView);
@@ -175,11 +175,11 @@ namespace TelneBex.Geometry
                         // This mirrors the inward head in X: the lead runs +25 mm and the
                         // chevron's tip at the center points back in -X toward the point.
                         XYZ center1 = new XYZ(closestPoint.Point.X + StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
-                        XYZ H11 = new XYZ(center1.X + hexW, center1.Y + hexH, 0);
-                        XYZ H12 = new XYZ(center1.X + hexW + cuadW1, center1.Y + hexH, 0);
-                        XYZ H13 = new XYZ(center1.X + cuadW1, center1.Y, 0);
-                        XYZ H14 = new XYZ(center1.X + hexW + cuadW1, center1.Y - hexH, 0);
-                        XYZ H15 = new XYZ(center1.X + hexW, center1.Y - hexH, 0);
+                        XYZ H11 = new XYZ(center1.X + headDepth, center1.Y + headHalfHeight, 0);
+                        XYZ H12 = new XYZ(center1.X + headDepth + tipShift, center1.Y + headHalfHeight, 0);
+                        XYZ H13 = new XYZ(center1.X + tipShift, center1.Y, 0);
+                        XYZ H14 = new XYZ(center1.X + headDepth + tipShift, center1.Y - headHalfHeight, 0);
+                        XYZ H15 = new XYZ(center1.X + headDepth, center1.Y - headHalfHeight, 0);
 
                         ElementId l1 = CreateLine(uiapp.ActiveUIDocument.Document, closestPoint.Point, center1, uiapp.ActiveUIDocument.ActiveView);
                         ElementId l2 = CreateLine(uiapp.ActiveUIDocument.Document, center1, H11, uiapp.ActiveUIDocument.ActiveView);
@@ -253,9 +253,9 @@ namespace TelneBex.Geometry
                 optsRight.VerticalAlignment = VerticalTextAlignment.Middle;
                 optsRight.TypeId = t15.Id;
 
-                double cuadW1 = StaticGeometry.MmToFoot(1.5);
-                double hexW = StaticGeometry.MmToFoot(1.6);
-                double hexH = StaticGeometry.MmToFoot(1.6);
+                double tipShift = StaticGeometry.MmToFoot(1.5);
+                double headDepth = StaticGeometry.MmToFoot(1.6);
+                double headHalfHeight = StaticGeometry.MmToFoot(1.6);
                 Group group1;
 
                 // Any type other than "OUT" is drawn as an inward arrow.
@@ -266,11 +266,11 @@ namespace TelneBex.Geometry
                         {
                             //Center
                             XYZ center1 = new XYZ(closestPoint.Point.X + StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
-                            XYZ H11 = new XYZ(center1.X - hexW, center1.Y + hexH, 0);
-                            XYZ H12 = new XYZ(center1.X - hexW + cuadW1, center1.Y + hexH, 0);
-                            XYZ H13 = new XYZ(center1.X + cuadW1, center1.Y, 0);
-                            XYZ H14 = new XYZ(center1.X + cuadW1 - hexW, center1.Y - hexH, 0);
-                            XYZ H15 = new XYZ(center1.X - hexW, center1.Y - hexH, 0);
+                            XYZ H11 = new XYZ(center1.X - headDepth, center1.Y + headHalfHeight, 0);
+                            XYZ H12 = new XYZ(center1.X - headDepth + tipShift, center1.Y + headHalfHeight, 0);
+                            XYZ H13 = new XYZ(center1.X + tipShift, center1.Y, 0);
+                            XYZ H14 = new XYZ(center1.X + tipShift - headDepth, center1.Y - headHalfHeight, 0);
+                            XYZ H15 = new XYZ(center1.X - headDepth, center1.Y - headHalfHeight, 0);
 
                             ElementId l1 = CreateLine(uiapp.ActiveUIDocument.Document, closestPoint.Point, center1, uiapp.ActiveUIDocument.ActiveView);
                             ElementId l2 = CreateLine(uiapp.ActiveUIDocument.Document, center1, H11, uiapp.ActiveUIDocument.ActiveView);
@@ -295,11 +295,11 @@ namespace TelneBex.Geometry
                             // The head is flipped in X about the center: the back corners sit at
                             // +1.6 mm, H12 and H14 at +3.1 mm, and H13 at +1.5 mm, so the notch is
                             // at H13.
-                            XYZ H11 = new XYZ(center1.X + hexW, center1.Y + hexH, 0);
-                            XYZ H12 = new XYZ(center1.X + hexW + cuadW1, center1.Y + hexH, 0);
-                            XYZ H13 = new XYZ(center1.X + cuadW1, center1.Y, 0);
-                            XYZ H14 = new XYZ(center1.X + hexW + cuadW1, center1.Y - hexH, 0);
-                            XYZ H15 = new XYZ(center1.X + hexW, center1.Y - hexH, 0);
+                            XYZ H11 = new XYZ(center1.X + headDepth, center1.Y + headHalfHeight, 0);
+                            XYZ H12 = new XYZ(center1.X + headDepth + tipShift, center1.Y + headHalfHeight, 0);
+                            XYZ H13 = new XYZ(center1.X + tipShift, center1.Y, 0);
+                            XYZ H14 = new XYZ(center1.X + headDepth + tipShift, center1.Y - headHalfHeight, 0);
+                            XYZ H15 = new XYZ(center1.X + headDepth, center1.Y - headHalfHeight, 0);
 
                             ElementId l1 = CreateLine(uiapp.ActiveUIDocument.Document, closestPoint.Point, center1, uiapp.ActiveUIDocument.ActiveView);
                             ElementId l2 = CreateLine(uiapp.ActiveUIDocument.Document, center1, H11, uiapp.ActiveUIDocument.ActiveView);
@@ -326,11 +326,11 @@ namespace TelneBex.Geometry
                         // the lead goes 25 mm in -X and the chevron points back at the picked
                         // point.
                         XYZ center1 = new XYZ(closestPoint.Point.X - StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
-                        XYZ H11 = new XYZ(center1.X - hexW, center1.Y + hexH, 0);
-                        XYZ H12 = new XYZ(center1.X - hexW - cuadW1, center1.Y + hexH, 0);
-                        XYZ H13 = new XYZ(center1.X - cuadW1, center1.Y, 0);
-                        XYZ H14 = new XYZ(center1.X - hexW - cuadW1, center1.Y - hexH, 0);
-                        XYZ H15 = new XYZ(center1.X - hexW, center1.Y - hexH, 0);
+                        XYZ H11 = new XYZ(center1.X - headDepth, center1.Y + headHalfHeight, 0);
+                        XYZ H12 = new XYZ(center1.X - headDepth - tipShift, center1.Y + headHalfHeight, 0);
+                        XYZ H13 = new XYZ(center1.X - tipShift, center1.Y, 0);
+                        XYZ H14 = new XYZ(center1.X - headDepth - tipShift, center1.Y - headHalfHeight, 0);
+                        XYZ H15 = new XYZ(center1.X - headDepth, center1.Y - headHalfHeight, 0);
 
                         ElementId l1 = CreateLine(uiapp.ActiveUIDocument.Document, closestPoint.Point, center1, uiapp.ActiveUIDocument.ActiveView);
                         ElementId l2 = CreateLine(uiapp.ActiveUIDocument.Document, center1, H11, uiapp.ActiveUIDocument.ActiveView);
@@ -353,11 +353,11 @@ namespace TelneBex.Geometry
                         // The inward chevron is flipped in X: H11 and H15 at center +1.6 mm, H12
                         // and H14 at +0.1 mm, and H13 at -1.5 mm.
                         XYZ center1 = new XYZ(closestPoint.Point.X - StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
-                        XYZ H11 = new XYZ(center1.X + hexW, center1.Y + hexH, 0);
-                        XYZ H12 = new XYZ(center1.X + hexW - cuadW1, center1.Y + hexH, 0);
-                        XYZ H13 = new XYZ(center1.X - cuadW1, center1.Y, 0);
-                        XYZ H14 = new XYZ(center1.X + hexW - cuadW1, center1.Y - hexH, 0);
-                        XYZ H15 = new XYZ(center1.X + hexW, center1.Y - hexH, 0);
+                        XYZ H11 = new XYZ(center1.X + headDepth, center1.Y + headHalfHeight, 0);
+                        XYZ H12 = new XYZ(center1.X + headDepth - tipShift, center1.Y + headHalfHeight, 0);
+                        XYZ H13 = new XYZ(center1.X - tipShift, center1.Y, 0);
+                        XYZ H14 = new XYZ(center1.X + headDepth - tipShift, center1.Y - headHalfHeight, 0);
+                        XYZ H15 = new XYZ(center1.X + headDepth, center1.Y - headHalfHeight, 0);
 
                         ElementId l1 = CreateLine(uiapp.ActiveUIDocument.Document, closestPoint.Point, center1, uiapp.ActiveUIDocument.ActiveView);
                         ElementId l2 = CreateLine(uiapp.ActiveUIDocument.Document, center1, H11, uiapp.ActiveUIDocument.ActiveView);
