@@ -102,7 +102,7 @@ namespace TelneBex
                 deviceList.Add(CreateLine(doc, point3, point4, ogView));
                 deviceList.Add(CreateLine(doc, point4, point2, ogView));
 
-                int regAll = 0;
+                int connNo = 0;
                 for (int i = 0; i < listIns.Count; i++)
                 {
                     Connector regCable = listIns.ElementAt(i);
@@ -110,7 +110,7 @@ namespace TelneBex
                     // one empty row of pitch connP.
                     if (regCable.Description == "SPACE" && regCable.ConnectorInfo == "SPACE")
                     {
-                        regAll++;
+                        connNo++;
                         continue;
                     }
 
@@ -120,8 +120,8 @@ namespace TelneBex
                     {
                         // Row y = top - holder - row * connP. With connH 40, holder 8, connP 5,
                         // row 2 sits 8 + 10 = 18 mm below the top edge.
-                        XYZ inPoint = new XYZ(point2.X - MmToFoot(_connectorLength), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (regAll * MmToFoot(connP)), 0);
-                        XYZ inPointEnd = new XYZ(point2.X, point2.Y + MmToFoot(connH) - MmToFoot(holder) - (regAll * MmToFoot(connP)), 0);
+                        XYZ inPoint = new XYZ(point2.X - MmToFoot(_connectorLength), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (connNo * MmToFoot(connP)), 0);
+                        XYZ inPointEnd = new XYZ(point2.X, point2.Y + MmToFoot(connH) - MmToFoot(holder) - (connNo * MmToFoot(connP)), 0);
                         deviceList.Add(CreateLine(doc, inPoint, inPointEnd, ogView));
 
                         // Several identical connectors get a two-digit suffix so each row is named
@@ -136,8 +136,8 @@ namespace TelneBex
 
                             // Connector info sits outside the box, 2 mm left of the edge and 2 mm
                             // above the stub; the description sits inside, right of the edge.
-                            TextNote regTextInfoInLeft = TextNote.Create(doc, ogView.Id, new XYZ(point2.X - MmToFoot(2), point2.Y + MmToFoot(connH) - MmToFoot(holder - 2) - (regAll * MmToFoot(connP)), 0), cableInfoDyn, ropts1_5);
-                            TextNote regTextDescInLeft = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(1), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (regAll * MmToFoot(connP)), 0), regNameRackL, lopts1_5);
+                            TextNote regTextInfoInLeft = TextNote.Create(doc, ogView.Id, new XYZ(point2.X - MmToFoot(2), point2.Y + MmToFoot(connH) - MmToFoot(holder - 2) - (connNo * MmToFoot(connP)), 0), cableInfoDyn, ropts1_5);
+                            TextNote regTextDescInLeft = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(1), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (connNo * MmToFoot(connP)), 0), regNameRackL, lopts1_5);
 
                             deviceList.Add(regTextInfoInLeft.Id);
                             deviceList.Add(regTextDescInLeft.Id);
@@ -146,33 +146,33 @@ namespace TelneBex
                         {
                             string regInL = string.IsNullOrWhiteSpace(regCable.ConnectorInfo) ? "-" : regCable.ConnectorInfo;
                             regCable.Description = string.IsNullOrWhiteSpace(regCable.Description) ? "-" : regCable.Description;
-                            TextNote inText1L = TextNote.Create(doc, ogView.Id, new XYZ(point2.X - MmToFoot(2), point2.Y + MmToFoot(connH) - MmToFoot(holder - 2) - (regAll * MmToFoot(connP)), 0), regInL, ropts1_5);
-                            TextNote inText2L = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(1), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (regAll * MmToFoot(connP)), 0), regCable.Description, lopts1_5);
+                            TextNote inText1L = TextNote.Create(doc, ogView.Id, new XYZ(point2.X - MmToFoot(2), point2.Y + MmToFoot(connH) - MmToFoot(holder - 2) - (connNo * MmToFoot(connP)), 0), regInL, ropts1_5);
+                            TextNote inText2L = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(1), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (connNo * MmToFoot(connP)), 0), regCable.Description, lopts1_5);
 
                             deviceList.Add(inText1L.Id);
                             deviceList.Add(inText2L.Id);
                         }
-                        regAll++;
+                        connNo++;
                     }
                 }
 
                 // Outputs keep their own row counter, so the output column starts again at the top
                 // independently of inputs.
-                int regall = 0;
+                int outConnNo = 0;
                 for (int i = 0; i < listOuts.Count; i++)
                 {
                     Connector regCable = listOuts.ElementAt(i);
 
                     if (regCable.Description == "SPACE" && regCable.ConnectorInfo == "SPACE")
                     {
-                        regall++;
+                        outConnNo++;
                         continue;
                     }
 
                     for (int j = 0; j < Convert.ToInt32(regCable.Quantity); j++)
                     {
-                        XYZ outPoint = new XYZ(point2.X + MmToFoot(_blockWidth), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (regall * MmToFoot(connP)), 0);
-                        XYZ outPointEnd = new XYZ(point2.X + MmToFoot(_blockWidth) + MmToFoot(_connectorLength), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (regall * MmToFoot(connP)), 0);
+                        XYZ outPoint = new XYZ(point2.X + MmToFoot(_blockWidth), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (outConnNo * MmToFoot(connP)), 0);
+                        XYZ outPointEnd = new XYZ(point2.X + MmToFoot(_blockWidth) + MmToFoot(_connectorLength), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (outConnNo * MmToFoot(connP)), 0);
                         deviceList.Add(CreateLine(doc, outPoint, outPointEnd, ogView));
                         if (Convert.ToInt32(regCable.Quantity) > 1)
                         {
@@ -182,8 +182,8 @@ namespace TelneBex
                             // Mirror of the input layout: info goes outside to the right,
                             // left-aligned, and the description goes inside, right-aligned against
                             // the right edge.
-                            TextNote regTextInfoInRight = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(_blockWidth) + MmToFoot(2), point2.Y + MmToFoot(connH) - MmToFoot(holder - 2) - (regall * MmToFoot(connP)), 0), cableInfoDyn, lopts1_5);
-                            TextNote regTextDescInRight = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(_blockWidth) - MmToFoot(1), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (regall * MmToFoot(connP)), 0), regNameRackR, ropts1_5);
+                            TextNote regTextInfoInRight = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(_blockWidth) + MmToFoot(2), point2.Y + MmToFoot(connH) - MmToFoot(holder - 2) - (outConnNo * MmToFoot(connP)), 0), cableInfoDyn, lopts1_5);
+                            TextNote regTextDescInRight = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(_blockWidth) - MmToFoot(1), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (outConnNo * MmToFoot(connP)), 0), regNameRackR, ropts1_5);
 
                             deviceList.Add(regTextInfoInRight.Id);
                             deviceList.Add(regTextDescInRight.Id);
@@ -192,13 +192,13 @@ namespace TelneBex
                         {
                             string outR = string.IsNullOrWhiteSpace(regCable.ConnectorInfo) ? "-" : regCable.ConnectorInfo;
                             regCable.Description = string.IsNullOrWhiteSpace(regCable.Description) ? "-" : regCable.Description;
-                            TextNote outText1R = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(_blockWidth) + MmToFoot(2), point2.Y + MmToFoot(connH) - MmToFoot(holder - 2) - (regall * MmToFoot(connP)), 0), outR, lopts1_5);
-                            TextNote outText2R = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(_blockWidth) - MmToFoot(1), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (regall * MmToFoot(connP)), 0), regCable.Description, ropts1_5);
+                            TextNote outText1R = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(_blockWidth) + MmToFoot(2), point2.Y + MmToFoot(connH) - MmToFoot(holder - 2) - (outConnNo * MmToFoot(connP)), 0), outR, lopts1_5);
+                            TextNote outText2R = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(_blockWidth) - MmToFoot(1), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (outConnNo * MmToFoot(connP)), 0), regCable.Description, ropts1_5);
 
                             deviceList.Add(outText1R.Id);
                             deviceList.Add(outText2R.Id);
                         }
-                        regall++;
+                        outConnNo++;
                     }
                 }
 
@@ -218,10 +218,10 @@ namespace TelneBex
 
                 // Grouping and storing data happen inside the same transaction, so a failure
                 // anywhere before Commit leaves no partial drawing.
-                Group rackGroup = GroupClass.MakeGroup(doc, "GALRIRIO_Device", deviceList);
-                GroupClass.StoreData(rackGroup, avi);
-                RevitOptionsClass.StoreHardOptionsData(rackGroup, avi.Sysname, hoList);
-                RevitOptionsClass.StoreSoftOptionsData(rackGroup, avi.Sysname, soList);
+                Group deviceGroup = GroupClass.MakeGroup(doc, "GALRIRIO_Device", deviceList);
+                GroupClass.StoreData(deviceGroup, avi);
+                RevitOptionsClass.StoreHardOptionsData(deviceGroup, avi.Sysname, hoList);
+                RevitOptionsClass.StoreSoftOptionsData(deviceGroup, avi.Sysname, soList);
 
                 t.Commit();
             }
