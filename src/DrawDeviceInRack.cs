@@ -101,8 +101,8 @@ namespace TelneBex
 					TextNote noteDevName = TextNote.Create(doc, ogView.Id, new XYZ((point1.X + point1.X + rWidth) / 2, (point1.Y + point1.Y + rHeight) / 2, 0), rack.Sysname, psop2_5);
 					rackElements.Add(noteDevName.Id);
 
-					Group rackGroupCab = GroupClass.MakeGroup(doc, "GALRIRIO_DeviceInRack", rackElements);
-					GroupClass.StoreData(rackGroupCab, rack);
+					Group deviceGroup = GroupClass.MakeGroup(doc, "GALRIRIO_DeviceInRack", rackElements);
+					GroupClass.StoreData(deviceGroup, rack);
 				}
 				else
                 {
@@ -143,8 +143,8 @@ namespace TelneBex
 					TextNote noteDevName = TextNote.Create(doc, ogView.Id, new XYZ((point1.X + point1.X + rWidth) / 2, (point1.Y + point1.Y + rHeight) / 2, 0), rack.Sysname, psop2_5);
 					rackElements.Add(noteDevName.Id);
 
-					Group rackGroupCab = GroupClass.MakeGroup(doc, "GALRIRIO_DeviceInRack", rackElements);
-					GroupClass.StoreData(rackGroupCab, rack);
+					Group deviceGroup = GroupClass.MakeGroup(doc, "GALRIRIO_DeviceInRack", rackElements);
+					GroupClass.StoreData(deviceGroup, rack);
 				}
 				t.Commit();
 			}
