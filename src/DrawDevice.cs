@@ -125,15 +125,15 @@ namespace TelneBex
 
                 // The picked point is the top-left corner. Pressing Esc makes PickPoint throw,
                 // which leaves the transaction uncommitted so it is rolled back.
-                XYZ adner = uidoc.Selection.PickPoint("Select point");
+                XYZ topLeft = uidoc.Selection.PickPoint("Select point");
                 // start is bottom-left, end top-right and end2 bottom-right; the four lines below
                 // close the rectangle in that order.
-                XYZ start = new XYZ(adner.X, adner.Y - MmToFoot(blockHeight), 0);
+                XYZ start = new XYZ(topLeft.X, topLeft.Y - MmToFoot(blockHeight), 0);
                 XYZ end = new XYZ(start.X + MmToFoot(_blockWidth), start.Y + MmToFoot(blockHeight), 0);
                 XYZ end2 = new XYZ(start.X + MmToFoot(_blockWidth), start.Y, 0);
 
-                elements.Add(CreateLine(doc, start, adner, activeView));
-                elements.Add(CreateLine(doc, adner, end, activeView));
+                elements.Add(CreateLine(doc, start, topLeft, activeView));
+                elements.Add(CreateLine(doc, topLeft, end, activeView));
                 elements.Add(CreateLine(doc, end, end2, activeView));
                 elements.Add(CreateLine(doc, end2, start, activeView));
 
