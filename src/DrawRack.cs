@@ -82,10 +82,10 @@ namespace TelneBex
                 // The 1.5 type is used for the unit numbers. The 2.5 type above is used for the
                 // name and view labels.
                 TextNoteType newTextnoteType = new FilteredElementCollector(doc).OfClass(typeof(TextNoteType)).Cast<TextNoteType>().Where(q => q.Name == "GALRIRIO1.5").First();
-                TextNoteOptions opts25 = new TextNoteOptions();
-                opts25.HorizontalAlignment = HorizontalTextAlignment.Right;
-                opts25.VerticalAlignment = VerticalTextAlignment.Middle;
-                opts25.TypeId = newTextnoteType.Id;
+                TextNoteOptions optsRight = new TextNoteOptions();
+                optsRight.HorizontalAlignment = HorizontalTextAlignment.Right;
+                optsRight.VerticalAlignment = VerticalTextAlignment.Middle;
+                optsRight.TypeId = newTextnoteType.Id;
                 TextNoteOptions optsLeft = new TextNoteOptions();
                 optsLeft.HorizontalAlignment = HorizontalTextAlignment.Left;
                 optsLeft.VerticalAlignment = VerticalTextAlignment.Middle;
@@ -135,7 +135,7 @@ namespace TelneBex
                     //create line
                     elementIds.Add(CreateLine(doc, locationPointUnit, locationPointUnit2, vd));
                     //add U indexing
-                    var txtUnit = TextNote.Create(doc, vd.Id, new XYZ(P2.X - MmToFoot(2 * _unitSign), P2.Y + MmToFoot(2 * _unitSign) + i * MmToFoot(_rackUnit), 0), (i + 1).ToString("D2"), opts25);
+                    var txtUnit = TextNote.Create(doc, vd.Id, new XYZ(P2.X - MmToFoot(2 * _unitSign), P2.Y + MmToFoot(2 * _unitSign) + i * MmToFoot(_rackUnit), 0), (i + 1).ToString("D2"), optsRight);
                     elementIds.Add(txtUnit.Id);
 
                 }
@@ -188,10 +188,10 @@ namespace TelneBex
                 }
                 catch (Exception e) { }
                 TextNoteType newTextnoteType = new FilteredElementCollector(doc).OfClass(typeof(TextNoteType)).Cast<TextNoteType>().Where(q => q.Name == "GALRIRIO1.5").First();
-                TextNoteOptions opts25 = new TextNoteOptions();
-                opts25.HorizontalAlignment = HorizontalTextAlignment.Right;
-                opts25.VerticalAlignment = VerticalTextAlignment.Middle;
-                opts25.TypeId = newTextnoteType.Id;
+                TextNoteOptions optsRight = new TextNoteOptions();
+                optsRight.HorizontalAlignment = HorizontalTextAlignment.Right;
+                optsRight.VerticalAlignment = VerticalTextAlignment.Middle;
+                optsRight.TypeId = newTextnoteType.Id;
                 TextNoteOptions optsLeft = new TextNoteOptions();
                 optsLeft.HorizontalAlignment = HorizontalTextAlignment.Left;
                 optsLeft.VerticalAlignment = VerticalTextAlignment.Middle;
@@ -231,7 +231,7 @@ namespace TelneBex
                     //create line
                     elementIds.Add(CreateLine(doc, locationPointUnit, locationPointUnit2, vd));
                     //add U indexing
-                    var txtUnit = TextNote.Create(doc, vd.Id, new XYZ(P2.X - MmToFoot(2 * _unitSign), P2.Y + MmToFoot(2 * _unitSign) + i * MmToFoot(_rackUnit), 0), (i + 1).ToString("D2"), opts25);
+                    var txtUnit = TextNote.Create(doc, vd.Id, new XYZ(P2.X - MmToFoot(2 * _unitSign), P2.Y + MmToFoot(2 * _unitSign) + i * MmToFoot(_rackUnit), 0), (i + 1).ToString("D2"), optsRight);
                     elementIds.Add(txtUnit.Id);
 
                 }
@@ -278,10 +278,10 @@ namespace TelneBex
                 }
                 catch (Exception e) { }
                 TextNoteType newTextnoteType = new FilteredElementCollector(doc).OfClass(typeof(TextNoteType)).Cast<TextNoteType>().Where(q => q.Name == "GALRIRIO1.5").First();
-                TextNoteOptions opts25 = new TextNoteOptions();
-                opts25.HorizontalAlignment = HorizontalTextAlignment.Right;
-                opts25.VerticalAlignment = VerticalTextAlignment.Middle;
-                opts25.TypeId = newTextnoteType.Id;
+                TextNoteOptions optsRight = new TextNoteOptions();
+                optsRight.HorizontalAlignment = HorizontalTextAlignment.Right;
+                optsRight.VerticalAlignment = VerticalTextAlignment.Middle;
+                optsRight.TypeId = newTextnoteType.Id;
                 TextNoteOptions optsLeft = new TextNoteOptions();
                 optsLeft.HorizontalAlignment = HorizontalTextAlignment.Left;
                 optsLeft.VerticalAlignment = VerticalTextAlignment.Middle;
@@ -302,14 +302,14 @@ namespace TelneBex
                     widthOfPanel = MmToFoot(Convert.ToInt32(rack.Width) * 0.1);
                 }
                 //We derive the corners of the rack from the given bottom right point
-                XYZ P222 = new XYZ(P4.X - widthOfPanel, P4.Y + heightOfPanel, 0);
-                // P222.Y minus the height gives back P4.Y, so P1 shares the bottom edge with P4.
-                XYZ P1 = new XYZ(P222.X, P222.Y - heightOfPanel, 0);
+                XYZ topLeft = new XYZ(P4.X - widthOfPanel, P4.Y + heightOfPanel, 0);
+                // topLeft.Y minus the height gives back P4.Y, so P1 shares the bottom edge with P4.
+                XYZ P1 = new XYZ(topLeft.X, topLeft.Y - heightOfPanel, 0);
                 XYZ P2 = new XYZ(P1.X + widthOfPanel, P1.Y + heightOfPanel, 0);
                 
                 //Rack border outline
-                elementIds.Add(CreateLine(doc, P1, P222, vd));
-                elementIds.Add(CreateLine(doc, P222, P2, vd));
+                elementIds.Add(CreateLine(doc, P1, topLeft, vd));
+                elementIds.Add(CreateLine(doc, topLeft, P2, vd));
                 elementIds.Add(CreateLine(doc, P2, P4, vd));
                 elementIds.Add(CreateLine(doc, P4, P1, vd));
                 //draw units
@@ -320,7 +320,7 @@ namespace TelneBex
                     //create line
                     elementIds.Add(CreateLine(doc, locationPointUnit, locationPointUnit2, vd));
                     //add U indexing
-                    var txtUnit = TextNote.Create(doc, vd.Id, new XYZ(P1.X - MmToFoot(2 * _unitSign), P1.Y + MmToFoot(2 * _unitSign) + i * MmToFoot(_rackUnit), 0), (i + 1).ToString("D2"), opts25);
+                    var txtUnit = TextNote.Create(doc, vd.Id, new XYZ(P1.X - MmToFoot(2 * _unitSign), P1.Y + MmToFoot(2 * _unitSign) + i * MmToFoot(_rackUnit), 0), (i + 1).ToString("D2"), optsRight);
                     elementIds.Add(txtUnit.Id);
                 }
                 TextNote groupName = TextNote.Create(doc, vd.Id, new XYZ((P1.X + P1.X + widthOfPanel) / 2, P1.Y + heightOfPanel + MmToFoot(7), 0), rack.Rackname, opts);
