@@ -32,7 +32,7 @@ namespace TelneBex
         private const double _connectorLength = 6;
         private const double _rackUnit = 4.4;
         private const double _unitSign = 2;
-        private TextNoteOptions _optionsCenter;
+        private TextNoteOptions _optionsLeft;
         private TextNoteOptions _optionsRight;
         private UIDocument _uidoc;
         private Transaction _tr;
@@ -146,7 +146,7 @@ namespace TelneBex
                 optionsSlotSize.HorizontalAlignment = HorizontalTextAlignment.Left;
                 optionsSlotSize.VerticalAlignment = VerticalTextAlignment.Middle;
                 optionsSlotSize.TypeId = textNoteType3.Id;
-                _optionsCenter = optionsSlotSize;
+                _optionsLeft = optionsSlotSize;
 
                 TextNoteOptions options3 = new TextNoteOptions();
                 options3.HorizontalAlignment = HorizontalTextAlignment.Right;
@@ -281,9 +281,9 @@ namespace TelneBex
         }
 
         /// <summary>
-        /// Writes the 1-based row number using _optionsCenter, which is left-aligned despite its
-        /// name. For "V" the numbers count from the top row down, offset 0.2 mm right and 1.5 mm
-        /// below the row's top edge. Otherwise each number sits at the top-left of its column.
+        /// Writes the 1-based row number using _optionsLeft. For "V" the numbers count from the top
+        /// row down, offset 0.2 mm right and 1.5 mm below the row's top edge. Otherwise each number
+        /// sits at the top-left of its column.
         /// </summary>
         void RowNumbers(List<ElementId> groupCollection, double frameheight, double framewidth, int rows, int row, string slot_arrangement, XYZ P1)
         {
@@ -292,12 +292,12 @@ namespace TelneBex
 
             if (slot_arrangement == "V")
             {
-                TextNote row_create = TextNote.Create(document, activeView.Id, new XYZ(P1.X + MmToFoot(0.2), P1.Y + frameheight - (frameheight / rows) * row - MmToFoot(1.5), 0), (row + 1).ToString(), _optionsCenter);
+                TextNote row_create = TextNote.Create(document, activeView.Id, new XYZ(P1.X + MmToFoot(0.2), P1.Y + frameheight - (frameheight / rows) * row - MmToFoot(1.5), 0), (row + 1).ToString(), _optionsLeft);
                 groupCollection.Add(row_create.Id);
             }
             else
             {
-                TextNote row_create2 = TextNote.Create(document, activeView.Id, new XYZ(P1.X + (framewidth / rows) * row + MmToFoot(0.2), P1.Y + frameheight - MmToFoot(1.5), 0), (row + 1).ToString(), _optionsCenter);
+                TextNote row_create2 = TextNote.Create(document, activeView.Id, new XYZ(P1.X + (framewidth / rows) * row + MmToFoot(0.2), P1.Y + frameheight - MmToFoot(1.5), 0), (row + 1).ToString(), _optionsLeft);
                 groupCollection.Add(row_create2.Id);
             }
         }
@@ -341,12 +341,12 @@ namespace TelneBex
             Document document = _uidoc.Document;
             View activeView = _uidoc.ActiveView;
             // The pitch along the slot direction, in feet.
-            var Result = slot_arrangement == "V" ? framewidth / slots : frameheight / slots;
+            var slotPitch = slot_arrangement == "V" ? framewidth / slots : frameheight / slots;
 
             // Digit, the slot pitch in mm rounded to 2 places, is not used by the drawing below.
-            double Digit = Math.Round(FeetToMillimeters(Result), 2);
+            double Digit = Math.Round(FeetToMillimeters(slotPitch), 2);
 
-            double VariableSize = GetSizeFromSlots(slots);
+            double fontSize = GetSizeFromSlots(slots);
 
             TextNoteType textNoteType = null;
 
@@ -373,7 +373,7 @@ namespace TelneBex
                     if (!existingNames.Contains(currentName))
                     {
                         // create new type only if it doesn't exist
-                        TextNoteTypeMethods.CreateTextNoteType(document, _tr, currentName, VariableSize);
+                        TextNoteTypeMethods.CreateTextNoteType(document, _tr, currentName, fontSize);
                         // FirstOrDefault can return null. In that case the textNoteType.Id read
                         // below throws.
                         textNoteType = new FilteredElementCollector(document)
@@ -434,9 +434,9 @@ namespace TelneBex
         ElementId CreateLine(Document doc,  XYZ P1, XYZ P2, View vd)
         {
             Line line = Line.CreateBound(P1, P2);
-            DetailCurve room_sep = doc.Create.NewDetailCurve(vd, line);
+            DetailCurve detailCurve = doc.Create.NewDetailCurve(vd, line);
 
-            return room_sep.Id;
+            return detailCurve.Id;
         }
 
 
@@ -452,7 +452,7 @@ namespace TelneBex
             _uidoc = uidoc;
 
             List<string> size = new List<string>();
-            string manualcable = string.Empty;
+            string catalogPower = string.Empty;
 
             // compute size of the chassis
             try
@@ -462,12 +462,12 @@ namespace TelneBex
                 var sizeStr = SQLiteMethods.GetSizeSQLite(item.Manufacturer, "SELECT Width || '?' || Height || '?' || Depth from Full_Table WHERE upper(Manufacturer) =  '" + item.Manufacturer.ToUpper().Replace("'", "''") + "' AND upper(Model) = '" + item.Model.ToUpper().Replace("'", "''") + "'");
                 size = sizeStr.Split(new char[] { '?' }).ToList();
 
-                // manualcable starts empty, so the power is looked up and stored as the catalogue
+                // catalogPower starts empty, so the power is looked up and stored as the catalogue
                 // value, as every other item keeps its Power.
-                if (string.IsNullOrEmpty(manualcable))
+                if (string.IsNullOrEmpty(catalogPower))
                 {
                     var power = SQLiteMethods.GetSizeSQLite(item.Manufacturer, "SELECT Power from Full_Table WHERE upper(Manufacturer) =  '" + item.Manufacturer.ToUpper().Replace("'", "''") + "' AND upper(Model) = '" + item.Model.ToUpper().Replace("'", "''") + "'");
-                    manualcable = power.ToString();
+                    catalogPower = power.ToString();
                 }
             }
             catch (Exception e)
@@ -554,7 +554,7 @@ namespace TelneBex
                 optionsSlotSize.HorizontalAlignment = HorizontalTextAlignment.Left;
                 optionsSlotSize.VerticalAlignment = VerticalTextAlignment.Middle;
                 optionsSlotSize.TypeId = textNoteType3.Id;
-                _optionsCenter = optionsSlotSize;
+                _optionsLeft = optionsSlotSize;
 
                 TextNoteOptions options3 = new TextNoteOptions();
                 options3.HorizontalAlignment = HorizontalTextAlignment.Right;
@@ -669,7 +669,7 @@ namespace TelneBex
                     IP = item.IP ?? string.Empty,
                     Description = item.Description,
                     Location = item.Location,
-                    Power = manualcable,
+                    Power = catalogPower,
                 };
 
                 // Type and Description are set after the initializer, so the Description copied
