@@ -183,23 +183,23 @@ namespace TelneBex
                             // A single query returns "Width?Height?Depth" as one string, which is
                             // then split on '?'. Each chassis manufacturer has its own database
                             // file named after the manufacturer in the shared library folder.
-                            string address = SQLiteMethods.ReturnValue(
+                            string chassisSize = SQLiteMethods.ReturnValue(
                                 "Data Source=" + _addressOfBases 
                                 + "\\" + chassis.Manufacturer + ".xml;Version=3",
                                 "SELECT Width || '?' || Height || '?' || Depth from Full_Table " +
                                 "WHERE upper(Manufacturer) =  '" + chassis.Manufacturer.ToUpper().Replace("'", "''") +
                                 "' AND upper(Model) = '" + chassis.Model.ToUpper().Replace("'", "''") + "'");
 
-                            string[] splittedAddress = address.Split('?');
+                            string[] chassisSizes = chassisSize.Split('?');
 
                             // The database stores sizes in units ten times smaller than
                             // millimetres, so dividing by 10 gives millimetres; for example, a
                             // stored width of 4830 becomes 483 mm.
-                            double chassisWidthMm = XmlConvert.ToDouble(splittedAddress[0]) / 10.0;
+                            double chassisWidthMm = XmlConvert.ToDouble(chassisSizes[0]) / 10.0;
                             // XmlConvert parses with an invariant format, so values must use '.'
                             // as the decimal separator whatever the user's culture is.
-                            double chassisHeightMm = XmlConvert.ToDouble(splittedAddress[1]) / 10.0;
-                            double chassisDepthMm = XmlConvert.ToDouble(splittedAddress[2]) / 10.0;
+                            double chassisHeightMm = XmlConvert.ToDouble(chassisSizes[1]) / 10.0;
+                            double chassisDepthMm = XmlConvert.ToDouble(chassisSizes[2]) / 10.0;
 
                             // If several chassis groups share the Sysname, the last one found is
                             // used. If none is found, the group is null, the next line throws, and
@@ -245,9 +245,9 @@ namespace TelneBex
                                 // 25 / 3 = 8.33, then / 3 ≈ 2.78.
                                 double sizeNew = Math.Round(sizeText / (actualItem.Sysname.Length * 0.6), 2) / 3;
 
-                                TextNoteOptions anglededText = CreateTextOptions(sizeNew, direction, this._uiapp.ActiveUIDocument.Document, tr);
+                                TextNoteOptions angledText = CreateTextOptions(sizeNew, direction, this._uiapp.ActiveUIDocument.Document, tr);
 
-                                TextNote tN = TextNote.Create(doc, aView.Id, new XYZ((P1.X + P3.X) / 2, (P1.Y + P3.Y) / 2, 0), actualItem.Sysname, anglededText);
+                                TextNote tN = TextNote.Create(doc, aView.Id, new XYZ((P1.X + P3.X) / 2, (P1.Y + P3.Y) / 2, 0), actualItem.Sysname, angledText);
 
                                 cw.Add(tN.Id);
                             }
@@ -384,18 +384,18 @@ namespace TelneBex
                         {
                             DeleteGroups(avi, tr);
 
-                            string address = SQLiteMethods.ReturnValue(
+                            string chassisSize = SQLiteMethods.ReturnValue(
                                 "Data Source=" + _addressOfBases
                                 + "\\" + chassis.Manufacturer + ".xml;Version=3",
                                 "SELECT Width || '?' || Height || '?' || Depth from Full_Table " +
                                 "WHERE upper(Manufacturer) =  '" + chassis.Manufacturer.ToUpper().Replace("'", "''") +
                                 "' AND upper(Model) = '" + chassis.Model.ToUpper().Replace("'", "''") + "'");
 
-                            string[] splittedAddress = address.Split('?');
+                            string[] chassisSizes = chassisSize.Split('?');
 
-                            double chassisWidthMm = XmlConvert.ToDouble(splittedAddress[0]) / 10.0;
-                            double chassisHeightMm = XmlConvert.ToDouble(splittedAddress[1]) / 10.0;
-                            double chassisDepthMm = XmlConvert.ToDouble(splittedAddress[2]) / 10.0;
+                            double chassisWidthMm = XmlConvert.ToDouble(chassisSizes[0]) / 10.0;
+                            double chassisHeightMm = XmlConvert.ToDouble(chassisSizes[1]) / 10.0;
+                            double chassisDepthMm = XmlConvert.ToDouble(chassisSizes[2]) / 10.0;
 
                             Group currentChassis = GetChassisGroup(chassis.Sysname);
                             BoundingBoxXYZ bb = currentChassis.get_BoundingBox(this._uiapp.ActiveUIDocument.Document.ActiveView);
@@ -422,9 +422,9 @@ namespace TelneBex
                                 double sizeText = chassisHeightMm / y;
                                 double sizeNew = Math.Round(sizeText / (avi.Sysname.Length * 0.6), 2) / 3;
 
-                                TextNoteOptions anglededText = CreateTextOptions(sizeNew, direction, this._uiapp.ActiveUIDocument.Document, tr);
+                                TextNoteOptions angledText = CreateTextOptions(sizeNew, direction, this._uiapp.ActiveUIDocument.Document, tr);
 
-                                TextNote tN = TextNote.Create(doc, aView.Id, new XYZ((P1.X + P3.X) / 2, (P1.Y + P3.Y) / 2, 0), avi.Sysname, anglededText);
+                                TextNote tN = TextNote.Create(doc, aView.Id, new XYZ((P1.X + P3.X) / 2, (P1.Y + P3.Y) / 2, 0), avi.Sysname, angledText);
 
                                 cw.Add(tN.Id);
                             }
@@ -555,8 +555,8 @@ namespace TelneBex
         {
             TextNoteType notetype = null;
 
-            string oldName = "GALRIRIO_Cardname";
-            string currentName = oldName;
+            string baseName = "GALRIRIO_Cardname";
+            string currentName = baseName;
 
             int n = 1;
 
@@ -573,7 +573,7 @@ namespace TelneBex
                 }
                 catch (Exception ex) when (taken)
                 {
-                    currentName = $"{oldName}_{n}";
+                    currentName = $"{baseName}_{n}";
                     n++;
                     continue;
                 }
@@ -672,13 +672,13 @@ namespace TelneBex
 
                     if (elements.Count > 0)
                     {
-                        Group newGalririoItem = this._uiapp.ActiveUIDocument.Document.Create.NewGroup(elements);
+                        Group newGroup = this._uiapp.ActiveUIDocument.Document.Create.NewGroup(elements);
 
                         // The group type is renamed to the given display name and then takes the
                         // new item data.
-                        newGalririoItem.GroupType.Name = groupName;
+                        newGroup.GroupType.Name = groupName;
 
-                        GroupClass.StoreData(newGalririoItem, newAvi);
+                        GroupClass.StoreData(newGroup, newAvi);
                     }
 
                     tr.Commit();
