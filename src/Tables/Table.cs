@@ -37,8 +37,8 @@ namespace TelneBex.Tables
         /// </summary>
         private static ElementId CreateLine(Document doc, XYZ P1, XYZ P2, View vd)
         {
-            Line holeProfileLine = Line.CreateBound(P1, P2);
-            DetailCurve dc = doc.Create.NewDetailCurve(vd, holeProfileLine);
+            Line line = Line.CreateBound(P1, P2);
+            DetailCurve dc = doc.Create.NewDetailCurve(vd, line);
 
             return dc.Id;
         }
@@ -109,7 +109,7 @@ namespace TelneBex.Tables
                 }
 
                 int i = num;
-                foreach (GalririoItem aa in devices)
+                foreach (GalririoItem device in devices)
                 {
                     for (int j = 0; j < selectedHeaders.Count; j++)
                     {
@@ -118,7 +118,7 @@ namespace TelneBex.Tables
                         // and the next line throws.
                         System.Reflection.PropertyInfo itemProperty = type.GetProperty(selectedHeaders[j].HeaderText);
 
-                        arr[i, j] = itemProperty.GetValue(aa, null).ToString();
+                        arr[i, j] = itemProperty.GetValue(device, null).ToString();
                     }
 
                     i++;
@@ -237,7 +237,7 @@ namespace TelneBex.Tables
                     Ids.Add(CreateLine(uidoc.Document, P2, P4, a));
                     // Bottom-left corner of the row's first cell, kept for the full-width bottom
                     // line.
-                    XYZ useless = P3;
+                    XYZ rowBottomLeft = P3;
                     if (devices.ElementAt(i).Location != "")
                     {
                         text1 = TextNote.Create(uidoc.Document, a.Id, new XYZ((P1.X + P4.X) / 2, (P1.Y + P4.Y) / 2, 0), devices.ElementAt(i).Location, tno);
@@ -299,7 +299,7 @@ namespace TelneBex.Tables
 
                     // Bottom border from the row's left edge to the right end of the last cell,
                     // 210 mm long.
-                    Ids.Add(CreateLine(uidoc.Document, useless, P4, a));
+                    Ids.Add(CreateLine(uidoc.Document, rowBottomLeft, P4, a));
 
 
                     // The next row starts 5 mm lower, at the same left X.
@@ -538,14 +538,14 @@ namespace TelneBex.Tables
                 }
 
                 int i = num;
-                foreach (GalririoCable aa in selectedItems)
+                foreach (GalririoCable cable in selectedItems)
                 {
                     for (int j = 0; j < selectedHeaders.Count; j++)
                     {
                         Type type = typeof(GalririoCable);
                         System.Reflection.PropertyInfo itemProperty = type.GetProperty(selectedHeaders[j]);
                         if (itemProperty != null)
-                            arr[i, j] = itemProperty.GetValue(aa, null) == null ? "" : itemProperty.GetValue(aa, null).ToString();
+                            arr[i, j] = itemProperty.GetValue(cable, null) == null ? "" : itemProperty.GetValue(cable, null).ToString();
                         else
                             arr[i, j] = "";
                     }
