@@ -230,8 +230,8 @@ namespace TelneBex
                     select.Add(textRightNumber.Id);
                     // The midpoint of the 2 mm stub is 1 mm, and 0.5 mm is added, so the connector
                     // type starts 1.5 mm right of the row origin and 1.2 mm below the row line.
-                    TextNote textLeftNumberMM = TextNote.Create(doc, view.Id, new XYZ((firstLinePointOne.X + firstLinePointTwo.X) / 2 + MmToFoot(0.5), upleftPointCurrent.Y - MmToFoot(1.2), 0), panel.Connector, leftBold);
-                    select.Add(textLeftNumberMM.Id);
+                    TextNote textConnector = TextNote.Create(doc, view.Id, new XYZ((firstLinePointOne.X + firstLinePointTwo.X) / 2 + MmToFoot(0.5), upleftPointCurrent.Y - MmToFoot(1.2), 0), panel.Connector, leftBold);
+                    select.Add(textConnector.Id);
 
                     // Every group gets the same name, and the patch panel data is attached to each
                     // group so it can be read back from the drawing.
@@ -255,7 +255,7 @@ namespace TelneBex
             // Sysname must hold at least three "|||"-separated parts: name, number and connector.
             // With fewer parts, ElementAt throws ArgumentOutOfRangeException before any
             // transaction starts.
-            var notebook = item.Sysname.Split(new[] { "|||" }, StringSplitOptions.None).ElementAt(0);
+            var panelName = item.Sysname.Split(new[] { "|||" }, StringSplitOptions.None).ElementAt(0);
             var number = item.Sysname.Split(new[] { "|||" }, StringSplitOptions.None).ElementAt(1);
             var connector = item.Sysname.Split(new[] { "|||" }, StringSplitOptions.None).ElementAt(2);
 
@@ -276,10 +276,10 @@ namespace TelneBex
             Match match2 = regex2.Match(item.Description);
 
             string size = match2.Groups[2].Value;
-            string connnectorsType = match2.Groups[4].Value;
+            string connectorsType = match2.Groups[4].Value;
 
             var patchPanel = new PatchPanel();
-            patchPanel.Sysname = notebook;
+            patchPanel.Sysname = panelName;
             // Quantity is kept as text here and is only parsed when the first constructor converts
             // it with Convert.ToInt32.
             patchPanel.Quantity = size;
@@ -459,8 +459,8 @@ namespace TelneBex
                 select.Add(textLeftNumber.Id);
                 TextNote textRightNumber = TextNote.Create(doc, view.Id, new XYZ((thirdLinePointOne.X + fourthLinePointOne.X) / 2, upleftPointCurrent.Y, 0), number, midBold);
                 select.Add(textRightNumber.Id);
-                TextNote textLeftNumberMM = TextNote.Create(doc, view.Id, new XYZ((firstLinePointOne.X + firstLinePointTwo.X) / 2 + MmToFoot(0.5), upleftPointCurrent.Y - MmToFoot(1.2), 0), patchPanel.Connector, leftBold);
-                select.Add(textLeftNumberMM.Id);
+                TextNote textConnector = TextNote.Create(doc, view.Id, new XYZ((firstLinePointOne.X + firstLinePointTwo.X) / 2 + MmToFoot(0.5), upleftPointCurrent.Y - MmToFoot(1.2), 0), patchPanel.Connector, leftBold);
+                select.Add(textConnector.Id);
 
                 // The group holds everything drawn in this transaction, and the rebuilt panel,
                 // including its "A"/"B" sides, is stored on it.
