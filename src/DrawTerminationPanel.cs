@@ -220,8 +220,8 @@ namespace TelneBex
             // Sysname must hold at least three parts separated by "|||": system name, number and
             // connector code. With fewer parts, ElementAt throws ArgumentOutOfRangeException
             // before anything is drawn.
-            string sysn = item.Sysname.Split(new string[] { "|||" }, StringSplitOptions.None).ElementAt(0);
-            string nbr = item.Sysname.Split(new string[] { "|||" }, StringSplitOptions.None).ElementAt(1);
+            string panelName = item.Sysname.Split(new string[] { "|||" }, StringSplitOptions.None).ElementAt(0);
+            string number = item.Sysname.Split(new string[] { "|||" }, StringSplitOptions.None).ElementAt(1);
             string code = item.Sysname.Split(new string[] { "|||" }, StringSplitOptions.None).ElementAt(2);
 
             // Groups 2, 5 and 8 are the digit captures. For example, "Width 600, Depth 300, Height
@@ -240,7 +240,7 @@ namespace TelneBex
             string connectors = matc.Groups[2].Value;
 
             TerminationPanel panel = new TerminationPanel();
-            panel.Sysname = sysn;
+            panel.Sysname = panelName;
             // Each name is trimmed, so "A, B" as the panel data writes it becomes "A" and "B".
             panel.Connectors = connectors.Split(',').Select(c => c.Trim()).ToList();
             // The A and B designations are fixed here rather than read from the item.
@@ -250,7 +250,7 @@ namespace TelneBex
             panel.Depth = DepthM;
             panel.Height = HeightM;
             panel.Width = WidthM;
-            panel.Number = nbr;
+            panel.Number = number;
 
             using (Transaction tran = new Transaction(doc, "DrawLines"))
             {
@@ -385,7 +385,7 @@ namespace TelneBex
                 //add number of panel (first - second connector equals the same numbers)
                 TextNote labelNb1 = TextNote.Create(doc, view.Id,
                 new XYZ((P2.X + P7.X) / 2, (pt1).Y - (i * MmToFoot(_betweenConnectors)), 0),
-                nbr, optionsNb1);
+                number, optionsNb1);
                 // Both number labels show the imported number text as given, with no "D2" padding.
                 lines.Add(labelNb1.Id);
 
@@ -393,7 +393,7 @@ namespace TelneBex
                 //add second number of panel (second - fourth A&B connector equals the same numbers)
                 TextNote labelNb2 = TextNote.Create(doc, view.Id,
                 new XYZ((A1.X + A6.X) / 2, (pt1).Y - (i * MmToFoot(_betweenConnectors)), 0),
-                nbr, optionsNb1);
+                number, optionsNb1);
                 lines.Add(labelNb2.Id);
 
                 //add connector letter
