@@ -74,8 +74,8 @@ namespace TelneBex.Geometry
 
                 // The flag's half-height and the inset of its pointed ends. Both are 1.6 mm, so
                 // each point is cut at 45 degrees.
-                double milemeter16 = StaticGeometry.MmToFoot(1.6);
-                double milemeter16Catet = StaticGeometry.MmToFoot(1.6);
+                double halfHeight = StaticGeometry.MmToFoot(1.6);
+                double pointInset = StaticGeometry.MmToFoot(1.6);
 
                 // The flag is mirrored at index 0 for an OUT end and at index 1 for an IN end. Any
                 // other index or type leaves the caller's value unchanged.
@@ -113,11 +113,11 @@ namespace TelneBex.Geometry
                         // at w1 along X, and the four corner points sit 1.6 mm above or below that
                         // line. The signs of the 1.6 mm X offsets decide whether each end is a
                         // notch or a point.
-                        XYZ Bu = new XYZ(B.X- milemeter16Catet, B.Y + milemeter16, 0);
-                        XYZ Bt = new XYZ(B.X - milemeter16Catet+ w1, B.Y + milemeter16, 0);
+                        XYZ Bu = new XYZ(B.X- pointInset, B.Y + halfHeight, 0);
+                        XYZ Bt = new XYZ(B.X - pointInset+ w1, B.Y + halfHeight, 0);
                         XYZ Bm = new XYZ(B.X  +w1, B.Y, 0);
-                        XYZ Bm2 = new XYZ(B.X +w1 -milemeter16Catet, B.Y- milemeter16, 0);
-                        XYZ Bl = new XYZ(B.X - milemeter16Catet, B.Y - milemeter16, 0);
+                        XYZ Bm2 = new XYZ(B.X +w1 -pointInset, B.Y- halfHeight, 0);
+                        XYZ Bl = new XYZ(B.X - pointInset, B.Y - halfHeight, 0);
 
                         // Segments are created in outline order, so the loop closes when the last
                         // segment runs from Bl back to B.
@@ -161,11 +161,11 @@ namespace TelneBex.Geometry
                         // Mirrored OUT case: the stem runs 25 mm in the negative X direction and
                         // the flag extends further toward negative X by w1.
                         XYZ B = new XYZ(closestPoint.Point.X - StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
-                        XYZ Bu = new XYZ(B.X + milemeter16Catet, B.Y + milemeter16, 0);
-                        XYZ Bt = new XYZ(B.X + milemeter16Catet - w1, B.Y + milemeter16, 0);
+                        XYZ Bu = new XYZ(B.X + pointInset, B.Y + halfHeight, 0);
+                        XYZ Bt = new XYZ(B.X + pointInset - w1, B.Y + halfHeight, 0);
                         XYZ Bm = new XYZ(B.X - w1, B.Y, 0);
-                        XYZ Bm2 = new XYZ(B.X - w1 + milemeter16Catet, B.Y - milemeter16, 0);
-                        XYZ Bl = new XYZ(B.X + milemeter16Catet, B.Y - milemeter16, 0);
+                        XYZ Bm2 = new XYZ(B.X - w1 + pointInset, B.Y - halfHeight, 0);
+                        XYZ Bl = new XYZ(B.X + pointInset, B.Y - halfHeight, 0);
 
                         ElementId feather1 = CreateLine(uiapp.ActiveUIDocument.Document, closestPoint.Point, B, uiapp.ActiveUIDocument.ActiveView);
                         ElementId feather2 = CreateLine(uiapp.ActiveUIDocument.Document, B, Bu, uiapp.ActiveUIDocument.ActiveView);
@@ -205,11 +205,11 @@ namespace TelneBex.Geometry
                             w1 = StaticGeometry.MmToFoot((ciOut.Sysname + " " + ciOut.Description).Length) + StaticGeometry.MmToFoot(15);
                         }
                         XYZ B = new XYZ(closestPoint.Point.X - StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
-                        XYZ Bu = new XYZ(B.X - milemeter16Catet, B.Y + milemeter16, 0);
-                        XYZ Bt = new XYZ(B.X  - milemeter16Catet - w1, B.Y + milemeter16, 0);
+                        XYZ Bu = new XYZ(B.X - pointInset, B.Y + halfHeight, 0);
+                        XYZ Bt = new XYZ(B.X  - pointInset - w1, B.Y + halfHeight, 0);
                         XYZ Bm = new XYZ(B.X - w1, B.Y, 0);
-                        XYZ Bm2 = new XYZ(B.X -w1 - milemeter16Catet, B.Y - milemeter16, 0);
-                        XYZ Bl = new XYZ(B.X - milemeter16Catet, B.Y - milemeter16, 0);
+                        XYZ Bm2 = new XYZ(B.X -w1 - pointInset, B.Y - halfHeight, 0);
+                        XYZ Bl = new XYZ(B.X - pointInset, B.Y - halfHeight, 0);
 
                         ElementId feather1 = CreateLine(uiapp.ActiveUIDocument.Document, closestPoint.Point, B, uiapp.ActiveUIDocument.ActiveView);
                         ElementId feather2 = CreateLine(uiapp.ActiveUIDocument.Document, B, Bu, uiapp.ActiveUIDocument.ActiveView);
@@ -243,11 +243,11 @@ namespace TelneBex.Geometry
                         // Mirrored IN case: the flag extends toward positive X, so B is the
                         // leftmost end and the text anchors there.
                         XYZ B = new XYZ(closestPoint.Point.X + StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
-                        XYZ Bu = new XYZ(B.X + milemeter16Catet, B.Y + milemeter16, 0);
-                        XYZ Bt = new XYZ(B.X + milemeter16Catet + w1, B.Y + milemeter16, 0);
+                        XYZ Bu = new XYZ(B.X + pointInset, B.Y + halfHeight, 0);
+                        XYZ Bt = new XYZ(B.X + pointInset + w1, B.Y + halfHeight, 0);
                         XYZ Bm = new XYZ(B.X + w1, B.Y, 0);
-                        XYZ Bm2 = new XYZ(B.X + w1 + milemeter16Catet, B.Y - milemeter16, 0);
-                        XYZ Bl = new XYZ(B.X + milemeter16Catet, B.Y - milemeter16, 0);
+                        XYZ Bm2 = new XYZ(B.X + w1 + pointInset, B.Y - halfHeight, 0);
+                        XYZ Bl = new XYZ(B.X + pointInset, B.Y - halfHeight, 0);
 
                         ElementId feather1 = CreateLine(uiapp.ActiveUIDocument.Document, closestPoint.Point, B, uiapp.ActiveUIDocument.ActiveView);
                         ElementId feather2 = CreateLine(uiapp.ActiveUIDocument.Document, B, Bu, uiapp.ActiveUIDocument.ActiveView);
@@ -328,8 +328,8 @@ namespace TelneBex.Geometry
                 tnOptions.VerticalAlignment = VerticalTextAlignment.Top;
                 tnOptions.TypeId = textNoteType.Id;
 
-                double milemeter16 = StaticGeometry.MmToFoot(1.6);
-                double milemeter16Catet = StaticGeometry.MmToFoot(1.6);
+                double halfHeight = StaticGeometry.MmToFoot(1.6);
+                double pointInset = StaticGeometry.MmToFoot(1.6);
 
 
                 // Unlike the other overload, the "Left" branch of an OUT marker here labels with
@@ -351,11 +351,11 @@ namespace TelneBex.Geometry
                         // B lies 25 mm toward positive X. The 1.6 mm offsets carry the same sign
                         // as w1, so both ends of the outline lean the same way.
                         XYZ B = new XYZ(closestPoint.Point.X + StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
-                        XYZ Bu = new XYZ(B.X + milemeter16Catet, B.Y + milemeter16, 0);                     
-                        XYZ Bt = new XYZ(B.X + milemeter16Catet+w1, B.Y + milemeter16, 0);                        
+                        XYZ Bu = new XYZ(B.X + pointInset, B.Y + halfHeight, 0);                     
+                        XYZ Bt = new XYZ(B.X + pointInset+w1, B.Y + halfHeight, 0);                        
                         XYZ Bm = new XYZ(B.X  +w1, B.Y, 0);                    
-                        XYZ Bm2 = new XYZ(B.X  +w1+ milemeter16Catet, B.Y - milemeter16, 0);
-                        XYZ Bl = new XYZ(B.X+ milemeter16Catet, B.Y - milemeter16, 0);
+                        XYZ Bm2 = new XYZ(B.X  +w1+ pointInset, B.Y - halfHeight, 0);
+                        XYZ Bl = new XYZ(B.X+ pointInset, B.Y - halfHeight, 0);
 
                         ElementId feather1 = CreateLine(uiapp.ActiveUIDocument.Document, closestPoint.Point, B, uiapp.ActiveUIDocument.ActiveView);
                         ElementId feather2 = CreateLine(uiapp.ActiveUIDocument.Document, B, Bu, uiapp.ActiveUIDocument.ActiveView);
@@ -394,11 +394,11 @@ namespace TelneBex.Geometry
                         // negative, which shapes the ends differently while the width stays the
                         // same.
                         XYZ B = new XYZ(closestPoint.Point.X + StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
-                        XYZ Bu = new XYZ(B.X - milemeter16Catet, B.Y + milemeter16, 0);
-                        XYZ Bt = new XYZ(B.X - milemeter16Catet + w1, B.Y + milemeter16, 0);
+                        XYZ Bu = new XYZ(B.X - pointInset, B.Y + halfHeight, 0);
+                        XYZ Bt = new XYZ(B.X - pointInset + w1, B.Y + halfHeight, 0);
                         XYZ Bm = new XYZ(B.X + w1, B.Y, 0);
-                        XYZ Bm2 = new XYZ(B.X + w1 - milemeter16Catet, B.Y - milemeter16, 0);
-                        XYZ Bl = new XYZ(B.X - milemeter16Catet, B.Y - milemeter16, 0);
+                        XYZ Bm2 = new XYZ(B.X + w1 - pointInset, B.Y - halfHeight, 0);
+                        XYZ Bl = new XYZ(B.X - pointInset, B.Y - halfHeight, 0);
 
                         ElementId feather1 = CreateLine(uiapp.ActiveUIDocument.Document, closestPoint.Point, B, uiapp.ActiveUIDocument.ActiveView);
                         ElementId feather2 = CreateLine(uiapp.ActiveUIDocument.Document, B, Bu, uiapp.ActiveUIDocument.ActiveView);
@@ -438,11 +438,11 @@ namespace TelneBex.Geometry
                         // B lies 25 mm toward negative X and Bm lies a further w1 beyond it, so Bm
                         // is the leftmost end.
                         XYZ B = new XYZ(closestPoint.Point.X - StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
-                        XYZ Bu = new XYZ(B.X + milemeter16Catet, B.Y + milemeter16, 0);
-                        XYZ Bt = new XYZ(B.X + milemeter16Catet - w1, B.Y + milemeter16, 0);
+                        XYZ Bu = new XYZ(B.X + pointInset, B.Y + halfHeight, 0);
+                        XYZ Bt = new XYZ(B.X + pointInset - w1, B.Y + halfHeight, 0);
                         XYZ Bm = new XYZ(B.X - w1, B.Y, 0);
-                        XYZ Bm2 = new XYZ(B.X - w1 + milemeter16Catet, B.Y - milemeter16, 0);
-                        XYZ Bl = new XYZ(B.X + milemeter16Catet, B.Y - milemeter16, 0);
+                        XYZ Bm2 = new XYZ(B.X - w1 + pointInset, B.Y - halfHeight, 0);
+                        XYZ Bl = new XYZ(B.X + pointInset, B.Y - halfHeight, 0);
 
                         ElementId feather1 = CreateLine(uiapp.ActiveUIDocument.Document, closestPoint.Point, B, uiapp.ActiveUIDocument.ActiveView);
                         ElementId feather2 = CreateLine(uiapp.ActiveUIDocument.Document, B, Bu, uiapp.ActiveUIDocument.ActiveView);
@@ -478,11 +478,11 @@ namespace TelneBex.Geometry
                         // Both the 1.6 mm offsets and w1 point toward negative X, so the outline
                         // leans the same way at both ends.
                         XYZ B = new XYZ(closestPoint.Point.X - StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
-                        XYZ Bu = new XYZ(B.X - milemeter16Catet, B.Y + milemeter16, 0);
-                        XYZ Bt = new XYZ(B.X - milemeter16Catet - w1, B.Y + milemeter16, 0);
+                        XYZ Bu = new XYZ(B.X - pointInset, B.Y + halfHeight, 0);
+                        XYZ Bt = new XYZ(B.X - pointInset - w1, B.Y + halfHeight, 0);
                         XYZ Bm = new XYZ(B.X - w1, B.Y, 0);
-                        XYZ Bm2 = new XYZ(B.X - w1 - milemeter16Catet, B.Y - milemeter16, 0);
-                        XYZ Bl = new XYZ(B.X - milemeter16Catet, B.Y - milemeter16, 0);
+                        XYZ Bm2 = new XYZ(B.X - w1 - pointInset, B.Y - halfHeight, 0);
+                        XYZ Bl = new XYZ(B.X - pointInset, B.Y - halfHeight, 0);
 
                         ElementId feather1 = CreateLine(uiapp.ActiveUIDocument.Document, closestPoint.Point, B, uiapp.ActiveUIDocument.ActiveView);
                         ElementId feather2 = CreateLine(uiapp.ActiveUIDocument.Document, B, Bu, uiapp.ActiveUIDocument.ActiveView);
