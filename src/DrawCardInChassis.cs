@@ -169,8 +169,8 @@ namespace TelneBex
 
                     if (m.Success)
                     {
-                        int y = int.Parse(m.Groups["rows"].Value);
-                        int x = int.Parse(m.Groups["slots"].Value);
+                        int rows = int.Parse(m.Groups["rows"].Value);
+                        int slots = int.Parse(m.Groups["slots"].Value);
                         string direction = m.Groups["direction"].Value;
 
                         if (actualItem.Type == "Device")
@@ -216,8 +216,8 @@ namespace TelneBex
                             if (direction == "V")
                             {
 
-                                double cardWidth = MmToFoot(chassisWidthMm / x);
-                                double cardHeight = MmToFoot(chassisHeightMm / y);
+                                double cardWidth = MmToFoot(chassisWidthMm / slots);
+                                double cardHeight = MmToFoot(chassisHeightMm / rows);
 
                                 // This is the vertical layout. The card's left edge starts at the
                                 // chassis bounding-box right edge, minus the chassis width, minus
@@ -238,7 +238,7 @@ namespace TelneBex
                                 cw.Add(CreateLine(doc, P3, P4, aView));
                                 cw.Add(CreateLine(doc, P4, P1, aView));
 
-                                double sizeText = chassisHeightMm / y;
+                                double sizeText = chassisHeightMm / rows;
                                 // The text height is the row height divided by 0.6 per character
                                 // of the name, rounded to 2 places, then divided by 3. For
                                 // example, 100 mm over 4 rows gives 25; a 5-character name gives
@@ -253,8 +253,8 @@ namespace TelneBex
                             }
                             else
                             {
-                                double cardWidth = MmToFoot(chassisWidthMm / y);
-                                double cardHeight = MmToFoot(chassisHeightMm / x);
+                                double cardWidth = MmToFoot(chassisWidthMm / rows);
+                                double cardHeight = MmToFoot(chassisHeightMm / slots);
 
                                 // This is the horizontal layout, where the roles swap. Rows
                                 // advance to the right by one card width each, and slots advance
@@ -273,7 +273,7 @@ namespace TelneBex
                                 // In the horizontal layout, chassis width / rows is the card
                                 // width, so the label is sized against the card's width rather
                                 // than its height.
-                                double sizeText = chassisWidthMm / y;
+                                double sizeText = chassisWidthMm / rows;
                                 double sizeNew = Math.Round(sizeText / (actualItem.Sysname.Length * 0.6), 2) / 3;
 
                                 TextNoteOptions horizontalText = CreateTextOptions(sizeNew, direction, this._uiapp.ActiveUIDocument.Document, tr);
@@ -376,8 +376,8 @@ namespace TelneBex
 
                     if (m.Success)
                     {
-                        int y = int.Parse(m.Groups["rows"].Value);
-                        int x = int.Parse(m.Groups["slots"].Value);
+                        int rows = int.Parse(m.Groups["rows"].Value);
+                        int slots = int.Parse(m.Groups["slots"].Value);
                         string direction = m.Groups["direction"].Value;
 
                         if (avi.Type == "Device")
@@ -406,8 +406,8 @@ namespace TelneBex
 
                             if (direction == "V")
                             {
-                                double cardWidth = MmToFoot(chassisWidthMm / x);
-                                double cardHeight = MmToFoot(chassisHeightMm / y);
+                                double cardWidth = MmToFoot(chassisWidthMm / slots);
+                                double cardHeight = MmToFoot(chassisHeightMm / rows);
 
                                 XYZ P1 = new XYZ(bb.Max.X - MmToFoot(chassisWidthMm)- MmToFoot(1.5) + (slot - 1) * cardWidth, maxXpoint.Y - (cardHeight * row), 0);
                                 XYZ P2 = new XYZ(P1.X, P1.Y + cardHeight, 0);
@@ -419,7 +419,7 @@ namespace TelneBex
                                 cw.Add(CreateLine(doc, P3, P4, aView));
                                 cw.Add(CreateLine(doc, P4, P1, aView));
 
-                                double sizeText = chassisHeightMm / y;
+                                double sizeText = chassisHeightMm / rows;
                                 double sizeNew = Math.Round(sizeText / (avi.Sysname.Length * 0.6), 2) / 3;
 
                                 TextNoteOptions angledText = CreateTextOptions(sizeNew, direction, this._uiapp.ActiveUIDocument.Document, tr);
@@ -430,8 +430,8 @@ namespace TelneBex
                             }
                             else
                             {
-                                double cardWidth = MmToFoot(chassisWidthMm / y);
-                                double cardHeight = MmToFoot(chassisHeightMm / x);
+                                double cardWidth = MmToFoot(chassisWidthMm / rows);
+                                double cardHeight = MmToFoot(chassisHeightMm / slots);
 
                                 XYZ P1 = new XYZ(bb.Max.X - MmToFoot(chassisWidthMm) - MmToFoot(1.5) + (row - 1) * cardWidth, maxXpoint.Y - (cardHeight * (slot - 1)), 0);
                                 XYZ P2 = new XYZ(P1.X, P1.Y - cardHeight * rowSlotCount, 0);
@@ -443,7 +443,7 @@ namespace TelneBex
                                 cw.Add(CreateLine(doc, P3, P4, aView));
                                 cw.Add(CreateLine(doc, P4, P1, aView));
 
-                                double sizeText = chassisWidthMm / y;
+                                double sizeText = chassisWidthMm / rows;
                                 double sizeNew = Math.Round(sizeText / (avi.Sysname.Length * 0.6), 2) / 3;
 
                                 TextNoteOptions horizontalText = CreateTextOptions(sizeNew, direction, this._uiapp.ActiveUIDocument.Document, tr);
