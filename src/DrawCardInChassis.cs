@@ -19,7 +19,7 @@ namespace TelneBex
     class DrawCardInChassis
     {
         const double _inchToMm = 25.4;
-        const double _footToMm = 25.4 * 12;
+        const double _footToMm = _inchToMm * 12;
         const double _blockWidth = 32;
         const double _connectorLength = 6;
         const double _rackUnit = 4.4;
@@ -169,9 +169,8 @@ namespace TelneBex
 
                     if (m.Success)
                     {
-                        int y = int.Parse(m.Groups["rows"].Value);
-                        int x = int.Parse(m.Groups["slots"].Value);
-                        int cardsInChassis = y * x;
+                        int rows = int.Parse(m.Groups["rows"].Value);
+                        int slots = int.Parse(m.Groups["slots"].Value);
                         string direction = m.Groups["direction"].Value;
 
                         if (actualItem.Type == "Device")
@@ -184,23 +183,23 @@ namespace TelneBex
                             // A single query returns "Width?Height?Depth" as one string, which is
                             // then split on '?'. Each chassis manufacturer has its own database
                             // file named after the manufacturer in the shared library folder.
-                            string address = SQLiteMethods.ReturnValue(
+                            string chassisSize = SQLiteMethods.ReturnValue(
                                 "Data Source=" + _addressOfBases 
                                 + "\\" + chassis.Manufacturer + ".xml;Version=3",
                                 "SELECT Width || '?' || Height || '?' || Depth from Full_Table " +
                                 "WHERE upper(Manufacturer) =  '" + chassis.Manufacturer.ToUpper().Replace("'", "''") +
                                 "' AND upper(Model) = '" + chassis.Model.ToUpper().Replace("'", "''") + "'");
 
-                            string[] splittedAddress = address.Split('?');
+                            string[] chassisSizes = chassisSize.Split('?');
 
                             // The database stores sizes in units ten times smaller than
                             // millimetres, so dividing by 10 gives millimetres; for example, a
                             // stored width of 4830 becomes 483 mm.
-                            double chassisWidthMm = XmlConvert.ToDouble(splittedAddress[0]) / 10.0;
+                            double chassisWidthMm = XmlConvert.ToDouble(chassisSizes[0]) / 10.0;
                             // XmlConvert parses with an invariant format, so values must use '.'
                             // as the decimal separator whatever the user's culture is.
-                            double chassisHeightMm = XmlConvert.ToDouble(splittedAddress[1]) / 10.0;
-                            double chassisDepthMm = XmlConvert.ToDouble(splittedAddress[2]) / 10.0;
+                            double chassisHeightMm = XmlConvert.ToDouble(chassisSizes[1]) / 10.0;
+                            double chassisDepthMm = XmlConvert.ToDouble(chassisSizes[2]) / 10.0;
 
                             // If several chassis groups share the Sysname, the last one found is
                             // used. If none is found, the group is null, the next line throws, and
@@ -217,8 +216,8 @@ namespace TelneBex
                             if (direction == "V")
                             {
 
-                                double cardWidth = MmToFoot(chassisWidthMm / x);
-                                double cardHeight = MmToFoot(chassisHeightMm / y);
+                                double cardWidth = MmToFoot(chassisWidthMm / slots);
+                                double cardHeight = MmToFoot(chassisHeightMm / rows);
 
                                 // This is the vertical layout. The card's left edge starts at the
                                 // chassis bounding-box right edge, minus the chassis width, minus
@@ -239,23 +238,23 @@ namespace TelneBex
                                 cw.Add(CreateLine(doc, P3, P4, aView));
                                 cw.Add(CreateLine(doc, P4, P1, aView));
 
-                                double sizeText = chassisHeightMm / y;
+                                double sizeText = chassisHeightMm / rows;
                                 // The text height is the row height divided by 0.6 per character
                                 // of the name, rounded to 2 places, then divided by 3. For
                                 // example, 100 mm over 4 rows gives 25; a 5-character name gives
                                 // 25 / 3 = 8.33, then / 3 ≈ 2.78.
                                 double sizeNew = Math.Round(sizeText / (actualItem.Sysname.Length * 0.6), 2) / 3;
 
-                                TextNoteOptions anglededText = CreateTextOptions(sizeNew, direction, this._uiapp.ActiveUIDocument.Document, tr);
+                                TextNoteOptions angledText = CreateTextOptions(sizeNew, direction, this._uiapp.ActiveUIDocument.Document, tr);
 
-                                TextNote tN = TextNote.Create(doc, aView.Id, new XYZ((P1.X + P3.X) / 2, (P1.Y + P3.Y) / 2, 0), actualItem.Sysname, anglededText);
+                                TextNote tN = TextNote.Create(doc, aView.Id, new XYZ((P1.X + P3.X) / 2, (P1.Y + P3.Y) / 2, 0), actualItem.Sysname, angledText);
 
                                 cw.Add(tN.Id);
                             }
                             else
                             {
-                                double cardWidth = MmToFoot(chassisWidthMm / y);
-                                double cardHeight = MmToFoot(chassisHeightMm / x);
+                                double cardWidth = MmToFoot(chassisWidthMm / rows);
+                                double cardHeight = MmToFoot(chassisHeightMm / slots);
 
                                 // This is the horizontal layout, where the roles swap. Rows
                                 // advance to the right by one card width each, and slots advance
@@ -274,7 +273,7 @@ namespace TelneBex
                                 // In the horizontal layout, chassis width / rows is the card
                                 // width, so the label is sized against the card's width rather
                                 // than its height.
-                                double sizeText = chassisWidthMm / y;
+                                double sizeText = chassisWidthMm / rows;
                                 double sizeNew = Math.Round(sizeText / (actualItem.Sysname.Length * 0.6), 2) / 3;
 
                                 TextNoteOptions horizontalText = CreateTextOptions(sizeNew, direction, this._uiapp.ActiveUIDocument.Document, tr);
@@ -377,27 +376,26 @@ namespace TelneBex
 
                     if (m.Success)
                     {
-                        int y = int.Parse(m.Groups["rows"].Value);
-                        int x = int.Parse(m.Groups["slots"].Value);
-                        int cardsInChassis = y * x;
+                        int rows = int.Parse(m.Groups["rows"].Value);
+                        int slots = int.Parse(m.Groups["slots"].Value);
                         string direction = m.Groups["direction"].Value;
 
                         if (avi.Type == "Device")
                         {
                             DeleteGroups(avi, tr);
 
-                            string address = SQLiteMethods.ReturnValue(
+                            string chassisSize = SQLiteMethods.ReturnValue(
                                 "Data Source=" + _addressOfBases
                                 + "\\" + chassis.Manufacturer + ".xml;Version=3",
                                 "SELECT Width || '?' || Height || '?' || Depth from Full_Table " +
                                 "WHERE upper(Manufacturer) =  '" + chassis.Manufacturer.ToUpper().Replace("'", "''") +
                                 "' AND upper(Model) = '" + chassis.Model.ToUpper().Replace("'", "''") + "'");
 
-                            string[] splittedAddress = address.Split('?');
+                            string[] chassisSizes = chassisSize.Split('?');
 
-                            double chassisWidthMm = XmlConvert.ToDouble(splittedAddress[0]) / 10.0;
-                            double chassisHeightMm = XmlConvert.ToDouble(splittedAddress[1]) / 10.0;
-                            double chassisDepthMm = XmlConvert.ToDouble(splittedAddress[2]) / 10.0;
+                            double chassisWidthMm = XmlConvert.ToDouble(chassisSizes[0]) / 10.0;
+                            double chassisHeightMm = XmlConvert.ToDouble(chassisSizes[1]) / 10.0;
+                            double chassisDepthMm = XmlConvert.ToDouble(chassisSizes[2]) / 10.0;
 
                             Group currentChassis = GetChassisGroup(chassis.Sysname);
                             BoundingBoxXYZ bb = currentChassis.get_BoundingBox(this._uiapp.ActiveUIDocument.Document.ActiveView);
@@ -408,8 +406,8 @@ namespace TelneBex
 
                             if (direction == "V")
                             {
-                                double cardWidth = MmToFoot(chassisWidthMm / x);
-                                double cardHeight = MmToFoot(chassisHeightMm / y);
+                                double cardWidth = MmToFoot(chassisWidthMm / slots);
+                                double cardHeight = MmToFoot(chassisHeightMm / rows);
 
                                 XYZ P1 = new XYZ(bb.Max.X - MmToFoot(chassisWidthMm)- MmToFoot(1.5) + (slot - 1) * cardWidth, maxXpoint.Y - (cardHeight * row), 0);
                                 XYZ P2 = new XYZ(P1.X, P1.Y + cardHeight, 0);
@@ -421,19 +419,19 @@ namespace TelneBex
                                 cw.Add(CreateLine(doc, P3, P4, aView));
                                 cw.Add(CreateLine(doc, P4, P1, aView));
 
-                                double sizeText = chassisHeightMm / y;
+                                double sizeText = chassisHeightMm / rows;
                                 double sizeNew = Math.Round(sizeText / (avi.Sysname.Length * 0.6), 2) / 3;
 
-                                TextNoteOptions anglededText = CreateTextOptions(sizeNew, direction, this._uiapp.ActiveUIDocument.Document, tr);
+                                TextNoteOptions angledText = CreateTextOptions(sizeNew, direction, this._uiapp.ActiveUIDocument.Document, tr);
 
-                                TextNote tN = TextNote.Create(doc, aView.Id, new XYZ((P1.X + P3.X) / 2, (P1.Y + P3.Y) / 2, 0), avi.Sysname, anglededText);
+                                TextNote tN = TextNote.Create(doc, aView.Id, new XYZ((P1.X + P3.X) / 2, (P1.Y + P3.Y) / 2, 0), avi.Sysname, angledText);
 
                                 cw.Add(tN.Id);
                             }
                             else
                             {
-                                double cardWidth = MmToFoot(chassisWidthMm / y);
-                                double cardHeight = MmToFoot(chassisHeightMm / x);
+                                double cardWidth = MmToFoot(chassisWidthMm / rows);
+                                double cardHeight = MmToFoot(chassisHeightMm / slots);
 
                                 XYZ P1 = new XYZ(bb.Max.X - MmToFoot(chassisWidthMm) - MmToFoot(1.5) + (row - 1) * cardWidth, maxXpoint.Y - (cardHeight * (slot - 1)), 0);
                                 XYZ P2 = new XYZ(P1.X, P1.Y - cardHeight * rowSlotCount, 0);
@@ -445,7 +443,7 @@ namespace TelneBex
                                 cw.Add(CreateLine(doc, P3, P4, aView));
                                 cw.Add(CreateLine(doc, P4, P1, aView));
 
-                                double sizeText = chassisWidthMm / y;
+                                double sizeText = chassisWidthMm / rows;
                                 double sizeNew = Math.Round(sizeText / (avi.Sysname.Length * 0.6), 2) / 3;
 
                                 TextNoteOptions horizontalText = CreateTextOptions(sizeNew, direction, this._uiapp.ActiveUIDocument.Document, tr);
@@ -557,8 +555,8 @@ namespace TelneBex
         {
             TextNoteType notetype = null;
 
-            string oldName = "GALRIRIO_Cardname";
-            string currentName = oldName;
+            string baseName = "GALRIRIO_Cardname";
+            string currentName = baseName;
 
             int n = 1;
 
@@ -575,7 +573,7 @@ namespace TelneBex
                 }
                 catch (Exception ex) when (taken)
                 {
-                    currentName = $"{oldName}_{n}";
+                    currentName = $"{baseName}_{n}";
                     n++;
                     continue;
                 }
@@ -598,9 +596,7 @@ namespace TelneBex
                 TypeId = notetype.Id
             };
 
-            TextNoteOptions result = configuration == "V" ? verticalNoteOption : noteOption;
-
-            return result;
+            return configuration == "V" ? verticalNoteOption : noteOption;
         }
 
         /// <summary>
@@ -676,13 +672,13 @@ namespace TelneBex
 
                     if (elements.Count > 0)
                     {
-                        Group newGalririoItem = this._uiapp.ActiveUIDocument.Document.Create.NewGroup(elements);
+                        Group newGroup = this._uiapp.ActiveUIDocument.Document.Create.NewGroup(elements);
 
                         // The group type is renamed to the given display name and then takes the
                         // new item data.
-                        newGalririoItem.GroupType.Name = groupName;
+                        newGroup.GroupType.Name = groupName;
 
-                        GroupClass.StoreData(newGalririoItem, newAvi);
+                        GroupClass.StoreData(newGroup, newAvi);
                     }
 
                     tr.Commit();
@@ -700,7 +696,7 @@ namespace TelneBex
 
         public static double FeetToMillimeters(double feet)
         {
-            return feet * 304.8; // Convert feet to millimeters
+            return Geometry.StaticGeometry.FootToMM(feet);
         }
 
         /// <summary>

@@ -101,8 +101,8 @@ namespace TelneBex
 					TextNote noteDevName = TextNote.Create(doc, ogView.Id, new XYZ((point1.X + point1.X + rWidth) / 2, (point1.Y + point1.Y + rHeight) / 2, 0), rack.Sysname, psop2_5);
 					rackElements.Add(noteDevName.Id);
 
-					Group rackGroupCab = GroupClass.MakeGroup(doc, "GALRIRIO_DeviceInRack", rackElements);
-					GroupClass.StoreData(rackGroupCab, rack);
+					Group deviceGroup = GroupClass.MakeGroup(doc, "GALRIRIO_DeviceInRack", rackElements);
+					GroupClass.StoreData(deviceGroup, rack);
 				}
 				else
                 {
@@ -118,7 +118,7 @@ namespace TelneBex
 					if (rackSpecific.IsMatch(rackItem.Description))
 					{
 						var m = rackSpecific.Match(rackItem.Description);
-						var depth = Convert.ToDouble(m.Groups[12].Value.ToString());
+						var depth = Convert.ToDouble(m.Groups[12].Value);
 						if (front)
 						{
 							// This branch offsets from the right edge by the rack depth divided by
@@ -143,8 +143,8 @@ namespace TelneBex
 					TextNote noteDevName = TextNote.Create(doc, ogView.Id, new XYZ((point1.X + point1.X + rWidth) / 2, (point1.Y + point1.Y + rHeight) / 2, 0), rack.Sysname, psop2_5);
 					rackElements.Add(noteDevName.Id);
 
-					Group rackGroupCab = GroupClass.MakeGroup(doc, "GALRIRIO_DeviceInRack", rackElements);
-					GroupClass.StoreData(rackGroupCab, rack);
+					Group deviceGroup = GroupClass.MakeGroup(doc, "GALRIRIO_DeviceInRack", rackElements);
+					GroupClass.StoreData(deviceGroup, rack);
 				}
 				t.Commit();
 			}
