@@ -14,7 +14,6 @@ namespace TelneBex
     public partial class FF : Window
     {
         private readonly UIApplication _uiapp;
-        List<string> fff = new List<string>();
         List<GalririoItem> chassis = new List<GalririoItem>();
 
         public FF(UIApplication uiapp)
@@ -32,7 +31,7 @@ namespace TelneBex
         private List<string> GetFramesList()
         {
             var list_of_drafting_view = new List<ViewDrafting>();
-            var types = new List<string>();
+            var frameNames = new List<string>();
             var groups = new List<ElementId>();
             chassis.Clear();
             if (Properties.Settings.Default.UseOnlyActiveDraftingView)
@@ -58,24 +57,22 @@ namespace TelneBex
 
                 if (avi.Type.Equals("Chassis"))
                 {
-                    if (!types.Contains(avi.Sysname))
+                    if (!frameNames.Contains(avi.Sysname))
                     {
-                        types.Add(avi.Sysname);
+                        frameNames.Add(avi.Sysname);
                         chassis.Add(avi);
                     }
                 }
             }
 
-            var sort = types.OrderBy(x => x).ToList();
-            return sort;
+            return frameNames.OrderBy(x => x).ToList();
         }
         /// <summary>
         /// Each of these getters throws if nothing is selected in the list.
         /// </summary>
         public string getSelectedFrame()
         {
-            string s = ListOfFrames_Listbox.SelectedItem.ToString();
-            return s;
+            return ListOfFrames_Listbox.SelectedItem.ToString();
         }
         /// <summary>
         /// The frame model, slot count, row count and slot arrangement getters always return empty

@@ -16,7 +16,6 @@ namespace TelneBex
     public partial class GetChassisInfo : Window
     {
         private readonly UIApplication _uiapp;
-        List<string> fff = new List<string>();
         List<GalririoItem> chassis = new List<GalririoItem>();
         List<ViewDrafting> _draftingViews = new List<ViewDrafting>();
 
@@ -34,7 +33,7 @@ namespace TelneBex
         private List<string> GetFramesList()
         {
             var list_of_drafting_view = new List<ViewDrafting>();
-            var types = new List<string>();
+            var frameNames = new List<string>();
             var groups = new List<ElementId>();
             chassis.Clear();
             if (Properties.Settings.Default.UseOnlyActiveDraftingView)
@@ -62,21 +61,19 @@ namespace TelneBex
 
                 if (avi.Type.Equals("Chassis"))
                 {
-                    if (!types.Contains(avi.Sysname))
+                    if (!frameNames.Contains(avi.Sysname))
                     {
-                        types.Add(avi.Sysname);
+                        frameNames.Add(avi.Sysname);
                         chassis.Add(avi);
                     }
                 }
             }
 
-            var sort = types.OrderBy(x => x).ToList();
-            return sort;
+            return frameNames.OrderBy(x => x).ToList();
         }
         public string getSelectedFrame()
         {
-            string s = ListOfFrames_Listbox.SelectedItem.ToString();
-            return s;
+            return ListOfFrames_Listbox.SelectedItem.ToString();
         }
         public string getFrameModel()
         {
@@ -114,15 +111,15 @@ namespace TelneBex
                 {
                     list_of_cards_in_chassis.AddRange(GalririoItemsMethods.GetCardsInChassis(_uiapp.ActiveUIDocument.Document, viewDrafting));
                 }
-                List<GalririoItem> list_of_avicaditem_device = new List<GalririoItem>();
-                var sysname = new List<string>();
+                List<GalririoItem> cardsInFrame = new List<GalririoItem>();
+                var sysnames = new List<string>();
 
                 foreach (var e1 in list_of_cards_in_chassis)
                 {
                     Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(e1);
                     GalririoItem avi = GroupClass.GetDataGalririoItem(group);
                     // Only the first device with each Sysname is kept.
-                    if (!sysname.Contains(avi.Sysname))
+                    if (!sysnames.Contains(avi.Sysname))
                     {
 
                         if (avi.Type == "Device")
@@ -131,8 +128,8 @@ namespace TelneBex
                             // first part must equal the frame name.
                             if (avi.Location.Split(',').ElementAt(0) == selected_frame && avi.Location.Split(',').Count() == 3)
                             {
-                                list_of_avicaditem_device.Add(avi);
-                                sysname.Add(avi.Sysname);
+                                cardsInFrame.Add(avi);
+                                sysnames.Add(avi.Sysname);
                             }
                         }
                     }
@@ -141,9 +138,9 @@ namespace TelneBex
                 // This assumes the location looks like "Frame, Row N, ..." and sorts by the number
                 // after the first space of the second part, highest first. A location split on "," but
                 // lacking ", " throws here.
-                var chassis_avi = list_of_avicaditem_device.OrderByDescending(x => Convert.ToInt32(x.Location.Split(new[] { ", " }, StringSplitOptions.None).ElementAt(1).Split(' ').ElementAt(1))).ToList();
+                var sortedCards = cardsInFrame.OrderByDescending(x => Convert.ToInt32(x.Location.Split(new[] { ", " }, StringSplitOptions.None).ElementAt(1).Split(' ').ElementAt(1))).ToList();
 
-                Table.DrawTable(selected_frame, chassis_avi, _uiapp.ActiveUIDocument);
+                Table.DrawTable(selected_frame, sortedCards, _uiapp.ActiveUIDocument);
             }
             catch (Autodesk.Revit.Exceptions.OperationCanceledException) { }
             catch (Exception err)
