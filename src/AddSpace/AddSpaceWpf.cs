@@ -91,24 +91,24 @@ namespace AddSpace
         }
 
         /// <summary>
-        /// ii picks the side: "IN" writes sss to INs, any other value writes OUTs. Only that side's
+        /// "IN" as side writes connectors to INs, any other value writes OUTs. Only that side's
         /// button column is rebuilt, but the row count comes from ls, while the buttons are built
         /// over _lsc or _rsc, so ls is expected to be that same list.
         /// </summary>
-        public void RefreshBlock(string sss, List<string> ls, string ii)
+        public void RefreshBlock(string connectors, List<string> ls, string side)
         {
-            if (ii == "IN")
+            if (side == "IN")
             {
-                _dv.INs = sss;
+                _dv.INs = connectors;
             }
             else
             {
-                _dv.OUTs = sss;
+                _dv.OUTs = connectors;
             }
 
             CanvasClass.CanvasDrawAddSpace(_dv, BlockCanvas_AddSpace, _typeOfSignal);
 
-            if (ii == "IN")
+            if (side == "IN")
             {
                 BlockCanvas_AddSpace_Left.Children.Clear();
 
@@ -287,7 +287,7 @@ namespace AddSpace
                 }
                 // Feet are converted to millimetres at 304.8 each, so a 0.5 ft offset becomes
                 // 152.4 mm.
-                var dd = new DrawDevice(_dv, _uiapp.ActiveUIDocument, new List<string>(), true, _hos, _sos, _footToMm * minXRoom, _footToMm * minYRoom);
+                var drawDevice = new DrawDevice(_dv, _uiapp.ActiveUIDocument, new List<string>(), true, _hos, _sos, _footToMm * minXRoom, _footToMm * minYRoom);
 
                 using (Transaction tr = new Transaction(_uiapp.ActiveUIDocument.Document, "DrawLine"))
                 {
@@ -300,7 +300,7 @@ namespace AddSpace
                 
                 // The new group is kept so a second OK works on the redrawn device, not the
                 // deleted one.
-                _gr = dd.ReturnGroup();
+                _gr = drawDevice.ReturnGroup();
             }
             catch (Exception err)
             {

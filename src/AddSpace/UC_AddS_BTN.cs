@@ -94,7 +94,7 @@ namespace AddSpace
         private void UpdateLeftSide(string command)
         {
             var parentCanvas = Parent as Canvas;
-            int elementIndex = (Parent as Canvas).Children.IndexOf(this);
+            int elementIndex = parentCanvas.Children.IndexOf(this);
             string element = null;
             if(command == "Add")
             {
@@ -119,32 +119,32 @@ namespace AddSpace
                 _ls.RemoveAt(elementIndex);
                 _ls.Insert(elementIndex + 1, element);
             }
-            string temp = null;
+            string joinedInputs = null;
             // Entries are concatenated with an empty separator and the last character is then cut,
             // so each entry is expected to end in a one-character terminator, e.g. "A\" + "B\"
             // becomes "A\B".
             for (int i = 0; i <_ls.Count();i++)
             {
-                 temp += _ls.ElementAt(i) + "";
+                 joinedInputs += _ls.ElementAt(i) + "";
             }
-            if (temp != null)
+            if (joinedInputs != null)
             {
-                temp = temp.Substring(0, temp.Length - 1);
+                joinedInputs = joinedInputs.Substring(0, joinedInputs.Length - 1);
             }
             else
             {
                 // An empty list is stored as "No" instead of an empty string.
-                temp = "No";
+                joinedInputs = "No";
             }
-            DV.INs = temp;
+            DV.INs = joinedInputs;
 
             // The walk up the tree assumes the layout Canvas, Grid, ScrollViewer, StackPanel,
             // AddSpaceWpf; any other nesting gives null here.
-            var Parent_1 = ((parentCanvas as Canvas).Parent as Grid);
-            var Parent_2 = ((Parent_1 as Grid).Parent as ScrollViewer);
-            var Parent_3 = ((Parent_2 as ScrollViewer).Parent as StackPanel);    
-            var Parent_4 = ((Parent_3 as StackPanel).Parent as AddSpaceWpf);
-            Parent_4.RefreshBlock(temp, _ls, "IN");
+            var grid = parentCanvas.Parent as Grid;
+            var scrollViewer = grid.Parent as ScrollViewer;
+            var stackPanel = scrollViewer.Parent as StackPanel;    
+            var window = stackPanel.Parent as AddSpaceWpf;
+            window.RefreshBlock(joinedInputs, _ls, "IN");
             
         }
 
@@ -152,36 +152,35 @@ namespace AddSpace
         {
             var parentCanvas = Parent as Canvas;
 
-            int elementIndex = (Parent as Canvas).Children.IndexOf(this);
+            int elementIndex = parentCanvas.Children.IndexOf(this);
             // The entry is read before the remove, because the remove shifts the list and rebuilds
             // the input side.
-            TelneBex.Additional.Device temp = DV;
             string element = _ls.ElementAt(elementIndex);
             UpdateLeftSide("Remove");
 
             // Entries move to the end of the output list and are joined the same way as the
             // inputs.
             rs.Add(element);
-            string temp2 = null;
+            string joinedOutputs = null;
             for (int i = 0; i < rs.Count(); i++)
             {
-                temp2 += rs.ElementAt(i) + "";
+                joinedOutputs += rs.ElementAt(i) + "";
             }
             
-            if (temp2 != null)
+            if (joinedOutputs != null)
             {
-                temp2 = temp2.Substring(0, temp2.Length - 1);
+                joinedOutputs = joinedOutputs.Substring(0, joinedOutputs.Length - 1);
             }
             else
             {
-                temp2 = "No";
+                joinedOutputs = "No";
             }
 
-            var Parent_1 = ((parentCanvas as Canvas).Parent as Grid);
-            var Parent_2 = ((Parent_1 as Grid).Parent as ScrollViewer);
-            var Parent_3 = ((Parent_2 as ScrollViewer).Parent as StackPanel);
-            var Parent_4 = ((Parent_3 as StackPanel).Parent as AddSpaceWpf);
-            Parent_4.RefreshBlock(temp2, rs, "OUT");
+            var grid = parentCanvas.Parent as Grid;
+            var scrollViewer = grid.Parent as ScrollViewer;
+            var stackPanel = scrollViewer.Parent as StackPanel;
+            var window = stackPanel.Parent as AddSpaceWpf;
+            window.RefreshBlock(joinedOutputs, rs, "OUT");
 
 
         }

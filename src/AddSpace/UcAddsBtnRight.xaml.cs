@@ -85,9 +85,8 @@ namespace AddSpace
         private void UpdateRightSide(string command)
         {
             var canvas = (Canvas)this.Parent;
-            int i = ((Canvas)this.Parent).Children.IndexOf(this);
+            int i = canvas.Children.IndexOf(this);
 
-            var device = DV;
             string stringToInsert = null;
 
             if (command == "Add")
@@ -129,7 +128,7 @@ namespace AddSpace
             {
                 s = "No";
             }
-            device.OUTs = s;
+            DV.OUTs = s;
 
             // Walks the fixed layout from the window's markup to reach the window; changing that
             // nesting breaks these casts.
@@ -148,9 +147,8 @@ namespace AddSpace
         private void AddsRghtBtnRtoL_Click(object sender, RoutedEventArgs e)
         {
             var canvas = (Canvas)this.Parent;
-            int i = ((Canvas)this.Parent).Children.IndexOf(this);
+            int i = canvas.Children.IndexOf(this);
 
-            var device = DV;
             var item = rs.ElementAt(i);
 
             UpdateRightSide("Remove");
