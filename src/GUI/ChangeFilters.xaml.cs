@@ -32,16 +32,16 @@ namespace TelneBex.GUI
             // File.Create returns an open stream; closing it at once releases the handle so
             // ReadAllLines can open the file.
             if (!System.IO.File.Exists(_layersPath)) { System.IO.File.Create(_layersPath).Close(); }
-            string[] vs = System.IO.File.ReadAllLines(_layersPath);
+            string[] lines = System.IO.File.ReadAllLines(_layersPath);
 
-            foreach (string e in vs)
+            foreach (string line in lines)
             {
                 try
                 {
                     // Only exactly empty lines and a single space are skipped; other
                     // whitespace-only lines and duplicate names still become layers.
-                    if (e == "" || e == " ") continue;
-                    customLayers.Add(new CustomLayer { IsSelected = false, Layer = e });
+                    if (line == "" || line == " ") continue;
+                    customLayers.Add(new CustomLayer { IsSelected = false, Layer = line });
                 }
                 catch { }
             }
@@ -65,14 +65,14 @@ namespace TelneBex.GUI
 
             if (!System.IO.Directory.Exists(_layersFolderPath)) System.IO.Directory.CreateDirectory(_layersFolderPath);
             if (!System.IO.File.Exists(_layersPath)) { System.IO.File.Create(_layersPath).Close(); }
-            string[] vs = System.IO.File.ReadAllLines(_layersPath);
+            string[] lines = System.IO.File.ReadAllLines(_layersPath);
 
-            foreach (string e in vs)
+            foreach (string line in lines)
             {
                 try
                 {
-                    if (e == "" || e == " ") continue;
-                    customLayers.Add(new CustomLayer { IsSelected = false, Layer = e });
+                    if (line == "" || line == " ") continue;
+                    customLayers.Add(new CustomLayer { IsSelected = false, Layer = line });
                 }
                 catch { }
             }
@@ -83,7 +83,7 @@ namespace TelneBex.GUI
         /// Returns the live list, not a copy, so it reflects the last call to GetSelectedTypes and
         /// a caller's edits change it.
         /// </summary>
-        public List<string> GetTypesOfSygnal()
+        public List<string> GetTypesOfSignal()
         {
             return this._typeOfSignal;
         }

@@ -322,7 +322,7 @@ namespace TelneBex.GUI
                 ShowDialog();
                 return;
             }
-            typeSygnalsList = changeFilters.GetTypesOfSygnal();
+            typeSygnalsList = changeFilters.GetTypesOfSignal();
 
             foreach (GalririoItem galririoItem in EquipmentDatagrid.SelectedItems)
             {
