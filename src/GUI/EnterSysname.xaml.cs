@@ -36,7 +36,7 @@ namespace TelneBex.GUI
             Close();
         }
 
-        private void SumbitBTN_Click(object sender, RoutedEventArgs e)
+        private void SubmitBTN_Click(object sender, RoutedEventArgs e)
         {
             if (CheckDuplicatesCheckBox.IsChecked == true)
             {
@@ -58,17 +58,17 @@ namespace TelneBex.GUI
                     viewDraftings = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document).OfClass(typeof(ViewDrafting)).Cast<ViewDrafting>().ToList();
                 }
 
-                var SysnameList = new System.Collections.Generic.List<string>();
+                var sysnames = new System.Collections.Generic.List<string>();
                 foreach (var viewDrafting in viewDraftings)
                 {
 
                     var avcItems = GalririoItemsMethods.GetGalririoItems(_uiapp.ActiveUIDocument.Document, viewDrafting);
-                    SysnameList.AddRange(avcItems.Select(x=>x.Sysname.ToUpper()).ToList());
+                    sysnames.AddRange(avcItems.Select(x=>x.Sysname.ToUpper()).ToList());
                 }
 
                 // Both sides are upper-cased, so the match ignores case: "spk1" counts as a
                 // duplicate of "SPK1".
-                if (SysnameList.Contains(SysnameTextBox.Text.ToUpper()))
+                if (sysnames.Contains(SysnameTextBox.Text.ToUpper()))
                 {
                     // The window is hidden while the message shows and then reopened modally. The
                     // user stays in the dialog until a sysname passes the check or they cancel.
@@ -131,11 +131,11 @@ namespace TelneBex.GUI
                 viewDraftings = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document).OfClass(typeof(ViewDrafting)).Cast<ViewDrafting>().ToList();  
             }
 
-            var SysnameList = new System.Collections.Generic.List<string>();
+            var sysnames = new System.Collections.Generic.List<string>();
             foreach (var viewDrafting in viewDraftings)
             {
                 var avcItems = GalririoItemsMethods.GetGalririoItems(_uiapp.ActiveUIDocument.Document, viewDrafting);
-                SysnameList.AddRange(avcItems.Select(x=>x.Sysname.ToUpper()).ToList());
+                sysnames.AddRange(avcItems.Select(x=>x.Sysname.ToUpper()).ToList());
             }
 
             var prefix = SysnameTextBox.Text.ToUpper();
@@ -143,7 +143,7 @@ namespace TelneBex.GUI
             // remainder as an integer, keeping the largest. Example: prefix "SPK" with "SPK3" and
             // "SPK12" gives 12. Names whose remainder is not a number are skipped, and if none
             // match, DefaultIfEmpty makes the result 0.
-            int max = SysnameList.Where(s => s.StartsWith(prefix)).Select(s => s.Substring(prefix.Length, s.Length - prefix.Length)).Where(m => int.TryParse(m, out _)).Select(m => int.Parse(m)).DefaultIfEmpty(0).Max();
+            int max = sysnames.Where(s => s.StartsWith(prefix)).Select(s => s.Substring(prefix.Length, s.Length - prefix.Length)).Where(m => int.TryParse(m, out _)).Select(m => int.Parse(m)).DefaultIfEmpty(0).Max();
 
             // The number is appended to whatever is in the box, so "SPK" becomes "SPK13". Pressing
             // the button again works on "SPK13" as the new prefix.
