@@ -66,7 +66,7 @@ namespace TelneBex.GUI
             return _suffix;
         }
 
-        private void GetFirstAvailbaleButton_Click(object sender, RoutedEventArgs e)
+        private void GetFirstAvailableButton_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -74,27 +74,27 @@ namespace TelneBex.GUI
                 var startNumber = FeathArrStartNumber_TextBox.Text;
                 var suffix = FeathArrSuffix_TextBox.Text;
 
-                List<ViewDrafting> DrViews = new List<ViewDrafting>();
+                List<ViewDrafting> draftingViews = new List<ViewDrafting>();
                 // When only the active view is used and it is not a drafting view, the list stays
                 // empty and the suggestion falls back to 1.
                 if (Properties.Settings.Default.UseOnlyActiveDraftingView)
                 {
                     if (_uiapp.ActiveUIDocument.ActiveView is Autodesk.Revit.DB.ViewDrafting view)
                     {
-                        DrViews.Add(view);
+                        draftingViews.Add(view);
                     }
                 }
                 else
                 {
-                    DrViews = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document)
+                    draftingViews = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document)
                     .OfClass(typeof(Autodesk.Revit.DB.ViewDrafting)).Cast<Autodesk.Revit.DB.ViewDrafting>().ToList();
                 }
 
                 List<string> numbers = new List<string>();
-                foreach (var item in DrViews)
+                foreach (var item in draftingViews)
                 {
-                    ObservableCollection<GalririoCable> avcableis2 = GalririoCablesViewModel.GalririoCablesMethods.GetGalririoCables(_uiapp.ActiveUIDocument.Document, item);
-                    numbers.AddRange(avcableis2.Select(x => x.CableNumber).ToList());
+                    ObservableCollection<GalririoCable> cables = GalririoCablesViewModel.GalririoCablesMethods.GetGalririoCables(_uiapp.ActiveUIDocument.Document, item);
+                    numbers.AddRange(cables.Select(x => x.CableNumber).ToList());
                 }
 
                 // Keeps only numbers that start with the prefix and end with the suffix, takes the
