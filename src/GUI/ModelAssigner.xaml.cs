@@ -65,36 +65,36 @@ namespace TelneBex.GUI
                 {
                     // The manufacturer name serves as both the database and the table-owner argument.
                     // Full_Table is the table every lookup reads device details from.
-                    var Device = SQLiteMethods.GetDeviceInfo(ManufacturerComboBox.SelectedItem.ToString(), "Full_Table", ManufacturerComboBox.SelectedItem.ToString(), DevicesListBox.SelectedItem.ToString());
+                    var device = SQLiteMethods.GetDeviceInfo(ManufacturerComboBox.SelectedItem.ToString(), "Full_Table", ManufacturerComboBox.SelectedItem.ToString(), DevicesListBox.SelectedItem.ToString());
 
 
 
-                    var CUN = new CheckUniqueName(Device.Sysname, true, _uiapp);
+                    var checkUniqueName = new CheckUniqueName(device.Sysname, true, _uiapp);
                     // If the name dialog is cancelled, the window reopens without picking an element
                     // or writing anything.
-                    if (!CUN.ShowDialog().GetValueOrDefault())
+                    if (!checkUniqueName.ShowDialog().GetValueOrDefault())
                     {
                         ShowDialog();
                         return;
                     }
 
-                    string Number = CUN.ReturnNumber();
+                    string number = checkUniqueName.ReturnNumber();
 
 
                     // PickObject throws if the user cancels the pick; the catch below lets the
                     // ShowDialog at the end of this method reopen the dialog.
-                    var r = _uiapp.ActiveUIDocument.Selection.PickObject(ObjectType.Element, "Select model object");
-                    var elementId = _uiapp.ActiveUIDocument.Document.GetElement(r.ElementId);
+                    var reference = _uiapp.ActiveUIDocument.Selection.PickObject(ObjectType.Element, "Select model object");
+                    var element = _uiapp.ActiveUIDocument.Document.GetElement(reference.ElementId);
 
                     // The stored sysname is the base name from the dialog with its number appended.
-                    Device.Sysname = $"{CUN.ReturnSysname()}{Number}";
+                    device.Sysname = $"{checkUniqueName.ReturnSysname()}{number}";
 
                     // Writing data to an element changes the document, so it must happen inside a
                     // started and committed transaction.
                     using (var tr = new Transaction(_uiapp.ActiveUIDocument.Document, "GalririoModelObjects"))
                     {
                         tr.Start();
-                        GalririoModelObjectClass.StoreDataGalririoModelObject(elementId, "GalririoModelObjects", Device);
+                        GalririoModelObjectClass.StoreDataGalririoModelObject(element, "GalririoModelObjects", device);
                         tr.Commit();
                     }
                 }
@@ -102,27 +102,27 @@ namespace TelneBex.GUI
                 {
                     // The Other branch uses only the sysname of the last device selected in the list.
                     // That is an empty Device if nothing was selected or the lookup failed.
-                    var CUN = new CheckUniqueName(_dv.Sysname, true, _uiapp);
-                    if (!CUN.ShowDialog().GetValueOrDefault())
+                    var checkUniqueName = new CheckUniqueName(_dv.Sysname, true, _uiapp);
+                    if (!checkUniqueName.ShowDialog().GetValueOrDefault())
                     {
                         ShowDialog();
                         return;
                     }
 
-                    string Number = CUN.ReturnNumber();
+                    string number = checkUniqueName.ReturnNumber();
 
-                    Device Device = new Device
+                    Device device = new Device
                     {
-                        Sysname = $"{CUN.ReturnSysname()}{Number}",
+                        Sysname = $"{checkUniqueName.ReturnSysname()}{number}",
                     };
 
-                    var r = _uiapp.ActiveUIDocument.Selection.PickObject(ObjectType.Element, "Select model object");
-                    var elementId = _uiapp.ActiveUIDocument.Document.GetElement(r.ElementId);
+                    var reference = _uiapp.ActiveUIDocument.Selection.PickObject(ObjectType.Element, "Select model object");
+                    var element = _uiapp.ActiveUIDocument.Document.GetElement(reference.ElementId);
 
                     using (var tr = new Transaction(_uiapp.ActiveUIDocument.Document, "GalririoModelObjects"))
                     {
                         tr.Start();
-                        GalririoModelObjectClass.StoreDataGalririoModelObject(elementId, "GalririoModelObjects", Device);
+                        GalririoModelObjectClass.StoreDataGalririoModelObject(element, "GalririoModelObjects", device);
                         tr.Commit();
                     }
                 }
@@ -258,29 +258,29 @@ namespace TelneBex.GUI
             try
             {
                 var items = ManufacturerComboBox.Items;
-                foreach (var f in items)
+                foreach (var manufacturer in items)
                 {
                     // The database named "Parameters" is not searched for models.
-                    if (f.ToString() == "Parameters") continue;
+                    if (manufacturer.ToString() == "Parameters") continue;
                     {
                         try
                         {
                             // The search is a case-insensitive substring match, and quotes in the
                             // pattern are doubled to keep it inside the SQL literal.
                             var query = $"SELECT Model FROM Full_Table WHERE upper(Model) LIKE '%{searchPattern.ToUpper().Replace("'", "''")}%' ORDER BY Model";
-                            var connectionString = @"Data Source = " + _addressOfBases + @"\" + f + ".xml;" + "Version=3";
+                            var connectionString = @"Data Source = " + _addressOfBases + @"\" + manufacturer + ".xml;" + "Version=3";
                             var column = "Model";
 
-                            var myList = SQLiteMethods.ReturnList(connectionString, query, column);
+                            var models = SQLiteMethods.ReturnList(connectionString, query, column);
 
-                            foreach (var l in myList)
+                            foreach (var model in models)
                             {
                                 try
                                 {
                                     // Dictionary.Add throws on a model name already seen in an
                                     // earlier database. The exception is swallowed, so the first
                                     // database found keeps the mapping.
-                                    _searchEverywhere.Add(l, f.ToString());
+                                    _searchEverywhere.Add(model, manufacturer.ToString());
                                 }
                                 catch (Exception)
                                 {
@@ -288,7 +288,7 @@ namespace TelneBex.GUI
                                 }
                             }
 
-                            modelsList.AddRange(myList);
+                            modelsList.AddRange(models);
                         }
 
                         catch (System.Data.SQLite.SQLiteException)
