@@ -102,7 +102,7 @@ namespace TelneBex
         /// </summary>
         public static List<KitAdditional> ReturnKitsAdditional(string connection, string command)
         {
-            List<KitAdditional> returnString = new List<KitAdditional>();
+            List<KitAdditional> result = new List<KitAdditional>();
             try
             {
                 using (SQLiteConnection sqliteCon = new SQLiteConnection(connection))
@@ -120,17 +120,17 @@ namespace TelneBex
                             kit.KitID = sqlite_datareader["kit_id"].ToString();
                             kit.Description = sqlite_datareader["description"].ToString();
                             kit.Quantity = sqlite_datareader["quantity"].ToString();
-                            returnString.Add(kit);
+                            result.Add(kit);
                         }
                         sqliteCon.Close();
                     }
 
                 }
-                return returnString;
+                return result;
             }
             catch (Exception e)
             {
-                return returnString;
+                return result;
             }
         }
 
@@ -163,12 +163,12 @@ namespace TelneBex
 
             ObservableCollection<Kit> obsKits = new ObservableCollection<Kit>();
             List<Kit> kits = ReturnKits("Data Source=" + directory + "\\Parameters.sqlite3", "SELECT * FROM Kits");
-            foreach (Kit kitKit in kits)
+            foreach (Kit storedKit in kits)
             {
                 Kit kit = new Kit();
-                kit.ID = kitKit.ID;
-                kit.KitTitle = kitKit.KitTitle;
-                kit.KitVersion = kitKit.KitVersion;
+                kit.ID = storedKit.ID;
+                kit.KitTitle = storedKit.KitTitle;
+                kit.KitVersion = storedKit.KitVersion;
                 obsKits.Add(kit);
             }
 
@@ -177,7 +177,7 @@ namespace TelneBex
 
         public static List<Kit> ReturnKits(string connection, string command)
         {
-            List<Kit> returnString = new List<Kit>();
+            List<Kit> result = new List<Kit>();
             try
             {
                 using (SQLiteConnection sqliteCon = new SQLiteConnection(connection))
@@ -194,24 +194,24 @@ namespace TelneBex
                             kit.ID = sqlite_datareader["id"].ToString();
                             kit.KitTitle = sqlite_datareader["kit_title"].ToString();
                             kit.KitVersion = sqlite_datareader["kit_version"].ToString();
-                            returnString.Add(kit);
+                            result.Add(kit);
                         }
                         sqliteCon.Close();
                     }
 
                 }
-                return returnString;
+                return result;
             }
             catch (Exception e)
             {
-                return returnString;
+                return result;
             }
         }
 
 
         public static List<KitDevice> ReturnKitsDevices(string connection, string command)
         {
-            List<KitDevice> returnString = new List<KitDevice>();
+            List<KitDevice> result = new List<KitDevice>();
             try
             {
                 using (SQLiteConnection sqliteCon = new SQLiteConnection(connection))
@@ -230,17 +230,17 @@ namespace TelneBex
                             kit.Manufacturer = sqlite_datareader["manufacturer"].ToString();
                             kit.Model = sqlite_datareader["model"].ToString();
                             kit.Quantity = sqlite_datareader["quantity"].ToString();
-                            returnString.Add(kit);
+                            result.Add(kit);
                         }
                         sqliteCon.Close();
                     }
 
                 }
-                return returnString;
+                return result;
             }
             catch (Exception e)
             {
-                return returnString;
+                return result;
             }
         }
 
@@ -260,7 +260,7 @@ namespace TelneBex
                     // The table name and column names are fixed text. Only the manufacturer and
                     // model come from data, and each has its single quotes doubled before being
                     // placed inside the quoted SQL literal.
-                    string sQLquery = string.Format("SELECT COUNT(1) FROM {0} WHERE {1} = '{2}' AND {3}='{4}'", new object[]
+                    string query = string.Format("SELECT COUNT(1) FROM {0} WHERE {1} = '{2}' AND {3}='{4}'", new object[]
                     {
                     "Full_Table",
                     "Manufacturer",
@@ -270,8 +270,8 @@ namespace TelneBex
                     });
                     // Devices missing from Full_Table are marked here. That mark later colours
                     // their row red and stops them from being placed.
-                    string Finder = SQLiteMethods.GetInfoSQLite(device.Manufacturer, sQLquery);
-                    if (Finder == "0" || Finder == "")
+                    string count = SQLiteMethods.GetInfoSQLite(device.Manufacturer, query);
+                    if (count == "0" || count == "")
                     {
                         device.State = "Not In Database";
                     }
@@ -484,17 +484,17 @@ namespace TelneBex
             this.GetSelectedTypes();
             CheckUniqueNameMultiple checkUniqueName = new CheckUniqueNameMultiple(this._dv.Sysname, true, _uiapp);
             checkUniqueName.QuantityTextBox.Text = selectedKitDevice.Quantity.ToString();
-            bool? flag = checkUniqueName.ShowDialog();
+            bool? accepted = checkUniqueName.ShowDialog();
             // A cancelled or closed name dialog returns here without placing anything or changing
             // any counts.
-            if (!flag.GetValueOrDefault())
+            if (!accepted.GetValueOrDefault())
             {
                 this.ShowDialog();
                 return;
             }
             // ReturnQuantity is expected to hold a whole number. Anything else throws here, and
             // that happens while this window is still hidden.
-            int valueOrDefault = Convert.ToInt32(checkUniqueName.ReturnQuantity());
+            int quantity = Convert.ToInt32(checkUniqueName.ReturnQuantity());
             
             List<Additional.HardOption> hardOptions = new List<Additional.HardOption>();
             List<Additional.SoftOption> softOptions = new List<Additional.SoftOption>();
@@ -516,13 +516,11 @@ namespace TelneBex
                     {
                         if (hardOption.INs != "No")
                         {
-                            Additional.Device device = this._dv;
-                            device.INs = device.INs + "\\" + hardOption.INs;
+                            this._dv.INs = this._dv.INs + "\\" + hardOption.INs;
                         }
                         if (hardOption.OUTs != "No")
                         {
-                            Additional.Device device2 = this._dv;
-                            device2.OUTs = device2.OUTs + "\\" + hardOption.OUTs;
+                            this._dv.OUTs = this._dv.OUTs + "\\" + hardOption.OUTs;
                         }
                     }
                 }
@@ -540,7 +538,7 @@ namespace TelneBex
             // in the dialog. A start number of 7 with a quantity of 3 gives the suffixes 07, 08
             // and 09. If the start number cannot be read, counting begins at 01, so the same
             // quantity gives 01, 02 and 03.
-            for (int i = 0; i < valueOrDefault; i++)
+            for (int i = 0; i < quantity; i++)
             {
                 string sysnum = "01";
                 try
@@ -575,8 +573,8 @@ namespace TelneBex
             var row = (DataGridRow)KitDevicesDataGrid.ItemContainerGenerator.ContainerFromIndex(index);
             if (row != null)
             {
-                var ee = new DataGridRowEventArgs(row);
-                KitDevicesDataGrid_LoadingRow(KitDevicesDataGrid, ee);
+                var args = new DataGridRowEventArgs(row);
+                KitDevicesDataGrid_LoadingRow(KitDevicesDataGrid, args);
             }
             this.ShowDialog();
         }
@@ -584,12 +582,12 @@ namespace TelneBex
         private void AddAssignmentBTN_Click(object sender, RoutedEventArgs e)
         {
             this.Hide();
-            List<Reference> list = new List<Reference>();
+            List<Reference> references = new List<Reference>();
             try
             {
                 // Cancelling the pick leaves the list empty, and the transaction then commits with
                 // no changes. A pick made with no row selected in the grid is thrown away.
-                list = this._uiapp.ActiveUIDocument.Selection.PickObjects(ObjectType.Element).ToList<Reference>();
+                references = this._uiapp.ActiveUIDocument.Selection.PickObjects(ObjectType.Element).ToList<Reference>();
             }
             catch (Autodesk.Revit.Exceptions.OperationCanceledException ex)
             {
@@ -598,7 +596,7 @@ namespace TelneBex
             if (kitAdditional != null)
             {
                 int index = AssignmentsDataGrid.SelectedIndex;
-                List<EquipmentAssignmentClass> list2 = new EquipmentAssignmentClass[]
+                List<EquipmentAssignmentClass> records = new EquipmentAssignmentClass[]
                 {
                         new EquipmentAssignmentClass
                         {
@@ -612,10 +610,10 @@ namespace TelneBex
                 using (Transaction transaction = new Transaction(this._uiapp.ActiveUIDocument.Document, "Assignments"))
                 {
                     transaction.Start();
-                    foreach (Reference reference in list)
+                    foreach (Reference reference in references)
                     {
                         Autodesk.Revit.DB.Element element = this._uiapp.ActiveUIDocument.Document.GetElement(reference.ElementId);
-                        RevitAssignmentClass.StoreData("", list2[0], element);
+                        RevitAssignmentClass.StoreData("", records[0], element);
                         // Each picked element adds the row's full kit quantity, not one. So
                         // picking 2 elements for a row whose quantity is 4 records 8 against that
                         // row.
@@ -634,8 +632,8 @@ namespace TelneBex
                 var row = (DataGridRow)AssignmentsDataGrid.ItemContainerGenerator.ContainerFromIndex(index);
                 if (row != null)
                 {
-                    var ee = new DataGridRowEventArgs(row);
-                    AssignmentsDataGrid_LoadingRow(AssignmentsDataGrid, ee);
+                    var args = new DataGridRowEventArgs(row);
+                    AssignmentsDataGrid_LoadingRow(AssignmentsDataGrid, args);
                 }
             }
             this.ShowDialog();
