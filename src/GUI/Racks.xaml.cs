@@ -196,7 +196,7 @@ namespace TelneBex.GUI
           var a = GroupClass.GetDataGalririoItem(gr);
 
           // Miramos si front está activado o no, para pasAr el valor correcto as la clase.
-          bool front = positions.Contains("Front") ? true : false;
+          bool front = positions.Contains("Front");
 
           // If para recorrer solo el rack seleccionado.
           if (a.Sysname == rackInput)
@@ -215,11 +215,11 @@ namespace TelneBex.GUI
 
                 // Unit is padded to two digits, e.g. rack "R1", unit 3, face Front gives "R1, Unit
                 // 03, Front".
-                string unit = String.Format("{0}, Unit {1}, {2}", rackInput, unitInput.ToString("D2"), a.Model);
+                string location = String.Format("{0}, Unit {1}, {2}", rackInput, unitInput.ToString("D2"), a.Model);
 
-                DrawDeviceInRack drawFrontBack = new DrawDeviceInRack(_avi, _uiapp.ActiveUIDocument, height, width, gr, unitInput, false, front, unit);
+                DrawDeviceInRack drawFrontBack = new DrawDeviceInRack(_avi, _uiapp.ActiveUIDocument, height, width, gr, unitInput, false, front, location);
                 // This label is later copied into cable ends that point to this device.
-                _avi.Location = unit;
+                _avi.Location = location;
               }
             }
           }
@@ -293,10 +293,10 @@ namespace TelneBex.GUI
           {
 
             // A cable that has no stored cable data throws and is skipped by the empty catch.
-            var gr = (TextNote)_uiapp.ActiveUIDocument.Document.GetElement(c);
+            var cableNote = (TextNote)_uiapp.ActiveUIDocument.Document.GetElement(c);
             try
             {
-              var avc = GroupClass.GetDataGalririoCable(gr);
+              var avc = GroupClass.GetDataGalririoCable(cableNote);
               if (avc.SysnameIn == _avi.Sysname)
               {
                 avc.LocationIn = _avi.Location;
@@ -311,7 +311,7 @@ namespace TelneBex.GUI
               using (var t = new Transaction(_uiapp.ActiveUIDocument.Document, "DrawLines"))
               {
                 t.Start();
-                GroupClass.StoreDataGalririoCable(gr, avc);
+                GroupClass.StoreDataGalririoCable(cableNote, avc);
                 t.Commit();
               }
 
