@@ -42,7 +42,7 @@ namespace TelneBex.Customization
                 try
                 {
                     IList<Element> elements = _uiapp.ActiveUIDocument.Selection.PickElementsByRectangle(new SelectionFilterGroups(), "Select devices");
-                    List<ElementId> groups = new List<ElementId>();
+                    List<ElementId> textIds = new List<ElementId>();
                     using (Transaction transaction = new Transaction(_uiapp.ActiveUIDocument.Document, "HideShowAttributes"))
                     {
                         transaction.Start();
@@ -67,14 +67,14 @@ namespace TelneBex.Customization
                                         {
                                             if (text.Text.Trim() == groupGalririoItem.Sysname)
                                             {
-                                                groups.Add(text.Id);
+                                                textIds.Add(text.Id);
                                             }
                                         }
                                         if (PowerCheckBox.IsChecked == true)
                                         {
                                             if (text.Text.Trim() == $"{groupGalririoItem.Power} W")
                                             {
-                                                groups.Add(text.Id);
+                                                textIds.Add(text.Id);
                                             }
                                         }
                                     }
@@ -86,7 +86,7 @@ namespace TelneBex.Customization
                         }
                         // The transaction must be open here, because HideElements changes the
                         // document.
-                        _uiapp.ActiveUIDocument.ActiveView.HideElements(groups);
+                        _uiapp.ActiveUIDocument.ActiveView.HideElements(textIds);
                         transaction.Commit();
                     }
                 }
@@ -111,7 +111,7 @@ namespace TelneBex.Customization
                     // SelectionFilterTextNotes limits what can be picked, and the TextNote check
                     // below skips anything else.
                     IList<Element> elements = _uiapp.ActiveUIDocument.Selection.PickElementsByRectangle(new SelectionFilterTextNotes(), "Select Texts");
-                    List<ElementId> groups = new List<ElementId>();
+                    List<ElementId> textIds = new List<ElementId>();
                     using (Transaction transaction = new Transaction(_uiapp.ActiveUIDocument.Document, "HideShowAttributes"))
                     {
                         transaction.Start();
@@ -122,7 +122,7 @@ namespace TelneBex.Customization
                                 var text = element as TextNote;
                                 if (text != null)
                                 {
-                                    groups.Add(text.Id);
+                                    textIds.Add(text.Id);
                                 }
                             }
                             catch
@@ -130,7 +130,7 @@ namespace TelneBex.Customization
 
                             }
                         }
-                        _uiapp.ActiveUIDocument.ActiveView.HideElements(groups);
+                        _uiapp.ActiveUIDocument.ActiveView.HideElements(textIds);
                         transaction.Commit();
                     }
                 }
@@ -157,7 +157,7 @@ namespace TelneBex.Customization
                 try
                 {
                     IList<Element> elements = _uiapp.ActiveUIDocument.Selection.PickElementsByRectangle(new SelectionFilterGroups(), "Select devices");
-                    List<ElementId> groups = new List<ElementId>();
+                    List<ElementId> textIds = new List<ElementId>();
                     using (Transaction transaction = new Transaction(_uiapp.ActiveUIDocument.Document, "HideShowAttributes"))
                     {
                         transaction.Start();
@@ -170,7 +170,7 @@ namespace TelneBex.Customization
                                     try
                                     {
                                         if (!(_uiapp.ActiveUIDocument.Document.GetElement(id) is TextNote text)) continue;
-                                        groups.Add(text.Id);
+                                        textIds.Add(text.Id);
                                     }
                                     catch (Exception)
                                     {
@@ -178,7 +178,7 @@ namespace TelneBex.Customization
                                 }
                             }
                         }
-                        _uiapp.ActiveUIDocument.ActiveView.UnhideElements(groups);
+                        _uiapp.ActiveUIDocument.ActiveView.UnhideElements(textIds);
                         transaction.Commit();
                     }
                 }
