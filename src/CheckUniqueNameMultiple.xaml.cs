@@ -103,9 +103,9 @@ namespace TelneBex
 
                 foreach (ViewDrafting view in views)
                 {
-                    var modelLines = RalvazoItemsViewModel.GalririoItemsMethods.GetGalririoItems(_uiapp.ActiveUIDocument.Document, view, null, false);
+                    var items = RalvazoItemsViewModel.GalririoItemsMethods.GetGalririoItems(_uiapp.ActiveUIDocument.Document, view, null, false);
                     // Both sides are upper-cased, so the match ignores case.
-                    currentSysnames.AddRange(modelLines.Select(x => x.Sysname.ToUpper()).ToList());
+                    currentSysnames.AddRange(items.Select(x => x.Sysname.ToUpper()).ToList());
                 }
 
                 _sysnames = currentSysnames;
@@ -245,8 +245,8 @@ namespace TelneBex
 
             foreach (ViewDrafting view in views)
             {
-                var modelLines = RalvazoItemsViewModel.GalririoItemsMethods.GetGalririoItems(_uiapp.ActiveUIDocument.Document, view, null, false);
-                currentSysnames.AddRange(modelLines.Select(x => x.Sysname.ToUpper()).ToList());
+                var items = RalvazoItemsViewModel.GalririoItemsMethods.GetGalririoItems(_uiapp.ActiveUIDocument.Document, view, null, false);
+                currentSysnames.AddRange(items.Select(x => x.Sysname.ToUpper()).ToList());
             }
 
             string prefix = SysnameTextBox.Text.ToUpper();
