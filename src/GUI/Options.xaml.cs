@@ -107,8 +107,7 @@ namespace TelneBex.GUI
         {
           var selected = item.ToString();
           // ElementAt(0) maps each chosen name to the first option with that name.
-          var ul = _hol.Where(x => x.OptName == selected).ElementAt(0);
-          _holSel.Add(ul);
+          _holSel.Add(_hol.Where(x => x.OptName == selected).ElementAt(0));
         }
       }
       else

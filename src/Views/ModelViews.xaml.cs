@@ -44,8 +44,7 @@ namespace TelneBex.Views
             {
                 // The view is resolved by ID at selection time; null if nothing was selected,
                 // leaving _view unset.
-                View vd = (View)_uiapp.ActiveUIDocument.Document.GetElement(selected.ID);
-                _view = vd;
+                _view = (View)_uiapp.ActiveUIDocument.Document.GetElement(selected.ID);
             }
         }
 
@@ -65,8 +64,7 @@ namespace TelneBex.Views
             GalririoDraftingView selected = (GalririoDraftingView)DraftingViewsDataGrid.SelectedItem;
             if (selected != null)
             {
-                View vd = (View)_uiapp.ActiveUIDocument.Document.GetElement(selected.ID);
-                _view = vd;
+                _view = (View)_uiapp.ActiveUIDocument.Document.GetElement(selected.ID);
             }
         }
 

@@ -30,15 +30,15 @@ namespace TelneBex.Views
         /// The bool only selects this overload; its value is ignored. Lists all views sorted by
         /// title instead of drafting views alone.
         /// </summary>
-        public SelectDraftingViews(UIApplication uiapp, bool View)
+        public SelectDraftingViews(UIApplication uiapp, bool allViews)
         {
             InitializeComponent();
 
-            IEnumerable<Autodesk.Revit.DB.View> viewDrafting = new FilteredElementCollector(uiapp.ActiveUIDocument.Document).OfClass(typeof(Autodesk.Revit.DB.View)).Cast<Autodesk.Revit.DB.View>();
+            IEnumerable<Autodesk.Revit.DB.View> views = new FilteredElementCollector(uiapp.ActiveUIDocument.Document).OfClass(typeof(Autodesk.Revit.DB.View)).Cast<Autodesk.Revit.DB.View>();
 
             List<ModelViews.GalririoDraftingView> draftingViews = new List<ModelViews.GalririoDraftingView>();
 
-            foreach (Autodesk.Revit.DB.View vd in viewDrafting)
+            foreach (Autodesk.Revit.DB.View vd in views)
             {
                 draftingViews.Add(new ModelViews.GalririoDraftingView(vd));
             }
