@@ -73,10 +73,10 @@ namespace TelneBex
 
             // The table check must run before LoadAssignments, because the SELECT below needs the
             // Assignments table to exist.
-            string _parametersFolder = @"C:\Users\Public\SharedLibrary";
-            string _parametersFile = Path.Combine(_parametersFolder, @"Parameters.sqlite3");
-            CheckIfTableExists(_parametersFile);
-            LoadAssignments(_parametersFile);
+            string parametersFolder = @"C:\Users\Public\SharedLibrary";
+            string parametersFile = Path.Combine(parametersFolder, @"Parameters.sqlite3");
+            CheckIfTableExists(parametersFile);
+            LoadAssignments(parametersFile);
         }
 
         /// <summary>
@@ -251,13 +251,13 @@ namespace TelneBex
 
         private void AddBTN_Click(object sender, RoutedEventArgs e)
         {
-            xmlEntityCreator eq = new xmlEntityCreator();
-            eq.ShowDialog();
+            xmlEntityCreator entityCreator = new xmlEntityCreator();
+            entityCreator.ShowDialog();
             // The view is reloaded unless the result is exactly false. A null result, from a
             // dialog closed without setting DialogResult, also reloads.
-            var s = eq.DialogResult;
+            var result = entityCreator.DialogResult;
 
-            if (s == false) { }
+            if (result == false) { }
             else eavm.ViewModelUpdate();
         }
 
