@@ -38,7 +38,7 @@ namespace TelneBex.Customization
         /// </summary>
         internal static bool IsTextHidden(Group group, UIApplication _uiapp)
         {
-            bool makeHidden = false;
+            bool isHidden = false;
             foreach (var id in group.GetMemberIds())
             {
                 try
@@ -47,7 +47,7 @@ namespace TelneBex.Customization
 
                     if (text.IsHidden(_uiapp.ActiveUIDocument.ActiveView))
                     {
-                        makeHidden = true;
+                        isHidden = true;
                         break;
                     }
                 }
@@ -55,7 +55,7 @@ namespace TelneBex.Customization
                 {
                 }
             }
-            return makeHidden;
+            return isHidden;
         }
     }
 
@@ -68,15 +68,15 @@ namespace TelneBex.Customization
         /// </summary>
         public static void ChangeText(Group group, UIApplication _uiapp, string prefix, string suffix, GalririoCable cable)
         {
-            List<ElementId> newTextNoteIdList = new List<ElementId>();
+            List<ElementId> memberIds = new List<ElementId>();
             using (Transaction transaction = new Transaction(_uiapp.ActiveUIDocument.Document,
                 "CopyElementsWithPrefixSuffix"))
             {
                 transaction.Start();
                 var ungroupedElements = group.UngroupMembers();
-                foreach (ElementId copiedElementId in ungroupedElements)
+                foreach (ElementId memberId in ungroupedElements)
                 {
-                    var element = _uiapp.ActiveUIDocument.Document.GetElement(copiedElementId);
+                    var element = _uiapp.ActiveUIDocument.Document.GetElement(memberId);
                     if (element.GetType() == typeof(TextNote))
                     {
                         TextNote text = (TextNote)_uiapp.ActiveUIDocument.Document.GetElement(element.Id);
@@ -92,7 +92,7 @@ namespace TelneBex.Customization
                         }
                     }
                     // All members are kept for regrouping, not only the text notes.
-                    newTextNoteIdList.Add(element.Id);
+                    memberIds.Add(element.Id);
                 }
 
                 transaction.Commit();
@@ -103,10 +103,10 @@ namespace TelneBex.Customization
                 transaction.Start();
                 // MakeGroup is only called when ungrouping returned members, so an empty group is
                 // never created.
-                if (newTextNoteIdList.Count > 0)
+                if (memberIds.Count > 0)
                 {
                     var newcableGroup = GroupClass.MakeGroup(_uiapp.ActiveUIDocument.Document, "GALRIRIO_AdvancedCabling",
-                                    newTextNoteIdList);
+                                    memberIds);
                     GroupClass.StoreData("GALRIRIO_AdvancedCabling", $"{prefix + cable.CableNumber + suffix}", newcableGroup);
                 }
                 transaction.Commit();
