@@ -36,22 +36,22 @@ namespace TelneBex.Views
 
                     try
                     {
-                        GalririoViewConnect s = ViewSchemes.GetViewSchemesData(g);
+                        GalririoViewConnect link = ViewSchemes.GetViewSchemesData(g);
 
                         // GetViewSchemesData returns an empty Sysname when the group has no link
                         // data, which filters unlinked groups out.
-                        if (s.Sysname != "")
+                        if (link.Sysname != "")
                         {
-                            Element elementWithId = _uiapp.ActiveUIDocument.Document.GetElement(s.ID);
+                            Element elementWithId = _uiapp.ActiveUIDocument.Document.GetElement(link.ID);
 
                             // A deleted target leaves the stored ID pointing nowhere; the row
                             // stays listed with Exists "No".
                             if (elementWithId == null)
                             {
-                                s.Exists = "No";
+                                link.Exists = "No";
                             }
 
-                            galririoViewConnects.Add(s);
+                            galririoViewConnects.Add(link);
                         }
                     }
                     catch (System.Exception)
@@ -78,12 +78,12 @@ namespace TelneBex.Views
         {
             Hide();
             // Uses only the first selected row even though multiple selection is allowed.
-            GalririoViewConnect s = (GalririoViewConnect)AvConnectedDataGrid.SelectedItem;
+            GalririoViewConnect link = (GalririoViewConnect)AvConnectedDataGrid.SelectedItem;
 
             try
             {
                 List<ElementId> ids = new List<ElementId>();
-                ids.Add(s.ID);
+                ids.Add(link.ID);
                 _uiapp.ActiveUIDocument.ShowElements(ids);
                 _uiapp.ActiveUIDocument.Selection.SetElementIds(ids);
             }
