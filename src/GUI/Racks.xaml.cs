@@ -56,8 +56,8 @@ namespace TelneBex.GUI
       foreach (var r in _racks)
       {
         var gr = (Group)uiapp.ActiveUIDocument.Document.GetElement(r);
-        var a = GroupClass.GetDataGalririoItem(gr);
-        if (!racksNames.Contains(a.Sysname)) racksNames.Add(a.Sysname);
+        var rack = GroupClass.GetDataGalririoItem(gr);
+        if (!racksNames.Contains(rack.Sysname)) racksNames.Add(rack.Sysname);
       }
 
       // Añadimos el ItemsSource
@@ -100,9 +100,9 @@ namespace TelneBex.GUI
       {
 
         var gr = (Group)_uiapp.ActiveUIDocument.Document.GetElement(g);
-        var a = GroupClass.GetDataGalririoItem(gr);
+        var placed = GroupClass.GetDataGalririoItem(gr);
 
-        if (a.Sysname == avi.Sysname)
+        if (placed.Sysname == avi.Sysname)
         {
 
           using (var t = new Transaction(_uiapp.ActiveUIDocument.Document, "Remove previous version"))
@@ -193,19 +193,19 @@ namespace TelneBex.GUI
           // Each rack group is one face (Front, Side or Rear) of a named rack, held in its Model
           // field.
           var gr = (Group)_uiapp.ActiveUIDocument.Document.GetElement(g);
-          var a = GroupClass.GetDataGalririoItem(gr);
+          var rackFace = GroupClass.GetDataGalririoItem(gr);
 
           // Miramos si front está activado o no, para pasAr el valor correcto as la clase.
           bool front = positions.Contains("Front");
 
           // If para recorrer solo el rack seleccionado.
-          if (a.Sysname == rackInput)
+          if (rackFace.Sysname == rackInput)
           {
             // Recorremos las posiciones y si coincide con el rack que queremos, dibujamos el equipo en la posición seleccionada.
-            if (positions.Contains(a.Model))
+            if (positions.Contains(rackFace.Model))
             {
               // Side faces get depth instead of width and an empty location label.
-              if (a.Model == "Side")
+              if (rackFace.Model == "Side")
               {
                 // No le pasamos el unit si es un side.
                 DrawDeviceInRack drawSide = new DrawDeviceInRack(_avi, _uiapp.ActiveUIDocument, height, depth, gr, unitInput, true, front, "");
@@ -215,7 +215,7 @@ namespace TelneBex.GUI
 
                 // Unit is padded to two digits, e.g. rack "R1", unit 3, face Front gives "R1, Unit
                 // 03, Front".
-                string location = String.Format("{0}, Unit {1}, {2}", rackInput, unitInput.ToString("D2"), a.Model);
+                string location = String.Format("{0}, Unit {1}, {2}", rackInput, unitInput.ToString("D2"), rackFace.Model);
 
                 DrawDeviceInRack drawFrontBack = new DrawDeviceInRack(_avi, _uiapp.ActiveUIDocument, height, width, gr, unitInput, false, front, location);
                 // This label is later copied into cable ends that point to this device.
@@ -227,7 +227,7 @@ namespace TelneBex.GUI
 
         // Despues de que se haya reconfigurado hay que reconfigurar
         // todos los cables, dispositivos y racks.
-        var ViewDraftingList = new List<ViewDrafting>();
+        var draftingViews = new List<ViewDrafting>();
 
         // Compprobamos si use only active view esta activo, para pintar solamente
         // en la vista activa o en todas las existentes.
@@ -237,12 +237,12 @@ namespace TelneBex.GUI
           // refreshed.
           if (_uiapp.ActiveUIDocument.ActiveView is ViewDrafting activeView) 
             {
-              ViewDraftingList.Add(activeView);
+              draftingViews.Add(activeView);
           }
         }
         else
         {
-          ViewDraftingList = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document)
+          draftingViews = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document)
             .OfClass(typeof(ViewDrafting))
             .Cast<ViewDrafting>().ToList();
         }
@@ -252,7 +252,7 @@ namespace TelneBex.GUI
         // Si lo que estamos reconfigurando es un dispositivo.
         if (_avi.Type == "Device" || _avi.Type == "Chassis")
         {
-          foreach (var vDraft in ViewDraftingList)
+          foreach (var vDraft in draftingViews)
           {
             var groups = GalririoItemsMethods.GetDevices(_uiapp.ActiveUIDocument.Document, vDraft);
             GroupClass.ReconfigureGroups(_uiapp.ActiveUIDocument.Document, groups, "GALRIRIO_Device", _avi, _avi, _hoList, _soList);
@@ -262,7 +262,7 @@ namespace TelneBex.GUI
         // Si lo que estamos reconfigurando es un patch panel
         else if (_avi.Type == "Patch Panel")
         {
-          foreach (var vDraft in ViewDraftingList)
+          foreach (var vDraft in draftingViews)
           {
             var groups = GalririoItemsMethods.GetPatchPanels(_uiapp.ActiveUIDocument.Document, vDraft);
             GroupClass.ReconfigureGroups(_uiapp.ActiveUIDocument.Document, groups, "GALRIRIO_PatchPanel", _avi, _avi, _hoList, _soList);
@@ -272,7 +272,7 @@ namespace TelneBex.GUI
         // Si lo que estamos reconfigurando es un termination panel
         else if (_avi.Type == "Termination Panel")
         {
-          foreach (var vDraft in ViewDraftingList)
+          foreach (var vDraft in draftingViews)
           {
             var groups = GalririoItemsMethods.GetTerminationPanels(_uiapp.ActiveUIDocument.Document, vDraft);
             GroupClass.ReconfigureGroups(_uiapp.ActiveUIDocument.Document, groups, "GALRIRIO_TerminationPanel", _avi, _avi, _hoList, _soList);
@@ -281,7 +281,7 @@ namespace TelneBex.GUI
 
         // Hay que reconfigurar el devicesInRacks, por si contenian algo escrito.
         // Si ha sido posible hay que cambiar también los que estaban colocados en el rack con el location.
-        foreach (var vDraft in ViewDraftingList)
+        foreach (var vDraft in draftingViews)
         {
           var groupsInRacks = GalririoItemsMethods.GetDevicesInRacks(_uiapp.ActiveUIDocument.Document, vDraft);
           GroupClass.ReconfigureGroups(_uiapp.ActiveUIDocument.Document, groupsInRacks, "GALRIRIO_DeviceInRack", _avi, _avi, _hoList, _soList);
