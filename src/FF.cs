@@ -14,6 +14,7 @@ namespace TelneBex
     public partial class FF : Window
     {
         private readonly UIApplication _uiapp;
+        List<string> fff = new List<string>();
         List<GalririoItem> chassis = new List<GalririoItem>();
 
         public FF(UIApplication uiapp)

@@ -16,6 +16,7 @@ namespace TelneBex
     public partial class GetChassisInfo : Window
     {
         private readonly UIApplication _uiapp;
+        List<string> fff = new List<string>();
         List<GalririoItem> chassis = new List<GalririoItem>();
         List<ViewDrafting> _draftingViews = new List<ViewDrafting>();
 
