@@ -346,8 +346,8 @@ namespace TelneBex
 
                 // Green marks input or start picks and magenta marks output or end picks. The same
                 // colours are used in the feather and arrow handlers.
-                Color colorStart = new Color(0, (byte)255, (byte)40);
-                Color colorEnd = new Color((byte)255, (byte)20, (byte)255);
+                Color colorStart = new Color(0, 255, 40);
+                Color colorEnd = new Color(255, 20, 255);
 
                 List<ElementId> selectedIds = new List<ElementId>();
 
@@ -405,8 +405,8 @@ namespace TelneBex
             {
                 SelectionFilterConnectors selectionFilterConnectors = new SelectionFilterConnectors();
 
-                Color colorStart = new Color(0, (byte)255, (byte)40);
-                Color colorEnd = new Color((byte)255, (byte)20, (byte)255);
+                Color colorStart = new Color(0, 255, 40);
+                Color colorEnd = new Color(255, 20, 255);
 
                 List<ElementId> selectedIds = new List<ElementId>();
 
@@ -522,8 +522,8 @@ namespace TelneBex
             {
                 SelectionFilterConnectors selectionFilterConnectors = new SelectionFilterConnectors();
 
-                Color colorStart = new Color(0, (byte)255, (byte)40);
-                Color colorEnd = new Color((byte)255, (byte)20, (byte)255);
+                Color colorStart = new Color(0, 255, 40);
+                Color colorEnd = new Color(255, 20, 255);
 
                 List<ElementId> selectedIds = new List<ElementId>();
 

@@ -276,7 +276,7 @@ namespace TelneBex
                 
                     trans.Commit();
                 }
-                Curve c = ((CurveElement)element).GeometryCurve;
+                Curve c = element.GeometryCurve;
                 IList<XYZ> ss = c.Tessellate();
                 MessageBox.Show(element.Id.ToString());
             }
