@@ -178,8 +178,7 @@ namespace TelneBex
                     filteredList.Add(point);
                 }
             }
-            List<XYZ> retList = filteredList;
-            return retList;
+            return filteredList;
         }
         private List<XYZ> GetXYZ(DetailLine dl)
         {

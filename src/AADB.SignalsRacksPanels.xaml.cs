@@ -612,8 +612,7 @@ public partial class AADB : Window
                 {
                     // Inches are converted to millimetres, and the int cast truncates the fraction.
                     // For example, 482.6 becomes 482.
-                    double inch = customWidth * _inchToMm;
-                    customWidth = (int)inch;
+                    customWidth = (int)(customWidth * _inchToMm);
                 
                 }
                 terminationPanel.Width = customWidth.ToString();
@@ -653,7 +652,6 @@ public partial class AADB : Window
 
     private void ConnectorSearch_TextChanged(object sender, TextChangedEventArgs e)
     {
-        IEnumerable itemsSource = AllConn_Listbox.ItemsSource;
         // An empty search restores the full saved list.
         if (ConnectorSearch.Text == "")
         {

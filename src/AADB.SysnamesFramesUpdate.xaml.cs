@@ -295,8 +295,7 @@ namespace TelneBex
         {
             // Value is read straight from IsChecked; a plain click on a two-state box never leaves
             // it null.
-            var addSpaces = AddFirstLastSpaceCheckBox.IsChecked.Value;
-            Properties.Settings.Default.AddFirstLastSpace = addSpaces;
+            Properties.Settings.Default.AddFirstLastSpace = AddFirstLastSpaceCheckBox.IsChecked.Value;
             Properties.Settings.Default.Save();
         }
 

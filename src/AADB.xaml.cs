@@ -194,7 +194,7 @@ namespace TelneBex
                 }
 
                 CheckUniqueNameMultiple cunm = new CheckUniqueNameMultiple(_dv.Sysname, true, _uiapp);
-                bool? result = cunm.ShowDialog();
+                cunm.ShowDialog();
 
                 // A cancelled naming dialog places nothing and reopens this window.
                 if (cunm.DialogResult != true)
