@@ -30,12 +30,12 @@ namespace TelneBex
         {
             Hide();
             _typeOfSignal = GetSelectedTypesReflection("Excel");
-            List<string> notinDBlist = new List<string>();
+            List<string> notInDatabase = new List<string>();
             foreach (ExcelItem item in ImportExcelDevicesDataGrid.SelectedItems)
             {
                 // The first space-separated word is the manufacturer. Everything after it, joined
                 // back with spaces, is the model, so models that contain spaces stay whole.
-                var manprod = item.Model.Split(' ').ElementAt(0);
+                var manufacturer = item.Model.Split(' ').ElementAt(0);
 
                 // Model in Excel can be such as: MDS -D/V/4M WP or AVLU-APV-5.4.0
                 // Need to divide names to get the model: "MDS" for example
@@ -45,7 +45,7 @@ namespace TelneBex
                 // Rows missing from the database are collected but not drawn.
                 if (item.State == "Not In Database")
                 {
-                    notinDBlist.Add(item.Model);
+                    notInDatabase.Add(item.Model);
                 }
                 else
                 {
@@ -65,14 +65,14 @@ namespace TelneBex
 
                         // The manufacturer is passed twice. The device record is fetched again for
                         // each row, and option ports are appended to this copy only.
-                        _dv = SQLiteMethods.GetDeviceInfo(manprod, "Full_Table", manprod, model);
+                        _dv = SQLiteMethods.GetDeviceInfo(manufacturer, "Full_Table", manufacturer, model);
 
                         List<HardOption> selectedHardoptions = new List<HardOption>();
 
                         List<SoftOption> selectedSoftoptions = new List<SoftOption>();
                         if (_dv.HardOptions == "Yes")
                         {
-                            List<HardOption> hardwareOptions = SQLiteMethods.GetHardOptions(manprod, model);
+                            List<HardOption> hardwareOptions = SQLiteMethods.GetHardOptions(manufacturer, model);
                             GUI.Options optionsForm = new GUI.Options(hardwareOptions, "Hard Options");
                             
                             // Closing the options dialog without confirming leaves the selection
@@ -106,7 +106,7 @@ namespace TelneBex
 
                         if (_dv.SoftOptions == "Yes")
                         {
-                            List<SoftOption> softwareOptions = SQLiteMethods.GetSoftOptions(manprod, model);
+                            List<SoftOption> softwareOptions = SQLiteMethods.GetSoftOptions(manufacturer, model);
                             GUI.Options optionsForm = new GUI.Options(softwareOptions, "Soft Options");
                             if (optionsForm.ShowDialog() == true)
                             {
@@ -118,9 +118,9 @@ namespace TelneBex
                         }
 
 
-                        CheckUniqueNameMultiple frm = new CheckUniqueNameMultiple
+                        CheckUniqueNameMultiple nameDialog = new CheckUniqueNameMultiple
                                 (_dv.Sysname, true, item.Quantity.ToString(), _uiapp);
-                        bool? dresult = frm.ShowDialog();
+                        bool? dresult = nameDialog.ShowDialog();
                         // Cancelling the naming dialog ends the whole import right away. Remaining
                         // rows are skipped and the grid is not refreshed from the file.
                         if (dresult != true)
@@ -129,27 +129,27 @@ namespace TelneBex
                             return;
                         }
 
-                        int quantity = Convert.ToInt32(frm.ReturnQuantity());
+                        int quantity = Convert.ToInt32(nameDialog.ReturnQuantity());
                         // The loop runs to the spreadsheet quantity, not to the quantity returned
                         // by the naming dialog, so changing the count in that dialog does not
                         // change how many devices are drawn.
                         for (int i = 0; i < Convert.ToInt32(item.Quantity); i++)
                         {
-                            var twonumbers = "01";
+                            var number = "01";
                             try
                             {
                                 // Numbers each copy from the start number the user entered. For
                                 // start 5 and three items this gives "05", "06", "07". If the
                                 // start is not a number, numbering begins at "01" instead.
-                                twonumbers = (Convert.ToInt32(frm.ReturnNumber()) + i).ToString("D2");
+                                number = (Convert.ToInt32(nameDialog.ReturnNumber()) + i).ToString("D2");
                             }
                             catch (Exception)
                             {
-                                twonumbers = (Convert.ToInt32(twonumbers) + i).ToString("D2");
+                                number = (Convert.ToInt32(number) + i).ToString("D2");
                             }
                             // The shared _dv is renamed before each draw, so every copy gets its
                             // own system name while the other device data stays the same.
-                            _dv.Sysname = $"{frm.ReturnSysname()}{twonumbers}";
+                            _dv.Sysname = $"{nameDialog.ReturnSysname()}{number}";
                             DrawDevice drawingDevice = new DrawDevice(_dv, _uiapp.ActiveUIDocument, _typeOfSignal, true, 
                                 selectedHardoptions.Select(x => x.OptName).ToList(),
                                 selectedSoftoptions.Select(x => x.OptName).ToList());
@@ -231,10 +231,10 @@ namespace TelneBex
         {
             Hide();
             _typeOfSignal = GetSelectedTypesReflection("ExcelSM");
-            List<string> notinDBlist = new List<string>();
+            List<string> notInDatabase = new List<string>();
             foreach (SMExcelItem item in ImportExcelSMDevicesDataGrid.SelectedItems)
             {
-                var manprod = item.Model.Split(' ').ElementAt(0);
+                var manufacturer = item.Model.Split(' ').ElementAt(0);
 
                 // Model in Excel can be such as: MDS -D/V/4M WP or AVLU-APV-5.4.0
                 // Need to divide names to get the model: "MDS" for example
@@ -243,7 +243,7 @@ namespace TelneBex
 
                 if (item.State == "Not In Database")
                 {
-                    notinDBlist.Add(item.Model);
+                    notInDatabase.Add(item.Model);
                 }
                 else
                 {
@@ -252,14 +252,14 @@ namespace TelneBex
                     {
 
 
-                        _dv = SQLiteMethods.GetDeviceInfo(manprod, "Full_Table", manprod, model);
+                        _dv = SQLiteMethods.GetDeviceInfo(manufacturer, "Full_Table", manufacturer, model);
 
                         List<HardOption> selectedHardoptions = new List<HardOption>();
 
                         List<SoftOption> selectedSoftoptions = new List<SoftOption>();
                         if (_dv.HardOptions == "Yes")
                         {
-                            List<HardOption> hardwareOptions = SQLiteMethods.GetHardOptions(manprod, model);
+                            List<HardOption> hardwareOptions = SQLiteMethods.GetHardOptions(manufacturer, model);
                             GUI.Options optionsForm = new GUI.Options(hardwareOptions, "Hard Options");
 
                             if (optionsForm.ShowDialog() == true)
@@ -288,7 +288,7 @@ namespace TelneBex
 
                         if (_dv.SoftOptions == "Yes")
                         {
-                            List<SoftOption> softwareOptions = SQLiteMethods.GetSoftOptions(manprod, model);
+                            List<SoftOption> softwareOptions = SQLiteMethods.GetSoftOptions(manufacturer, model);
                             GUI.Options optionsForm = new GUI.Options(softwareOptions, "Soft Options");
                             if (optionsForm.ShowDialog() == true)
                             {

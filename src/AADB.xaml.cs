@@ -162,8 +162,8 @@ namespace TelneBex
 
                 if (_dv.HardOptions == "Yes")
                 {
-                    List<HardOption> Hard_options2 = SQLiteMethods.GetHardOptions(ManufacturerComboBox.SelectedItem.ToString(), DevicesListBox.SelectedItem.ToString());
-                    GUI.Options hardOptions = new GUI.Options(Hard_options2, "Hard Options");
+                    List<HardOption> hardwareOptions = SQLiteMethods.GetHardOptions(ManufacturerComboBox.SelectedItem.ToString(), DevicesListBox.SelectedItem.ToString());
+                    GUI.Options hardOptions = new GUI.Options(hardwareOptions, "Hard Options");
                     if (hardOptions.ShowDialog() == true)
                     {
                         checkListHard.AddRange(hardOptions.GetSelectedHardOptions());
@@ -185,25 +185,25 @@ namespace TelneBex
                 }
                 if (_dv.SoftOptions == "Yes")
                 {
-                    List<SoftOption> Soft_Options2 = SQLiteMethods.GetSoftOptions(ManufacturerComboBox.SelectedItem.ToString(), DevicesListBox.SelectedItem.ToString());
-                    GUI.Options softOtions = new GUI.Options(Soft_Options2, "Soft Options");
-                    if (softOtions.ShowDialog() == true)
+                    List<SoftOption> softwareOptions = SQLiteMethods.GetSoftOptions(ManufacturerComboBox.SelectedItem.ToString(), DevicesListBox.SelectedItem.ToString());
+                    GUI.Options softOptions = new GUI.Options(softwareOptions, "Soft Options");
+                    if (softOptions.ShowDialog() == true)
                     {
-                        checkListSoft.AddRange(softOtions.GetSelectedSoftOptions());
+                        checkListSoft.AddRange(softOptions.GetSelectedSoftOptions());
                     }
                 }
 
-                CheckUniqueNameMultiple cunm = new CheckUniqueNameMultiple(_dv.Sysname, true, _uiapp);
-                cunm.ShowDialog();
+                CheckUniqueNameMultiple nameDialog = new CheckUniqueNameMultiple(_dv.Sysname, true, _uiapp);
+                nameDialog.ShowDialog();
 
                 // A cancelled naming dialog places nothing and reopens this window.
-                if (cunm.DialogResult != true)
+                if (nameDialog.DialogResult != true)
                 {
                     this.ShowDialog();
                 }
                 else
                 {
-                    int quantity = Convert.ToInt32(cunm.ReturnQuantity());
+                    int quantity = Convert.ToInt32(nameDialog.ReturnQuantity());
 
                     // The signal layers are read again here because the user may have changed the
                     // checkboxes since selecting the device.
@@ -211,23 +211,23 @@ namespace TelneBex
 
                     for (int i = 0; i < quantity; i++)
                     {
-                        string result2 = "01";
+                        string number = "01";
                         try
                         {
                             // The start number comes from the dialog and is offset by the loop index,
                             // padded to two digits. For example, start 7 and quantity 3 give 07, 08
                             // and 09; 100 stays 100.
-                            result2 = (Convert.ToInt32(cunm.ReturnNumber()) + i).ToString("D2");
+                            number = (Convert.ToInt32(nameDialog.ReturnNumber()) + i).ToString("D2");
                         }
                         catch (Exception x)
                         {
                             // If the start number cannot be parsed, numbering starts at 01.
-                            result2 = (Convert.ToInt32(result2) + i).ToString("D2");
+                            number = (Convert.ToInt32(number) + i).ToString("D2");
                         }
 
                         // The same _dv instance is renamed on each pass, so every DrawDevice receives
                         // this iteration's Sysname.
-                        _dv.Sysname = $"{cunm.ReturnSysname()}{result2}";
+                        _dv.Sysname = $"{nameDialog.ReturnSysname()}{number}";
 
                         DrawDevice drawDevice = new DrawDevice(_dv, _uiapp.ActiveUIDocument, _typeOfSignal, true, 
                         checkListHard.Select(x => x.OptName).ToList(), checkListSoft.Select(x => x.OptName).ToList());
