@@ -135,7 +135,7 @@ namespace TelneBex
         }
 
         /// <summary>
-        /// Edit 1.2.2 during a bug fix error - add deep copy list.
+        /// Returns new CustomLayer objects with the same values as those in the given list.
         /// </summary>
         private List<CustomLayer> DeepCopyList(List<CustomLayer> sourceList)
         {
