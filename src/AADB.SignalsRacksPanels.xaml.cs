@@ -394,9 +394,9 @@ public partial class AADB : Window
             Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(reference.ElementId);
             KeyValuePair<string,List<string>> hardoptions = RevitOptionsClass.GetHardOptionsData(group);
             KeyValuePair<string,List<string>> softoptions = RevitOptionsClass.GetSoftOptionsData(group);
-            GalririoItem ai = GroupClass.GetDataGalririoItem(group);
+            GalririoItem galririoItem = GroupClass.GetDataGalririoItem(group);
 
-            Racks racks = new Racks(ai,_uiapp, hardoptions.Value, softoptions.Value);
+            Racks racks = new Racks(galririoItem,_uiapp, hardoptions.Value, softoptions.Value);
             racks.ShowDialog();
         }
         catch (Autodesk.Revit.Exceptions.OperationCanceledException)
@@ -415,12 +415,12 @@ public partial class AADB : Window
         {
             var reference = _uiapp.ActiveUIDocument.Selection.PickObject(ObjectType.Element, "Select the device to insert");
             Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(reference.ElementId);
-            GalririoItem ai = GroupClass.GetDataGalririoItem(group);
+            GalririoItem galririoItem = GroupClass.GetDataGalririoItem(group);
             KeyValuePair<string,List<string>> hardoptions = RevitOptionsClass.GetHardOptionsData(group);
             KeyValuePair<string,List<string>> softoptions = RevitOptionsClass.GetSoftOptionsData(group);
             // _dv is replaced with a fresh copy from "Full_Table" before options are merged.
             // Because of that, repeated runs do not keep appending to earlier IN/OUT strings.
-            _dv = SQLiteMethods.GetDeviceInfo(ai.Manufacturer, "Full_Table", ai.Manufacturer, ai.Model);
+            _dv = SQLiteMethods.GetDeviceInfo(galririoItem.Manufacturer, "Full_Table", galririoItem.Manufacturer, galririoItem.Model);
             foreach (string op in hardoptions.Value)
             {
                 
@@ -437,9 +437,9 @@ public partial class AADB : Window
             }
             // Location, Sysname and IP come from the placed group rather than the database row, so
             // the per-instance values win.
-            _dv.Location = ai.Location;
-            _dv.Sysname = ai.Sysname;
-            _dv.IP = ai.IP;
+            _dv.Location = galririoItem.Location;
+            _dv.Sysname = galririoItem.Sysname;
+            _dv.IP = galririoItem.IP;
             ChangeFilters changeFilters = new ChangeFilters(_dv, _uiapp, hardoptions.Value, softoptions.Value);
                 
             changeFilters.ShowDialog();
@@ -525,7 +525,7 @@ public partial class AADB : Window
         i++;
     }
 
-    private void selectedIndexChanged()
+    private void UpdateMoveButtons()
     {
         // With no selection the index is -1, which disables Up. Down is still enabled if the list
         // has any items.
@@ -546,7 +546,7 @@ public partial class AADB : Window
             SelectedConn_Listbox.Items.RemoveAt(selectedIndex);
             SelectedConn_Listbox.Items.Insert(selectedIndex - 1, s);
             SelectedConn_Listbox.SelectedIndex = selectedIndex - 1;
-            selectedIndexChanged();
+            UpdateMoveButtons();
         }
     }
 
@@ -560,7 +560,7 @@ public partial class AADB : Window
             SelectedConn_Listbox.Items.RemoveAt(selectedIndex);
             SelectedConn_Listbox.Items.Insert(selectedIndex + 1, s);
             SelectedConn_Listbox.SelectedIndex = selectedIndex + 1;
-            selectedIndexChanged();
+            UpdateMoveButtons();
         }
     }
 
@@ -627,7 +627,7 @@ public partial class AADB : Window
             // Height is panel units times 44 mm, so 2 units gives "88". Non-numeric text throws
             // FormatException, which the catch below reports.
             terminationPanel.Height = (Convert.ToInt32(TerminationPanelHeightTextBox.Text) * 44).ToString();
-            DrawTerminationPanel drawPatchPanel = new DrawTerminationPanel(terminationPanel, _uiapp.ActiveUIDocument);
+            DrawTerminationPanel drawTerminationPanel = new DrawTerminationPanel(terminationPanel, _uiapp.ActiveUIDocument);
         }
         catch (Autodesk.Revit.Exceptions.OperationCanceledException)
         { }
@@ -659,10 +659,10 @@ public partial class AADB : Window
         }
         else
         {
-            List<string> appli = Settings.Default.Connectors_collection.Cast<string>().ToList();
+            List<string> connectors = Settings.Default.Connectors_collection.Cast<string>().ToList();
             // The match is case-insensitive because both sides are upper-cased. The Where query is
             // lazy and is evaluated when the ListBox enumerates it.
-            AllConn_Listbox.ItemsSource = appli.Where(x => x.ToUpper().Contains(ConnectorSearch.Text.ToUpper()));
+            AllConn_Listbox.ItemsSource = connectors.Where(x => x.ToUpper().Contains(ConnectorSearch.Text.ToUpper()));
         }
     }
 
