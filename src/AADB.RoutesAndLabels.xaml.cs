@@ -157,10 +157,10 @@ namespace TelneBex
             // object for reuse.
             ShowDialog();
         }
-        private ElementId CreateLine(Document doc, XYZ P1, XYZ P2, View vd)
+        private ElementId CreateLine(Document doc, XYZ start, XYZ end, View view)
         {
-            Autodesk.Revit.DB.Line line = Autodesk.Revit.DB.Line.CreateBound(P1, P2);
-            DetailCurve geometryLine = doc.Create.NewDetailCurve(vd, line);
+            Autodesk.Revit.DB.Line line = Autodesk.Revit.DB.Line.CreateBound(start, end);
+            DetailCurve geometryLine = doc.Create.NewDetailCurve(view, line);
             return geometryLine.Id;
         }
 
@@ -171,9 +171,9 @@ namespace TelneBex
             {
                 // Points are treated as equal on exact X and Y only; Z is ignored and no tolerance
                 // is applied.
-                var lll = filteredList.Where(x => x.X == point.X && x.Y == point.Y).ToList();
+                var samePoints = filteredList.Where(x => x.X == point.X && x.Y == point.Y).ToList();
 
-                if (lll.Count == 0)
+                if (samePoints.Count == 0)
                 {
                     filteredList.Add(point);
                 }
@@ -192,7 +192,7 @@ namespace TelneBex
             while (dl.GetAdjoinedCurveElements(0) != null)
             {
                 ISet<ElementId> adjoinedStart0 = dl.GetAdjoinedCurveElements(0);
-                bool b = false;
+                bool stepped = false;
                 foreach (ElementId c in adjoinedStart0)
                 {
                     Element el = _uiapp.ActiveUIDocument.Document.GetElement(c);
@@ -206,13 +206,13 @@ namespace TelneBex
                             detailLine.GeometryCurve.GetEndPoint(1).IsAlmostEqualTo(dl.GeometryCurve.GetEndPoint(0)))
                         {
                             ls.Insert(0, detailLine.GeometryCurve.GetEndPoint(0));
-                            b = true;
+                            stepped = true;
                             dl = detailLine;
                             passed.Add(dl.Id);
                         }
                     }
                 }
-                if (b == false)
+                if (stepped == false)
                 {
                     break;
                 }
@@ -222,9 +222,9 @@ namespace TelneBex
             passed = new List<ElementId> { dl.Id };
             while (dl.GetAdjoinedCurveElements(1) != null)
             {
-                ISet<ElementId> adjoinedzstart0 = dl.GetAdjoinedCurveElements(1);
-                bool b = false;
-                foreach (ElementId c in adjoinedzstart0)
+                ISet<ElementId> adjoinedEnd1 = dl.GetAdjoinedCurveElements(1);
+                bool stepped = false;
+                foreach (ElementId c in adjoinedEnd1)
                 {
                     Element el = _uiapp.ActiveUIDocument.Document.GetElement(c);
                     if (el is DetailLine)
@@ -234,13 +234,13 @@ namespace TelneBex
                             detailLine.GeometryCurve.GetEndPoint(0).IsAlmostEqualTo(dl.GeometryCurve.GetEndPoint(1)))
                         {
                             ls.Add(detailLine.GeometryCurve.GetEndPoint(1));
-                            b = true;
+                            stepped = true;
                             dl = detailLine;
                             passed.Add(dl.Id);
                         }
                     }
                 }
-                if (b == false)
+                if (stepped == false)
                 {
                     break;
                 }
@@ -302,8 +302,8 @@ namespace TelneBex
                 List<GalririoPoint> inputPoints = Connectors.Select(selectionFilterConnectors, _uiapp, containerIds, "Select input connectors", inputColor, true);
                 // The first selected container id must be a detail line inside a group, otherwise
                 // the casts throw and the catch below reports the message.
-                DetailLine detaylLine = (DetailLine)_uiapp.ActiveUIDocument.Document.GetElement(containerIds.ElementAt(0));
-                ElementId groupId = detaylLine.GroupId;
+                DetailLine detailLine = (DetailLine)_uiapp.ActiveUIDocument.Document.GetElement(containerIds.ElementAt(0));
+                ElementId groupId = detailLine.GroupId;
                 Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(groupId);
                 GalririoItem galririoItem = GroupClass.GetDataGalririoItem(group);
                 int minCount = inputPoints.Count < outputPoints.Count ? inputPoints.Count : outputPoints.Count;
@@ -340,30 +340,30 @@ namespace TelneBex
                     // The start number is parsed every pass and padded to two digits, e.g. start 9
                     // with i = 2 gives "11", start 3 gives "03"; a non-numeric start throws and is
                     // shown by the general catch.
-                    string countstr = (Convert.ToInt32(FeathArrStartNumber_TextBox.Text) + i).ToString("D2");
-                    string numStr = String.Format("{0}{1}{2}", FeathArrFirstPart_TextBox.Text, countstr, FeathArrSuffix_TextBox.Text);
+                    string cableIndex = (Convert.ToInt32(FeathArrStartNumber_TextBox.Text) + i).ToString("D2");
+                    string cableNumber = String.Format("{0}{1}{2}", FeathArrFirstPart_TextBox.Text, cableIndex, FeathArrSuffix_TextBox.Text);
                     // A duplicate skips this pair but still consumes its number, so later cables
                     // keep their positions.
-                    if (existsGalririoCableNumbers.Contains(numStr))
+                    if (existsGalririoCableNumbers.Contains(cableNumber))
                     {
-                        notCreatedCables.Add(numStr);
+                        notCreatedCables.Add(cableNumber);
                         continue;
                     }
-                    GalririoPoint acp2 = inputPoints.ElementAt(i);
-                    GalririoPoint acp1 = outputPoints.ElementAt(i);
-                    GalririoCable galririoCable = new GalririoCable(numStr, acp1.CI, acp2.CI);
+                    GalririoPoint input = inputPoints.ElementAt(i);
+                    GalririoPoint output = outputPoints.ElementAt(i);
+                    GalririoCable galririoCable = new GalririoCable(cableNumber, output.CI, input.CI);
 
                     bool isStart = false;
                     bool isEnd = false;
                     // Output connectors with index 1 and input connectors with index 0 flag the
                     // label at that end.
-                    if (acp1.Index == 1) isEnd = true;
-                    if (acp2.Index == 0) isStart = true;
+                    if (output.Index == 1) isEnd = true;
+                    if (input.Index == 0) isStart = true;
 
                     // The label objects are created for their side effects; the references are not
                     // kept.
-                    CreateLabelText clt1 = new CreateLabelText(_uiapp.ActiveUIDocument, galririoCable, numStr, isEnd, acp1.Point, "Start");
-                    CreateLabelText clt2 = new CreateLabelText(_uiapp.ActiveUIDocument, galririoCable, numStr, isStart, acp2.Point, "End");
+                    CreateLabelText labelStart = new CreateLabelText(_uiapp.ActiveUIDocument, galririoCable, cableNumber, isEnd, output.Point, "Start");
+                    CreateLabelText labelEnd = new CreateLabelText(_uiapp.ActiveUIDocument, galririoCable, cableNumber, isStart, input.Point, "End");
                 }
                 if (notCreatedCables.Count > 0)
                 {
