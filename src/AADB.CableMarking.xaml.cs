@@ -46,7 +46,7 @@ namespace TelneBex
                                     PrefixTextBox.Text,
                                     startNumber.ToString("D2"),
                                     PostfixTextBox.Text);
-                    bool isWork = false;
+                    bool isCableMarked = false;
 
                     // Existing numbers are read again on every pass, so labels placed in earlier
                     // passes of this loop count as existing.
@@ -240,13 +240,13 @@ namespace TelneBex
                         // search over devices.
                         if (isStartPointInBoundingBox & isEndPointInBoundingBox)
                         {
-                            isWork = true;
+                            isCableMarked = true;
                             break;
                         }
                     }
                     // The number advances only after a fully connected cable. Otherwise the same
                     // number is offered for the next pick.
-                    if (isWork)
+                    if (isCableMarked)
                     {
                         startNumber += 1;
                     }
