@@ -30,7 +30,7 @@ namespace TelneBex
         /// leftovers from one group are never merged into the next group's new group.
         /// </summary>
         private void ReconfigureGroups(
-            List<ElementId> groups, string groupName, GalririoItem avi, GalririoItem newAvi)
+            List<ElementId> groups, string groupName, GalririoItem oldItem, GalririoItem newItem)
         {
             foreach (var groupId in groups)
             {
@@ -45,12 +45,12 @@ namespace TelneBex
                     GalririoItem galririoItemCheck = GroupClass.GetDataGalririoItem(group);
                     // Only groups whose stored Sysname matches the old item are changed. Any other
                     // group gets a no-op commit, and no new group is created for it.
-                    if (galririoItemCheck.Sysname==avi.Sysname)
+                    if (galririoItemCheck.Sysname==oldItem.Sysname)
                     {
                         // Returns the member ids that were not re-tagged. They are gathered into a
                         // separate group in the next transaction.
                         noChangingGroups = GroupClass
-                        .ChangeGroupSysname(_uiapp.ActiveUIDocument.Document, group, galririoItemCheck, newAvi).ToList();
+                        .ChangeGroupSysname(_uiapp.ActiveUIDocument.Document, group, galririoItemCheck, newItem).ToList();
                     }
                     t_Group.Commit();
                 }
@@ -64,10 +64,10 @@ namespace TelneBex
                         var newGroup =
                             _uiapp.ActiveUIDocument.Document.Create
                                 .NewGroup(noChangingGroups);
-                        // The new group's type name comes from groupName, and it stores newAvi
+                        // The new group's type name comes from groupName, and it stores newItem
                         // rather than the old item.
                         newGroup.GroupType.Name = groupName;
-                        GroupClass.StoreData(newGroup, newAvi);
+                        GroupClass.StoreData(newGroup, newItem);
                     }
 
                     t_Group.Commit();
@@ -79,7 +79,7 @@ namespace TelneBex
         /// in step when either one changes.
         /// </summary>
         private void ReconfigureGroup(
-            ElementId groupId, string groupName, GalririoItem avi, GalririoItem newAvi)
+            ElementId groupId, string groupName, GalririoItem oldItem, GalririoItem newItem)
         {
             var noChangingGroups = new List<ElementId>();
             using (var t_Group = new Transaction(_uiapp.ActiveUIDocument.Document, "Change Galririo Item"))
@@ -87,10 +87,10 @@ namespace TelneBex
                 t_Group.Start();
                 Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(groupId);
                 GalririoItem galririoItemCheck = GroupClass.GetDataGalririoItem(group);
-                if (galririoItemCheck.Sysname == avi.Sysname)
+                if (galririoItemCheck.Sysname == oldItem.Sysname)
                 {
                     noChangingGroups = GroupClass
-                        .ChangeGroupSysname(_uiapp.ActiveUIDocument.Document, @group, galririoItemCheck, newAvi)
+                        .ChangeGroupSysname(_uiapp.ActiveUIDocument.Document, @group, galririoItemCheck, newItem)
                         .ToList();
                 }
                 t_Group.Commit();
@@ -104,7 +104,7 @@ namespace TelneBex
                         _uiapp.ActiveUIDocument.Document.Create
                             .NewGroup(noChangingGroups);
                     newGroup.GroupType.Name = groupName;
-                    GroupClass.StoreData(newGroup, newAvi);
+                    GroupClass.StoreData(newGroup, newItem);
                 }
 
                 t_Group.Commit();
@@ -134,7 +134,7 @@ namespace TelneBex
                 var reference = _uiapp.ActiveUIDocument.Selection.PickObject(ObjectType.Element,
                     "Select the device to insert");
                 var group = (Group) _uiapp.ActiveUIDocument.Document.GetElement(reference.ElementId);
-                var avi = GroupClass.GetDataGalririoItem(group);
+                var galririoItem = GroupClass.GetDataGalririoItem(group);
 
                 var listInToPrint = new List<string>();
                 var listOutToPrint = new List<string>();
@@ -143,7 +143,7 @@ namespace TelneBex
                 var softOptionsData = RevitOptionsClass.GetSoftOptionsData(group);
 
                 // Take input\output connectors data from database
-                _dv = SQLiteMethods.GetDeviceInfo(avi.Manufacturer, "Full_Table", avi.Manufacturer, avi.Model);
+                _dv = SQLiteMethods.GetDeviceInfo(galririoItem.Manufacturer, "Full_Table", galririoItem.Manufacturer, galririoItem.Model);
 
                 // Member ids are walked twice in the same order. Text notes are collected first,
                 // then connector lines are matched to them in pairs.
@@ -189,11 +189,11 @@ namespace TelneBex
                         // A connector stub is a horizontal detail line exactly 6 mm long. Both
                         // lengths are rounded to 5 decimals, so floating-point noise in feet still
                         // compares equal.
-                        var a = maxXLine - minXLine;
-                        var b = MmToFoot(6);
+                        var lineLength = maxXLine - minXLine;
+                        var stubLength = MmToFoot(6);
                         // minY == maxY is an exact comparison, so only perfectly horizontal lines
                         // count as connector stubs.
-                        if (minYLine == maxYLine && Math.Round(a,5) == Math.Round(b,5))
+                        if (minYLine == maxYLine && Math.Round(lineLength,5) == Math.Round(stubLength,5))
                         {
                             // False for IN, True for OUT
                             try
@@ -240,9 +240,9 @@ namespace TelneBex
 
                 // The database row is overlaid with this instance's location, sysname and IP, so
                 // the dialog shows the placed device rather than the catalogue entry.
-                _dv.Location = avi.Location;
-                _dv.Sysname = avi.Sysname;
-                _dv.IP = avi.IP;
+                _dv.Location = galririoItem.Location;
+                _dv.Sysname = galririoItem.Sysname;
+                _dv.IP = galririoItem.IP;
 
                 // An empty list becomes the literal "No" instead of an empty string.
                 if (listInToPrint.Count == 0)
@@ -327,7 +327,7 @@ namespace TelneBex
 
                 // Only min(inputs, outputs) pairs are drawn. Extra connectors on the longer side
                 // are ignored.
-                var countdown = listIn.Count < listOut.Count ? listIn.Count : listOut.Count; 
+                var pairCount = listIn.Count < listOut.Count ? listIn.Count : listOut.Count; 
                 var connectorIndex = 0;
                 List<string> existCables = new List<string>();
                 List<string> alreadyExistCables = new List<string>();
@@ -359,7 +359,7 @@ namespace TelneBex
                     }
                 }
 
-                while (connectorIndex < countdown)
+                while (connectorIndex < pairCount)
                 {
                     // The number is the start value plus the pair index, padded to two digits. For
                     // example, start 5 and index 0 give "05", start 7 and index 3 give "10", and
@@ -391,30 +391,30 @@ namespace TelneBex
 
                         //Cable numbers
 
-                        Boolean result = false;
-                        Boolean results = false;
+                        Boolean isStart = false;
+                        Boolean isEnd = false;
 
                         
                         // The label flags are set from connector Index. For an output, Index 1
-                        // sets results, and for an input, Index 0 sets result. Each flag goes to
+                        // sets isEnd, and for an input, Index 0 sets isStart. Each flag goes to
                         // that end's label.
                         if (secondGalririoPoint.Index == 1)
                         {
-                            results = true;
+                            isEnd = true;
                         }
                         if (firstGalririoPoint.Index == 0)
                         {
-                            result = true;
+                            isStart = true;
                         }
 
                         var cableOut =
                         new CreateLabelText(_uiapp.ActiveUIDocument, galririoCable, nameNumber,
-                            results,
+                            isEnd,
                             secondGalririoPoint.Point, GalririoCable.LocationOnCable.Start);
 
                         var cableIn =
                         new CreateLabelText(_uiapp.ActiveUIDocument, galririoCable, nameNumber,
-                            result, firstGalririoPoint.Point,
+                            isStart, firstGalririoPoint.Point,
                             GalririoCable.LocationOnCable.End);
                         
                     }
@@ -470,7 +470,7 @@ namespace TelneBex
                 var group = (Group)(_uiapp.ActiveUIDocument.Document.GetElement(groupId));
                 var galririoItem = GroupClass.GetDataGalririoItem(group);
                 // Only min(inputs, outputs) pairs are drawn.
-                var countdown = listIn.Count < listOut.Count ? listIn.Count : listOut.Count;
+                var pairCount = listIn.Count < listOut.Count ? listIn.Count : listOut.Count;
                 var connectorIndex = 0;
                 List<string> existCables = new List<string>();
                 List<string> alreadyExistCables = new List<string>();
@@ -497,7 +497,7 @@ namespace TelneBex
                     }
                 }
 
-                while (connectorIndex < countdown)
+                while (connectorIndex < pairCount)
                 {
                     // Same numbering rule: start plus index, padded with "D2".
                     var number = (Convert.ToInt32(FeathArrStartNumber_TextBox.Text) + connectorIndex).ToString("D2");
@@ -514,35 +514,35 @@ namespace TelneBex
                         var secondGalririoPoint = listOut.ElementAt(connectorIndex);
 
                         //Draw hexagons in and out
-                        var rectangleIn = new Hexagon(_uiapp, firstGalririoPoint, false, firstGalririoPoint.CI,
+                        var hexagonIn = new Hexagon(_uiapp, firstGalririoPoint, false, firstGalririoPoint.CI,
                             secondGalririoPoint.CI, "IN", nameNumber);
-                        var rectangleOut = new Hexagon(_uiapp, secondGalririoPoint, false, firstGalririoPoint.CI,
+                        var hexagonOut = new Hexagon(_uiapp, secondGalririoPoint, false, firstGalririoPoint.CI,
                             secondGalririoPoint.CI, "OUT", nameNumber);
 
                         var galririoCable = new GalririoCable(nameNumber, secondGalririoPoint.CI, firstGalririoPoint.CI);
 
 
-                        Boolean result = false;
-                        Boolean results = false;
+                        Boolean isStart = false;
+                        Boolean isEnd = false;
 
 
                         if (secondGalririoPoint.Index == 1)
                         {
-                            results = true;
+                            isEnd = true;
                         }
                         if (firstGalririoPoint.Index == 0)
                         {
-                            result = true;
+                            isStart = true;
                         }
                         //Cable numbers
                         var cableOut =
                         new CreateLabelText(_uiapp.ActiveUIDocument, galririoCable, nameNumber,
-                            results,
+                            isEnd,
                             secondGalririoPoint.Point, GalririoCable.LocationOnCable.Start);
 
                         var cableIn =
                         new CreateLabelText(_uiapp.ActiveUIDocument, galririoCable, nameNumber,
-                            result, firstGalririoPoint.Point,  GalririoCable.LocationOnCable.End);
+                            isStart, firstGalririoPoint.Point,  GalririoCable.LocationOnCable.End);
                     }
                     connectorIndex++;
                 }
@@ -716,8 +716,8 @@ namespace TelneBex
         {
             Hide();
 
-            var EditSysnamesAndIps = new RenameSysnameAndIP_wpf(_uiapp);
-            EditSysnamesAndIps.ShowDialog();
+            var editSysnamesAndIps = new RenameSysnameAndIP_wpf(_uiapp);
+            editSysnamesAndIps.ShowDialog();
 
             ShowDialog();
         }
