@@ -45,9 +45,9 @@ namespace TelneBex
                 {
                     // Each picked element is cast to a Group. A non-group element throws here, the
                     // outer catch swallows it, and that element is left out of both lists.
-                    var data = (Autodesk.Revit.DB.Group)_uiapp.ActiveUIDocument.Document.GetElement(item.ElementId);
+                    var group = (Autodesk.Revit.DB.Group)_uiapp.ActiveUIDocument.Document.GetElement(item.ElementId);
                     
-                    var galririoItem = GroupClass.GetDataGalririoItem(data);
+                    var galririoItem = GroupClass.GetDataGalririoItem(group);
                     // A Sysname already in the list is not added again, and its options are not
                     // added again either. The equipment step below still runs for every picked
                     // element, duplicates included.
@@ -65,15 +65,15 @@ namespace TelneBex
                         // any option rows.
                         try
                         {
-                            var dictTest2 = RevitOptionsClass.GetHardOptionsData(data);
-                            if (!(dictHard.ContainsKey(dictTest2.Key)))
+                            var hardOptionsData = RevitOptionsClass.GetHardOptionsData(group);
+                            if (!(dictHard.ContainsKey(hardOptionsData.Key)))
                             {
-                                dictHard.Add(dictTest2.Key, dictTest2.Value);
+                                dictHard.Add(hardOptionsData.Key, hardOptionsData.Value);
                             }
-                            var dictTest3 = RevitOptionsClass.GetSoftOptionsData(data);
-                            if (!(dictSoft.ContainsKey(dictTest3.Key)))
+                            var softOptionsData = RevitOptionsClass.GetSoftOptionsData(group);
+                            if (!(dictSoft.ContainsKey(softOptionsData.Key)))
                             {
-                                dictSoft.Add(dictTest3.Key, dictTest3.Value);
+                                dictSoft.Add(softOptionsData.Key, softOptionsData.Value);
                             }
                             foreach (var pair in dictHard)
                             {
@@ -165,7 +165,7 @@ namespace TelneBex
             // Equipment is merged by Description, and the family and description of the first
             // element in each group stand for the whole group. Quantities are summed as integers,
             // so "2" and "3" give "5". Each Quantity must therefore parse as an integer.
-            var eqGalririoItemsList = listEquip.GroupBy(x => x.Description).Select(cl => new GalririoItem
+            var equipmentItems = listEquip.GroupBy(x => x.Description).Select(cl => new GalririoItem
             {
                 Sysname = "",
                 Manufacturer = "",
@@ -179,27 +179,27 @@ namespace TelneBex
             }).OrderBy(x => string.IsNullOrEmpty(x.Manufacturer)).ThenBy(x => x.Type).ThenBy(x => x.Manufacturer).ToList();
 
 
-            var dataTable = "C:\\Users\\Public\\SharedLibrary";
+            var sharedLibraryFolder = "C:\\Users\\Public\\SharedLibrary";
             // The Assignments table is ensured to exist before it is read, so a new shared
             // database returns no rows instead of failing.
-            CheckIfTableExists(Path.Combine(dataTable, "Parameters.sqlite3"));
-            var fullAssignmentList = GetAssignments(Path.Combine(dataTable, "Parameters.sqlite3"));
+            CheckIfTableExists(Path.Combine(sharedLibraryFolder, "Parameters.sqlite3"));
+            var fullAssignmentList = GetAssignments(Path.Combine(sharedLibraryFolder, "Parameters.sqlite3"));
 
-            foreach (var ass in eqGalririoItemsList)
+            foreach (var equipmentItem in equipmentItems)
             {
                 // A saved assignment matches when "Manufacturer Model Description" joined by
                 // single spaces equals the group's description. For example, "Acme X1 Panel"
                 // matches Manufacturer "Acme", Model "X1", Description "Panel". When several rows
                 // match, the first saved one wins.
-                Assignment assignment = fullAssignmentList.FirstOrDefault(x => x.Manufacturer + " " + x.Model + " " + x.Description == ass.Description);
+                Assignment assignment = fullAssignmentList.FirstOrDefault(x => x.Manufacturer + " " + x.Model + " " + x.Description == equipmentItem.Description);
                 if (assignment != null)
                 {
-                    ass.Manufacturer = assignment.Manufacturer;
-                    ass.Model = assignment.Model;
-                    ass.Description = assignment.Description;
+                    equipmentItem.Manufacturer = assignment.Manufacturer;
+                    equipmentItem.Model = assignment.Model;
+                    equipmentItem.Description = assignment.Description;
                 }
                 // Equipment rows go after all device and option rows.
-                listGalririo.Add(ass);
+                listGalririo.Add(equipmentItem);
             }
             var table = new SelectedDevicesTable(listGalririo, _uiapp.ActiveUIDocument);
             table.ShowDialog();
