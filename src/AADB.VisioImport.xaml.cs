@@ -56,7 +56,7 @@ namespace TelneBex
                     galririoItemCoordinates = Visio.Visio.GetVisioData(filename);
 
 
-                    List<string> usedRacks = new List<string>();
+                    List<string> drawnCables = new List<string>();
                     int counter = 0;
 
                     List<string> featherNotes = new List<string>();
@@ -218,8 +218,8 @@ namespace TelneBex
                             {
                                 // All rows that share a cable Sysname form one polyline. The first
                                 // row seen draws the whole cable, and later rows with the same
-                                // name are skipped through usedRacks.
-                                if (usedRacks.Contains(item.Sysname))
+                                // name are skipped through drawnCables.
+                                if (drawnCables.Contains(item.Sysname))
                                 {
                                     continue;
                                 }
@@ -256,7 +256,7 @@ namespace TelneBex
 
                                     }
 
-                                    usedRacks.Add(item.Sysname);
+                                    drawnCables.Add(item.Sysname);
                                     count = 0;
 
                                 }
@@ -647,13 +647,13 @@ namespace TelneBex
                                     if (itemIn.Model == "IN")
                                     {
                                         point2.Index = 0;
-                                        Arrow _feather = new Arrow(_uiapp,
+                                        Arrow arrow = new Arrow(_uiapp,
                                             point2, itemIn.Description, conn, conn2, itemIn.Model, item.Sysname);
                                     }
                                     else
                                     {
                                         point2.Index = 1;
-                                        Arrow _feather = new Arrow(_uiapp,
+                                        Arrow arrow = new Arrow(_uiapp,
                                             point2, itemIn.Description, conn, conn2, itemIn.Model, item.Sysname);
                                     }
                                 }
@@ -668,14 +668,14 @@ namespace TelneBex
                                     {
                                         point2.Index = 0;
 
-                                        Arrow _feather = new Arrow(_uiapp,
+                                        Arrow arrow = new Arrow(_uiapp,
                                             point2, itemOut.Description, conn, conn2, itemOut.Model, item.Sysname);
                                     }
                                     else
                                     {
 
                                         point2.Index = 1;
-                                        Arrow _feather = new Arrow(_uiapp,
+                                        Arrow arrow = new Arrow(_uiapp,
                                             point2, itemOut.Description, conn, conn2, itemOut.Model, item.Sysname);
                                     }
                                 }
@@ -742,12 +742,12 @@ namespace TelneBex
                                     // as one string joined by '?' and split below. Quotes are
                                     // doubled so that a model name containing an apostrophe still
                                     // forms a valid literal.
-                                    string query = SQLiteMethods.ReturnValue(
+                                    string dimensions = SQLiteMethods.ReturnValue(
                                         "Data Source=" + _addressOfBases + "\\" + itemInfo.Manufacturer + ".xml;Version=3",
                                         "SELECT Width || '?' || Height || '?' || Depth from Full_Table WHERE upper(Manufacturer) =  '" +
                                         itemInfo.Manufacturer.ToUpper().Replace("'", "''") + "' AND upper(Model) = '" +
                                         itemInfo.Model.ToUpper().Replace("'", "''") + "'");
-                                    string[] currentDeviceInfo = query.Split('?');
+                                    string[] currentDeviceInfo = dimensions.Split('?');
 
                                     // XmlConvert parses with the invariant format, so a decimal
                                     // point works whatever the culture setting. An empty or
@@ -755,12 +755,12 @@ namespace TelneBex
                                     width = XmlConvert.ToDouble(currentDeviceInfo[0]);
                                     height = XmlConvert.ToDouble(currentDeviceInfo[1]);
                                     depth = XmlConvert.ToDouble(currentDeviceInfo[2]);
-                                    string query2 = SQLiteMethods.ReturnValue(
+                                    string power = SQLiteMethods.ReturnValue(
                                         "Data Source=" + _addressOfBases + "\\" + itemInfo.Manufacturer + ".xml;Version=3",
                                         "SELECT Power from Full_Table WHERE upper(Manufacturer) =  '" +
                                         itemInfo.Manufacturer.ToUpper().Replace("'", "''") + "' AND upper(Model) = '" +
                                         itemInfo.Model.ToUpper().Replace("'", "''") + "'");
-                                    itemInfo.Power = query2;
+                                    itemInfo.Power = power;
 
 
                                 }
@@ -903,15 +903,13 @@ namespace TelneBex
 
                                 Match match = pRow.Match(item.Location);
                                 string frameName = match.Groups[1].Value;
-                                // The row and slot capture groups are named opposite to what they
-                                // hold. slot receives the row number, and powerSlot receives the
-                                // first slot. A range such as "3-4" is cut down to its starting
-                                // slot, 3.
-                                string slot = match.Groups[4].Value;
-                                string powerSlot = match.Groups[8].Value;
-                                if (powerSlot.Contains("-"))
+                                // Group 4 holds the row number and group 8 the slot. A range
+                                // such as "3-4" is cut down to its starting slot, 3.
+                                string rowNumber = match.Groups[4].Value;
+                                string firstSlot = match.Groups[8].Value;
+                                if (firstSlot.Contains("-"))
                                 {
-                                    powerSlot = powerSlot.Split('-').ElementAt(0);
+                                    firstSlot = firstSlot.Split('-').ElementAt(0);
                                 }
 
                                 // The card's frame is looked up as the first non-chassis row with
@@ -932,7 +930,7 @@ namespace TelneBex
                                     double width = XmlConvert.ToDouble(findedInfo[0]);
                                     double height = XmlConvert.ToDouble(findedInfo[1]);
                                     double depth = XmlConvert.ToDouble(findedInfo[2]);
-                                    double powerValue = 0;
+                                    double slotValue = 0;
                                     string queryWith2 = SQLiteMethods.ReturnValue(
                                             @"Data Source=C:\Users\Public\SharedLibrary\" + item.Manufacturer + ".xml;Version=3",
                                             "SELECT Power from Full_Table WHERE upper(Manufacturer) =  '" +
@@ -941,7 +939,7 @@ namespace TelneBex
 
                                     try
                                     {
-                                        string queryPower = SQLiteMethods.ReturnValue(
+                                        string slotText = SQLiteMethods.ReturnValue(
                                             @"Data Source=C:\Users\Public\SharedLibrary\Parameters.sqlite3;Version=3",
                                             "SELECT D.value FROM Devices as D,Parameters as P where upper(manufacturer) =  '" +
                                             item.Manufacturer.ToUpper().Replace("'", "''") + "' AND upper(model) = '" +
@@ -949,8 +947,8 @@ namespace TelneBex
                                         // If the Slot parameter is zero or missing, the message is
                                         // shown and the whole import stops at once. "Schematic was
                                         // imported" is then never shown.
-                                        powerValue = Convert.ToDouble(queryPower);
-                                        if (powerValue == 0)
+                                        slotValue = Convert.ToDouble(slotText);
+                                        if (slotValue == 0)
                                         {
                                             MessageBox.Show("The value 'Slot' for " + item.Manufacturer + " " + item.Model + " doesn't exist in your database!\n" +
                                                 "Use Parameter 'Slot' in GALRIRIO Database Manager.");
@@ -1018,8 +1016,8 @@ namespace TelneBex
                                             DrawCardInChassis drawCardInChassis = new DrawCardInChassis(
 
                                             galririoChassis,
-                                            _uiapp, Convert.ToInt16(slot),
-                                            Convert.ToInt16(powerSlot),
+                                            _uiapp, Convert.ToInt16(rowNumber),
+                                            Convert.ToInt16(firstSlot),
                                             galririoDevice
                                             );
 
