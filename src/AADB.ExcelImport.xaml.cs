@@ -372,13 +372,13 @@ namespace TelneBex
                 }
                 catch (Win32Exception)
                 {
-                    MessageBoxResult result2 = System.Windows.MessageBox.Show(this,
+                    MessageBoxResult downloadAnswer = System.Windows.MessageBox.Show(this,
                         "It seems that you do not have GALRIRIO Database Manager installed.\n" +
                                                                                         $"Default path is C:\\Program Files (x86)\\GALRIRIO Database Manager\n" +
                                                                                         $"Open our web-site to download the software?",
                                                                                         "Information",
                                                                                         MessageBoxButton.YesNo);
-                    if (result2 == MessageBoxResult.Yes)
+                    if (downloadAnswer == MessageBoxResult.Yes)
                     {
                         Process.Start(@"https://www.vendor-site.example/support");
                     }
@@ -395,30 +395,30 @@ namespace TelneBex
                 // Needs a rack selected in the list; with none selected, SelectedItem is null and this
                 // line throws, which the catch below reports.
                 var selectedRack = RacksListBox.SelectedItem.ToString();
-                var elIds = RalvazoItemsViewModel.GalririoItemsMethods.GetDevicesInRacks(_uiapp.ActiveUIDocument.
+                var deviceIds = RalvazoItemsViewModel.GalririoItemsMethods.GetDevicesInRacks(_uiapp.ActiveUIDocument.
                     Document, _uiapp.ActiveUIDocument.ActiveView);
                 List<GalririoItem> galririoItemsInRacks = new List<GalririoItem>();
                 List<string> usedItems = new List<string>();
-                foreach (ElementId item in elIds)
+                foreach (ElementId item in deviceIds)
                 {
                     // Every returned id is cast to Group, so the lookup must return group elements
                     // only.
                     var group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(item);
-                    var avItem = GroupClass.GetDataGalririoItem(group);
+                    var galririoItem = GroupClass.GetDataGalririoItem(group);
                     // A system name counts only once, so duplicate groups that share a name add a
                     // single table row.
-                    if (!usedItems.Contains(avItem.Sysname))
+                    if (!usedItems.Contains(galririoItem.Sysname))
                     {
-                        if (avItem.Type != "Rack")
+                        if (galririoItem.Type != "Rack")
                         {
                             // The location must split into exactly three comma-separated parts and the
                             // first part must equal the chosen rack name; devices elsewhere are
                             // skipped.
-                            if (avItem.Location.Split(',').ElementAt(0) == selectedRack &&
-                            avItem.Location.Split(',').Count() == 3)
+                            if (galririoItem.Location.Split(',').ElementAt(0) == selectedRack &&
+                            galririoItem.Location.Split(',').Count() == 3)
                             {
-                                galririoItemsInRacks.Add(avItem);
-                                usedItems.Add(avItem.Sysname);
+                                galririoItemsInRacks.Add(galririoItem);
+                                usedItems.Add(galririoItem.Sysname);
 
                             }
                         }
