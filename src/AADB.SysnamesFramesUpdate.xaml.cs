@@ -66,8 +66,8 @@ namespace TelneBex
                 var suffix = prefixSuffixWindow.GetSuffix();
                 var refs = new List<Element>();
 
-                var color1 = new Color(30, 144, 255);
-                var color2 = new Color(0, 0, 0);
+                var highlightColor = new Color(30, 144, 255);
+                var plainColor = new Color(0, 0, 0);
                 // Picking repeats until the user cancels; any other exception is reported and
                 // ends the picking too.
                 while (true)
@@ -80,7 +80,7 @@ namespace TelneBex
                         // The current pick set is first repainted black and then repainted blue
                         // after the toggle, so elements dropped by this pass lose the highlight.
                         var refs2 = GetDetailLinesAndText(refs);
-                        Selection(refs2.Select(x => x.Id).ToList(), _uiapp, color2);
+                        Selection(refs2.Select(x => x.Id).ToList(), _uiapp, plainColor);
                         foreach (var element in elements)
                         {
                             // An element picked again in a later rectangle is removed from the set
@@ -95,12 +95,12 @@ namespace TelneBex
                         }
 
                         refs2 = GetDetailLinesAndText(refs);
-                        Selection(refs2.Select(x => x.Id).ToList(), _uiapp, color1);
+                        Selection(refs2.Select(x => x.Id).ToList(), _uiapp, highlightColor);
                     }
                     catch (Autodesk.Revit.Exceptions.OperationCanceledException)
                     {
                         var refs3 = GetDetailLinesAndText(refs);
-                        Selection(refs3.Select(x => x.Id).ToList(), _uiapp, color2);
+                        Selection(refs3.Select(x => x.Id).ToList(), _uiapp, plainColor);
                         break;
                     }
                     catch (Exception err)
@@ -171,7 +171,7 @@ namespace TelneBex
                                         // A second read of the same data is kept before the
                                         // sysname changes, so ReconfigureGroup gets both the
                                         // original and the prefixed item.
-                                        var galririoItem2 = GroupClass.GetDataGalririoItem(newGroup);
+                                        var originalItem = GroupClass.GetDataGalririoItem(newGroup);
                                         galririoItem.Sysname = prefix + galririoItem.Sysname + suffix;
 
                                         var familyName = string.Empty;
@@ -194,7 +194,7 @@ namespace TelneBex
                                             familyName = "GALRIRIO_DeviceInRack";
 
                                         if (!string.IsNullOrEmpty(familyName))
-                                            ReconfigureGroup(newGroup.Id, familyName, galririoItem2, galririoItem);
+                                            ReconfigureGroup(newGroup.Id, familyName, originalItem, galririoItem);
                                     }
                                 }
                                 else if (newGroup.Name == "GALRIRIO_AdvancedCabling")
@@ -205,11 +205,11 @@ namespace TelneBex
                                     {
                                         var cableNumber = GroupClass.GetDataGalririoAdvancedCabling(newGroup);
 
-                                        // When no cable in the view has this number, av is null
+                                        // When no cable in the view has this number, cable is null
                                         // and that null goes to ChangeText.
-                                        var av = galririoCables.Where(x => x.CableNumber == cableNumber).FirstOrDefault();
+                                        var cable = galririoCables.Where(x => x.CableNumber == cableNumber).FirstOrDefault();
 
-                                        TextReplacement.ChangeText(newGroup, _uiapp, prefix, suffix, av);
+                                        TextReplacement.ChangeText(newGroup, _uiapp, prefix, suffix, cable);
                                     }
                                 }
                             }
@@ -263,7 +263,7 @@ namespace TelneBex
                 finally
                 {
                     var newRefs = GetDetailLinesAndText(refs);
-                    Selection(newRefs.Select(x => x.Id).ToList(), _uiapp, color2);
+                    Selection(newRefs.Select(x => x.Id).ToList(), _uiapp, plainColor);
                     refs.Clear();
                 }
             }
@@ -275,10 +275,10 @@ namespace TelneBex
         {
             // Text that does not parse falls back to 32, and anything below 32 is raised to 32, so
             // the stored block width is never less than 32.
-            var currentWidth2 = BlockWidthTextBox.Text.GetDouble(32);
-            if (currentWidth2 < 32) currentWidth2 = 32;
-            SHARED.Settings.BlockWidth = currentWidth2;
-            Properties.Settings.Default.BlockWidth = currentWidth2;
+            var blockWidth = BlockWidthTextBox.Text.GetDouble(32);
+            if (blockWidth < 32) blockWidth = 32;
+            SHARED.Settings.BlockWidth = blockWidth;
+            Properties.Settings.Default.BlockWidth = blockWidth;
             Properties.Settings.Default.Save();
         }
 
@@ -312,14 +312,14 @@ namespace TelneBex
                 // Any element that is not a group fails this cast, and the message below points
                 // the user at the wrong entity type.
                 var group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(reference.ElementId);
-                var equipmentDataClass = GroupClass.GetDataGalririoItem(group);
+                var galririoItem = GroupClass.GetDataGalririoItem(group);
                 var hardOptionsData = RevitOptionsClass.GetHardOptionsData(group);
-                var softOptionsData2 = RevitOptionsClass.GetSoftOptionsData(group);
-                _dv = SQLiteMethods.GetDeviceInfo(equipmentDataClass.Manufacturer,
-                    "Full_Table", equipmentDataClass.Manufacturer, equipmentDataClass.Model);
-                foreach (string opt_name in hardOptionsData.Value)
+                var softOptionsData = RevitOptionsClass.GetSoftOptionsData(group);
+                _dv = SQLiteMethods.GetDeviceInfo(galririoItem.Manufacturer,
+                    "Full_Table", galririoItem.Manufacturer, galririoItem.Model);
+                foreach (string optionName in hardOptionsData.Value)
                 {
-                    var hardOption = SQLiteMethods.GetHardOption(_dv.Manufacturer, opt_name);
+                    var hardOption = SQLiteMethods.GetHardOption(_dv.Manufacturer, optionName);
 
                     // "No" marks an option without inputs or outputs; every other value is
                     // appended after a backslash onto the device's own list.
@@ -327,9 +327,9 @@ namespace TelneBex
                     if (hardOption.OUTs != "No") _dv.OUTs += @"\" + hardOption.OUTs;
                 }
 
-                _dv.Location = equipmentDataClass.Location;
-                _dv.Sysname = equipmentDataClass.Sysname;
-                _dv.IP = equipmentDataClass.IP;
+                _dv.Location = galririoItem.Location;
+                _dv.Sysname = galririoItem.Sysname;
+                _dv.IP = galririoItem.IP;
 
                 // The combo boxes are filled with 1 to 32 slots and 1 to 8 rows in
                 // SetFrameRowsSlots, so normal use always parses.
@@ -342,7 +342,7 @@ namespace TelneBex
                     orientation = "H";
                 // DrawFrame does its drawing when constructed; its instance is not used after
                 // that.
-                var df = new DrawFrame(slots, rows, orientation, _dv, _uiapp, equipmentDataClass);
+                var df = new DrawFrame(slots, rows, orientation, _dv, _uiapp, galririoItem);
             }
             catch (Autodesk.Revit.Exceptions.OperationCanceledException)
             {
