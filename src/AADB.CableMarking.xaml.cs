@@ -427,7 +427,7 @@ namespace TelneBex
                 // This stays empty unless the duplicate check box is ticked, and then no number
                 // counts as a duplicate.
                 List<string> allCablesNamesFromDraftingViews = new List<string>();
-                List<string> ifDuplicates = new List<string>();
+                List<string> duplicates = new List<string>();
                 if (CheckDuplicatesCablesCheckBox.IsChecked == true)
                 {
                     List<ViewDrafting> docDraftingViews = new List<ViewDrafting>();
@@ -462,7 +462,7 @@ namespace TelneBex
                                     FeathArrSuffix_TextBox.Text);
                     if (allCablesNamesFromDraftingViews.Contains(cableNumber))
                     {
-                        ifDuplicates.Add(cableNumber);
+                        duplicates.Add(cableNumber);
                         // The connector pair at this index gets no markers, cable or labels.
                         continue;
                     }
@@ -492,9 +492,9 @@ namespace TelneBex
                 }
                 // All skipped numbers are reported together after the loop, rather than once per
                 // clash.
-                if (ifDuplicates.Count > 0)
+                if (duplicates.Count > 0)
                 {
-                    MessageBox.Show(string.Format("Cables {0} already exist", string.Join(", ", ifDuplicates)));
+                    MessageBox.Show(string.Format("Cables {0} already exist", string.Join(", ", duplicates)));
                 }
                 Connectors.RemoveSelection(selectedIds, _uiapp);
             }
@@ -541,7 +541,7 @@ namespace TelneBex
                 int counter = connectorsInput.Count < connectorsOutput.Count ? connectorsInput.Count : connectorsOutput.Count;
 
                 List<string> allCablesNamesFromDraftingViews = new List<string>();
-                List<string> ifDuplicates = new List<string>();
+                List<string> duplicates = new List<string>();
                 if (CheckDuplicatesCablesCheckBox.IsChecked == true)
                 {
                     List<ViewDrafting> docDraftingViews = new List<ViewDrafting>();
@@ -574,7 +574,7 @@ namespace TelneBex
                     // keep their numbers.
                     if (allCablesNamesFromDraftingViews.Contains(cableNumber))
                     {
-                        ifDuplicates.Add(cableNumber);
+                        duplicates.Add(cableNumber);
                         continue;
                     }
 
@@ -595,9 +595,9 @@ namespace TelneBex
                     var labelStart = new CreateLabelText(_uiapp.ActiveUIDocument, cable, cableNumber, isEnd, output.Point, "Start");
                     var labelEnd = new CreateLabelText(_uiapp.ActiveUIDocument, cable, cableNumber, isStart, input.Point, "End");
                 }
-                if (ifDuplicates.Count > 0)
+                if (duplicates.Count > 0)
                 {
-                    MessageBox.Show(string.Format("Cables {0} already exist", string.Join(", ", ifDuplicates)));
+                    MessageBox.Show(string.Format("Cables {0} already exist", string.Join(", ", duplicates)));
                 }
                 Connectors.RemoveSelection(selectedIds, _uiapp);
             }
