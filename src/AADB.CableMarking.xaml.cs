@@ -46,7 +46,7 @@ namespace TelneBex
                                     PrefixTextBox.Text,
                                     startNumber.ToString("D2"),
                                     PostfixTextBox.Text);
-                    bool isWork = false;
+                    bool isCableMarked = false;
 
                     // Existing numbers are read again on every pass, so labels placed in earlier
                     // passes of this loop count as existing.
@@ -240,13 +240,13 @@ namespace TelneBex
                         // search over devices.
                         if (isStartPointInBoundingBox & isEndPointInBoundingBox)
                         {
-                            isWork = true;
+                            isCableMarked = true;
                             break;
                         }
                     }
                     // The number advances only after a fully connected cable. Otherwise the same
                     // number is offered for the next pick.
-                    if (isWork)
+                    if (isCableMarked)
                     {
                         startNumber += 1;
                     }
@@ -346,8 +346,8 @@ namespace TelneBex
 
                 // Green marks input or start picks and magenta marks output or end picks. The same
                 // colours are used in the feather and arrow handlers.
-                Color colorStart = new Color(0, (byte)255, (byte)40);
-                Color colorEnd = new Color((byte)255, (byte)20, (byte)255);
+                Color colorStart = new Color(0, 255, 40);
+                Color colorEnd = new Color(255, 20, 255);
 
                 List<ElementId> selectedIds = new List<ElementId>();
 
@@ -405,8 +405,8 @@ namespace TelneBex
             {
                 SelectionFilterConnectors selectionFilterConnectors = new SelectionFilterConnectors();
 
-                Color colorStart = new Color(0, (byte)255, (byte)40);
-                Color colorEnd = new Color((byte)255, (byte)20, (byte)255);
+                Color colorStart = new Color(0, 255, 40);
+                Color colorEnd = new Color(255, 20, 255);
 
                 List<ElementId> selectedIds = new List<ElementId>();
 
@@ -427,7 +427,7 @@ namespace TelneBex
                 // This stays empty unless the duplicate check box is ticked, and then no number
                 // counts as a duplicate.
                 List<string> allCablesNamesFromDraftingViews = new List<string>();
-                List<string> ifDuplicates = new List<string>();
+                List<string> duplicates = new List<string>();
                 if (CheckDuplicatesCablesCheckBox.IsChecked == true)
                 {
                     List<ViewDrafting> docDraftingViews = new List<ViewDrafting>();
@@ -462,7 +462,7 @@ namespace TelneBex
                                     FeathArrSuffix_TextBox.Text);
                     if (allCablesNamesFromDraftingViews.Contains(cableNumber))
                     {
-                        ifDuplicates.Add(cableNumber);
+                        duplicates.Add(cableNumber);
                         // The connector pair at this index gets no markers, cable or labels.
                         continue;
                     }
@@ -492,9 +492,9 @@ namespace TelneBex
                 }
                 // All skipped numbers are reported together after the loop, rather than once per
                 // clash.
-                if (ifDuplicates.Count > 0)
+                if (duplicates.Count > 0)
                 {
-                    MessageBox.Show(string.Format("Cables {0} already exist", string.Join(", ", ifDuplicates)));
+                    MessageBox.Show(string.Format("Cables {0} already exist", string.Join(", ", duplicates)));
                 }
                 Connectors.RemoveSelection(selectedIds, _uiapp);
             }
@@ -522,8 +522,8 @@ namespace TelneBex
             {
                 SelectionFilterConnectors selectionFilterConnectors = new SelectionFilterConnectors();
 
-                Color colorStart = new Color(0, (byte)255, (byte)40);
-                Color colorEnd = new Color((byte)255, (byte)20, (byte)255);
+                Color colorStart = new Color(0, 255, 40);
+                Color colorEnd = new Color(255, 20, 255);
 
                 List<ElementId> selectedIds = new List<ElementId>();
 
@@ -541,7 +541,7 @@ namespace TelneBex
                 int counter = connectorsInput.Count < connectorsOutput.Count ? connectorsInput.Count : connectorsOutput.Count;
 
                 List<string> allCablesNamesFromDraftingViews = new List<string>();
-                List<string> ifDuplicates = new List<string>();
+                List<string> duplicates = new List<string>();
                 if (CheckDuplicatesCablesCheckBox.IsChecked == true)
                 {
                     List<ViewDrafting> docDraftingViews = new List<ViewDrafting>();
@@ -574,7 +574,7 @@ namespace TelneBex
                     // keep their numbers.
                     if (allCablesNamesFromDraftingViews.Contains(cableNumber))
                     {
-                        ifDuplicates.Add(cableNumber);
+                        duplicates.Add(cableNumber);
                         continue;
                     }
 
@@ -595,9 +595,9 @@ namespace TelneBex
                     var labelStart = new CreateLabelText(_uiapp.ActiveUIDocument, cable, cableNumber, isEnd, output.Point, "Start");
                     var labelEnd = new CreateLabelText(_uiapp.ActiveUIDocument, cable, cableNumber, isStart, input.Point, "End");
                 }
-                if (ifDuplicates.Count > 0)
+                if (duplicates.Count > 0)
                 {
-                    MessageBox.Show(string.Format("Cables {0} already exist", string.Join(", ", ifDuplicates)));
+                    MessageBox.Show(string.Format("Cables {0} already exist", string.Join(", ", duplicates)));
                 }
                 Connectors.RemoveSelection(selectedIds, _uiapp);
             }
