@@ -124,9 +124,9 @@ namespace TelneBex.GUI
             GalririoItem avi = (GalririoItem)EquipmentDatagrid.SelectedItem;
 
 
-            GalririoItemProperties aip = new GalririoItemProperties(avi);
-            aip.ShowDialog();
-            if (aip.DialogResult == true)
+            GalririoItemProperties propertiesDialog = new GalririoItemProperties(avi);
+            propertiesDialog.ShowDialog();
+            if (propertiesDialog.DialogResult == true)
             {
                 List<ViewDrafting> draftingViews = new List<ViewDrafting>();
                 // With the setting on, only the active view is used, and only if it is a drafting
@@ -147,21 +147,21 @@ namespace TelneBex.GUI
                     .ToList();
                 }
                     
-                // From here on, the names are reversed from what they suggest: avi holds the old
-                // sysname and oldAvi holds the edited values, including the new sysname.
-                GalririoItem oldAvi = aip.GetGalririoItem();
+                // avi holds the old sysname and editedAvi holds the edited values, including the
+                // new sysname.
+                GalririoItem editedAvi = propertiesDialog.GetGalririoItem();
 
                 if (avi.ModelObjectId != null)
                 {
                     // The model is renamed only when the sysname changed and the user confirms.
                     // Other property changes never touch model objects.
-                    if (avi.Sysname != oldAvi.Sysname)
+                    if (avi.Sysname != editedAvi.Sysname)
                     {
 
                         MessageBoxResult question = MessageBox.Show("Do you want to change a sysname for the object in model?", "Information", MessageBoxButton.YesNo);
                         if (question == MessageBoxResult.Yes)
                         {
-                            GalririoModelObjectClass.RenameGalririoModelObjects(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, oldAvi.Sysname, avi.ModelObjectId, avi);
+                            GalririoModelObjectClass.RenameGalririoModelObjects(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, editedAvi.Sysname, avi.ModelObjectId, avi);
                         }
                     }
                 }
@@ -172,44 +172,44 @@ namespace TelneBex.GUI
                     {
                         // The group type is fixed to the original type, so the rebuilt groups keep
                         // the category they were collected under.
-                        oldAvi.Type = "Device";
+                        editedAvi.Type = "Device";
                         List<ElementId> glist = RalvazoItemsViewModel.GalririoItemsMethods.GetDevices(_uiapp.ActiveUIDocument.Document, vd).ToList();
-                        ReconfigureGroups(glist, "GALRIRIO_Device", avi, oldAvi);
+                        ReconfigureGroups(glist, "GALRIRIO_Device", avi, editedAvi);
                     }                    
                 }
                 else if (avi.Type == "Patch Panel")
                 {
                     foreach (ViewDrafting vd in draftingViews)
                     {
-                        oldAvi.Type = "Patch Panel";
+                        editedAvi.Type = "Patch Panel";
                         List<ElementId> glist = RalvazoItemsViewModel.GalririoItemsMethods.GetPatchPanels(_uiapp.ActiveUIDocument.Document, vd).ToList();
-                        ReconfigureGroups(glist, "GALRIRIO_PatchPanel", avi, oldAvi);
+                        ReconfigureGroups(glist, "GALRIRIO_PatchPanel", avi, editedAvi);
                     }
                 }
                 else if (avi.Type == "Termination Panel")
                 {
                     foreach (ViewDrafting vd in draftingViews)
                     {
-                        oldAvi.Type = "Termination Panel";
+                        editedAvi.Type = "Termination Panel";
                         List<ElementId> glist = RalvazoItemsViewModel.GalririoItemsMethods.GetTerminationPanels(_uiapp.ActiveUIDocument.Document, vd).ToList();
-                        ReconfigureGroups(glist, "GALRIRIO_TerminationPanel", avi, oldAvi);
+                        ReconfigureGroups(glist, "GALRIRIO_TerminationPanel", avi, editedAvi);
                     }
                 }
 
                 // Devices in racks are only gathered from the active view, whatever the
                 // drafting-view setting says.
                 List<ElementId> rackGlist = RalvazoItemsViewModel.GalririoItemsMethods.GetDevicesInRacks(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView).ToList();
-                ReconfigureGroups(rackGlist, "GALRIRIO_DeviceInRack", avi, oldAvi);
+                ReconfigureGroups(rackGlist, "GALRIRIO_DeviceInRack", avi, editedAvi);
 
                 // The item list is refreshed before the cables, so the item collection already has
                 // the new data when project attributes are rebuilt below.
                 aivm.RalvazoItemsUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, false, null);
 
-                List<ElementId> defLocalCablesIds = GalririoCablesViewModel.GalririoCablesMethods.GetCables(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView).ToList();
+                List<ElementId> cableIds = GalririoCablesViewModel.GalririoCablesMethods.GetCables(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView).ToList();
 
                 // Each cable end that pointed at the old sysname is redirected to the new one. A
                 // cable with no readable data is skipped and does not stop the loop.
-                foreach (ElementId eid in defLocalCablesIds)
+                foreach (ElementId eid in cableIds)
                 {
                     TextNote tn = (TextNote)_uiapp.ActiveUIDocument.Document.GetElement(eid);
                     try
@@ -217,19 +217,19 @@ namespace TelneBex.GUI
                         GalririoCable ac = GroupClass.GetDataGalririoCable(tn);
                         if (ac.SysnameIn == avi.Sysname)
                         {
-                            ac.SysnameIn = oldAvi.Sysname;
+                            ac.SysnameIn = editedAvi.Sysname;
                         }
                         if (ac.SysnameOut == avi.Sysname)
                         {
-                            ac.SysnameOut = oldAvi.Sysname;
+                            ac.SysnameOut = editedAvi.Sysname;
                         }
                         // Each cable is saved in its own transaction, so if one fails, the cables
                         // already saved stay changed.
-                        using (Transaction cableTransaciton = new Transaction(_uiapp.ActiveUIDocument.Document, "ChangeData"))
+                        using (Transaction cableTransaction = new Transaction(_uiapp.ActiveUIDocument.Document, "ChangeData"))
                         {
-                            cableTransaciton.Start();
+                            cableTransaction.Start();
                             GroupClass.StoreDataGalririoCable(tn, ac);
-                            cableTransaciton.Commit();
+                            cableTransaction.Commit();
                         }
 
                     }
@@ -246,7 +246,7 @@ namespace TelneBex.GUI
                 {
                     string filepath = ProjectAttributesMethods.GetActiveFilePath(_uiapp); 
                     if (filepath != "")
-                        ProjectAttributesMethods.ChangeProjectAttributeSysname(avi.Sysname, oldAvi.Sysname, filepath);
+                        ProjectAttributesMethods.ChangeProjectAttributeSysname(avi.Sysname, editedAvi.Sysname, filepath);
                 }
                 catch(Exception ex)
                 {
@@ -268,35 +268,35 @@ namespace TelneBex.GUI
             if (sdv.DialogResult == true)
             {
                 List<GalririoDraftingView> list = sdv.GetList();
-                List<GalririoCable> ac = new List<GalririoCable>();
+                List<GalririoCable> cables = new List<GalririoCable>();
                 foreach (GalririoDraftingView adv in list)
                 {
-                    var viw = _uiapp.ActiveUIDocument.Document.GetElement(adv.ID) as View;
-                    ObservableCollection<GalririoCable> cc = GalririoCablesViewModel.GalririoCablesMethods.GetGalririoCables(_uiapp.ActiveUIDocument.Document, viw);
-                    ac.AddRange(cc);
+                    var draftingView = _uiapp.ActiveUIDocument.Document.GetElement(adv.ID) as View;
+                    ObservableCollection<GalririoCable> viewCables = GalririoCablesViewModel.GalririoCablesMethods.GetGalririoCables(_uiapp.ActiveUIDocument.Document, draftingView);
+                    cables.AddRange(viewCables);
 
                 }
                 // The order of these keys is the column order of the exported cable list.
-                List<string> keyDictionary = new List<string>();
-                keyDictionary.Add("CableNumber");
-                keyDictionary.Add("SysnameOut");
-                keyDictionary.Add("ConnectorOut");
-                keyDictionary.Add("DescriptionOut");
-                keyDictionary.Add("ModelOut");
-                keyDictionary.Add("LocationOut");
-                keyDictionary.Add("SysnameIn");
-                keyDictionary.Add("ConnectorIn");
-                keyDictionary.Add("DescriptionIn");
-                keyDictionary.Add("ModelIn");
-                keyDictionary.Add("LocationIn");
-                keyDictionary.Add("Cable Type");
-                keyDictionary.Add("Cable Length");
+                List<string> cableFields = new List<string>();
+                cableFields.Add("CableNumber");
+                cableFields.Add("SysnameOut");
+                cableFields.Add("ConnectorOut");
+                cableFields.Add("DescriptionOut");
+                cableFields.Add("ModelOut");
+                cableFields.Add("LocationOut");
+                cableFields.Add("SysnameIn");
+                cableFields.Add("ConnectorIn");
+                cableFields.Add("DescriptionIn");
+                cableFields.Add("ModelIn");
+                cableFields.Add("LocationIn");
+                cableFields.Add("Cable Type");
+                cableFields.Add("Cable Length");
 
                 try
                 {
                     // Export errors are only reported to the user, so a failed export leaves the
                     // model untouched.
-                    Excel.Excel.ExportCableListSpreadSheet(ac, keyDictionary, "Cable List");
+                    Excel.Excel.ExportCableListSpreadSheet(cables, cableFields, "Cable List");
                 }
                 catch (Exception exc)
                 {
@@ -344,21 +344,21 @@ namespace TelneBex.GUI
                 
                 // Cable numbers build up across views, so a cable found in one view is also
                 // deleted from the views processed after it.
-                List<string> PCouts = new List<string>();
+                List<string> cableNumbersToDelete = new List<string>();
 
                 foreach(ViewDrafting vd in draftingViews)
                 {
-                    List<ElementId> avsg = RalvazoItemsViewModel.GalririoItemsMethods.GetDevices(_uiapp.ActiveUIDocument.Document, vd);
-                    avsg.AddRange(RalvazoItemsViewModel.GalririoItemsMethods.GetDevicesInRacks(_uiapp.ActiveUIDocument.Document, vd));
+                    List<ElementId> itemGroupIds = RalvazoItemsViewModel.GalririoItemsMethods.GetDevices(_uiapp.ActiveUIDocument.Document, vd);
+                    itemGroupIds.AddRange(RalvazoItemsViewModel.GalririoItemsMethods.GetDevicesInRacks(_uiapp.ActiveUIDocument.Document, vd));
                     // Devices, devices in racks and frames are all searched, so the item is
                     // removed in every form it takes in the view.
-                    avsg.AddRange(RalvazoItemsViewModel.GalririoItemsMethods.GetFrames(_uiapp.ActiveUIDocument.Document, vd));
+                    itemGroupIds.AddRange(RalvazoItemsViewModel.GalririoItemsMethods.GetFrames(_uiapp.ActiveUIDocument.Document, vd));
                 
 
 
 
                     
-                    foreach (ElementId eid in avsg)
+                    foreach (ElementId eid in itemGroupIds)
                     {
                         Group g = (Group)_uiapp.ActiveUIDocument.Document.GetElement(eid);
                         GalririoItem avi = GroupClass.GetDataGalririoItem(g);
@@ -378,8 +378,8 @@ namespace TelneBex.GUI
                         }
                     }
                    
-                    ObservableCollection<GalririoCable> acobc = GalririoCablesViewModel.GalririoCablesMethods.GetGalririoCables(_uiapp.ActiveUIDocument.Document, vd);
-                    foreach (GalririoCable ac in acobc)
+                    ObservableCollection<GalririoCable> viewCables = GalririoCablesViewModel.GalririoCablesMethods.GetGalririoCables(_uiapp.ActiveUIDocument.Document, vd);
+                    foreach (GalririoCable ac in viewCables)
                     {
                         foreach (string s in sysnamesToDelete)
                         {
@@ -388,9 +388,9 @@ namespace TelneBex.GUI
                             // once.
                             if (ac.SysnameIn == s || ac.SysnameOut == s)
                             {
-                                if (!PCouts.Contains(ac.CableNumber))
+                                if (!cableNumbersToDelete.Contains(ac.CableNumber))
                                 {
-                                    PCouts.Add(ac.CableNumber);
+                                    cableNumbersToDelete.Add(ac.CableNumber);
                                 }
                             }
                         }
@@ -402,7 +402,7 @@ namespace TelneBex.GUI
                     {
                         TextNote tn = (TextNote)_uiapp.ActiveUIDocument.Document.GetElement(eid);
                         // Cable labels are matched by their trimmed text against the cable number.
-                        if (PCouts.Contains(tn.Text.Trim()))
+                        if (cableNumbersToDelete.Contains(tn.Text.Trim()))
                         {
                             using (Transaction gtr = new Transaction(_uiapp.ActiveUIDocument.Document, "DeleteGalririoCable"))
                             {
@@ -417,7 +417,7 @@ namespace TelneBex.GUI
                     foreach (ElementId eid in cableids)
                     {
                         TextNote tn = (TextNote)_uiapp.ActiveUIDocument.Document.GetElement(eid);
-                        if (tn != null && PCouts.Contains(tn.Text.Trim()))
+                        if (tn != null && cableNumbersToDelete.Contains(tn.Text.Trim()))
                         {
                             using (Transaction gtr = new Transaction(_uiapp.ActiveUIDocument.Document, "DeleteGalririoCable"))
                             {
@@ -435,7 +435,7 @@ namespace TelneBex.GUI
                     {
                         Group g = (Group)_uiapp.ActiveUIDocument.Document.GetElement(eid2);
                         string s = GroupClass.GetDataGalririoAdvancedCabling(g);
-                        if (PCouts.Contains(s))
+                        if (cableNumbersToDelete.Contains(s))
                         {
                             using (Transaction gtr = new Transaction(_uiapp.ActiveUIDocument.Document, "DeleteGalririoCable"))
                             {
@@ -505,17 +505,17 @@ namespace TelneBex.GUI
         private void DeleteCables_Click(object sender, RoutedEventArgs e)
         {
             System.Collections.IList items = CableListDatagrid.SelectedItems;
-            List<string> pcout = new List<string>();
+            List<string> cableNumbers = new List<string>();
             foreach (var item in items)
             {
                 GalririoCable ac = (GalririoCable)item;
-                pcout.Add(ac.CableNumber);
+                cableNumbers.Add(ac.CableNumber);
             }
             List<ElementId> cableids = GalririoCablesViewModel.GalririoCablesMethods.GetCables(_uiapp.ActiveUIDocument.Document, _view);
             foreach (ElementId eid in cableids)
             {
                 TextNote tn = (TextNote)_uiapp.ActiveUIDocument.Document.GetElement(eid);
-                if (pcout.Contains(tn.Text.Trim()))
+                if (cableNumbers.Contains(tn.Text.Trim()))
                 {
                     using (Transaction gtr = new Transaction(_uiapp.ActiveUIDocument.Document, "DeleteGalririoCable"))
                     {
@@ -531,7 +531,7 @@ namespace TelneBex.GUI
             {
                 Group g = (Group)_uiapp.ActiveUIDocument.Document.GetElement(eid2);
                 string s = GroupClass.GetDataGalririoAdvancedCabling(g);
-                if (pcout.Contains(s))
+                if (cableNumbers.Contains(s))
                 {
                     using (Transaction gtr = new Transaction(_uiapp.ActiveUIDocument.Document, "DeleteGalririoCable"))
                     {
@@ -616,11 +616,11 @@ namespace TelneBex.GUI
                 int startNumber = Convert.ToInt32(rc.GetStartNumber());
                 string suffix = rc.GetSuffix();
                 System.Collections.IList items = CableListDatagrid.SelectedItems;
-                List<string> pcout = new List<string>();
+                List<string> cableNumbers = new List<string>();
                 foreach (var item in items)
                 {
                     GalririoCable ac = (GalririoCable)item;
-                    pcout.Add(ac.CableNumber);
+                    cableNumbers.Add(ac.CableNumber);
                 }
 
                 List<ElementId> cableids = GalririoCablesViewModel.GalririoCablesMethods.GetCables(_uiapp.ActiveUIDocument.Document, _view);
@@ -629,7 +629,7 @@ namespace TelneBex.GUI
                 // Labels and groups already renumbered are not matched again, so a new number that
                 // equals the old number of a later selected cable is not renumbered twice.
                 List<ElementId> renumbered = new List<ElementId>();
-                foreach (string s in pcout)
+                foreach (string s in cableNumbers)
                 {
                     foreach (ElementId eid in cableids)
                     {
@@ -692,21 +692,21 @@ namespace TelneBex.GUI
                 sysnames.Add(avi.Sysname);
             }
 
-            List<ElementId> sysgs = new List<ElementId>();
+            List<ElementId> selectedGroupIds = new List<ElementId>();
 
-            List<ElementId> svdi = RalvazoItemsViewModel.GalririoItemsMethods.GetDevices(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView);
-            svdi.AddRange(RalvazoItemsViewModel.GalririoItemsMethods.GetDevicesInRacks(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView));
-            foreach (ElementId eid in svdi)
+            List<ElementId> deviceGroupIds = RalvazoItemsViewModel.GalririoItemsMethods.GetDevices(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView);
+            deviceGroupIds.AddRange(RalvazoItemsViewModel.GalririoItemsMethods.GetDevicesInRacks(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView));
+            foreach (ElementId eid in deviceGroupIds)
             {
                 Group g = (Group)_uiapp.ActiveUIDocument.Document.GetElement(eid);
                 GalririoItem avi = GroupClass.GetDataGalririoItem(g);
                 if (sysnames.Contains(avi.Sysname))
                 {
-                    sysgs.Add(g.Id);
+                    selectedGroupIds.Add(g.Id);
                 }
             }
 
-            _uiapp.ActiveUIDocument.Selection.SetElementIds(sysgs);
+            _uiapp.ActiveUIDocument.Selection.SetElementIds(selectedGroupIds);
         }
 
         /// <summary>
