@@ -83,10 +83,10 @@ namespace TelneBex.GUI
             pvm = new ParametersVM(aivm.GalririoItems.ToList());
             ParametersDataGrid.DataContext = pvm;
 
-            View CurrentView = uiapp.ActiveUIDocument.ActiveView;
+            View activeView = uiapp.ActiveUIDocument.ActiveView;
             // Editing actions are offered only when the scheme shown is the active view.
             // Otherwise, the menu only offers fetching or assigning devices from elsewhere.
-            if (CurrentView.Id == view.Id)
+            if (activeView.Id == view.Id)
             {
                 ContextMenu CM = new ContextMenu();
 
@@ -216,32 +216,30 @@ namespace TelneBex.GUI
             {
                 string oldSysname = galririoItem.Sysname;
                 string newSysname = galririoItem.Sysname;
-                string typeAndLocation = newSysname;
                 // Strips a trailing two-digit number so only the type prefix goes to the dialog.
                 // For example, "CAM01" becomes "CAM", while "CAM1" is left as it is.
-                string type = Regex.Replace(typeAndLocation, "\\d{2}$", "");
-                string itemtype = galririoItem.Type;
+                string type = Regex.Replace(newSysname, "\\d{2}$", "");
                 EnterSysname enterSysname = new EnterSysname(type, _uiapp);
                 if (enterSysname.ShowDialog() == true)
                 {
                     newSysname = enterSysname.GetSysname();
                     if (newSysname != oldSysname)
                     {
-                        List<ViewDrafting> viewFamilyTypes = new List<ViewDrafting>();
+                        List<ViewDrafting> draftingViews = new List<ViewDrafting>();
                         // With this setting on, only the active drafting view is searched. If the
                         // active view is not a drafting view, the list stays empty and every
                         // per-view loop below does nothing.
                         if (Settings.Default.UseOnlyActiveDraftingView)
                         {
-                            ViewDrafting temp = _uiapp.ActiveUIDocument.ActiveView as ViewDrafting;
-                            if (temp != null)
+                            ViewDrafting activeDraftingView = _uiapp.ActiveUIDocument.ActiveView as ViewDrafting;
+                            if (activeDraftingView != null)
                             {
-                                viewFamilyTypes.Add(temp);
+                                draftingViews.Add(activeDraftingView);
                             }
                         }
                         else
                         {
-                            viewFamilyTypes = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document)
+                            draftingViews = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document)
                                 .OfClass(typeof(ViewDrafting))
                                 .Cast<ViewDrafting>()
                                 .ToList();
@@ -253,15 +251,15 @@ namespace TelneBex.GUI
 
                         // Collects upper-cased sysnames from every view in scope, so that a name
                         // already used on another drawing also counts as taken.
-                        List<string> galririoItemList = new List<string>();
-                        foreach (var views in viewFamilyTypes)
+                        List<string> existingSysnames = new List<string>();
+                        foreach (var draftingView in draftingViews)
                         {
-                            var items = RalvazoItemsViewModel.GalririoItemsMethods.GetGalririoItems(_uiapp.ActiveUIDocument.Document, views);
-                            galririoItemList.AddRange(items.Select(x => x.Sysname.ToUpper()).ToList());
+                            var items = RalvazoItemsViewModel.GalririoItemsMethods.GetGalririoItems(_uiapp.ActiveUIDocument.Document, draftingView);
+                            existingSysnames.AddRange(items.Select(x => x.Sysname.ToUpper()).ToList());
                         }
                         // The check runs before any transaction is opened, so an existing name
                         // leaves every drawing unchanged.
-                        if (galririoItemList.Contains(newGalririoItem.Sysname.ToUpper()))
+                        if (existingSysnames.Contains(newGalririoItem.Sysname.ToUpper()))
                         {
                             System.Windows.MessageBox.Show(this, $"{newGalririoItem.Sysname} already exists");
                             newSysname = oldSysname;
@@ -271,28 +269,28 @@ namespace TelneBex.GUI
                         // Change location in elements networked in group
                         if (galririoItem.Type == "Device")
                         {
-                            foreach (var views in viewFamilyTypes)
+                            foreach (var draftingView in draftingViews)
                             {
                                 newGalririoItem.Type = "Device";
-                                var devices = RalvazoItemsViewModel.GalririoItemsMethods.GetDevices(_uiapp.ActiveUIDocument.Document, views);
+                                var devices = RalvazoItemsViewModel.GalririoItemsMethods.GetDevices(_uiapp.ActiveUIDocument.Document, draftingView);
                                 ReconfigureGroups(devices, "GALRIRIO_Device", galririoItem, newGalririoItem);
                             }
                         }
                         else if (galririoItem.Type == "Patch Panel")
                         {
-                            foreach (var views in viewFamilyTypes)
+                            foreach (var draftingView in draftingViews)
                             {
                                 newGalririoItem.Type = "Patch Panel";
-                                var devices = RalvazoItemsViewModel.GalririoItemsMethods.GetPatchPanels(_uiapp.ActiveUIDocument.Document, views);
+                                var devices = RalvazoItemsViewModel.GalririoItemsMethods.GetPatchPanels(_uiapp.ActiveUIDocument.Document, draftingView);
                                 ReconfigureGroups(devices, "GALRIRIO_PatchPanel", galririoItem, newGalririoItem);
                             }
                         }
                         else if (galririoItem.Type == "Termination Panel")
                         {
-                            foreach (var views in viewFamilyTypes)
+                            foreach (var draftingView in draftingViews)
                             {
                                 newGalririoItem.Type = "Termination Panel";
-                                var devices = RalvazoItemsViewModel.GalririoItemsMethods.GetTerminationPanels(_uiapp.ActiveUIDocument.Document, views);
+                                var devices = RalvazoItemsViewModel.GalririoItemsMethods.GetTerminationPanels(_uiapp.ActiveUIDocument.Document, draftingView);
                                 ReconfigureGroups(devices, "GALRIRIO_TerminationPanel", galririoItem, newGalririoItem);
                             }
                         }
@@ -301,10 +299,10 @@ namespace TelneBex.GUI
                         List<ElementId> devicesInRacks = RalvazoItemsViewModel.GalririoItemsMethods.GetDevicesInRacks(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView);
                         ReconfigureGroups(devicesInRacks, "GALRIRIO_DeviceInRack", galririoItem, newGalririoItem);
 
-                        foreach (var views in viewFamilyTypes)
+                        foreach (var draftingView in draftingViews)
                         {
                             //cards in chassis
-                            List<ElementId> cardsInChassis = RalvazoItemsViewModel.GalririoItemsMethods.GetCardsInChassis(_uiapp.ActiveUIDocument.Document, views);
+                            List<ElementId> cardsInChassis = RalvazoItemsViewModel.GalririoItemsMethods.GetCardsInChassis(_uiapp.ActiveUIDocument.Document, draftingView);
                             foreach (var card in cardsInChassis)
                             {
                                 List<ElementId> devices = new List<ElementId>();
@@ -345,12 +343,12 @@ namespace TelneBex.GUI
                                     }
                                 }
                             }
-                            List<ElementId> chassis = RalvazoItemsViewModel.GalririoItemsMethods.GetFrames(_uiapp.ActiveUIDocument.Document, views);
-                            foreach (var card in chassis)
+                            List<ElementId> chassis = RalvazoItemsViewModel.GalririoItemsMethods.GetFrames(_uiapp.ActiveUIDocument.Document, draftingView);
+                            foreach (var chassisId in chassis)
                             {
                                 List<ElementId> devices = new List<ElementId>();
-                                Autodesk.Revit.DB.Group eCard = (Autodesk.Revit.DB.Group)_uiapp.ActiveUIDocument.Document.GetElement(card);
-                                GalririoItem eqFrame = GroupClass.GetDataGalririoItem(eCard);
+                                Autodesk.Revit.DB.Group eChassis = (Autodesk.Revit.DB.Group)_uiapp.ActiveUIDocument.Document.GetElement(chassisId);
+                                GalririoItem eqFrame = GroupClass.GetDataGalririoItem(eChassis);
                                 // Chassis follow the same two-step rename as cards, but are
                                 // re-grouped under the chassis group type name.
                                 if (eqFrame.Sysname == oldSysname)
@@ -359,11 +357,11 @@ namespace TelneBex.GUI
                                     {
                                         t.Start();
                                         // change data of ungrouped elements
-                                        GalririoItem eqFrameGroup = GroupClass.GetDataGalririoItem(eCard);
+                                        GalririoItem eqFrameGroup = GroupClass.GetDataGalririoItem(eChassis);
                                         eqFrame.Sysname = newGalririoItem.Sysname;
                                         if (eqFrameGroup.Sysname == galririoItem.Sysname)
                                         {
-                                            devices = GroupClass.ChangeGroupSysname(_uiapp.ActiveUIDocument.Document, eCard, eqFrameGroup, eqFrame).ToList();
+                                            devices = GroupClass.ChangeGroupSysname(_uiapp.ActiveUIDocument.Document, eChassis, eqFrameGroup, eqFrame).ToList();
                                         }
                                         t.Commit();
                                     }
@@ -383,10 +381,10 @@ namespace TelneBex.GUI
                             }
                         }
 
-                        foreach (var views in viewFamilyTypes)
+                        foreach (var draftingView in draftingViews)
                         {
                             // Change devices in rack based on rack locations
-                            List<ElementId> devices = RalvazoItemsViewModel.GalririoItemsMethods.GetDevices(_uiapp.ActiveUIDocument.Document, views);
+                            List<ElementId> devices = RalvazoItemsViewModel.GalririoItemsMethods.GetDevices(_uiapp.ActiveUIDocument.Document, draftingView);
                             foreach (var device in devices)
                             {
                                 Autodesk.Revit.DB.Group eDevice = (Autodesk.Revit.DB.Group)_uiapp.ActiveUIDocument.Document.GetElement(device);
@@ -413,9 +411,9 @@ namespace TelneBex.GUI
                         //refresh avicaditemsviewmodel
                         aivm.RalvazoItemsUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView);
 
-                        foreach (var views in viewFamilyTypes)
+                        foreach (var draftingView in draftingViews)
                         {
-                            List<ElementId> cablesInView = GalririoCablesViewModel.GalririoCablesMethods.GetCables(_uiapp.ActiveUIDocument.Document, views);
+                            List<ElementId> cablesInView = GalririoCablesViewModel.GalririoCablesMethods.GetCables(_uiapp.ActiveUIDocument.Document, draftingView);
 
                             foreach (ElementId cable in cablesInView)
                             {
@@ -582,36 +580,36 @@ namespace TelneBex.GUI
             if (selectDraftingViews.DialogResult != true) return;
             List<GalririoDraftingView> selectedDraftingViews = selectDraftingViews.GetList();
             List<GalririoItem> galririoItems = new List<GalririoItem>();
-            foreach (var j in selectedDraftingViews)
+            foreach (var draftingView in selectedDraftingViews)
             {
-                View drView = _uiapp.ActiveUIDocument.Document.GetElement(j.ID) as View;
+                View drView = _uiapp.ActiveUIDocument.Document.GetElement(draftingView.ID) as View;
                 var viewItems = RalvazoItemsViewModel.GalririoItemsMethods.GetGalririoItems(_uiapp.ActiveUIDocument.Document, drView);
                 // counter is the index of the current item in this view's list, and it restarts
                 // for each view.
                 int counter = -1;
-                foreach (var i in viewItems)
+                foreach (var item in viewItems)
                 {
                     counter++;
                     var itemList = galririoItems.Select(x => x.Sysname);
                     // An option follows the device it belongs to, and it is skipped when that
                     // device's row from this view was not exported because another view's row
                     // with the same sysname already was.
-                    if (i.Type == "Hard Option" || i.Type == "Soft Option")
+                    if (item.Type == "Hard Option" || item.Type == "Soft Option")
                     {
                         string deviceSysname = GetDeviceForOption(viewItems, counter);
                         if (!galririoItems.Contains(viewItems.First(x => x.Sysname == deviceSysname)))
                         {
                             continue;
                         }
-                        galririoItems.Add(i);
+                        galririoItems.Add(item);
                     }
-                    else if (i.Sysname == "" && (i.Type != "Hard Option" && i.Type != "Soft Option"))
+                    else if (item.Sysname == "" && (item.Type != "Hard Option" && item.Type != "Soft Option"))
                     {
-                        galririoItems.Add(i);
+                        galririoItems.Add(item);
                     }
-                    else if (!itemList.Contains(i.Sysname))
+                    else if (!itemList.Contains(item.Sysname))
                     {
-                        galririoItems.Add(i);
+                        galririoItems.Add(item);
                     }
                     else { continue; }
                 }
