@@ -53,9 +53,9 @@ namespace TelneBex.GUI
                         Match match = regex.Match(galririoItem.Description);
                         // Numbers stay as strings and are handed to the dialog as its starting
                         // values.
-                        string height = match.Groups[6].Value.ToString();
-                        string depth = match.Groups[12].Value.ToString();
-                        string width = match.Groups[4].Value.ToString();
+                        string height = match.Groups[6].Value;
+                        string depth = match.Groups[12].Value;
+                        string width = match.Groups[4].Value;
                         ChangeRackProperties changeRackProperties =
                             new ChangeRackProperties(galririoItem.Sysname, height, depth, width);
                         if (changeRackProperties.ShowDialog() == true)
@@ -315,14 +315,14 @@ namespace TelneBex.GUI
             // Get types of sygnals
             ChangeFilters changeFilters = new ChangeFilters(true);
             changeFilters.ShowDialog();
-            List<string> typeSygnalsList;
+            List<string> signalTypes;
             // Cancelling shows the window again and copies nothing.
             if (changeFilters.DialogResult == false)
             {
                 ShowDialog();
                 return;
             }
-            typeSygnalsList = changeFilters.GetTypesOfSygnal();
+            signalTypes = changeFilters.GetTypesOfSygnal();
 
             foreach (GalririoItem galririoItem in EquipmentDatagrid.SelectedItems)
             {
@@ -393,7 +393,7 @@ namespace TelneBex.GUI
                     
                     // Constructing DrawDevice is what draws the copy in the active view; the final
                     // true flag differs from a normal placement.
-                    DrawDevice drawDevice = new DrawDevice(device, _uiapp.ActiveUIDocument, typeSygnalsList, true,
+                    DrawDevice drawDevice = new DrawDevice(device, _uiapp.ActiveUIDocument, signalTypes, true,
                         hard.Value.ToList(),soft.Value.ToList());
                 }
 
@@ -609,13 +609,13 @@ namespace TelneBex.GUI
         private void DrawProjectAttributeTable_Click(object sender, RoutedEventArgs e)
         {
             // selected attributes
-            List<string> devicesSysnamees = new List<string>();
+            List<string> deviceSysnames = new List<string>();
 
             // The table gets one row per selected attribute item, in selection order; with none
             // selected the list is empty.
             foreach (ProjectAttributeItem selectedItem in ProjectAttributesDataGrid.SelectedItems)
             {
-                devicesSysnamees.Add(selectedItem.Sysname);
+                deviceSysnames.Add(selectedItem.Sysname);
             }
 
             string folderPath = ProjectAttributesMethods.GetActiveFilePath(_uiapp);
@@ -630,7 +630,7 @@ namespace TelneBex.GUI
                 // Hidden so that Table.DrawTable can work in the Revit document; the window
                 // returns once drawing finishes.
                 Hide();
-                Table.DrawTable(parameters, devicesSysnamees, folderPath, _uiapp.ActiveUIDocument);
+                Table.DrawTable(parameters, deviceSysnames, folderPath, _uiapp.ActiveUIDocument);
                 ShowDialog();
             }
         }
