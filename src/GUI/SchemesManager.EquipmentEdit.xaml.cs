@@ -20,7 +20,7 @@ namespace TelneBex.GUI
     {
         private void EquipmentDatagrid_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
-            var columnStyle = e.EditingElement as System.Windows.Controls.TextBox;
+            var editedTextBox = e.EditingElement as System.Windows.Controls.TextBox;
             var col = e.Column;
             GalririoItem oldItem = (GalririoItem)EquipmentDatagrid.SelectedItem;
             // An edit cancelled with Escape changes nothing.
@@ -32,9 +32,9 @@ namespace TelneBex.GUI
             {
                 if (col.Header.ToString().Equals("Sysname"))
                 {
-                    if (columnStyle.Text != _oldSysname)
+                    if (editedTextBox.Text != _oldSysname)
                     {
-                        List<ViewDrafting> allActiveDraftingViews = new List<ViewDrafting>();
+                        List<ViewDrafting> draftingViews = new List<ViewDrafting>();
                         /* Get all Active Drafting Views in open Document */
                         if (TelneBex.Properties.Settings.Default.UseOnlyActiveDraftingView)
                         {
@@ -44,23 +44,23 @@ namespace TelneBex.GUI
                             ViewDrafting activeView = _uiapp.ActiveUIDocument.ActiveView as ViewDrafting;
                             if (activeView != null)
                             {
-                                allActiveDraftingViews.Add(activeView);
+                                draftingViews.Add(activeView);
                             }
                         }
                         else
                         {
-                            allActiveDraftingViews = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document).OfClass(typeof(ViewDrafting)).Cast<ViewDrafting>().ToList();
+                            draftingViews = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document).OfClass(typeof(ViewDrafting)).Cast<ViewDrafting>().ToList();
                         }
 
                         // A copy is edited so that oldItem keeps the previous values, which are
                         // used to match groups, labels and locations.
                         GalririoItem newItem = RalvazoItemsViewModel.GalririoItemsMethods.CopyGalririoItem(oldItem);
 
-                        newItem.Sysname = columnStyle.Text;
+                        newItem.Sysname = editedTextBox.Text;
 
                         List<string> existingSysnames = new List<string>();
 
-                        foreach (ViewDrafting view in allActiveDraftingViews)
+                        foreach (ViewDrafting view in draftingViews)
                         {
                             ObservableCollection<GalririoItem> items = RalvazoItemsViewModel.GalririoItemsMethods.GetGalririoItems(_uiapp.ActiveUIDocument.Document, view, null, false);
                             existingSysnames.AddRange(items.Select(x => x.Sysname.ToUpper()).ToList());
@@ -71,14 +71,14 @@ namespace TelneBex.GUI
                         if (existingSysnames.Contains(newItem.Sysname.ToUpper()))
                         {
                             System.Windows.MessageBox.Show(this, string.Format("{0} already exists", newItem.Sysname));
-                            columnStyle.Text = _oldSysname;
+                            editedTextBox.Text = _oldSysname;
                             return;
                         }
 
                         /* Change Sysname in Galririo Items Datagrid for Active Drafting Views in the Active Revit Document */
                         if (oldItem.Type == "Device")
                         {
-                            foreach (ViewDrafting view in allActiveDraftingViews)
+                            foreach (ViewDrafting view in draftingViews)
                             {
                                 // The copy keeps the original type so that the regrouped elements
                                 // get the same kind of group.
@@ -89,7 +89,7 @@ namespace TelneBex.GUI
                         }
                         else if (oldItem.Type == "Patch Panel")
                         {
-                            foreach (ViewDrafting view in allActiveDraftingViews)
+                            foreach (ViewDrafting view in draftingViews)
                             {
                                 newItem.Type = "Patch Panel";
                                 List<ElementId> groupingElements = RalvazoItemsViewModel.GalririoItemsMethods.GetPatchPanels(_uiapp.ActiveUIDocument.Document, view);
@@ -98,7 +98,7 @@ namespace TelneBex.GUI
                         }
                         else if (oldItem.Type == "Termination Panel")
                         {
-                            foreach (ViewDrafting view in allActiveDraftingViews)
+                            foreach (ViewDrafting view in draftingViews)
                             {
                                 newItem.Type = "Termination Panel";
                                 List<ElementId> groupingElements = RalvazoItemsViewModel.GalririoItemsMethods.GetTerminationPanels(_uiapp.ActiveUIDocument.Document, view);
@@ -108,14 +108,14 @@ namespace TelneBex.GUI
 
                         // Devices in racks are looked up in the active view only, not in the
                         // collected drafting views.
-                        List<ElementId> groupingElements3 = RalvazoItemsViewModel.GalririoItemsMethods.GetDevicesInRacks(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView);
-                        ReconfigureGroups(groupingElements3, "GALRIRIO_DeviceInRack", oldItem, newItem);
+                        List<ElementId> devicesInRacks = RalvazoItemsViewModel.GalririoItemsMethods.GetDevicesInRacks(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView);
+                        ReconfigureGroups(devicesInRacks, "GALRIRIO_DeviceInRack", oldItem, newItem);
 
-                        foreach (ViewDrafting view in allActiveDraftingViews)
+                        foreach (ViewDrafting view in draftingViews)
                         {
-                            List<ElementId> groupingElements4 = RalvazoItemsViewModel.GalririoItemsMethods.GetCardsInChassis(_uiapp.ActiveUIDocument.Document, view);
+                            List<ElementId> cardsInChassis = RalvazoItemsViewModel.GalririoItemsMethods.GetCardsInChassis(_uiapp.ActiveUIDocument.Document, view);
 
-                            foreach (ElementId gr in groupingElements4)
+                            foreach (ElementId gr in cardsInChassis)
                             {
                                 List<ElementId> deletedElements = new List<ElementId>();
                                 Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(gr);
@@ -160,9 +160,9 @@ namespace TelneBex.GUI
                                 }
                             }
 
-                            List<ElementId> groupingElements5 = RalvazoItemsViewModel.GalririoItemsMethods.GetFrames(_uiapp.ActiveUIDocument.Document, view);
+                            List<ElementId> frames = RalvazoItemsViewModel.GalririoItemsMethods.GetFrames(_uiapp.ActiveUIDocument.Document, view);
 
-                            foreach (ElementId gr in groupingElements5)
+                            foreach (ElementId gr in frames)
                             {
                                 List<ElementId> deletedElements = new List<ElementId>();
                                 Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(gr);
@@ -202,7 +202,7 @@ namespace TelneBex.GUI
                         }
 
 
-                        foreach (ViewDrafting view in allActiveDraftingViews)
+                        foreach (ViewDrafting view in draftingViews)
                         {
                             List<ElementId> groupingElements = RalvazoItemsViewModel.GalririoItemsMethods.GetDevices(_uiapp.ActiveUIDocument.Document, view);
 
@@ -234,8 +234,8 @@ namespace TelneBex.GUI
                         // passed to the project attributes view model.
                         aivm.RalvazoItemsUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, false, null);
 
-                        var groupingElements1 = GalririoCablesViewModel.GalririoCablesMethods.GetCables(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView);
-                        foreach (ElementId gr in groupingElements1)
+                        var cableIds = GalririoCablesViewModel.GalririoCablesMethods.GetCables(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView);
+                        foreach (ElementId gr in cableIds)
                         {
 
                             TextNote textNote = (TextNote)_uiapp.ActiveUIDocument.Document.GetElement(gr);
@@ -383,11 +383,11 @@ namespace TelneBex.GUI
 
                 if (col.Header.ToString().Equals("Location"))
                 {
-                    if (columnStyle.Text != _oldLocation)
+                    if (editedTextBox.Text != _oldLocation)
                     {
                         GalririoItem newItem = RalvazoItemsViewModel.GalririoItemsMethods.CopyGalririoItem(oldItem);
 
-                        newItem.Location = columnStyle.Text;
+                        newItem.Location = editedTextBox.Text;
 
                         // Location and IP edits only build the changed copy. The document update
                         // is delegated to Reconfigure with the old and new item.
@@ -398,19 +398,19 @@ namespace TelneBex.GUI
 
                 if (col.Header.ToString().Equals("IP"))
                 {
-                    if (columnStyle.Text != _oldIP)
+                    if (editedTextBox.Text != _oldIP)
                     {
                         GalririoItem newItem = RalvazoItemsViewModel.GalririoItemsMethods.CopyGalririoItem(oldItem);
 
-                        newItem.IP = columnStyle.Text;
+                        newItem.IP = editedTextBox.Text;
 
                         Reconfigure(oldItem, newItem);
                     }
                 }
             }
-            catch (Exception exeption)
+            catch (Exception exception)
             {
-                System.Windows.MessageBox.Show(this, exeption.Message);
+                System.Windows.MessageBox.Show(this, exception.Message);
             }
         }
 
@@ -533,9 +533,7 @@ namespace TelneBex.GUI
 
             // The point with the highest Y is the top line. ElementAt(0) throws if no detail line
             // of at least 32 mm was found.
-            var result = res.OrderByDescending(x => x.Point.Y).ElementAt(0);
-
-            return result;
+            return res.OrderByDescending(x => x.Point.Y).ElementAt(0);
         }
 
         private double GetBlockHeight(Group gr)
@@ -583,9 +581,7 @@ namespace TelneBex.GUI
 
             double mmH = fitH * _footToMm;
 
-            double result = Math.Round(Math.Abs(mmH));
-
-            return result;
+            return Math.Round(Math.Abs(mmH));
         }
     }
 }
