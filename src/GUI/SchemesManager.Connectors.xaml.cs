@@ -79,7 +79,7 @@ public partial class SchemesManager : Window
                 var lineLength = lineMaxX - lineMinX;
                 // Revit works in feet, so the millimetre thresholds are converted first; rounding
                 // both sides to 5 places absorbs floating-point drift in the comparisons below.
-                var triggerLineSideMinLength = MmToFoot(6);
+                var triggerLineSideMinLength = MmToFoot(_connectorLength);
                 var triggerLineTopMinLength = MmToFoot(32);
                 //Detect top line
                 if (Math.Round(Math.Abs(lineBbox.Max.X - lineBbox.Min.X), 5) >= Math.Round(triggerLineTopMinLength, 5))
