@@ -526,7 +526,7 @@ namespace TelneBex.GUI
                         var group1 = (Group)_uiapp.ActiveUIDocument.Document.GetElement(groupid);
                         // The cable name is read before ungrouping, while the data is still
                         // attached to the group.
-                        var s = group1.GetDataGalririoAdvancedCabling();
+                        var cableNumber = group1.GetDataGalririoAdvancedCabling();
                         var ids = group1.UngroupMembers();
                         foreach (var idElement in ids)
                         {
@@ -551,20 +551,19 @@ namespace TelneBex.GUI
                             }
                         }
 
-                        var line1 = lines.Where(x => x.GraphicsStyleId == GalririoConstants.GALRIRIO_DRAFTING_LINE_BLUE).ToList();
-                        var line2 = lines.Where(x => x.GraphicsStyleId == GalririoConstants.GALRIRIO_DRAFTING_LINE_YELLOW).ToList();
-                        var line3 = lines.Where(x => x.GraphicsStyleId == GalririoConstants.GALRIRIO_DRAFTING_LINE_GREEN).ToList();
-                        // The name is the reverse of its use: the flag is true only when the group
-                        // has no text notes. A group with no texts is an "Arrow"; otherwise the
-                        // shape is decided below.
-                        var iscableLabelExist = true;
+                        var blueLines = lines.Where(x => x.GraphicsStyleId == GalririoConstants.GALRIRIO_DRAFTING_LINE_BLUE).ToList();
+                        var yellowLines = lines.Where(x => x.GraphicsStyleId == GalririoConstants.GALRIRIO_DRAFTING_LINE_YELLOW).ToList();
+                        var greenLines = lines.Where(x => x.GraphicsStyleId == GalririoConstants.GALRIRIO_DRAFTING_LINE_GREEN).ToList();
+                        // The flag is true only when the group has no text notes. A group with no
+                        // texts is an "Arrow"; otherwise the shape is decided below.
+                        var hasNoCableLabel = true;
                         if (texts.Count > 0)
                         {
-                            iscableLabelExist = false;
+                            hasNoCableLabel = false;
                         }
 
                         var featherArrowType = "";
-                        if (iscableLabelExist)
+                        if (hasNoCableLabel)
                         {
                             featherArrowType = "Arrow";
                         }
@@ -572,7 +571,7 @@ namespace TelneBex.GUI
                         {
                             featherArrowType = "Feather";
                             // Any yellow line turns a feather into a rectangle.
-                            if (line2.Count > 0)
+                            if (yellowLines.Count > 0)
                             {
                                 featherArrowType = "Rectangle";
                             }
@@ -580,21 +579,20 @@ namespace TelneBex.GUI
                             // Exactly four green lines, with the first two running the same way
                             // along X, mean a hexagon. This check runs last, so it wins over
                             // "Rectangle".
-                            if (line3.Count == 4)
+                            if (greenLines.Count == 4)
                             {
-                                if (line3[0].GeometryCurve.GetEndPoint(0).X > line3[0].GeometryCurve.GetEndPoint(1).X &&
-                                    line3[1].GeometryCurve.GetEndPoint(0).X > line3[1].GeometryCurve.GetEndPoint(1).X ||
-                                    line3[0].GeometryCurve.GetEndPoint(0).X < line3[0].GeometryCurve.GetEndPoint(1).X &&
-                                    line3[1].GeometryCurve.GetEndPoint(0).X < line3[1].GeometryCurve.GetEndPoint(1).X)
+                                if (greenLines[0].GeometryCurve.GetEndPoint(0).X > greenLines[0].GeometryCurve.GetEndPoint(1).X &&
+                                    greenLines[1].GeometryCurve.GetEndPoint(0).X > greenLines[1].GeometryCurve.GetEndPoint(1).X ||
+                                    greenLines[0].GeometryCurve.GetEndPoint(0).X < greenLines[0].GeometryCurve.GetEndPoint(1).X &&
+                                    greenLines[1].GeometryCurve.GetEndPoint(0).X < greenLines[1].GeometryCurve.GetEndPoint(1).X)
                                 {
                                     featherArrowType = "Hexagon";
                                 }
                             }
                         }
 
-                        var s1 = s;
                         var featherArrow = new FeatherArrowInfo();
-                        featherArrow.CableName = s1;
+                        featherArrow.CableName = cableNumber;
                         featherArrow.Type = featherArrowType;
                         // Needs at least two detail lines in the group. Fewer lines throw and end
                         // the export. The first line gives the anchor point and the second gives
