@@ -72,7 +72,7 @@ namespace TelneBex.GUI
                     // Every non-empty Power string is added, so a one-character value such as
                     // "5" is counted. A null Power throws, the catch swallows it, and the label
                     // keeps its previous total.
-                    if (item.Power.Length > 0) power += System.Convert.ToDouble(GetDouble(item.Power, 0));
+                    if (item.Power.Length > 0) power += GetDouble(item.Power, 0);
                 }
 
                 PowerTextBlock.Text = power.ToString();
@@ -236,14 +236,14 @@ namespace TelneBex.GUI
             // which cables were selected.
             avcList = avcList.OrderBy(x => x.CableNumber).ToList();
 
-            CableFieldsToExport cableatribute = new CableFieldsToExport(cableFields);
-            cableatribute.ShowDialog();
+            CableFieldsToExport cableFieldsDialog = new CableFieldsToExport(cableFields);
+            cableFieldsDialog.ShowDialog();
 
             // DialogResult is null when the dialog is closed without a choice, and that counts as
             // cancel.
-            if (cableatribute.DialogResult.GetValueOrDefault())
+            if (cableFieldsDialog.DialogResult.GetValueOrDefault())
             {
-                List<string> selected = cableatribute.GetSelectedCableFields();
+                List<string> selected = cableFieldsDialog.GetSelectedCableFields();
                 Table.DrawTable(selected, avcList, _uiapp.ActiveUIDocument);
             }
 
@@ -576,9 +576,9 @@ namespace TelneBex.GUI
         {
             string attribute = par.Name;
 
-            string dbNotExists = drawingFilepath + "\\GalririoParameters.sqlite3";
+            string databasePath = drawingFilepath + "\\GalririoParameters.sqlite3";
 
-            if (!File.Exists(dbNotExists))
+            if (!File.Exists(databasePath))
             {
                 System.Windows.MessageBox.Show("There is no parameters database");
                 return;
@@ -675,15 +675,15 @@ namespace TelneBex.GUI
                 int startIndex = StatusLabel.Content.ToString().IndexOf(pattern) + pattern.Length;
                 string viewName = StatusLabel.Content.ToString().Substring(startIndex);
 
-                Autodesk.Revit.DB.Element viewFilter = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document)
+                Autodesk.Revit.DB.Element selectedView = new FilteredElementCollector(_uiapp.ActiveUIDocument.Document)
                     .OfClass(typeof(ViewDrafting))
                     .FirstOrDefault(x => x.Name == viewName);
                 // When no drafting view has that name, no views are processed, and the rack step
                 // falls back to the active view.
-                if (viewFilter != null)
+                if (selectedView != null)
                 {
-                    verifiedViews.Add(viewFilter as ViewDrafting);
-                    currentView = viewFilter as ViewDrafting;
+                    verifiedViews.Add(selectedView as ViewDrafting);
+                    currentView = selectedView as ViewDrafting;
                 }
 
             }
