@@ -42,17 +42,17 @@ namespace TelneBex.GUI
 
         private void UpdateParametersFromModelBTN_Click(object sender, RoutedEventArgs e)
         {
-            var processPath = Attributes.Static.ProjectAttributesMethods.GetActiveFilePath(_uiapp);
-            Attributes.Static.ProjectAttributesMethods.CreateProjectAttributesDataBase(processPath);
+            var folderPath = Attributes.Static.ProjectAttributesMethods.GetActiveFilePath(_uiapp);
+            Attributes.Static.ProjectAttributesMethods.CreateProjectAttributesDataBase(folderPath);
             
             // An empty path means the active file has no location on disk; the parameter table
             // cannot be created there, so the whole update stops.
-            if (processPath == "")
+            if (folderPath == "")
                 return;
             
             // Creating the table ensures later lookups of parameter names do not fail on a new
             // project folder.
-            SQLite.SQLiteMethods.RunQuery("Data Source=" + processPath + "\\GalririoParameters.sqlite3", "CREATE TABLE IF NOT EXISTS Parameters ( id INTEGER PRIMARY KEY AUTOINCREMENT, parameter VARCHAR(200))");
+            SQLite.SQLiteMethods.RunQuery("Data Source=" + folderPath + "\\GalririoParameters.sqlite3", "CREATE TABLE IF NOT EXISTS Parameters ( id INTEGER PRIMARY KEY AUTOINCREMENT, parameter VARCHAR(200))");
 
             var data = aivm.GalririoItems;
             var databasePath = "C:\\Users\\Public\\SharedLibrary";
@@ -61,7 +61,7 @@ namespace TelneBex.GUI
             {
                 // Each item reloads its project attributes and shared parameters first, so the
                 // loops below compare against current stored lists.
-                item.GetProjectAttributes(processPath, item.Sysname);
+                item.GetProjectAttributes(folderPath, item.Sysname);
                 item.GetParameters(databasePath, item.Manufacturer, item.Model);
             }
             
@@ -134,7 +134,7 @@ namespace TelneBex.GUI
                         {
                             if (p.StorageType == StorageType.String)
                             {
-                                SaveProjectAttribute(processPath, parameter, avi, p.AsString() );
+                                SaveProjectAttribute(folderPath, parameter, avi, p.AsString() );
                             }
 
                             if (p.StorageType == StorageType.Double)
@@ -151,18 +151,18 @@ namespace TelneBex.GUI
 
                                     // Decimal commas from culture formatting become points so
                                     // stored numbers read the same under any regional setting.
-                                    SaveProjectAttribute(processPath, parameter, avi, convertedVal.ToString().Replace(",","."));
+                                    SaveProjectAttribute(folderPath, parameter, avi, convertedVal.ToString().Replace(",","."));
 
                                 }
                                 else
                                 {
-                                    SaveProjectAttribute(processPath, parameter, avi, p.AsDouble().ToString().Replace(",", "."));
+                                    SaveProjectAttribute(folderPath, parameter, avi, p.AsDouble().ToString().Replace(",", "."));
                                 }
                             }
 
                             if (p.StorageType == StorageType.Integer)
                             {
-                                SaveProjectAttribute(processPath, parameter, avi, p.AsInteger().ToString());
+                                SaveProjectAttribute(folderPath, parameter, avi, p.AsInteger().ToString());
                             }
                         }
                     }
@@ -328,7 +328,7 @@ namespace TelneBex.GUI
                                         // the quoted SQL literal; a null header stays null and formats as
                                         // an empty string.
                                         string escapedHeader = header?.Replace("'", "''");
-                                        string query1 = string.Format("SELECT ID FROM Parameters WHERE parameter='{0}'", escapedHeader);
+                                        string selectIdQuery = string.Format("SELECT ID FROM Parameters WHERE parameter='{0}'", escapedHeader);
 
                                         try
                                         {
@@ -336,14 +336,14 @@ namespace TelneBex.GUI
                                             // header repeated in an earlier column; the repeated header
                                             // then fails headersIdList.Add and is skipped by the catch.
                                             string resId;
-                                            using (var query = new SQLiteCommand(query1, connection)) resId = Convert.ToString(query.ExecuteScalar());
+                                            using (var query = new SQLiteCommand(selectIdQuery, connection)) resId = Convert.ToString(query.ExecuteScalar());
                                             if (resId == "")
                                             {
                                                 // NOT EXISTS keeps the text unique even without a unique
                                                 // constraint; the id is read back because the insert
                                                 // returns none.
                                                 using (var query = new SQLiteCommand(string.Format("INSERT INTO Parameters(parameter) SELECT '{0}' WHERE NOT EXISTS(SELECT 1 FROM Parameters WHERE parameter = '{0}');", escapedHeader), connection)) query.ExecuteNonQuery();
-                                                using (var query = new SQLiteCommand(query1, connection)) resId = Convert.ToString(query.ExecuteScalar());
+                                                using (var query = new SQLiteCommand(selectIdQuery, connection)) resId = Convert.ToString(query.ExecuteScalar());
                                             }
                                             headersIdList.Add(header, resId);
                                         }
