@@ -532,18 +532,18 @@ namespace TelneBex.GUI
                         {
                             try
                             {
-                                var element2 = _uiapp.ActiveUIDocument.Document.GetElement(idElement);
+                                var member = _uiapp.ActiveUIDocument.Document.GetElement(idElement);
 
-                                if (element2 != null)
-                                    if (element2 is DetailLine)
+                                if (member != null)
+                                    if (member is DetailLine)
                                     {
-                                        lines.Add(element2 as DetailLine);
+                                        lines.Add(member as DetailLine);
                                     }
 
-                                if (element2 != null)
-                                    if (element2 is TextNote)
+                                if (member != null)
+                                    if (member is TextNote)
                                     {
-                                        texts.Add(element2 as TextNote);
+                                        texts.Add(member as TextNote);
                                     }
                             }
                             catch (Exception)
@@ -597,16 +597,16 @@ namespace TelneBex.GUI
                         // Needs at least two detail lines in the group. Fewer lines throw and end
                         // the export. The first line gives the anchor point and the second gives
                         // the facing.
-                        var p10 = lines[0].GeometryCurve;
-                        var p10End = lines[1].GeometryCurve;
+                        var anchorCurve = lines[0].GeometryCurve;
+                        var facingCurve = lines[1].GeometryCurve;
 
-                        featherArrow.StartX = p10.GetEndPoint(0).X;
-                        featherArrow.StartY = p10.GetEndPoint(0).Y;
+                        featherArrow.StartX = anchorCurve.GetEndPoint(0).X;
+                        featherArrow.StartY = anchorCurve.GetEndPoint(0).Y;
 
                         // POSITION
                         if (featherArrowType == "Feather")
                         {
-                            if (p10End.GetEndPoint(0).X > p10End.GetEndPoint(1).X)
+                            if (facingCurve.GetEndPoint(0).X > facingCurve.GetEndPoint(1).X)
                             {
                                 featherArrow.Position = "Right";
                             }
@@ -617,7 +617,7 @@ namespace TelneBex.GUI
                         }
                         else if (featherArrowType == "Arrow")
                         {
-                            if (p10End.GetEndPoint(0).X < p10End.GetEndPoint(1).X)
+                            if (facingCurve.GetEndPoint(0).X < facingCurve.GetEndPoint(1).X)
                             {
                                 featherArrow.Position = "Left";
                             }
@@ -628,7 +628,7 @@ namespace TelneBex.GUI
                         }
                         else if (featherArrowType == "Rectangle")
                         {
-                            if (p10End.GetEndPoint(0).X < p10End.GetEndPoint(1).X)
+                            if (facingCurve.GetEndPoint(0).X < facingCurve.GetEndPoint(1).X)
                             {
                                 featherArrow.Position = "Left";
                             }
@@ -639,7 +639,7 @@ namespace TelneBex.GUI
                         }
                         else if (featherArrowType == "Hexagon")
                         {
-                            if (p10End.GetEndPoint(0).X < p10End.GetEndPoint(1).X)
+                            if (facingCurve.GetEndPoint(0).X < facingCurve.GetEndPoint(1).X)
                             {
                                 featherArrow.Position = "Left";
                             }
@@ -708,10 +708,10 @@ namespace TelneBex.GUI
 
                         // Arrows are matched to the label by cable number. The first match sets
                         // the label's Type; with no match the type is "Cable Label".
-                        var featherarrflist = featherArrows.Where(x => x.CableName == cable.CableNumber).ToList();
-                        if (featherarrflist.Count > 0)
+                        var cableArrows = featherArrows.Where(x => x.CableName == cable.CableNumber).ToList();
+                        if (cableArrows.Count > 0)
                         {
-                            item1.Type = featherarrflist[0].Type;
+                            item1.Type = cableArrows[0].Type;
                         }
                         else
                         {
@@ -745,24 +745,24 @@ namespace TelneBex.GUI
                         // Arrow rows are written in reverse match order, right after their label.
                         // Position goes in Description, direction in Model, and the connector's
                         // sysname and description in Note.
-                        for (var i = featherarrflist.Count - 1; i >= 0; i--)
+                        for (var i = cableArrows.Count - 1; i >= 0; i--)
                         {
                             var coord1 = new GalririoItemCoordinates();
                             var item2 = new GalririoItem();
 
                             item2.Sysname = cable.CableNumber;
                             item2.Type = "FeatherArrowInfo";
-                            item2.Description = featherarrflist[i].Position;
+                            item2.Description = cableArrows[i].Position;
                             item2.Manufacturer = "";
-                            item2.Model = featherarrflist[i].Direction;
-                            item2.Note = featherarrflist[i].Connector.Sysname + " " + featherarrflist[i].Connector.Description;
+                            item2.Model = cableArrows[i].Direction;
+                            item2.Note = cableArrows[i].Connector.Sysname + " " + cableArrows[i].Connector.Description;
                             item2.Power = "";
                             item2.Location = "";
                             item2.IP = "";
 
                             coord1.Item = item2;
-                            coord1.X = featherarrflist[i].StartX * _footToMm;
-                            coord1.Y = featherarrflist[i].StartY * _footToMm;
+                            coord1.X = cableArrows[i].StartX * _footToMm;
+                            coord1.Y = cableArrows[i].StartY * _footToMm;
 
                             coord1.Filters = new List<string>();
 
