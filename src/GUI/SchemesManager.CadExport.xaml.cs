@@ -526,24 +526,24 @@ namespace TelneBex.GUI
                         var group1 = (Group)_uiapp.ActiveUIDocument.Document.GetElement(groupid);
                         // The cable name is read before ungrouping, while the data is still
                         // attached to the group.
-                        var s = group1.GetDataGalririoAdvancedCabling();
+                        var cableNumber = group1.GetDataGalririoAdvancedCabling();
                         var ids = group1.UngroupMembers();
                         foreach (var idElement in ids)
                         {
                             try
                             {
-                                var element2 = _uiapp.ActiveUIDocument.Document.GetElement(idElement);
+                                var member = _uiapp.ActiveUIDocument.Document.GetElement(idElement);
 
-                                if (element2 != null)
-                                    if (element2 is DetailLine)
+                                if (member != null)
+                                    if (member is DetailLine)
                                     {
-                                        lines.Add(element2 as DetailLine);
+                                        lines.Add(member as DetailLine);
                                     }
 
-                                if (element2 != null)
-                                    if (element2 is TextNote)
+                                if (member != null)
+                                    if (member is TextNote)
                                     {
-                                        texts.Add(element2 as TextNote);
+                                        texts.Add(member as TextNote);
                                     }
                             }
                             catch (Exception)
@@ -551,20 +551,19 @@ namespace TelneBex.GUI
                             }
                         }
 
-                        var line1 = lines.Where(x => x.GraphicsStyleId == GalririoConstants.GALRIRIO_DRAFTING_LINE_BLUE).ToList();
-                        var line2 = lines.Where(x => x.GraphicsStyleId == GalririoConstants.GALRIRIO_DRAFTING_LINE_YELLOW).ToList();
-                        var line3 = lines.Where(x => x.GraphicsStyleId == GalririoConstants.GALRIRIO_DRAFTING_LINE_GREEN).ToList();
-                        // The name is the reverse of its use: the flag is true only when the group
-                        // has no text notes. A group with no texts is an "Arrow"; otherwise the
-                        // shape is decided below.
-                        var iscableLabelExist = true;
+                        var blueLines = lines.Where(x => x.GraphicsStyleId == GalririoConstants.GALRIRIO_DRAFTING_LINE_BLUE).ToList();
+                        var yellowLines = lines.Where(x => x.GraphicsStyleId == GalririoConstants.GALRIRIO_DRAFTING_LINE_YELLOW).ToList();
+                        var greenLines = lines.Where(x => x.GraphicsStyleId == GalririoConstants.GALRIRIO_DRAFTING_LINE_GREEN).ToList();
+                        // The flag is true only when the group has no text notes. A group with no
+                        // texts is an "Arrow"; otherwise the shape is decided below.
+                        var hasNoCableLabel = true;
                         if (texts.Count > 0)
                         {
-                            iscableLabelExist = false;
+                            hasNoCableLabel = false;
                         }
 
                         var featherArrowType = "";
-                        if (iscableLabelExist)
+                        if (hasNoCableLabel)
                         {
                             featherArrowType = "Arrow";
                         }
@@ -572,7 +571,7 @@ namespace TelneBex.GUI
                         {
                             featherArrowType = "Feather";
                             // Any yellow line turns a feather into a rectangle.
-                            if (line2.Count > 0)
+                            if (yellowLines.Count > 0)
                             {
                                 featherArrowType = "Rectangle";
                             }
@@ -580,35 +579,34 @@ namespace TelneBex.GUI
                             // Exactly four green lines, with the first two running the same way
                             // along X, mean a hexagon. This check runs last, so it wins over
                             // "Rectangle".
-                            if (line3.Count == 4)
+                            if (greenLines.Count == 4)
                             {
-                                if (line3[0].GeometryCurve.GetEndPoint(0).X > line3[0].GeometryCurve.GetEndPoint(1).X &&
-                                    line3[1].GeometryCurve.GetEndPoint(0).X > line3[1].GeometryCurve.GetEndPoint(1).X ||
-                                    line3[0].GeometryCurve.GetEndPoint(0).X < line3[0].GeometryCurve.GetEndPoint(1).X &&
-                                    line3[1].GeometryCurve.GetEndPoint(0).X < line3[1].GeometryCurve.GetEndPoint(1).X)
+                                if (greenLines[0].GeometryCurve.GetEndPoint(0).X > greenLines[0].GeometryCurve.GetEndPoint(1).X &&
+                                    greenLines[1].GeometryCurve.GetEndPoint(0).X > greenLines[1].GeometryCurve.GetEndPoint(1).X ||
+                                    greenLines[0].GeometryCurve.GetEndPoint(0).X < greenLines[0].GeometryCurve.GetEndPoint(1).X &&
+                                    greenLines[1].GeometryCurve.GetEndPoint(0).X < greenLines[1].GeometryCurve.GetEndPoint(1).X)
                                 {
                                     featherArrowType = "Hexagon";
                                 }
                             }
                         }
 
-                        var s1 = s;
                         var featherArrow = new FeatherArrowInfo();
-                        featherArrow.CableName = s1;
+                        featherArrow.CableName = cableNumber;
                         featherArrow.Type = featherArrowType;
                         // Needs at least two detail lines in the group. Fewer lines throw and end
                         // the export. The first line gives the anchor point and the second gives
                         // the facing.
-                        var p10 = lines[0].GeometryCurve;
-                        var p10End = lines[1].GeometryCurve;
+                        var anchorCurve = lines[0].GeometryCurve;
+                        var facingCurve = lines[1].GeometryCurve;
 
-                        featherArrow.StartX = p10.GetEndPoint(0).X;
-                        featherArrow.StartY = p10.GetEndPoint(0).Y;
+                        featherArrow.StartX = anchorCurve.GetEndPoint(0).X;
+                        featherArrow.StartY = anchorCurve.GetEndPoint(0).Y;
 
                         // POSITION
                         if (featherArrowType == "Feather")
                         {
-                            if (p10End.GetEndPoint(0).X > p10End.GetEndPoint(1).X)
+                            if (facingCurve.GetEndPoint(0).X > facingCurve.GetEndPoint(1).X)
                             {
                                 featherArrow.Position = "Right";
                             }
@@ -619,7 +617,7 @@ namespace TelneBex.GUI
                         }
                         else if (featherArrowType == "Arrow")
                         {
-                            if (p10End.GetEndPoint(0).X < p10End.GetEndPoint(1).X)
+                            if (facingCurve.GetEndPoint(0).X < facingCurve.GetEndPoint(1).X)
                             {
                                 featherArrow.Position = "Left";
                             }
@@ -630,7 +628,7 @@ namespace TelneBex.GUI
                         }
                         else if (featherArrowType == "Rectangle")
                         {
-                            if (p10End.GetEndPoint(0).X < p10End.GetEndPoint(1).X)
+                            if (facingCurve.GetEndPoint(0).X < facingCurve.GetEndPoint(1).X)
                             {
                                 featherArrow.Position = "Left";
                             }
@@ -641,7 +639,7 @@ namespace TelneBex.GUI
                         }
                         else if (featherArrowType == "Hexagon")
                         {
-                            if (p10End.GetEndPoint(0).X < p10End.GetEndPoint(1).X)
+                            if (facingCurve.GetEndPoint(0).X < facingCurve.GetEndPoint(1).X)
                             {
                                 featherArrow.Position = "Left";
                             }
@@ -710,10 +708,10 @@ namespace TelneBex.GUI
 
                         // Arrows are matched to the label by cable number. The first match sets
                         // the label's Type; with no match the type is "Cable Label".
-                        var featherarrflist = featherArrows.Where(x => x.CableName == cable.CableNumber).ToList();
-                        if (featherarrflist.Count > 0)
+                        var cableArrows = featherArrows.Where(x => x.CableName == cable.CableNumber).ToList();
+                        if (cableArrows.Count > 0)
                         {
-                            item1.Type = featherarrflist[0].Type;
+                            item1.Type = cableArrows[0].Type;
                         }
                         else
                         {
@@ -747,24 +745,24 @@ namespace TelneBex.GUI
                         // Arrow rows are written in reverse match order, right after their label.
                         // Position goes in Description, direction in Model, and the connector's
                         // sysname and description in Note.
-                        for (var i = featherarrflist.Count - 1; i >= 0; i--)
+                        for (var i = cableArrows.Count - 1; i >= 0; i--)
                         {
                             var coord1 = new GalririoItemCoordinates();
                             var item2 = new GalririoItem();
 
                             item2.Sysname = cable.CableNumber;
                             item2.Type = "FeatherArrowInfo";
-                            item2.Description = featherarrflist[i].Position;
+                            item2.Description = cableArrows[i].Position;
                             item2.Manufacturer = "";
-                            item2.Model = featherarrflist[i].Direction;
-                            item2.Note = featherarrflist[i].Connector.Sysname + " " + featherarrflist[i].Connector.Description;
+                            item2.Model = cableArrows[i].Direction;
+                            item2.Note = cableArrows[i].Connector.Sysname + " " + cableArrows[i].Connector.Description;
                             item2.Power = "";
                             item2.Location = "";
                             item2.IP = "";
 
                             coord1.Item = item2;
-                            coord1.X = featherarrflist[i].StartX * _footToMm;
-                            coord1.Y = featherarrflist[i].StartY * _footToMm;
+                            coord1.X = cableArrows[i].StartX * _footToMm;
+                            coord1.Y = cableArrows[i].StartY * _footToMm;
 
                             coord1.Filters = new List<string>();
 
