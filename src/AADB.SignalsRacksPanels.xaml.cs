@@ -666,7 +666,7 @@ public partial class AADB : Window
         }
     }
 
-    private void ImportTxtBTN_Click(object sender, RoutedEventArgs e)
+    private void SaveConnectorListBTN_Click(object sender, RoutedEventArgs e)
     {
         Microsoft.Win32.SaveFileDialog saveFileDialog = new();
         saveFileDialog.FileName = "Termination_Panel_Connectors";
@@ -688,7 +688,7 @@ public partial class AADB : Window
         }
     }
 
-    private void ExportTxtBTN_Click(object sender, RoutedEventArgs e)
+    private void LoadConnectorListBTN_Click(object sender, RoutedEventArgs e)
     {
         Microsoft.Win32.OpenFileDialog openFileDialog = new();
         openFileDialog.FileName = "Document";
