@@ -115,11 +115,11 @@ namespace TelneBex
                 // Height comes from the same connector lists that are drawn below, so every row
                 // fits inside the rectangle.
                 var blockHeight = BlockCalculations.BlockHeight(inputConnectors, outputConnectors);
-                var connHeght = Properties.Settings.Default.SpaceHeight;
+                var spaceHeight = Properties.Settings.Default.SpaceHeight;
                 // With AddFirstLastSpace an extra (SpaceHeight - 4) mm is added on top of the
                 // fixed 8 mm. Example: SpaceHeight 6 gives 2 + 8 = 10 mm before the first row;
                 // without the option it is 8 mm.
-                var paddingTopBottom = Properties.Settings.Default.AddFirstLastSpace ? (connHeght - 4) : 0;  //4mm Inputs Top padding + 4mm outputs Bottom padding
+                var paddingTopBottom = Properties.Settings.Default.AddFirstLastSpace ? (spaceHeight - 4) : 0;  //4mm Inputs Top padding + 4mm outputs Bottom padding
 
                 paddingTopBottom = paddingTopBottom + 4 + 4;
 
@@ -159,8 +159,8 @@ namespace TelneBex
                         // Row y = top - padding - connNo * SpaceHeight. Example: height 40,
                         // padding 10, SpaceHeight 6 puts row 0 at 30 mm and row 1 at 24 mm above
                         // the bottom edge.
-                        var s1 = new XYZ(start.X - MmToFoot(_connectorLength), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(connHeght)), 0);
-                        var s2 = new XYZ(start.X, start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(connHeght)), 0);
+                        var s1 = new XYZ(start.X - MmToFoot(_connectorLength), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(spaceHeight)), 0);
+                        var s2 = new XYZ(start.X, start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(spaceHeight)), 0);
                         elements.Add(CreateLine(doc, s1, s2, activeView));
                         // Copies of a multi-quantity connector get a two-digit suffix, so a
                         // quantity of 3 labels them "name 01", "name 02" and "name 03".
@@ -176,8 +176,8 @@ namespace TelneBex
                             // Info sits 2 mm outside the left edge and 2 mm above the stub, since
                             // padding - 2 lifts it; the description sits 1 mm inside the edge,
                             // level with the stub.
-                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ(start.X - (MmToFoot(2.0)), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (connNo * MmToFoot(connHeght)), 0), connectorInfo, optsHorizRight);
-                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(connHeght)), 0), descriptionWithNumber, optsHorizLeft);
+                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ(start.X - (MmToFoot(2.0)), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (connNo * MmToFoot(spaceHeight)), 0), connectorInfo, optsHorizRight);
+                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(spaceHeight)), 0), descriptionWithNumber, optsHorizLeft);
                             elements.Add(textNote.Id);
                             elements.Add(textNote2.Id);
                         }
@@ -185,8 +185,8 @@ namespace TelneBex
                         {
                             var connectorInfo = string.IsNullOrWhiteSpace(connector.ConnectorInfo) ? "-" : connector.ConnectorInfo;
                             connector.Description = string.IsNullOrWhiteSpace(connector.Description) ? "-" : connector.Description;
-                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ(start.X - (MmToFoot(2.0)), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (connNo * MmToFoot(connHeght)), 0), connectorInfo, optsHorizRight);
-                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(connHeght)), 0), connector.Description, optsHorizLeft);
+                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ(start.X - (MmToFoot(2.0)), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (connNo * MmToFoot(spaceHeight)), 0), connectorInfo, optsHorizRight);
+                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(spaceHeight)), 0), connector.Description, optsHorizLeft);
                             elements.Add(textNote.Id);
                             elements.Add(textNote2.Id);
                         }
@@ -210,8 +210,8 @@ namespace TelneBex
                     {
                         // Output stubs start on the right edge and extend _connectorLength
                         // outward.
-                        var s1 = new XYZ(start.X + MmToFoot(_blockWidth), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(connHeght)), 0);
-                        var s2 = new XYZ(start.X + MmToFoot(_blockWidth) + MmToFoot(_connectorLength), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(connHeght)), 0);
+                        var s1 = new XYZ(start.X + MmToFoot(_blockWidth), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(spaceHeight)), 0);
+                        var s2 = new XYZ(start.X + MmToFoot(_blockWidth) + MmToFoot(_connectorLength), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(spaceHeight)), 0);
                         elements.Add(CreateLine(doc, s1, s2, activeView));
                         if (Convert.ToInt32(connector.Quantity) > 1)
                         {
@@ -221,8 +221,8 @@ namespace TelneBex
                             var descriptionWithNumber = connector.Description + " " + number;
                             // Mirror of the input labels: info 2 mm outside the right edge,
                             // left-aligned, and description 1 mm inside, right-aligned.
-                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ((start.X + MmToFoot(_blockWidth)) + MmToFoot(2.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (outConnNo * MmToFoot(connHeght)), 0), connectorInfo, optsHorizLeft);
-                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(_blockWidth) - MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(connHeght)), 0), descriptionWithNumber, optsHorizRight);
+                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ((start.X + MmToFoot(_blockWidth)) + MmToFoot(2.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (outConnNo * MmToFoot(spaceHeight)), 0), connectorInfo, optsHorizLeft);
+                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(_blockWidth) - MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(spaceHeight)), 0), descriptionWithNumber, optsHorizRight);
                             elements.Add(textNote.Id);
                             elements.Add(textNote2.Id);
                         }
@@ -230,8 +230,8 @@ namespace TelneBex
                         {
                             var connectorInfo = string.IsNullOrWhiteSpace(connector.ConnectorInfo) ? "-" : connector.ConnectorInfo;
                             connector.Description = string.IsNullOrWhiteSpace(connector.Description) ? "-" : connector.Description;
-                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ((start.X + MmToFoot(_blockWidth)) + MmToFoot(2.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (outConnNo * MmToFoot(connHeght)), 0), connectorInfo, optsHorizLeft);
-                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(_blockWidth) - MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(connHeght)), 0), connector.Description, optsHorizRight);
+                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ((start.X + MmToFoot(_blockWidth)) + MmToFoot(2.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (outConnNo * MmToFoot(spaceHeight)), 0), connectorInfo, optsHorizLeft);
+                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(_blockWidth) - MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(spaceHeight)), 0), connector.Description, optsHorizRight);
                             elements.Add(textNote.Id);
                             elements.Add(textNote2.Id);
                         }
@@ -316,8 +316,8 @@ namespace TelneBex
 
                 var blockWidth = _blockWidth;
                 var blockHeight = BlockCalculations.BlockHeight(inputConnectors, outputConnectors);
-                var connHeght = Properties.Settings.Default.SpaceHeight;
-                var paddingTopBottom = Properties.Settings.Default.AddFirstLastSpace ? (connHeght - 4) : 0;  //4mm Inputs Top padding + 4mm outputs Bottom padding
+                var spaceHeight = Properties.Settings.Default.SpaceHeight;
+                var paddingTopBottom = Properties.Settings.Default.AddFirstLastSpace ? (spaceHeight - 4) : 0;  //4mm Inputs Top padding + 4mm outputs Bottom padding
 
                 paddingTopBottom = paddingTopBottom + 4 + 4;
 
@@ -347,8 +347,8 @@ namespace TelneBex
 
                     for (int j = 0; j < Convert.ToInt32(connector.Quantity); j++)
                     {
-                        var s1 = new XYZ(start.X - MmToFoot(_connectorLength), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(connHeght)), 0);
-                        var s2 = new XYZ(start.X, start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(connHeght)), 0);
+                        var s1 = new XYZ(start.X - MmToFoot(_connectorLength), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(spaceHeight)), 0);
+                        var s2 = new XYZ(start.X, start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(spaceHeight)), 0);
                         elements.Add(CreateLine(doc, s1, s2, activeView));
                         if (Convert.ToInt32(connector.Quantity) > 1)
                         {
@@ -356,8 +356,8 @@ namespace TelneBex
                             var connectorInfo = string.IsNullOrWhiteSpace(connector.ConnectorInfo) ? "-" : connector.ConnectorInfo;
                             connector.Description = string.IsNullOrWhiteSpace(connector.Description) ? "-" : connector.Description;
                             var descriptionWithNumber = connector.Description + " " + number;
-                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ(start.X - (MmToFoot(2.0)), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (connNo * MmToFoot(connHeght)), 0), connectorInfo, optsHorizRight);
-                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(connHeght)), 0), descriptionWithNumber, optsHorizLeft);
+                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ(start.X - (MmToFoot(2.0)), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (connNo * MmToFoot(spaceHeight)), 0), connectorInfo, optsHorizRight);
+                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(spaceHeight)), 0), descriptionWithNumber, optsHorizLeft);
                             elements.Add(textNote.Id);
                             elements.Add(textNote2.Id);
                         }
@@ -365,8 +365,8 @@ namespace TelneBex
                         {
                             var connectorInfo = string.IsNullOrWhiteSpace(connector.ConnectorInfo) ? "-" : connector.ConnectorInfo;
                             connector.Description = string.IsNullOrWhiteSpace(connector.Description) ? "-" : connector.Description;
-                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ(start.X - (MmToFoot(2.0)), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (connNo * MmToFoot(connHeght)), 0), connectorInfo, optsHorizRight);
-                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(connHeght)), 0), connector.Description, optsHorizLeft);
+                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ(start.X - (MmToFoot(2.0)), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (connNo * MmToFoot(spaceHeight)), 0), connectorInfo, optsHorizRight);
+                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(spaceHeight)), 0), connector.Description, optsHorizLeft);
                             elements.Add(textNote.Id);
                             elements.Add(textNote2.Id);
                         }
@@ -388,8 +388,8 @@ namespace TelneBex
                     {
                         // Right edge and stub start use _blockWidth, and the far end uses
                         // blockWidth; both hold the same settings value in this constructor.
-                        var s1 = new XYZ(start.X + MmToFoot(_blockWidth), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(connHeght)), 0);
-                        var s2 = new XYZ(start.X + MmToFoot(blockWidth) + MmToFoot(_connectorLength), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(connHeght)), 0);
+                        var s1 = new XYZ(start.X + MmToFoot(_blockWidth), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(spaceHeight)), 0);
+                        var s2 = new XYZ(start.X + MmToFoot(blockWidth) + MmToFoot(_connectorLength), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(spaceHeight)), 0);
                         elements.Add(CreateLine(doc, s1, s2, activeView));
                         if (Convert.ToInt32(connector.Quantity) > 1)
                         {
@@ -397,8 +397,8 @@ namespace TelneBex
                             var connectorInfo = string.IsNullOrWhiteSpace(connector.ConnectorInfo) ? "-" : connector.ConnectorInfo;
                             connector.Description = string.IsNullOrWhiteSpace(connector.Description) ? "-" : connector.Description;
                             var descriptionWithNumber = connector.Description + " " + number;
-                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(_blockWidth) + MmToFoot(2.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (outConnNo * MmToFoot(connHeght)), 0), connectorInfo, optsHorizLeft);
-                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(_blockWidth) - MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(connHeght)), 0), descriptionWithNumber, optsHorizRight);
+                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(_blockWidth) + MmToFoot(2.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (outConnNo * MmToFoot(spaceHeight)), 0), connectorInfo, optsHorizLeft);
+                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(_blockWidth) - MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(spaceHeight)), 0), descriptionWithNumber, optsHorizRight);
                             elements.Add(textNote.Id);
                             elements.Add(textNote2.Id);
                         }
@@ -406,8 +406,8 @@ namespace TelneBex
                         {
                             var connectorInfo = string.IsNullOrWhiteSpace(connector.ConnectorInfo) ? "-" : connector.ConnectorInfo;
                             connector.Description = string.IsNullOrWhiteSpace(connector.Description) ? "-" : connector.Description;
-                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(_blockWidth) + MmToFoot(2.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (outConnNo * MmToFoot(connHeght)), 0), connectorInfo, optsHorizLeft);
-                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(_blockWidth) - MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(connHeght)), 0), connector.Description, optsHorizRight);
+                            var textNote = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(_blockWidth) + MmToFoot(2.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (outConnNo * MmToFoot(spaceHeight)), 0), connectorInfo, optsHorizLeft);
+                            var textNote2 = TextNote.Create(doc, activeView.Id, new XYZ(start.X + MmToFoot(_blockWidth) - MmToFoot(1.0), start.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(spaceHeight)), 0), connector.Description, optsHorizRight);
                             elements.Add(textNote.Id);
                             elements.Add(textNote2.Id);
                         }
@@ -486,8 +486,8 @@ namespace TelneBex
                 // The stored height is used as is; it must match the stored distances or the rows
                 // fall outside the rectangle.
                 var blockHeight = item.BlockHeight;
-                var connHeght = Properties.Settings.Default.SpaceHeight;
-                var paddingTopBottom = Properties.Settings.Default.AddFirstLastSpace ? (connHeght - 4) : 0;  //4mm Inputs Top padding + 4mm outputs Bottom padding
+                var spaceHeight = Properties.Settings.Default.SpaceHeight;
+                var paddingTopBottom = Properties.Settings.Default.AddFirstLastSpace ? (spaceHeight - 4) : 0;  //4mm Inputs Top padding + 4mm outputs Bottom padding
 
                 paddingTopBottom = paddingTopBottom + 4 + 4;
 
