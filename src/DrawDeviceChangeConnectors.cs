@@ -83,18 +83,18 @@ namespace TelneBex
 
                 // Block height in mm for all inputs and outputs together, so both columns fit
                 // inside one box.
-                double connH = BlockCalculations.BlockHeight(listIns, listOuts);
-                double connP = TelneBex.Properties.Settings.Default.SpaceHeight;
+                double blockHeight = BlockCalculations.BlockHeight(listIns, listOuts);
+                double spaceHeight = TelneBex.Properties.Settings.Default.SpaceHeight;
                 // Offset of the first connector row below the top edge: SpaceHeight - 4 + 8 with
                 // the extra first space, otherwise just 8. With SpaceHeight 5 that gives 9 mm.
-                double holder = TelneBex.Properties.Settings.Default.AddFirstLastSpace ? connP - 4 : 0;
-                holder = holder + 8;
+                double paddingTopBottom = TelneBex.Properties.Settings.Default.AddFirstLastSpace ? spaceHeight - 4 : 0;
+                paddingTopBottom = paddingTopBottom + 8;
 
                 // The picked point becomes the top-left corner; point2 is bottom-left, point3
                 // top-right and point4 bottom-right.
                 XYZ point1 = uidoc.Selection.PickPoint("Select point");
-                XYZ point2 = new XYZ(point1.X, point1.Y - MmToFoot(connH), 0);
-                XYZ point3 = new XYZ(point2.X + MmToFoot(_blockWidth), point2.Y + MmToFoot(connH), 0);
+                XYZ point2 = new XYZ(point1.X, point1.Y - MmToFoot(blockHeight), 0);
+                XYZ point3 = new XYZ(point2.X + MmToFoot(_blockWidth), point2.Y + MmToFoot(blockHeight), 0);
                 XYZ point4 = new XYZ(point2.X + MmToFoot(_blockWidth), point2.Y, 0);
 
                 deviceList.Add(CreateLine(doc, point2, point1, ogView));
@@ -107,7 +107,7 @@ namespace TelneBex
                 {
                     Connector regCable = listIns.ElementAt(i);
                     // A "SPACE" entry draws nothing but still advances the row counter, leaving
-                    // one empty row of pitch connP.
+                    // one empty row of pitch spaceHeight.
                     if (regCable.Description == "SPACE" && regCable.ConnectorInfo == "SPACE")
                     {
                         connNo++;
@@ -118,10 +118,10 @@ namespace TelneBex
                     // the whole transaction, and zero or negative draws no row.
                     for (int j = 0; j < Convert.ToInt32(regCable.Quantity); j++)
                     {
-                        // Row y = top - holder - row * connP. With connH 40, holder 8, connP 5,
-                        // row 2 sits 8 + 10 = 18 mm below the top edge.
-                        XYZ inPoint = new XYZ(point2.X - MmToFoot(_connectorLength), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (connNo * MmToFoot(connP)), 0);
-                        XYZ inPointEnd = new XYZ(point2.X, point2.Y + MmToFoot(connH) - MmToFoot(holder) - (connNo * MmToFoot(connP)), 0);
+                        // Row y = top - paddingTopBottom - row * spaceHeight. With blockHeight 40,
+                        // paddingTopBottom 8, spaceHeight 5, row 2 sits 8 + 10 = 18 mm below the top edge.
+                        XYZ inPoint = new XYZ(point2.X - MmToFoot(_connectorLength), point2.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(spaceHeight)), 0);
+                        XYZ inPointEnd = new XYZ(point2.X, point2.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(spaceHeight)), 0);
                         deviceList.Add(CreateLine(doc, inPoint, inPointEnd, ogView));
 
                         // Several identical connectors get a two-digit suffix so each row is named
@@ -136,8 +136,8 @@ namespace TelneBex
 
                             // Connector info sits outside the box, 2 mm left of the edge and 2 mm
                             // above the stub; the description sits inside, right of the edge.
-                            TextNote regTextInfoInLeft = TextNote.Create(doc, ogView.Id, new XYZ(point2.X - MmToFoot(2), point2.Y + MmToFoot(connH) - MmToFoot(holder - 2) - (connNo * MmToFoot(connP)), 0), cableInfoDyn, ropts1_5);
-                            TextNote regTextDescInLeft = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(1), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (connNo * MmToFoot(connP)), 0), regNameRackL, lopts1_5);
+                            TextNote regTextInfoInLeft = TextNote.Create(doc, ogView.Id, new XYZ(point2.X - MmToFoot(2), point2.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (connNo * MmToFoot(spaceHeight)), 0), cableInfoDyn, ropts1_5);
+                            TextNote regTextDescInLeft = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(1), point2.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(spaceHeight)), 0), regNameRackL, lopts1_5);
 
                             deviceList.Add(regTextInfoInLeft.Id);
                             deviceList.Add(regTextDescInLeft.Id);
@@ -146,8 +146,8 @@ namespace TelneBex
                         {
                             string regInL = string.IsNullOrWhiteSpace(regCable.ConnectorInfo) ? "-" : regCable.ConnectorInfo;
                             regCable.Description = string.IsNullOrWhiteSpace(regCable.Description) ? "-" : regCable.Description;
-                            TextNote inText1L = TextNote.Create(doc, ogView.Id, new XYZ(point2.X - MmToFoot(2), point2.Y + MmToFoot(connH) - MmToFoot(holder - 2) - (connNo * MmToFoot(connP)), 0), regInL, ropts1_5);
-                            TextNote inText2L = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(1), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (connNo * MmToFoot(connP)), 0), regCable.Description, lopts1_5);
+                            TextNote inText1L = TextNote.Create(doc, ogView.Id, new XYZ(point2.X - MmToFoot(2), point2.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (connNo * MmToFoot(spaceHeight)), 0), regInL, ropts1_5);
+                            TextNote inText2L = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(1), point2.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(spaceHeight)), 0), regCable.Description, lopts1_5);
 
                             deviceList.Add(inText1L.Id);
                             deviceList.Add(inText2L.Id);
@@ -171,8 +171,8 @@ namespace TelneBex
 
                     for (int j = 0; j < Convert.ToInt32(regCable.Quantity); j++)
                     {
-                        XYZ outPoint = new XYZ(point2.X + MmToFoot(_blockWidth), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (outConnNo * MmToFoot(connP)), 0);
-                        XYZ outPointEnd = new XYZ(point2.X + MmToFoot(_blockWidth) + MmToFoot(_connectorLength), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (outConnNo * MmToFoot(connP)), 0);
+                        XYZ outPoint = new XYZ(point2.X + MmToFoot(_blockWidth), point2.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(spaceHeight)), 0);
+                        XYZ outPointEnd = new XYZ(point2.X + MmToFoot(_blockWidth) + MmToFoot(_connectorLength), point2.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(spaceHeight)), 0);
                         deviceList.Add(CreateLine(doc, outPoint, outPointEnd, ogView));
                         if (Convert.ToInt32(regCable.Quantity) > 1)
                         {
@@ -182,8 +182,8 @@ namespace TelneBex
                             // Mirror of the input layout: info goes outside to the right,
                             // left-aligned, and the description goes inside, right-aligned against
                             // the right edge.
-                            TextNote regTextInfoInRight = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(_blockWidth) + MmToFoot(2), point2.Y + MmToFoot(connH) - MmToFoot(holder - 2) - (outConnNo * MmToFoot(connP)), 0), cableInfoDyn, lopts1_5);
-                            TextNote regTextDescInRight = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(_blockWidth) - MmToFoot(1), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (outConnNo * MmToFoot(connP)), 0), regNameRackR, ropts1_5);
+                            TextNote regTextInfoInRight = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(_blockWidth) + MmToFoot(2), point2.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (outConnNo * MmToFoot(spaceHeight)), 0), cableInfoDyn, lopts1_5);
+                            TextNote regTextDescInRight = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(_blockWidth) - MmToFoot(1), point2.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(spaceHeight)), 0), regNameRackR, ropts1_5);
 
                             deviceList.Add(regTextInfoInRight.Id);
                             deviceList.Add(regTextDescInRight.Id);
@@ -192,8 +192,8 @@ namespace TelneBex
                         {
                             string outR = string.IsNullOrWhiteSpace(regCable.ConnectorInfo) ? "-" : regCable.ConnectorInfo;
                             regCable.Description = string.IsNullOrWhiteSpace(regCable.Description) ? "-" : regCable.Description;
-                            TextNote outText1R = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(_blockWidth) + MmToFoot(2), point2.Y + MmToFoot(connH) - MmToFoot(holder - 2) - (outConnNo * MmToFoot(connP)), 0), outR, lopts1_5);
-                            TextNote outText2R = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(_blockWidth) - MmToFoot(1), point2.Y + MmToFoot(connH) - MmToFoot(holder) - (outConnNo * MmToFoot(connP)), 0), regCable.Description, ropts1_5);
+                            TextNote outText1R = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(_blockWidth) + MmToFoot(2), point2.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (outConnNo * MmToFoot(spaceHeight)), 0), outR, lopts1_5);
+                            TextNote outText2R = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(_blockWidth) - MmToFoot(1), point2.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(spaceHeight)), 0), regCable.Description, ropts1_5);
 
                             deviceList.Add(outText1R.Id);
                             deviceList.Add(outText2R.Id);
@@ -204,13 +204,13 @@ namespace TelneBex
 
                 // Name, manufacturer and model are centred above and inside the box; power is
                 // placed 3 mm below the bottom edge.
-                TextNote noteDevName = TextNote.Create(doc, ogView.Id, new XYZ((point2.X + point2.X + MmToFoot(Settings.BlockWidth)) / 2, point2.Y + MmToFoot(connH + 3), 0), avi.Sysname, psop2_5);
+                TextNote noteDevName = TextNote.Create(doc, ogView.Id, new XYZ((point2.X + point2.X + MmToFoot(Settings.BlockWidth)) / 2, point2.Y + MmToFoot(blockHeight + 3), 0), avi.Sysname, psop2_5);
                 deviceList.Add(noteDevName.Id);
 
-                TextNote noteMan = TextNote.Create(doc, ogView.Id, new XYZ((point2.X + point2.X + MmToFoot(Settings.BlockWidth)) / 2, point2.Y + MmToFoot(connH - 2), 0), avi.Manufacturer, popts1_5);
+                TextNote noteMan = TextNote.Create(doc, ogView.Id, new XYZ((point2.X + point2.X + MmToFoot(Settings.BlockWidth)) / 2, point2.Y + MmToFoot(blockHeight - 2), 0), avi.Manufacturer, popts1_5);
                 deviceList.Add(noteMan.Id);
 
-                TextNote noteModel = TextNote.Create(doc, ogView.Id, new XYZ((point2.X + point2.X + MmToFoot(Settings.BlockWidth)) / 2, point2.Y + MmToFoot(connH - 4), 0), avi.Model, popts1_5);
+                TextNote noteModel = TextNote.Create(doc, ogView.Id, new XYZ((point2.X + point2.X + MmToFoot(Settings.BlockWidth)) / 2, point2.Y + MmToFoot(blockHeight - 4), 0), avi.Model, popts1_5);
                 deviceList.Add(noteModel.Id);
 
                 TextNote notePowerD = TextNote.Create(doc, ogView.Id, new XYZ((point2.X + point2.X + MmToFoot(Settings.BlockWidth)) / 2, point2.Y - MmToFoot(3), 0), avi.Power.ToString() + " W", popts1_5);
