@@ -105,10 +105,10 @@ namespace TelneBex
                 int connNo = 0;
                 for (int i = 0; i < listIns.Count; i++)
                 {
-                    Connector regCable = listIns.ElementAt(i);
+                    Connector connector = listIns.ElementAt(i);
                     // A "SPACE" entry draws nothing but still advances the row counter, leaving
                     // one empty row of pitch spaceHeight.
-                    if (regCable.Description == "SPACE" && regCable.ConnectorInfo == "SPACE")
+                    if (connector.Description == "SPACE" && connector.ConnectorInfo == "SPACE")
                     {
                         connNo++;
                         continue;
@@ -116,7 +116,7 @@ namespace TelneBex
 
                     // Quantity is converted per iteration; a non-numeric value throws and aborts
                     // the whole transaction, and zero or negative draws no row.
-                    for (int j = 0; j < Convert.ToInt32(regCable.Quantity); j++)
+                    for (int j = 0; j < Convert.ToInt32(connector.Quantity); j++)
                     {
                         // Row y = top - paddingTopBottom - row * spaceHeight. With blockHeight 40,
                         // paddingTopBottom 8, spaceHeight 5, row 2 sits 8 + 10 = 18 mm below the top edge.
@@ -126,13 +126,13 @@ namespace TelneBex
 
                         // Several identical connectors get a two-digit suffix so each row is named
                         // separately, e.g. "HDMI 01", "HDMI 02".
-                        if (Convert.ToInt32(regCable.Quantity) > 1)
+                        if (Convert.ToInt32(connector.Quantity) > 1)
                         {
-                            string cableInfoDyn = string.IsNullOrWhiteSpace(regCable.ConnectorInfo) ? "-" : regCable.ConnectorInfo;
+                            string cableInfoDyn = string.IsNullOrWhiteSpace(connector.ConnectorInfo) ? "-" : connector.ConnectorInfo;
                             // Writes "-" back into the Connector object itself, so callers see the
                             // blank description replaced after drawing.
-                            regCable.Description = string.IsNullOrWhiteSpace(regCable.Description) ? "-" : regCable.Description;
-                            string regNameRackL = regCable.Description + " " + (j + 1).ToString("D2");
+                            connector.Description = string.IsNullOrWhiteSpace(connector.Description) ? "-" : connector.Description;
+                            string regNameRackL = connector.Description + " " + (j + 1).ToString("D2");
 
                             // Connector info sits outside the box, 2 mm left of the edge and 2 mm
                             // above the stub; the description sits inside, right of the edge.
@@ -144,10 +144,10 @@ namespace TelneBex
                         }
                         else
                         {
-                            string regInL = string.IsNullOrWhiteSpace(regCable.ConnectorInfo) ? "-" : regCable.ConnectorInfo;
-                            regCable.Description = string.IsNullOrWhiteSpace(regCable.Description) ? "-" : regCable.Description;
+                            string regInL = string.IsNullOrWhiteSpace(connector.ConnectorInfo) ? "-" : connector.ConnectorInfo;
+                            connector.Description = string.IsNullOrWhiteSpace(connector.Description) ? "-" : connector.Description;
                             TextNote inText1L = TextNote.Create(doc, ogView.Id, new XYZ(point2.X - MmToFoot(2), point2.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (connNo * MmToFoot(spaceHeight)), 0), regInL, ropts1_5);
-                            TextNote inText2L = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(1), point2.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(spaceHeight)), 0), regCable.Description, lopts1_5);
+                            TextNote inText2L = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(1), point2.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (connNo * MmToFoot(spaceHeight)), 0), connector.Description, lopts1_5);
 
                             deviceList.Add(inText1L.Id);
                             deviceList.Add(inText2L.Id);
@@ -161,24 +161,24 @@ namespace TelneBex
                 int outConnNo = 0;
                 for (int i = 0; i < listOuts.Count; i++)
                 {
-                    Connector regCable = listOuts.ElementAt(i);
+                    Connector connector = listOuts.ElementAt(i);
 
-                    if (regCable.Description == "SPACE" && regCable.ConnectorInfo == "SPACE")
+                    if (connector.Description == "SPACE" && connector.ConnectorInfo == "SPACE")
                     {
                         outConnNo++;
                         continue;
                     }
 
-                    for (int j = 0; j < Convert.ToInt32(regCable.Quantity); j++)
+                    for (int j = 0; j < Convert.ToInt32(connector.Quantity); j++)
                     {
                         XYZ outPoint = new XYZ(point2.X + MmToFoot(_blockWidth), point2.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(spaceHeight)), 0);
                         XYZ outPointEnd = new XYZ(point2.X + MmToFoot(_blockWidth) + MmToFoot(_connectorLength), point2.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(spaceHeight)), 0);
                         deviceList.Add(CreateLine(doc, outPoint, outPointEnd, ogView));
-                        if (Convert.ToInt32(regCable.Quantity) > 1)
+                        if (Convert.ToInt32(connector.Quantity) > 1)
                         {
-                            string cableInfoDyn = string.IsNullOrWhiteSpace(regCable.ConnectorInfo) ? "-" : regCable.ConnectorInfo;
-                            regCable.Description = string.IsNullOrWhiteSpace(regCable.Description) ? "-" : regCable.Description;
-                            string regNameRackR = regCable.Description + " " + (j + 1).ToString("D2");
+                            string cableInfoDyn = string.IsNullOrWhiteSpace(connector.ConnectorInfo) ? "-" : connector.ConnectorInfo;
+                            connector.Description = string.IsNullOrWhiteSpace(connector.Description) ? "-" : connector.Description;
+                            string regNameRackR = connector.Description + " " + (j + 1).ToString("D2");
                             // Mirror of the input layout: info goes outside to the right,
                             // left-aligned, and the description goes inside, right-aligned against
                             // the right edge.
@@ -190,10 +190,10 @@ namespace TelneBex
                         }
                         else
                         {
-                            string outR = string.IsNullOrWhiteSpace(regCable.ConnectorInfo) ? "-" : regCable.ConnectorInfo;
-                            regCable.Description = string.IsNullOrWhiteSpace(regCable.Description) ? "-" : regCable.Description;
+                            string outR = string.IsNullOrWhiteSpace(connector.ConnectorInfo) ? "-" : connector.ConnectorInfo;
+                            connector.Description = string.IsNullOrWhiteSpace(connector.Description) ? "-" : connector.Description;
                             TextNote outText1R = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(_blockWidth) + MmToFoot(2), point2.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom - 2) - (outConnNo * MmToFoot(spaceHeight)), 0), outR, lopts1_5);
-                            TextNote outText2R = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(_blockWidth) - MmToFoot(1), point2.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(spaceHeight)), 0), regCable.Description, ropts1_5);
+                            TextNote outText2R = TextNote.Create(doc, ogView.Id, new XYZ(point2.X + MmToFoot(_blockWidth) - MmToFoot(1), point2.Y + MmToFoot(blockHeight) - MmToFoot(paddingTopBottom) - (outConnNo * MmToFoot(spaceHeight)), 0), connector.Description, ropts1_5);
 
                             deviceList.Add(outText1R.Id);
                             deviceList.Add(outText2R.Id);
