@@ -90,10 +90,10 @@ namespace TelneBex
                 optsLeft.HorizontalAlignment = HorizontalTextAlignment.Left;
                 optsLeft.VerticalAlignment = VerticalTextAlignment.Middle;
                 optsLeft.TypeId = newTextnoteType.Id;
-                TextNoteOptions optsLeftNote = new TextNoteOptions();
-                optsLeftNote.HorizontalAlignment = HorizontalTextAlignment.Center;
-                optsLeftNote.VerticalAlignment = VerticalTextAlignment.Middle;
-                optsLeftNote.TypeId = newTextnoteType.Id;
+                TextNoteOptions optsCenter = new TextNoteOptions();
+                optsCenter.HorizontalAlignment = HorizontalTextAlignment.Center;
+                optsCenter.VerticalAlignment = VerticalTextAlignment.Middle;
+                optsCenter.TypeId = newTextnoteType.Id;
 
                 // Height is counted in rack units and each unit is drawn 4.4 mm tall. For example,
                 // 42 units give 184.8 mm, which MmToFoot turns into about 0.606 ft. A height of 0
@@ -196,10 +196,10 @@ namespace TelneBex
                 optsLeft.HorizontalAlignment = HorizontalTextAlignment.Left;
                 optsLeft.VerticalAlignment = VerticalTextAlignment.Middle;
                 optsLeft.TypeId = newTextnoteType.Id;
-                TextNoteOptions optsLeftNote = new TextNoteOptions();
-                optsLeftNote.HorizontalAlignment = HorizontalTextAlignment.Center;
-                optsLeftNote.VerticalAlignment = VerticalTextAlignment.Middle;
-                optsLeftNote.TypeId = newTextnoteType.Id;
+                TextNoteOptions optsCenter = new TextNoteOptions();
+                optsCenter.HorizontalAlignment = HorizontalTextAlignment.Center;
+                optsCenter.VerticalAlignment = VerticalTextAlignment.Middle;
+                optsCenter.TypeId = newTextnoteType.Id;
 
                 double heightOfPanel = MmToFoot(Convert.ToInt32(rack.Height) * _rackUnit);
                 double widthOfPanel = 0;
@@ -286,9 +286,9 @@ namespace TelneBex
                 optsLeft.HorizontalAlignment = HorizontalTextAlignment.Left;
                 optsLeft.VerticalAlignment = VerticalTextAlignment.Middle;
                 optsLeft.TypeId = newTextnoteType.Id;
-                TextNoteOptions optsLeftNote = new TextNoteOptions();
-                optsLeftNote.HorizontalAlignment = HorizontalTextAlignment.Center;
-                optsLeftNote.VerticalAlignment = VerticalTextAlignment.Middle;optsLeftNote.TypeId = newTextnoteType.Id;
+                TextNoteOptions optsCenter = new TextNoteOptions();
+                optsCenter.HorizontalAlignment = HorizontalTextAlignment.Center;
+                optsCenter.VerticalAlignment = VerticalTextAlignment.Middle;optsCenter.TypeId = newTextnoteType.Id;
 
                 double heightOfPanel = MmToFoot(Convert.ToInt32(rack.Height) * _rackUnit);
                 double widthOfPanel = 0;
