@@ -17,7 +17,7 @@ namespace TelneBex.Geometry
     {
         public Label(UIApplication uiapp, GalririoPoint closestPoint, bool mirror, ConnectorInfo ciIn, ConnectorInfo ciOut, string type, string cableName)
         {
-            List<ElementId> idd = new List<ElementId>();
+            List<ElementId> ids = new List<ElementId>();
             using (Transaction t = new Transaction(uiapp.ActiveUIDocument.Document, "CreateTextType"))
             {
                 t.Start();
@@ -89,83 +89,83 @@ namespace TelneBex.Geometry
                         // back toward the endpoint.
                         TextNote textNote = TextNote.Create(uiapp.ActiveUIDocument.Document, uiapp.ActiveUIDocument.ActiveView.Id, new XYZ(outV4.X + StaticGeometry.MmToFoot(1), outV4.Y, 0),
                             String.Format("{0} {1}", ciIn.Sysname, ciIn.Description), options2);
-                        idd.Add(textNote.Id);
+                        ids.Add(textNote.Id);
                     }
                     else
                     {
-                        double InWidth = StaticGeometry.MmToFoot(String.Format("{0} {1}", ciIn.Sysname, ciIn.Description).Length) + StaticGeometry.MmToFoot(10);
+                        double width = StaticGeometry.MmToFoot(String.Format("{0} {1}", ciIn.Sysname, ciIn.Description).Length) + StaticGeometry.MmToFoot(10);
 
-                        if (InWidth > StaticGeometry.MmToFoot(24))
+                        if (width > StaticGeometry.MmToFoot(24))
                         {
-                            InWidth = StaticGeometry.MmToFoot(String.Format("{0} {1}", ciIn.Sysname, ciIn.Description).Length) + StaticGeometry.MmToFoot(15);
+                            width = StaticGeometry.MmToFoot(String.Format("{0} {1}", ciIn.Sysname, ciIn.Description).Length) + StaticGeometry.MmToFoot(15);
                         }
 
                         // The unmirrored OUT anchor sits 25 mm right of the endpoint, and the text
                         // starts 1 mm right of it, running away from the endpoint.
                         XYZ OutInPoint = new XYZ(closestPoint.Point.X + StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
                         XYZ OutInPoint2 = new XYZ(OutInPoint.X - dispX, OutInPoint.Y + dispY, 0);
-                        XYZ OutInPoint3 = new XYZ(OutInPoint.X - dispX + InWidth, OutInPoint.Y + dispY, 0);
-                        XYZ OutInPoint4 = new XYZ(OutInPoint.X + InWidth, OutInPoint.Y, 0);
-                        XYZ OutInPoint5 = new XYZ(OutInPoint.X + InWidth - dispX, OutInPoint.Y - dispY, 0);
+                        XYZ OutInPoint3 = new XYZ(OutInPoint.X - dispX + width, OutInPoint.Y + dispY, 0);
+                        XYZ OutInPoint4 = new XYZ(OutInPoint.X + width, OutInPoint.Y, 0);
+                        XYZ OutInPoint5 = new XYZ(OutInPoint.X + width - dispX, OutInPoint.Y - dispY, 0);
                         XYZ OutInPoint6 = new XYZ(OutInPoint.X - dispX, OutInPoint.Y - dispY, 0);
 
                         TextNote textNote = TextNote.Create(uiapp.ActiveUIDocument.Document, uiapp.ActiveUIDocument.ActiveView.Id, new XYZ(OutInPoint.X + StaticGeometry.MmToFoot(1), OutInPoint.Y, 0),
                             String.Format("{0} {1}", ciIn.Sysname, ciIn.Description), options2);
-                        idd.Add(textNote.Id);
+                        ids.Add(textNote.Id);
                     }
                 }
                 else
                 {
                     if (!mirror)
                     {
-                        double InWidth = StaticGeometry.MmToFoot(String.Format("{0} {1}", ciOut.Sysname, ciOut.Description).Length) + StaticGeometry.MmToFoot(10);
+                        double width = StaticGeometry.MmToFoot(String.Format("{0} {1}", ciOut.Sysname, ciOut.Description).Length) + StaticGeometry.MmToFoot(10);
 
-                        if (InWidth > StaticGeometry.MmToFoot(24))
+                        if (width > StaticGeometry.MmToFoot(24))
                         {
-                            InWidth = StaticGeometry.MmToFoot(String.Format("{0} {1}", ciOut.Sysname, ciOut.Description).Length) + StaticGeometry.MmToFoot(15);
+                            width = StaticGeometry.MmToFoot(String.Format("{0} {1}", ciOut.Sysname, ciOut.Description).Length) + StaticGeometry.MmToFoot(15);
                         }
 
                         // The unmirrored IN anchor sits 25 mm left of the endpoint, and the text
                         // starts 1 mm right of the leftmost point.
                         XYZ InOutPoint = new XYZ(closestPoint.Point.X - StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
                         XYZ InOutPoint2 = new XYZ(InOutPoint.X - dispX, InOutPoint.Y + dispY, 0);
-                        XYZ InOutPoint3 = new XYZ(InOutPoint.X - dispX - InWidth, InOutPoint.Y + dispY, 0);
-                        XYZ InOutPoint4 = new XYZ(InOutPoint.X - InWidth, InOutPoint.Y, 0);
-                        XYZ InOutPoint5 = new XYZ(InOutPoint.X - InWidth - dispX, InOutPoint.Y - dispY, 0);
+                        XYZ InOutPoint3 = new XYZ(InOutPoint.X - dispX - width, InOutPoint.Y + dispY, 0);
+                        XYZ InOutPoint4 = new XYZ(InOutPoint.X - width, InOutPoint.Y, 0);
+                        XYZ InOutPoint5 = new XYZ(InOutPoint.X - width - dispX, InOutPoint.Y - dispY, 0);
                         XYZ InOutPoint6 = new XYZ(InOutPoint.X - dispX, InOutPoint.Y - dispY, 0);
 
                         TextNote textNote = TextNote.Create(uiapp.ActiveUIDocument.Document, uiapp.ActiveUIDocument.ActiveView.Id, new XYZ(InOutPoint4.X + StaticGeometry.MmToFoot(1), InOutPoint4.Y, 0),
                                 String.Format("{0} {1}", ciOut.Sysname, ciOut.Description), options2);
 
-                        idd.Add(textNote.Id);
+                        ids.Add(textNote.Id);
                     }
                     else
                     {
-                        double InWidth = StaticGeometry.MmToFoot(String.Format("{0} {1}", ciOut.Sysname, ciOut.Description).Length) + StaticGeometry.MmToFoot(10);
+                        double width = StaticGeometry.MmToFoot(String.Format("{0} {1}", ciOut.Sysname, ciOut.Description).Length) + StaticGeometry.MmToFoot(10);
 
-                        if (InWidth > StaticGeometry.MmToFoot(24))
+                        if (width > StaticGeometry.MmToFoot(24))
                         {
-                            InWidth = StaticGeometry.MmToFoot(String.Format("{0} {1}", ciOut.Sysname, ciOut.Description).Length) + StaticGeometry.MmToFoot(15);
+                            width = StaticGeometry.MmToFoot(String.Format("{0} {1}", ciOut.Sysname, ciOut.Description).Length) + StaticGeometry.MmToFoot(15);
                         }
 
                         // The mirrored IN anchor sits 25 mm right of the endpoint, with the text
                         // starting 1 mm past the anchor.
                         XYZ OutOutPoint = new XYZ(closestPoint.Point.X + StaticGeometry.MmToFoot(25), closestPoint.Point.Y, 0);
                         XYZ OutOutPoint2 = new XYZ(OutOutPoint.X + dispX, OutOutPoint.Y + dispY, 0);
-                        XYZ OutOutPoint3 = new XYZ(OutOutPoint.X + dispX + InWidth, OutOutPoint.Y + dispY, 0);
-                        XYZ OutOutPoint4 = new XYZ(OutOutPoint.X + InWidth, OutOutPoint.Y, 0);
-                        XYZ OutOutPoint5 = new XYZ(OutOutPoint.X + InWidth + dispX, OutOutPoint.Y - dispY, 0);
+                        XYZ OutOutPoint3 = new XYZ(OutOutPoint.X + dispX + width, OutOutPoint.Y + dispY, 0);
+                        XYZ OutOutPoint4 = new XYZ(OutOutPoint.X + width, OutOutPoint.Y, 0);
+                        XYZ OutOutPoint5 = new XYZ(OutOutPoint.X + width + dispX, OutOutPoint.Y - dispY, 0);
                         XYZ OutOutPoint6 = new XYZ(OutOutPoint.X + dispX, OutOutPoint.Y - dispY, 0);
 
                         TextNote textNote = TextNote.Create(uiapp.ActiveUIDocument.Document, uiapp.ActiveUIDocument.ActiveView.Id, new XYZ(OutOutPoint.X + StaticGeometry.MmToFoot(1), OutOutPoint.Y, 0),
                                 String.Format("{0} {1}", ciOut.Sysname, ciOut.Description), options2);
-                        idd.Add(textNote.Id);
+                        ids.Add(textNote.Id);
                     }
                 }
 
                 // The group is made and tagged with the cable name inside the same transaction as
                 // the note, so all of it commits or rolls back together.
-                Group gr = GroupClass.MakeGroup(uiapp.ActiveUIDocument.Document, "GALRIRIO_AdvancedCabling", idd);
+                Group gr = GroupClass.MakeGroup(uiapp.ActiveUIDocument.Document, "GALRIRIO_AdvancedCabling", ids);
                 GroupClass.StoreData("GALRIRIO_AdvancedCabling", cableName, gr);
                 t.Commit();
             }
