@@ -49,7 +49,7 @@ namespace TelneBex
         private const double _footToMm = _inchToMm * 12;
 
 
-        public DrawFrame(int slots, int rows, string slot_arragment, Additional.Device dv, UIApplication uiapp, GalririoItem avi)
+        public DrawFrame(int slots, int rows, string slot_arrangement, Additional.Device dv, UIApplication uiapp, GalririoItem avi)
         {
             _uiapp = uiapp;
             bool RNs1;
@@ -105,7 +105,7 @@ namespace TelneBex
                 // The stored sizes are divided by 10 before the mm-to-foot conversion, e.g. 4826
                 // gives 482.6 mm, which is about 1.583 ft.
                 DrawChassis DR = new DrawChassis(_uiapp.ActiveUIDocument, MmToFoot(_width / 10), MmToFoot(_height / 10),
-                    MmToFoot(_depth / 10), _options, _hard_options, slots, rows, slot_arragment, avi);
+                    MmToFoot(_depth / 10), _options, _hard_options, slots, rows, slot_arrangement, avi);
             }
         }
 
