@@ -15,7 +15,7 @@ namespace TelneBex.SQLite {
   /// </summary>
   public static class SQLiteMethods {
     public static List<ProjectAttribute> ReturnProjectAttributes(string connection, string command) {
-      var query_1 = new List<ProjectAttribute>();
+      var attributes = new List<ProjectAttribute>();
 
       using (var sql = new SQLiteConnection(connection)) {
         sql.Open();
@@ -26,24 +26,24 @@ namespace TelneBex.SQLite {
 
           using (var reader = cmd.ExecuteReader()) {
             while (reader.Read()) {
-              var eq = new ProjectAttribute();
-              eq.Sysname = reader["sysname"].ToString();
-              eq.Manufacturer = reader["manufacturer"].ToString();
-              eq.Model = reader["model"].ToString();
-              eq.Value = reader["value"].ToString();
+              var attribute = new ProjectAttribute();
+              attribute.Sysname = reader["sysname"].ToString();
+              attribute.Manufacturer = reader["manufacturer"].ToString();
+              attribute.Model = reader["model"].ToString();
+              attribute.Value = reader["value"].ToString();
               // A second connection is opened per row to resolve the parameter id into its name,
               // so N rows cost N extra queries. A failed lookup yields an empty name rather than
               // an exception.
-              eq.ParameterForeign = ReturnValue(connection, string.Format("SELECT parameter FROM Parameters WHERE id='{0}'", reader["parameter"].ToString().Replace("'", "''")));
+              attribute.ParameterForeign = ReturnValue(connection, string.Format("SELECT parameter FROM Parameters WHERE id='{0}'", reader["parameter"].ToString().Replace("'", "''")));
 
-              query_1.Add(eq);
+              attributes.Add(attribute);
             }
           }
 
           sql.Close();
         }
 
-        return query_1;
+        return attributes;
       }
     }
 
@@ -98,7 +98,7 @@ namespace TelneBex.SQLite {
     /// all collapse to an empty string, so callers cannot tell a failure from an empty value.
     /// </summary>
     public static string ReturnValue(string connection, string command) {
-      string query_1 = "";
+      string value = "";
 
       try {
         using (var sql = new SQLiteConnection(connection)) {
@@ -108,13 +108,13 @@ namespace TelneBex.SQLite {
             cmd.CommandText = command;
             cmd.CommandType = System.Data.CommandType.Text;
             var scalar = cmd.ExecuteScalar();
-            query_1 = scalar == null ? string.Empty : scalar.ToString();
+            value = scalar == null ? string.Empty : scalar.ToString();
           }
 
           sql.Close();
         }
 
-        return query_1;
+        return value;
       } catch (Exception) { return ""; }
     }
 
@@ -123,7 +123,7 @@ namespace TelneBex.SQLite {
     /// empty string.
     /// </summary>
     public static string GetDescription(string connection, string command) {
-      string query_1 = "Description";
+      string description = "Description";
 
       try {
         using (var sql = new SQLiteConnection(connection)) {
@@ -133,13 +133,13 @@ namespace TelneBex.SQLite {
             cmd.CommandText = command;
             cmd.CommandType = System.Data.CommandType.Text;
             var scalar = cmd.ExecuteScalar();
-            query_1 = scalar == null ? "Description" : scalar.ToString();
+            description = scalar == null ? "Description" : scalar.ToString();
           }
 
           sql.Close();
         }
 
-        return query_1;
+        return description;
       } catch (Exception) { return "Description"; }
     }
 
@@ -185,7 +185,7 @@ namespace TelneBex.SQLite {
     /// <param name="whatToParse"></param>
     /// <returns></returns>
     public static List<string> ReturnList(string connection, string command, string whatToParse) {
-      var query_1 = new List<string>();
+      var values = new List<string>();
 
       using (var sql = new SQLiteConnection(connection)) {
         sql.Open();
@@ -197,13 +197,13 @@ namespace TelneBex.SQLite {
           using (var reader = cmd.ExecuteReader()) {
             // Convert.ToString turns a DBNull cell into an empty string, so null columns appear as
             // blank entries rather than being skipped.
-            while (reader.Read()) { query_1.Add(Convert.ToString(reader[whatToParse])); }
+            while (reader.Read()) { values.Add(Convert.ToString(reader[whatToParse])); }
           }
 
           sql.Close();
         }
 
-        return query_1;
+        return values;
       }
     }
 
@@ -269,7 +269,7 @@ namespace TelneBex.SQLite {
     }
 
     public static List<HardOption> GetHardOptions(string manufacturer, string model) {
-      var query_1 = new List<HardOption>();
+      var options = new List<HardOption>();
 
       // The catalogue file is chosen by manufacturer name, so each manufacturer has its own
       // database.
@@ -292,7 +292,7 @@ namespace TelneBex.SQLite {
               option.Comment = reader["Comment"].ToString();
               option.Power = reader["Power"].ToString();
               option.OptName = reader["OptName"].ToString();
-              query_1.Add(option);
+              options.Add(option);
             }
           }
         }
@@ -300,15 +300,15 @@ namespace TelneBex.SQLite {
         scrConnection.Close();
       }
 
-      return query_1;
+      return options;
     }
 
     /// <summary>
-    /// optName is matched against OptName in any case. When several rows match, the
+    /// optName is matched against OptName, ignoring case. When several rows match, the
     /// last one read wins. When none match, the returned option has all fields unset.
     /// </summary>
     public static HardOption GetHardOption(string manufacturer, string optName) {
-      var query_1 = new HardOption();
+      var option = new HardOption();
 
       using (var scrConnection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + manufacturer + ".xml;Version=3")) {
         scrConnection.Open();
@@ -320,13 +320,13 @@ namespace TelneBex.SQLite {
 
           using (var reader = scrCommand.ExecuteReader()) {
             while (reader.Read()) {
-              query_1.Manufacturer = reader["Manufacturer"].ToString();
-              query_1.Model = reader["Model"].ToString();
-              query_1.INs = reader["INs"].ToString();
-              query_1.OUTs = reader["OUTs"].ToString();
-              query_1.Comment = reader["Comment"].ToString();
-              query_1.Power = reader["Power"].ToString();
-              query_1.OptName = reader["OptName"].ToString();
+              option.Manufacturer = reader["Manufacturer"].ToString();
+              option.Model = reader["Model"].ToString();
+              option.INs = reader["INs"].ToString();
+              option.OUTs = reader["OUTs"].ToString();
+              option.Comment = reader["Comment"].ToString();
+              option.Power = reader["Power"].ToString();
+              option.OptName = reader["OptName"].ToString();
             }
           }
         }
@@ -334,11 +334,11 @@ namespace TelneBex.SQLite {
         scrConnection.Close();
       }
 
-      return query_1;
+      return option;
     }
 
     public static List<SoftOption> GetSoftOptions(string manufacturer, string model) {
-      var query_1 = new List<SoftOption>();
+      var options = new List<SoftOption>();
 
       using (var scrConnection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + manufacturer + ".xml;Version=3")) {
         scrConnection.Open();
@@ -356,14 +356,14 @@ namespace TelneBex.SQLite {
               option.Model = reader["Model"].ToString();
               option.Comment = reader["Comment"].ToString();
               option.OptName = reader["OptName"].ToString();
-              query_1.Add(option);
+              options.Add(option);
             }
           }
         }
         scrConnection.Close();
       }
 
-      return query_1;
+      return options;
     }
 
     /// <summary>
@@ -373,7 +373,7 @@ namespace TelneBex.SQLite {
     /// <param name="command"></param>
     /// <returns></returns>
     public static List<GalririoItemParameter> ReturnGalririoItemParameters(string connection, string command) {
-      var query_1 = new List<GalririoItemParameter>();
+      var parameters = new List<GalririoItemParameter>();
 
       using (var sql = new SQLiteConnection(connection)) {
         sql.Open();
@@ -384,20 +384,20 @@ namespace TelneBex.SQLite {
 
           using (var reader = cmd.ExecuteReader()) {
             while (reader.Read()) {
-              var eq = new GalririoItemParameter();
-              eq.Manufacturer = reader["manufacturer"].ToString();
-              eq.Model = reader["model"].ToString();
-              eq.Value = reader["value"].ToString();
+              var parameter = new GalririoItemParameter();
+              parameter.Manufacturer = reader["manufacturer"].ToString();
+              parameter.Model = reader["model"].ToString();
+              parameter.Value = reader["value"].ToString();
               // Same per-row parameter lookup as in ReturnProjectAttributes.
-              eq.ParameterForeign = ReturnValue(connection, string.Format("SELECT parameter FROM Parameters WHERE id='{0}'", reader["parameter"].ToString().Replace("'", "''")));
-              query_1.Add(eq);
+              parameter.ParameterForeign = ReturnValue(connection, string.Format("SELECT parameter FROM Parameters WHERE id='{0}'", reader["parameter"].ToString().Replace("'", "''")));
+              parameters.Add(parameter);
             }
           }
 
           sql.Close();
         }
 
-        return query_1;
+        return parameters;
       }
     }
   }
