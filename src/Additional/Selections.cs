@@ -16,13 +16,13 @@ namespace TelneBex.Additional
             if (elem is DetailLine)
             {
                  DetailLine detailLine = (DetailLine)elem; 
-                 Curve geCurve = detailLine.GeometryCurve; 
+                 Curve curve = detailLine.GeometryCurve; 
                 // && binds tighter than ||. Lines rounding to 6 pass at any angle, and lines
                 // rounding to 2 pass only when both end Ys are exactly equal. Math.Round rounds
                 // halves to even, so 6.5 gives 6 and 2.5 gives 2.
-                if (System.Math.Round(StaticGeometry.FootToMM(geCurve.Length)) == 6 || 
-                    System.Math.Round(StaticGeometry.FootToMM(geCurve.Length)) == 2 && 
-                    geCurve.GetEndPoint(0).Y == geCurve.GetEndPoint(1).Y) 
+                if (System.Math.Round(StaticGeometry.FootToMM(curve.Length)) == 6 || 
+                    System.Math.Round(StaticGeometry.FootToMM(curve.Length)) == 2 && 
+                    curve.GetEndPoint(0).Y == curve.GetEndPoint(1).Y) 
                 {
                     return true;
                 }
