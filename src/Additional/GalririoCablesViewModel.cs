@@ -107,7 +107,7 @@ namespace TelneBex.Additional
                     catch (Exception)
                     { }
                 }
-                Dictionary<string, int> galririoItemsSys = new Dictionary<string, int>();
+                Dictionary<string, int> endpointCounts = new Dictionary<string, int>();
                 List<string> sharedEndpoints = new List<string>();
                 foreach (var cable in items)
                 {
@@ -123,17 +123,17 @@ namespace TelneBex.Additional
                             sysIn = "";
                         if (sysOut != "")
                         {
-                            if (galririoItemsSys.ContainsKey(sysOut))
-                                galririoItemsSys[sysOut] += 1;
+                            if (endpointCounts.ContainsKey(sysOut))
+                                endpointCounts[sysOut] += 1;
                             else
-                                galririoItemsSys.Add(sysOut, 1);
+                                endpointCounts.Add(sysOut, 1);
                         }
                         if (sysIn != "")
                         {
-                            if (galririoItemsSys.ContainsKey(sysIn))
-                                galririoItemsSys[sysIn] += 1;
+                            if (endpointCounts.ContainsKey(sysIn))
+                                endpointCounts[sysIn] += 1;
                             else
-                                galririoItemsSys.Add(sysIn, 1);
+                                endpointCounts.Add(sysIn, 1);
                         }
                     }
                     catch (Exception)
@@ -142,7 +142,7 @@ namespace TelneBex.Additional
                     }
                 }
                 // Any key counted more than once is a connection shared by two or more cables.
-                foreach (var sys in galririoItemsSys)
+                foreach (var sys in endpointCounts)
                 {
                     if (sys.Value > 1)
                         sharedEndpoints.Add(sys.Key);
@@ -155,7 +155,7 @@ namespace TelneBex.Additional
                         // the cable.
                         string sysOut = $"{cab.SysnameOut} {cab.DescriptionOut} {cab.ConnectorOut}";
                         string sysIn = $"{cab.SysnameIn} {cab.DescriptionIn} {cab.ConnectorIn}";
-                        if ((galririoItemsSys.TryGetValue(sysOut, out int countOut) && countOut > 1) || (galririoItemsSys.TryGetValue(sysIn, out int countIn) && countIn > 1))
+                        if ((endpointCounts.TryGetValue(sysOut, out int countOut) && countOut > 1) || (endpointCounts.TryGetValue(sysIn, out int countIn) && countIn > 1))
                         {
                             cab.CableColor = "Yellow";
                         }
