@@ -45,24 +45,24 @@ namespace TelneBex.Excel
 
         /// <summary>
         /// Counts devices per model from the drawing. A model's first device adds its Sysname to
-        /// tempList; later devices whose Sysname is in tempList are not counted. Example: A/X, A/Y,
-        /// B/X gives A=2 and no B entry, because X is already in tempList.
+        /// firstSysnames; later devices whose Sysname is in firstSysnames are not counted. Example: A/X, A/Y,
+        /// B/X gives A=2 and no B entry, because X is already in firstSysnames.
         /// </summary>
         static Dictionary<string, int> GetQuantityDict(List<DrawingDevice> list)
         {
             Dictionary<string, int> quantityDict = new Dictionary<string, int>();
-            List<string> tempList = new List<string>();
+            List<string> firstSysnames = new List<string>();
 
             foreach (DrawingDevice device in list)
             {
-                // tempList only holds the Sysname of a model's first device, so a device of a new
+                // firstSysnames only holds the Sysname of a model's first device, so a device of a new
                 // model that shares that Sysname is dropped, not given a count of 1.
-                if (!quantityDict.ContainsKey(device.Model) && !tempList.Contains(device.Sysname))
+                if (!quantityDict.ContainsKey(device.Model) && !firstSysnames.Contains(device.Sysname))
                 {
                     quantityDict[device.Model] = 1;
-                    tempList.Add(device.Sysname);
+                    firstSysnames.Add(device.Sysname);
                 }
-                else if (quantityDict.ContainsKey(device.Model) && !tempList.Contains(device.Sysname))
+                else if (quantityDict.ContainsKey(device.Model) && !firstSysnames.Contains(device.Sysname))
                 {
                     quantityDict[device.Model] += 1;
                 }
