@@ -153,24 +153,24 @@ namespace TelneBex.SQLite {
 
       //check if library is available, if not - return empty string
       if (File.Exists("C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml")) {
-        using (SQLiteConnection scrConnection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3")) {
-          scrConnection.Open();
+        using (SQLiteConnection connection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3")) {
+          connection.Open();
 
-          using (SQLiteCommand scrCommand = scrConnection.CreateCommand()) {
-            scrCommand.CommandText = commandText;
-            scrCommand.CommandType = System.Data.CommandType.Text;
+          using (SQLiteCommand command = connection.CreateCommand()) {
+            command.CommandText = commandText;
+            command.CommandType = System.Data.CommandType.Text;
 
             try {
               // Only SQLiteException and NullReferenceException are mapped to an empty string.
               // Errors raised while opening the connection still propagate.
               // ExecuteScalar runs the statement once, whatever its kind.
-              var scalar = scrCommand.ExecuteScalar();
+              var scalar = command.ExecuteScalar();
               result = scalar == null ? "" : scalar.ToString();
             }
             catch (SQLiteException) { result = ""; 
             } catch (NullReferenceException) { result = ""; }
           }
-          scrConnection.Close();
+          connection.Close();
         }
       }
       else { result = ""; }
@@ -214,19 +214,19 @@ namespace TelneBex.SQLite {
     public static Device GetDeviceInfo(string database, string table, string manufacturer, string model) {
       var dev = new Device();
 
-      using (SQLiteConnection scrConnection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + database + ".xml;Version=3")) {
-        scrConnection.Open();
+      using (SQLiteConnection connection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + database + ".xml;Version=3")) {
+        connection.Open();
 
-        using (SQLiteCommand scrCommand = scrConnection.CreateCommand()) {
+        using (SQLiteCommand command = connection.CreateCommand()) {
           // All eleven columns are joined with '?' into one scalar and split again below. A '?'
           // inside any column shifts every later field. A NULL column is read as empty text.
-          scrCommand.CommandText = @"SELECT ifnull(Manuf, '') || '?' || ifnull(Mod, '') || '?' || ifnull(Sysname, '') || '?' || ifnull(INs, '') || '?' || ifnull(OUTs, '') || '?' || ifnull(Power, '') || '?' || ifnull(Options, '') || '?' || ifnull(Type, '') || '?' || ifnull(Options_Hard, '') || '?' || ifnull(User, '') || '?' || ifnull(Comment, '') FROM '" + table.Replace("'", "''") + "' WHERE upper(Model) = @model";
-          scrCommand.Parameters.AddWithValue("@model", model.ToUpper());
-          scrCommand.CommandType = System.Data.CommandType.Text;
+          command.CommandText = @"SELECT ifnull(Manuf, '') || '?' || ifnull(Mod, '') || '?' || ifnull(Sysname, '') || '?' || ifnull(INs, '') || '?' || ifnull(OUTs, '') || '?' || ifnull(Power, '') || '?' || ifnull(Options, '') || '?' || ifnull(Type, '') || '?' || ifnull(Options_Hard, '') || '?' || ifnull(User, '') || '?' || ifnull(Comment, '') FROM '" + table.Replace("'", "''") + "' WHERE upper(Model) = @model";
+          command.Parameters.AddWithValue("@model", model.ToUpper());
+          command.CommandType = System.Data.CommandType.Text;
           // With no device of this model ExecuteScalar returns null and ToString throws; callers
           // catch that to tell a model missing from the catalogue.
-          string response = scrCommand.ExecuteScalar().ToString();
-          scrCommand.ExecuteNonQuery();
+          string response = command.ExecuteScalar().ToString();
+          command.ExecuteNonQuery();
           string[] value = response.Split('?');
 
           dev.Manufacturer = value[0];
@@ -248,7 +248,7 @@ namespace TelneBex.SQLite {
           dev.Comment = value[10];
         }
 
-        scrConnection.Close();
+        connection.Close();
       }
 
       return dev;
@@ -273,16 +273,16 @@ namespace TelneBex.SQLite {
 
       // The catalogue file is chosen by manufacturer name, so each manufacturer has its own
       // database.
-      using (var scrConnection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + manufacturer + ".xml;Version=3")) {
-        scrConnection.Open();
+      using (var connection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + manufacturer + ".xml;Version=3")) {
+        connection.Open();
 
-        using (var scrCommand = scrConnection.CreateCommand()) {
-          scrCommand.CommandText = @"select * from Options_Hard WHERE upper(Manufacturer) = @manufacturer AND upper(Model) = @model ORDER BY Manufacturer";
-          scrCommand.Parameters.AddWithValue("@manufacturer", manufacturer.ToUpper());
-          scrCommand.Parameters.AddWithValue("@model", model.ToUpper());
-          scrCommand.CommandType = System.Data.CommandType.Text;
+        using (var command = connection.CreateCommand()) {
+          command.CommandText = @"select * from Options_Hard WHERE upper(Manufacturer) = @manufacturer AND upper(Model) = @model ORDER BY Manufacturer";
+          command.Parameters.AddWithValue("@manufacturer", manufacturer.ToUpper());
+          command.Parameters.AddWithValue("@model", model.ToUpper());
+          command.CommandType = System.Data.CommandType.Text;
 
-          using (var reader = scrCommand.ExecuteReader()) {
+          using (var reader = command.ExecuteReader()) {
             while (reader.Read()) {
               var option = new HardOption();
               option.Manufacturer = reader["Manufacturer"].ToString();
@@ -297,7 +297,7 @@ namespace TelneBex.SQLite {
           }
         }
 
-        scrConnection.Close();
+        connection.Close();
       }
 
       return options;
@@ -310,15 +310,15 @@ namespace TelneBex.SQLite {
     public static HardOption GetHardOption(string manufacturer, string optName) {
       var option = new HardOption();
 
-      using (var scrConnection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + manufacturer + ".xml;Version=3")) {
-        scrConnection.Open();
+      using (var connection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + manufacturer + ".xml;Version=3")) {
+        connection.Open();
 
-        using (var scrCommand = scrConnection.CreateCommand()) {
-          scrCommand.CommandText = @"select * from Options_Hard WHERE upper(OptName) = @optName";
-          scrCommand.Parameters.AddWithValue("@optName", optName.ToUpper());
-          scrCommand.CommandType = System.Data.CommandType.Text;
+        using (var command = connection.CreateCommand()) {
+          command.CommandText = @"select * from Options_Hard WHERE upper(OptName) = @optName";
+          command.Parameters.AddWithValue("@optName", optName.ToUpper());
+          command.CommandType = System.Data.CommandType.Text;
 
-          using (var reader = scrCommand.ExecuteReader()) {
+          using (var reader = command.ExecuteReader()) {
             while (reader.Read()) {
               option.Manufacturer = reader["Manufacturer"].ToString();
               option.Model = reader["Model"].ToString();
@@ -331,7 +331,7 @@ namespace TelneBex.SQLite {
           }
         }
 
-        scrConnection.Close();
+        connection.Close();
       }
 
       return option;
@@ -340,16 +340,16 @@ namespace TelneBex.SQLite {
     public static List<SoftOption> GetSoftOptions(string manufacturer, string model) {
       var options = new List<SoftOption>();
 
-      using (var scrConnection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + manufacturer + ".xml;Version=3")) {
-        scrConnection.Open();
+      using (var connection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + manufacturer + ".xml;Version=3")) {
+        connection.Open();
 
-        using (var scrCommand = scrConnection.CreateCommand()) {
-          scrCommand.CommandText = @"select * from Options WHERE upper(Manufacturer) = @manufacturer AND upper(Model) = @model ORDER BY Manufacturer";
-          scrCommand.Parameters.AddWithValue("@manufacturer", manufacturer.ToUpper());
-          scrCommand.Parameters.AddWithValue("@model", model.ToUpper());
-          scrCommand.CommandType = System.Data.CommandType.Text;
+        using (var command = connection.CreateCommand()) {
+          command.CommandText = @"select * from Options WHERE upper(Manufacturer) = @manufacturer AND upper(Model) = @model ORDER BY Manufacturer";
+          command.Parameters.AddWithValue("@manufacturer", manufacturer.ToUpper());
+          command.Parameters.AddWithValue("@model", model.ToUpper());
+          command.CommandType = System.Data.CommandType.Text;
 
-          using (var reader = scrCommand.ExecuteReader()) {
+          using (var reader = command.ExecuteReader()) {
             while (reader.Read()) {
               var option = new SoftOption();
               option.Manufacturer = reader["Manufacturer"].ToString();
@@ -360,7 +360,7 @@ namespace TelneBex.SQLite {
             }
           }
         }
-        scrConnection.Close();
+        connection.Close();
       }
 
       return options;
