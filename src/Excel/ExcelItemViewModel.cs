@@ -45,8 +45,8 @@ namespace TelneBex.Excel
 
         /// <summary>
         /// Counts devices per model from the drawing. A model's first device adds its Sysname to
-        /// firstSysnames; later devices whose Sysname is in firstSysnames are not counted. Example: A/X, A/Y,
-        /// B/X gives A=2 and no B entry, because X is already in firstSysnames.
+        /// firstSysnames; later devices whose Sysname is in firstSysnames are not counted. Example:
+        /// A/X, A/Y, B/X gives A=2 and no B entry, because X is already in firstSysnames.
         /// </summary>
         static Dictionary<string, int> GetQuantityDict(List<DrawingDevice> list)
         {
