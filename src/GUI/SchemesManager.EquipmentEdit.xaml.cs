@@ -117,7 +117,7 @@ namespace TelneBex.GUI
 
                             foreach (ElementId gr in cardsInChassis)
                             {
-                                List<ElementId> deletedElements = new List<ElementId>();
+                                List<ElementId> memberIds = new List<ElementId>();
                                 Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(gr);
                                 GalririoItem ai = GroupClass.GetDataGalririoItem(group);
 
@@ -132,11 +132,11 @@ namespace TelneBex.GUI
                                         // The stored data is re-read inside the transaction and
                                         // checked against oldItem.Sysname before the group is
                                         // touched.
-                                        GalririoItem oaci = GroupClass.GetDataGalririoItem(group);
+                                        GalririoItem oldGroupItem = GroupClass.GetDataGalririoItem(group);
                                         ai.Sysname = newItem.Sysname;
-                                        if (oaci.Sysname == oldItem.Sysname)
+                                        if (oldGroupItem.Sysname == oldItem.Sysname)
                                         {
-                                            deletedElements = GroupClass.ChangeGroupSysname(_uiapp.ActiveUIDocument.Document, group, oaci, ai).ToList();
+                                            memberIds = GroupClass.ChangeGroupSysname(_uiapp.ActiveUIDocument.Document, group, oldGroupItem, ai).ToList();
                                         }
                                         t.Commit();
                                     }
@@ -149,9 +149,9 @@ namespace TelneBex.GUI
                                         t.Start();
                                         // If nothing was returned, no group is created and this
                                         // transaction commits empty.
-                                        if (deletedElements.Count > 0)
+                                        if (memberIds.Count > 0)
                                         {
-                                            var newGroup = _uiapp.ActiveUIDocument.Document.Create.NewGroup(deletedElements);
+                                            var newGroup = _uiapp.ActiveUIDocument.Document.Create.NewGroup(memberIds);
                                             newGroup.GroupType.Name = "GALRIRIO_CardInChassis";
                                             GroupClass.StoreData(newGroup, ai);
                                         }
@@ -164,7 +164,7 @@ namespace TelneBex.GUI
 
                             foreach (ElementId gr in frames)
                             {
-                                List<ElementId> deletedElements = new List<ElementId>();
+                                List<ElementId> memberIds = new List<ElementId>();
                                 Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(gr);
                                 GalririoItem ai = GroupClass.GetDataGalririoItem(group);
 
@@ -175,11 +175,11 @@ namespace TelneBex.GUI
                                     using (Transaction t = new Transaction(_uiapp.ActiveUIDocument.Document, "Change Galririo Item"))
                                     {
                                         t.Start();
-                                        GalririoItem oaci = GroupClass.GetDataGalririoItem(group);
+                                        GalririoItem oldGroupItem = GroupClass.GetDataGalririoItem(group);
                                         ai.Sysname = newItem.Sysname;
-                                        if (oaci.Sysname == oldItem.Sysname)
+                                        if (oldGroupItem.Sysname == oldItem.Sysname)
                                         {
-                                            deletedElements = GroupClass.ChangeGroupSysname(_uiapp.ActiveUIDocument.Document, group, oaci, ai).ToList();
+                                            memberIds = GroupClass.ChangeGroupSysname(_uiapp.ActiveUIDocument.Document, group, oldGroupItem, ai).ToList();
                                         }
                                         t.Commit();
                                     }
@@ -187,9 +187,9 @@ namespace TelneBex.GUI
                                     using (Transaction t = new Transaction(_uiapp.ActiveUIDocument.Document, "Create new groups"))
                                     {
                                         t.Start();
-                                        if (deletedElements.Count > 0)
+                                        if (memberIds.Count > 0)
                                         {
-                                            var newGroup = _uiapp.ActiveUIDocument.Document.Create.NewGroup(deletedElements);
+                                            var newGroup = _uiapp.ActiveUIDocument.Document.Create.NewGroup(memberIds);
                                             // Regrouped frames get the type name GALRIRIO_Chassis and
                                             // carry the updated item data.
                                             newGroup.GroupType.Name = "GALRIRIO_Chassis";
@@ -249,7 +249,7 @@ namespace TelneBex.GUI
                                 // not match "CAM10 ...".
                                 if((textNote.Text.Trim() + " ").StartsWith(oldItem.Sysname + " "))
                                 {
-                                    List<ElementId> deletedElements = new List<ElementId>();
+                                    List<ElementId> memberIds = new List<ElementId>();
                                     ElementId groupId = textNote.GroupId;
                                     Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(groupId);
 
@@ -273,7 +273,7 @@ namespace TelneBex.GUI
                                             }
                                             // All members, not only text notes, are collected so
                                             // that the whole label can be regrouped.
-                                            deletedElements.Add(element.Id);
+                                            memberIds.Add(element.Id);
                                         }
                                         t.Commit();
                                     }
@@ -282,12 +282,12 @@ namespace TelneBex.GUI
                                     {
                                         t.Start();
 
-                                        if (deletedElements.Count > 0)
+                                        if (memberIds.Count > 0)
                                         {
                                             // The label is regrouped as GALRIRIO_AdvancedCabling, and
                                             // the cabling data read earlier is stored on the new
                                             // group.
-                                            var newGroup = GroupClass.MakeGroup(_uiapp.ActiveUIDocument.Document, "GALRIRIO_AdvancedCabling", deletedElements);
+                                            var newGroup = GroupClass.MakeGroup(_uiapp.ActiveUIDocument.Document, "GALRIRIO_AdvancedCabling", memberIds);
                                            
                                             GroupClass.StoreData("GALRIRIO_AdvancedCabling", syscable, newGroup);
                                         }
@@ -540,7 +540,7 @@ namespace TelneBex.GUI
         {
             List<GalririoPoint> res = new List<GalririoPoint>();
 
-            double one, two;
+            double topY, secondY;
             // The ungroup is rolled back when this transaction is disposed without Commit.
             using (Transaction t = new Transaction(_uiapp.ActiveUIDocument.Document, "Ungroup Groups"))
             {
@@ -572,12 +572,12 @@ namespace TelneBex.GUI
 
             // The height is the vertical gap between the two highest qualifying lines. At least
             // two such lines must exist, otherwise ElementAt(1) throws.
-            one = res.OrderByDescending(x => x.Point.Y).ElementAt(0).Point.Y;
-            two = res.OrderByDescending(x => x.Point.Y).ElementAt(1).Point.Y;
+            topY = res.OrderByDescending(x => x.Point.Y).ElementAt(0).Point.Y;
+            secondY = res.OrderByDescending(x => x.Point.Y).ElementAt(1).Point.Y;
 
             // For example, top lines at Y = 1.0 ft and Y = 0.9 ft give fitH = 0.1 ft. That is
             // multiplied by _footToMm and rounded to whole millimetres.
-            double fitH = one - two;
+            double fitH = topY - secondY;
 
             double mmH = fitH * _footToMm;
 
