@@ -119,17 +119,17 @@ namespace TelneBex.GUI
 
         private void ModelObjectsDatagrid_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
-            TextBox tb = e.EditingElement as TextBox;
+            TextBox editedTextBox = e.EditingElement as TextBox;
             DataGridColumn column = e.Column;
             GalririoItem avi = (GalririoItem)ModelObjectsDatagrid.SelectedItem;
             // An edit cancelled with Escape changes nothing.
             if (e.EditAction == DataGridEditAction.Commit && column.Header.ToString().Equals("Sysname"))
             {
-                if (tb.Text != _oldSysnameModelObject)
+                if (editedTextBox.Text != _oldSysnameModelObject)
                 {
                     // The new name is written to the model first, then the list is reloaded so the
                     // grid shows what the model now holds.
-                    GalririoModelObjectClass.RenameGalririoModelObjects(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, tb.Text, avi.ModelObjectId, avi);
+                    GalririoModelObjectClass.RenameGalririoModelObjects(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, editedTextBox.Text, avi.ModelObjectId, avi);
                     movm.ModelObjectsUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, false, null);
                 }
             }
@@ -166,9 +166,9 @@ namespace TelneBex.GUI
             System.Collections.IList selectedItems = grid.SelectedItems;
             // Each selected row is deleted from the model first. Both lists are reloaded once
             // after all deletions, not once per row.
-            foreach (var item2 in selectedItems)
+            foreach (var selectedItem in selectedItems)
             {
-                GalririoItem avi = (GalririoItem)item2;
+                GalririoItem avi = (GalririoItem)selectedItem;
                 if (avi != null)
                 {
                     GalririoModelObjectClass.DeleteGalririoModelObjects(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, avi.ModelObjectId);
@@ -426,9 +426,9 @@ namespace TelneBex.GUI
 
             // Revit allows model changes only inside a transaction. All element updates go into
             // this one transaction and are committed together.
-            using (Transaction trans2 = new Transaction(_uiapp.ActiveUIDocument.Document, "Update Attributes"))
+            using (Transaction transaction = new Transaction(_uiapp.ActiveUIDocument.Document, "Update Attributes"))
             {
-                trans2.Start();
+                transaction.Start();
 
                 // Every family instance in the document is visited, not only those in the selected
                 // view. Elements that carry no data for this tool yield a null item and are passed
@@ -525,7 +525,7 @@ namespace TelneBex.GUI
                         }
                     }
                 }
-                trans2.Commit();
+                transaction.Commit();
             }
 
 
