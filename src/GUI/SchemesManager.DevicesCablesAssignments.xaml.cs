@@ -78,7 +78,7 @@ namespace TelneBex.GUI
                         {
                             hardOpts = RevitOptionsClass.GetHardOptionsData(grp).Value;
                         }
-                        catch (Exception exseptions)
+                        catch (Exception exception)
                         {
                             //do nothing here
                         }
@@ -97,14 +97,14 @@ namespace TelneBex.GUI
                     {
                         // A new group is made from the returned members, then named and tagged
                         // with the new item data so later lookups by sysname find it.
-                        Group ga = _uiapp.ActiveUIDocument.Document.Create.NewGroup(glist);
-                        ga.GroupType.Name = groupName;
-                        GroupClass.StoreData(ga, newAvi);
+                        Group newGroup = _uiapp.ActiveUIDocument.Document.Create.NewGroup(glist);
+                        newGroup.GroupType.Name = groupName;
+                        GroupClass.StoreData(newGroup, newAvi);
                         // Hard options are written only when some were read from the old group,
                         // and they are keyed by the new sysname.
                         if (hardOpts.Count > 0)
                         {
-                            RevitOptionsClass.StoreHardOptionsData(ga, newAvi.Sysname, hardOpts);
+                            RevitOptionsClass.StoreHardOptionsData(newGroup, newAvi.Sysname, hardOpts);
                         }
                     }
                     t.Commit();
