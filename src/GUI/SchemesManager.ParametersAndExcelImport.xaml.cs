@@ -374,9 +374,9 @@ namespace TelneBex.GUI
                                         // Column-major order: for each parameter column every data
                                         // row is written, so one device yields one Devices row per
                                         // column, keyed by the parameter id from headersIdList.
-                                        for (int header = 4; header <= stats.EndColumnIndex; header++)
+                                        for (int column = 4; column <= stats.EndColumnIndex; column++)
                                         {
-                                            string currentHeader = sl.GetCellValueAsString(1, header);
+                                            string currentHeader = sl.GetCellValueAsString(1, column);
                                             // Throws KeyNotFoundException if this header was
                                             // skipped by the catch in the header loop, which
                                             // aborts the whole import before Commit; the
@@ -404,7 +404,7 @@ namespace TelneBex.GUI
                                                         command.Parameters["@sysname"].Value = sysname;
                                                         command.Parameters["@manufacturer"].Value = manufacturer;
                                                         command.Parameters["@model"].Value = model;
-                                                        command.Parameters["@value"].Value = sl.GetCellValueAsString(i, header);
+                                                        command.Parameters["@value"].Value = sl.GetCellValueAsString(i, column);
                                                         command.Parameters["@parameter"].Value = idFromHeader;
                                                         command.ExecuteNonQuery();
                                                     }
