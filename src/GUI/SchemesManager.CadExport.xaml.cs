@@ -165,13 +165,13 @@ namespace TelneBex.GUI
                             // dots and spaces are removed so the invariant parse works; for
                             // example, "1 234,5" is read as 1234.5. The line with the largest
                             // value is used as the block outline.
-                            var element1 = listLines.OrderByDescending(name => double.Parse(name.get_Parameter(BuiltInParameter.ROOM_AREA).AsValueString().Replace(",", ".").Replace(" ", ""), CultureInfo.InvariantCulture)).ElementAt(0);
+                            var outline = listLines.OrderByDescending(name => double.Parse(name.get_Parameter(BuiltInParameter.ROOM_AREA).AsValueString().Replace(",", ".").Replace(" ", ""), CultureInfo.InvariantCulture)).ElementAt(0);
 
                             galririoItemCoordinates.Item = item;
                             // The outline's lower-left corner, in millimetres, is shifted by fixed
                             // offsets: +16 on X and +4 on Y.
-                            galririoItemCoordinates.X = element1.get_BoundingBox(_uiapp.ActiveUIDocument.ActiveView).Min.X * _footToMm + 16;
-                            galririoItemCoordinates.Y = element1.get_BoundingBox(_uiapp.ActiveUIDocument.ActiveView).Min.Y * _footToMm + 4;
+                            galririoItemCoordinates.X = outline.get_BoundingBox(_uiapp.ActiveUIDocument.ActiveView).Min.X * _footToMm + 16;
+                            galririoItemCoordinates.Y = outline.get_BoundingBox(_uiapp.ActiveUIDocument.ActiveView).Min.Y * _footToMm + 4;
 
                             // listFilters is never filled here, so every device is written with an
                             // empty filter list.
@@ -185,9 +185,9 @@ namespace TelneBex.GUI
 
                             // The group is fetched again by ID after the rolled-back ungroup, so
                             // its option data is read from the restored group.
-                            var group1 = (Group)_uiapp.ActiveUIDocument.Document.GetElement(item.ID);
+                            var restoredGroup = (Group)_uiapp.ActiveUIDocument.Document.GetElement(item.ID);
 
-                            var hardOpt = group1.GetHardOptionsData();
+                            var hardOpt = restoredGroup.GetHardOptionsData();
                             var hardOptions = hardOpt.Value;
                             // Each hardware option becomes its own row with quantity 1 and the
                             // device's manufacturer. It has no coordinates, so X and Y keep their
@@ -213,7 +213,7 @@ namespace TelneBex.GUI
                                 listCoordinates.Add(calcItemWithCoordinates);
                             }
 
-                            var softOpt = group1.GetSoftOptionsData();
+                            var softOpt = restoredGroup.GetSoftOptionsData();
                             var softOptions = softOpt.Value;
                             // Software options are written the same way as hardware options, only
                             // with a different Type.
@@ -290,7 +290,7 @@ namespace TelneBex.GUI
                             // Unlike the device branch, lines are not first filtered for a
                             // readable value. A line whose parameter text is null makes this
                             // throw, and the whole export stops with a message.
-                            var element1 =
+                            var outline =
                                 listLines.OrderByDescending(
                                     name => double.Parse(name.get_Parameter(BuiltInParameter.ROOM_AREA).AsValueString().Replace(",", ".").Replace(" ", ""), CultureInfo.InvariantCulture)).ElementAt(0);
 
@@ -301,8 +301,8 @@ namespace TelneBex.GUI
                             // X is moved left as the panel gets wider than 8. For example, with
                             // PanelWidth 19 the shift is 5 - (19 - 8) = -6 mm from the outline's
                             // corner.
-                            galririoItemCoordinates.X = element1.get_BoundingBox(_uiapp.ActiveUIDocument.ActiveView).Min.X * _footToMm + 5 - (galririoItemCoordinates.PanelWidth - 8);
-                            galririoItemCoordinates.Y = element1.get_BoundingBox(_uiapp.ActiveUIDocument.ActiveView).Min.Y * _footToMm + 1.5;
+                            galririoItemCoordinates.X = outline.get_BoundingBox(_uiapp.ActiveUIDocument.ActiveView).Min.X * _footToMm + 5 - (galririoItemCoordinates.PanelWidth - 8);
+                            galririoItemCoordinates.Y = outline.get_BoundingBox(_uiapp.ActiveUIDocument.ActiveView).Min.Y * _footToMm + 1.5;
 
                             // Texts are sorted from top to bottom by the upper edge of their box,
                             // so the indexes below count from the top.
@@ -382,10 +382,10 @@ namespace TelneBex.GUI
 
                             galririoItemCoordinates.PanelWidth = GetPanelWidth(group);
 
-                            var element1 = listLines.OrderByDescending(name => double.Parse(name.get_Parameter(BuiltInParameter.ROOM_AREA).AsValueString().Replace(",", ".").Replace(" ", ""), CultureInfo.InvariantCulture)).ElementAt(0);
+                            var outline = listLines.OrderByDescending(name => double.Parse(name.get_Parameter(BuiltInParameter.ROOM_AREA).AsValueString().Replace(",", ".").Replace(" ", ""), CultureInfo.InvariantCulture)).ElementAt(0);
 
-                            galririoItemCoordinates.X = element1.get_BoundingBox(_uiapp.ActiveUIDocument.ActiveView).Min.X * _footToMm + 5 - (galririoItemCoordinates.PanelWidth - 8);
-                            galririoItemCoordinates.Y = element1.get_BoundingBox(_uiapp.ActiveUIDocument.ActiveView).Min.Y * _footToMm + 1.5;
+                            galririoItemCoordinates.X = outline.get_BoundingBox(_uiapp.ActiveUIDocument.ActiveView).Min.X * _footToMm + 5 - (galririoItemCoordinates.PanelWidth - 8);
+                            galririoItemCoordinates.Y = outline.get_BoundingBox(_uiapp.ActiveUIDocument.ActiveView).Min.Y * _footToMm + 1.5;
 
                             listTexts = listTexts.OrderByDescending(x => x.get_BoundingBox(_uiapp.ActiveUIDocument.ActiveView).Max.Y).ToList();
                             foreach (var listText in listTexts)
@@ -523,11 +523,11 @@ namespace TelneBex.GUI
                     {
                         var lines = new List<DetailLine>();
                         var texts = new List<TextNote>();
-                        var group1 = (Group)_uiapp.ActiveUIDocument.Document.GetElement(groupid);
+                        var cableGroup = (Group)_uiapp.ActiveUIDocument.Document.GetElement(groupid);
                         // The cable name is read before ungrouping, while the data is still
                         // attached to the group.
-                        var cableNumber = group1.GetDataGalririoAdvancedCabling();
-                        var ids = group1.UngroupMembers();
+                        var cableNumber = cableGroup.GetDataGalririoAdvancedCabling();
+                        var ids = cableGroup.UngroupMembers();
                         foreach (var idElement in ids)
                         {
                             try
@@ -668,21 +668,21 @@ namespace TelneBex.GUI
                                     featherArrow.Direction = "IN";
                                 }
 
-                                var item1 = group.GetDataGalririoItem();
+                                var blockItem = group.GetDataGalririoItem();
 
                                 // Contains is used here, so any name with these parts matches.
                                 // Device names that also mention "Rack" are excluded.
                                 if (group.Name.Contains("GALRIRIO_Device") && !group.Name.Contains("Rack"))
                                 {
-                                    featherArrow.Connector = StaticGeometry.GetConnectorInfo(_uiapp.ActiveUIDocument.Document, item1, group, new XYZ(featherArrow.StartX, featherArrow.StartY, 0));
+                                    featherArrow.Connector = StaticGeometry.GetConnectorInfo(_uiapp.ActiveUIDocument.Document, blockItem, group, new XYZ(featherArrow.StartX, featherArrow.StartY, 0));
                                 }
                                 else if (group.Name.Contains("GALRIRIO_PatchPanel"))
                                 {
-                                    featherArrow.Connector = StaticGeometry.GetConnectorInfo(_uiapp.ActiveUIDocument.Document, item1, group, new XYZ(featherArrow.StartX, featherArrow.StartY, 0));
+                                    featherArrow.Connector = StaticGeometry.GetConnectorInfo(_uiapp.ActiveUIDocument.Document, blockItem, group, new XYZ(featherArrow.StartX, featherArrow.StartY, 0));
                                 }
                                 else if (group.Name.Contains("GALRIRIO_TerminationPanel"))
                                 {
-                                    featherArrow.Connector = StaticGeometry.GetConnectorInfo(_uiapp.ActiveUIDocument.Document, item1, group, new XYZ(featherArrow.StartX, featherArrow.StartY, 0));
+                                    featherArrow.Connector = StaticGeometry.GetConnectorInfo(_uiapp.ActiveUIDocument.Document, blockItem, group, new XYZ(featherArrow.StartX, featherArrow.StartY, 0));
                                 }
                             }
                         }
@@ -704,33 +704,33 @@ namespace TelneBex.GUI
                     {
                         var cable = textNote.GetDataGalririoCable();
                         var coord = new GalririoItemCoordinates();
-                        var item1 = new GalririoItem();
+                        var labelItem = new GalririoItem();
 
                         // Arrows are matched to the label by cable number. The first match sets
                         // the label's Type; with no match the type is "Cable Label".
                         var cableArrows = featherArrows.Where(x => x.CableName == cable.CableNumber).ToList();
                         if (cableArrows.Count > 0)
                         {
-                            item1.Type = cableArrows[0].Type;
+                            labelItem.Type = cableArrows[0].Type;
                         }
                         else
                         {
-                            item1.Type = "Cable Label";
+                            labelItem.Type = "Cable Label";
                         }
 
-                        item1.Sysname = cable.CableNumber;
+                        labelItem.Sysname = cable.CableNumber;
                         // The input and output ends are packed as
                         // "sysname|connector|description|||model", with the input end in
                         // Description and the output end in Model.
-                        item1.Description = $"{cable.SysnameIn}|{cable.ConnectorIn}|{cable.DescriptionIn}|||{cable.ModelIn}";
-                        item1.Manufacturer = "";
-                        item1.Model = $"{cable.SysnameOut}|{cable.ConnectorOut}|{cable.DescriptionOut}|||{cable.ModelOut}";
-                        item1.Note = "";
-                        item1.Power = "";
-                        item1.Location = "";
-                        item1.IP = "";
+                        labelItem.Description = $"{cable.SysnameIn}|{cable.ConnectorIn}|{cable.DescriptionIn}|||{cable.ModelIn}";
+                        labelItem.Manufacturer = "";
+                        labelItem.Model = $"{cable.SysnameOut}|{cable.ConnectorOut}|{cable.DescriptionOut}|||{cable.ModelOut}";
+                        labelItem.Note = "";
+                        labelItem.Power = "";
+                        labelItem.Location = "";
+                        labelItem.IP = "";
 
-                        coord.Item = item1;
+                        coord.Item = labelItem;
                         // The label is placed at the centre of its text box, in millimetres.
                         coord.X = _footToMm * (textNote.get_BoundingBox(_uiapp.ActiveUIDocument.ActiveView).Min.X +
                                 textNote.get_BoundingBox(_uiapp.ActiveUIDocument.ActiveView).Max.X) /
@@ -747,26 +747,26 @@ namespace TelneBex.GUI
                         // sysname and description in Note.
                         for (var i = cableArrows.Count - 1; i >= 0; i--)
                         {
-                            var coord1 = new GalririoItemCoordinates();
-                            var item2 = new GalririoItem();
+                            var arrowCoord = new GalririoItemCoordinates();
+                            var arrowItem = new GalririoItem();
 
-                            item2.Sysname = cable.CableNumber;
-                            item2.Type = "FeatherArrowInfo";
-                            item2.Description = cableArrows[i].Position;
-                            item2.Manufacturer = "";
-                            item2.Model = cableArrows[i].Direction;
-                            item2.Note = cableArrows[i].Connector.Sysname + " " + cableArrows[i].Connector.Description;
-                            item2.Power = "";
-                            item2.Location = "";
-                            item2.IP = "";
+                            arrowItem.Sysname = cable.CableNumber;
+                            arrowItem.Type = "FeatherArrowInfo";
+                            arrowItem.Description = cableArrows[i].Position;
+                            arrowItem.Manufacturer = "";
+                            arrowItem.Model = cableArrows[i].Direction;
+                            arrowItem.Note = cableArrows[i].Connector.Sysname + " " + cableArrows[i].Connector.Description;
+                            arrowItem.Power = "";
+                            arrowItem.Location = "";
+                            arrowItem.IP = "";
 
-                            coord1.Item = item2;
-                            coord1.X = cableArrows[i].StartX * _footToMm;
-                            coord1.Y = cableArrows[i].StartY * _footToMm;
+                            arrowCoord.Item = arrowItem;
+                            arrowCoord.X = cableArrows[i].StartX * _footToMm;
+                            arrowCoord.Y = cableArrows[i].StartY * _footToMm;
 
-                            coord1.Filters = new List<string>();
+                            arrowCoord.Filters = new List<string>();
 
-                            listCoordinates.Add(coord1);
+                            listCoordinates.Add(arrowCoord);
                         }
                     }
                     catch (Exception)
