@@ -485,27 +485,27 @@ namespace TelneBex.GUI
 
                             listCoordinates.Add(galririoItemCoordinates);
 
-                            GalririoItemCoordinates galririoItemCoordinates1 = new GalririoItemCoordinates();
-                            GalririoItem galririoItem1 = new GalririoItem();
+                            GalririoItemCoordinates endCoordinates = new GalririoItemCoordinates();
+                            GalririoItem endItem = new GalririoItem();
 
-                            galririoItem1.Type = "Cable";
-                            galririoItem1.Sysname = counter.ToString("D3");
-                            galririoItem1.Description = "02";
-                            galririoItem1.Manufacturer = "";
-                            galririoItem1.Model = "";
-                            galririoItem1.Note = "";
-                            galririoItem1.Power = "";
-                            galririoItem1.Location = "";
-                            galririoItem1.IP = "";
+                            endItem.Type = "Cable";
+                            endItem.Sysname = counter.ToString("D3");
+                            endItem.Description = "02";
+                            endItem.Manufacturer = "";
+                            endItem.Model = "";
+                            endItem.Note = "";
+                            endItem.Power = "";
+                            endItem.Location = "";
+                            endItem.IP = "";
 
-                            galririoItemCoordinates1.Item = galririoItem1;
+                            endCoordinates.Item = endItem;
 
-                            galririoItemCoordinates1.X = curve.GetEndPoint(1).X * _footToMm;
-                            galririoItemCoordinates1.Y = curve.GetEndPoint(1).Y * _footToMm;
+                            endCoordinates.X = curve.GetEndPoint(1).X * _footToMm;
+                            endCoordinates.Y = curve.GetEndPoint(1).Y * _footToMm;
 
-                            galririoItemCoordinates1.Filters = new List<string>();
+                            endCoordinates.Filters = new List<string>();
 
-                            listCoordinates.Add(galririoItemCoordinates1);
+                            listCoordinates.Add(endCoordinates);
                             // The counter grows only for free lines, so the numbers run without
                             // gaps in collector order.
                             counter++;
