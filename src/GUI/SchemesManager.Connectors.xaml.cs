@@ -27,7 +27,7 @@ public partial class SchemesManager : Window
     /// Reads one grouped block: text notes name the connectors, 6 mm horizontal lines mark
     /// connector positions, and lines at least 32 mm wide give the top edge, width and height.
     /// </summary>
-    private void GetConnectors(Group gr, GalririoItem avi, out List<string> leftSideConns, out List<string> rightSideConns, out List<GalririoPoint> leftSideCoordinates, out List<GalririoPoint> rightSideCoordinates, out GalririoPoint topLine, out double blockHeight, out double blockWidth)
+    private void GetConnectors(Group group, GalririoItem avi, out List<string> leftSideConns, out List<string> rightSideConns, out List<GalririoPoint> leftSideCoordinates, out List<GalririoPoint> rightSideCoordinates, out GalririoPoint topLine, out double blockHeight, out double blockWidth)
     {
         topLine = new GalririoPoint();
         blockHeight = 0;
@@ -37,7 +37,7 @@ public partial class SchemesManager : Window
         leftSideCoordinates = new List<GalririoPoint>();
         rightSideCoordinates = new List<GalririoPoint>();
         List<GalririoPoint> lowerLineCoords = new List<GalririoPoint>();
-        var memberIds = gr.GetMemberIds();
+        var memberIds = group.GetMemberIds();
         var textNotesString = new List<string>();
         //Collect all textnotes into string set (for redundancy)
         foreach (var id in memberIds)
@@ -58,7 +58,7 @@ public partial class SchemesManager : Window
             }
         }
         //Get block's bbox
-        var blockBbox = gr.get_BoundingBox(_uiapp.ActiveUIDocument.ActiveView);
+        var blockBbox = group.get_BoundingBox(_uiapp.ActiveUIDocument.ActiveView);
         var minBlockX = blockBbox.Min.X;
         var maxBlockX = blockBbox.Max.X;
         var minBlockY = blockBbox.Min.Y;
@@ -95,7 +95,7 @@ public partial class SchemesManager : Window
                 {
                     var p = new GalririoPoint();
                     p.Point = new XYZ(lineMinX, lineMinY, 0);
-                    var isNormalPosition = StaticGeometry.IsNormalPosition(_uiapp.ActiveUIDocument.Document, gr, p.Point);
+                    var isNormalPosition = StaticGeometry.IsNormalPosition(_uiapp.ActiveUIDocument.Document, group, p.Point);
                     const string engineering = "Temp";
                     if (isNormalPosition)
                     {
