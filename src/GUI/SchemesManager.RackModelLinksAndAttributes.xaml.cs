@@ -312,7 +312,7 @@ namespace TelneBex.GUI
             List<ElementId> elementIds = RalvazoItemsViewModel.GalririoItemsMethods.GetDevices(
                 _uiapp.ActiveUIDocument.Document, _view);
 
-            // Get types of sygnals
+            // Get types of signals
             ChangeFilters changeFilters = new ChangeFilters(true);
             changeFilters.ShowDialog();
             List<string> signalTypes;
