@@ -208,10 +208,10 @@ namespace TelneBex
             // The window is hidden so the user can pick in the model. If picking is cancelled with
             // Esc, the list stays empty and the transaction commits with no changes.
             this.Hide();
-            List<Autodesk.Revit.DB.Reference> elements = new List<Autodesk.Revit.DB.Reference>();
+            List<Autodesk.Revit.DB.Reference> references = new List<Autodesk.Revit.DB.Reference>();
             try
             {
-                elements = _uiapp.ActiveUIDocument.Selection.PickObjects(ObjectType.Element).ToList();
+                references = _uiapp.ActiveUIDocument.Selection.PickObjects(ObjectType.Element).ToList();
             }
             catch (Autodesk.Revit.Exceptions.OperationCanceledException)
             {
@@ -224,10 +224,10 @@ namespace TelneBex
             using (Autodesk.Revit.DB.Transaction tr = new Autodesk.Revit.DB.Transaction(_uiapp.ActiveUIDocument.Document, "Assignments"))
             {
                 tr.Start();
-                foreach (var refE in elements)
+                foreach (var reference in references)
                 {
-                    Autodesk.Revit.DB.Element e1 = _uiapp.ActiveUIDocument.Document.GetElement(refE.ElementId);
-                    RevitAssignmentClass.StoreData("", selectedItemClass, e1);
+                    Autodesk.Revit.DB.Element element = _uiapp.ActiveUIDocument.Document.GetElement(reference.ElementId);
+                    RevitAssignmentClass.StoreData("", selectedItemClass, element);
                 }
                 tr.Commit();
             }
@@ -240,8 +240,8 @@ namespace TelneBex
         {
             // Both filters are passed together, so changing the family keeps the description text
             // applied.
-            string val = (string)FamilyComboBox.SelectedItem;
-            eavm.UpdateWithFilter(val, DescriptionSearchTextBox.Text);
+            string family = (string)FamilyComboBox.SelectedItem;
+            eavm.UpdateWithFilter(family, DescriptionSearchTextBox.Text);
         }
 
         private void DescriptionSearchTextBox_TextChanged(object sender, TextChangedEventArgs e)
@@ -299,10 +299,10 @@ namespace TelneBex
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             this.Hide();
-            List<Autodesk.Revit.DB.Reference> elements = new List<Autodesk.Revit.DB.Reference>();
+            List<Autodesk.Revit.DB.Reference> references = new List<Autodesk.Revit.DB.Reference>();
             try
             {
-                elements = _uiapp.ActiveUIDocument.Selection.PickObjects(ObjectType.Element).ToList();
+                references = _uiapp.ActiveUIDocument.Selection.PickObjects(ObjectType.Element).ToList();
             }
             catch (Autodesk.Revit.Exceptions.OperationCanceledException)
             {
@@ -313,10 +313,10 @@ namespace TelneBex
             using (Autodesk.Revit.DB.Transaction tr = new Autodesk.Revit.DB.Transaction(_uiapp.ActiveUIDocument.Document, "Assignments"))
             {
                 tr.Start();
-                foreach (var refE in elements)
+                foreach (var reference in references)
                 {
-                    Autodesk.Revit.DB.Element e1 = _uiapp.ActiveUIDocument.Document.GetElement(refE.ElementId);
-                    RevitAssignmentClass.StoreData("", selectedItemClass, e1);
+                    Autodesk.Revit.DB.Element element = _uiapp.ActiveUIDocument.Document.GetElement(reference.ElementId);
+                    RevitAssignmentClass.StoreData("", selectedItemClass, element);
                 }
                 tr.Commit();
             }
