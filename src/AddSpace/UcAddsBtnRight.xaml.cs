@@ -30,7 +30,7 @@ namespace AddSpace
             {
                 if (i == rs.Count())
                 {
-                    AddsRghtBtnRtoL.IsEnabled = false;
+                    AddsBtnRtoL.IsEnabled = false;
                     AddSRightBTNMinus.IsEnabled = false;
                 }
                 if ((i == 0) || (i == rs.Count()))
@@ -49,7 +49,7 @@ namespace AddSpace
                     AddSRightBTNMinus.IsEnabled = true;
                     AddsBtnRightUp.IsEnabled = false;
                     AddsBtnRightDown.IsEnabled = false;
-                    AddsRghtBtnRtoL.IsEnabled = false;
+                    AddsBtnRtoL.IsEnabled = false;
                 }
             }
             catch { }
@@ -111,24 +111,24 @@ namespace AddSpace
                 rs.Insert(i+1, stringToInsert);
             }
 
-            string s = null;
+            string joinedOutputs = null;
 
             for (int j = 0; j < rs.Count(); j++)
             {
-                s += rs.ElementAt(j);
+                joinedOutputs += rs.ElementAt(j);
             }
 
             // Every entry ends in a backslash, so only the final one is cut. An empty list gives
             // "No".
-            if (s != null)
+            if (joinedOutputs != null)
             {
-                s = s.Substring(0, s.Length - 1);
+                joinedOutputs = joinedOutputs.Substring(0, joinedOutputs.Length - 1);
             }
             else
             {
-                s = "No";
+                joinedOutputs = "No";
             }
-            DV.OUTs = s;
+            DV.OUTs = joinedOutputs;
 
             // Walks the fixed layout from the window's markup to reach the window; changing that
             // nesting breaks these casts.
@@ -137,14 +137,14 @@ namespace AddSpace
             var stackPanel = (StackPanel)scrollViewer.Parent;
             var window = (AddSpaceWpf)stackPanel.Parent;
 
-            window.RefreshBlock(s, rs, "OUT");
+            window.RefreshBlock(joinedOutputs, rs, "OUT");
         }
 
         /// <summary>
         /// The item is read before removal because UpdateRightSide changes rs and rebuilds the
         /// right column. It is then added to the end of the left list.
         /// </summary>
-        private void AddsRghtBtnRtoL_Click(object sender, RoutedEventArgs e)
+        private void AddsBtnRtoL_Click(object sender, RoutedEventArgs e)
         {
             var canvas = (Canvas)this.Parent;
             int i = canvas.Children.IndexOf(this);
@@ -155,20 +155,20 @@ namespace AddSpace
 
             ls.Add(item);
 
-            string s = null;
+            string joinedInputs = null;
 
             for (int j = 0; j < ls.Count(); j++)
             {
-                s += ls.ElementAt(j);
+                joinedInputs += ls.ElementAt(j);
             }
 
-            if (s != null)
+            if (joinedInputs != null)
             {
-                s = s.Substring(0, s.Length - 1);
+                joinedInputs = joinedInputs.Substring(0, joinedInputs.Length - 1);
             }
             else
             {
-                s = "No";
+                joinedInputs = "No";
             }
 
             var grid = (Grid)canvas.Parent;
@@ -176,7 +176,7 @@ namespace AddSpace
             var stackPanel = (StackPanel)scrollViewer.Parent;
             var window = (AddSpaceWpf)stackPanel.Parent;
 
-            window.RefreshBlock(s, ls, "IN");
+            window.RefreshBlock(joinedInputs, ls, "IN");
         }
     }
 }
