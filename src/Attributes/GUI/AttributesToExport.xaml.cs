@@ -30,23 +30,23 @@ namespace TelneBex.Attributes.GUI
             this.addressOfBases = addressOfBases;
             
             //parameters
-            List<string> checks = getParameters();
+            List<string> attributeNames = getParameters();
             List<ProjectAttribute> items = new List<ProjectAttribute>();
             List<ListBoxItem> lbItems = new List<ListBoxItem>();
             List<CheckBox> lbCheckBoxItems = new List<CheckBox>();
-            foreach (string ch in checks)
+            foreach (string attributeName in attributeNames)
             {
                 ProjectAttribute item = new ProjectAttribute();
                 item.IsChecked = false;
-                item.Name = ch;
+                item.Name = attributeName;
                 items.Add(item);
     
                 ListBoxItem lbItem = new ListBoxItem();
-                lbItem.Content = ch;
+                lbItem.Content = attributeName;
                 lbItems.Add(lbItem);
     
                 CheckBox checkBox = new CheckBox();
-                checkBox.Content = ch;
+                checkBox.Content = attributeName;
                 checkBox.IsChecked = true;
                 lbCheckBoxItems.Add(checkBox);
             }
