@@ -236,7 +236,7 @@ namespace AddSpace
         /// <summary>
         /// Divides by 25.4, so the result is inches when the value is given in millimetres.
         /// </summary>
-        private double InchesToMM(double value)
+        private double MmToInches(double value)
         {
             return value / _inchToMm;
         }
