@@ -106,28 +106,26 @@ namespace TelneBex
         public int getSelectedSlot()
         {
             // Convert throws on empty or non-numeric text in the combo box.
-            int s = Convert.ToInt32(CB_Slot.Text);
-            return s;
+            return Convert.ToInt32(CB_Slot.Text);
         }
         public int getSelectedRow()
         {
-            int r = Convert.ToInt32(CB_Row.Text);
-            return r;
+            return Convert.ToInt32(CB_Row.Text);
         }
 
         private void Add_Click(object sender, RoutedEventArgs e)
         {         
             var selected_frame = ListOfFrames_Listbox.SelectedItem.ToString();
 
-            var c = chassis.FirstOrDefault(x => x.Sysname == selected_frame);
-            if (c != null)
+            var frame = chassis.FirstOrDefault(x => x.Sysname == selected_frame);
+            if (frame != null)
             {
                 Int16 row = Convert.ToInt16(CB_Row.SelectedItem);
                 Int16 slot = Convert.ToInt16(CB_Slot.SelectedItem);
                 // The window is hidden while the card is drawn in Revit and then shown again as a
                 // modal dialog.
                 Hide();
-                var drawFrame = new DrawCardInChassis(c, _uiapp, row, slot);
+                var drawCard = new DrawCardInChassis(frame, _uiapp, row, slot);
                 ShowDialog();
             }
         }
@@ -147,14 +145,14 @@ namespace TelneBex
             int rows = 1;
             int slots = 1;
 
-            var c = chassis.FirstOrDefault(x => x.Sysname == selected_frame);
-            if (c != null)
+            var frame = chassis.FirstOrDefault(x => x.Sysname == selected_frame);
+            if (frame != null)
             {
 
                 // The description must read "rows x slots", optionally followed by "|H" or "|V",
                 // e.g. "2x8|H" gives 2 rows and 8 slots. If it does not match, both combo boxes
                 // stay empty and Add stays off.
-                Match match = Regex.Match(c.Description, @"^(?<rows>\d+)x(?<slots>\d+)(?:\|(?<direction>[HV]))?$");
+                Match match = Regex.Match(frame.Description, @"^(?<rows>\d+)x(?<slots>\d+)(?:\|(?<direction>[HV]))?$");
 
                 if (match.Success)
                 {

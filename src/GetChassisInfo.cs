@@ -115,9 +115,9 @@ namespace TelneBex
                 List<GalririoItem> cardsInFrame = new List<GalririoItem>();
                 var sysnames = new List<string>();
 
-                foreach (var e1 in list_of_cards_in_chassis)
+                foreach (var cardId in list_of_cards_in_chassis)
                 {
-                    Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(e1);
+                    Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(cardId);
                     GalririoItem avi = GroupClass.GetDataGalririoItem(group);
                     // Only the first device with each Sysname is kept.
                     if (!sysnames.Contains(avi.Sysname))
