@@ -79,26 +79,22 @@ namespace TelneBex
         public string getFrameModel()
         {
             string s = ListOfFrames_Listbox.SelectedItem.ToString();
-            string model = "";
-            return model;
+            return "";
         }
         public int getSelectedFrameSlots()
         {
             string s = ListOfFrames_Listbox.SelectedItem.ToString();
-            int Slots = 0;
-            return Slots;
+            return 0;
         }
         public int getSelectedFrameRows()
         {
             string s = ListOfFrames_Listbox.SelectedItem.ToString();
-            int Rows = 0;
-            return Rows;
+            return 0;
         }
         public string getSelectedFrameSA()
         {
             string s = ListOfFrames_Listbox.SelectedItem.ToString();
-            string SA = "";
-            return SA;
+            return "";
         }
         private void Add_Click(object sender, RoutedEventArgs e)
         {
