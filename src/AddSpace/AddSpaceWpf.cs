@@ -144,8 +144,8 @@ namespace AddSpace
             var result = new List<Connector>();
             if (_connectorsRegex.IsMatch(connectors))
             {
-                MatchCollection match = _connectorsRegex.Matches(connectors);
-                foreach (Match value in match)
+                MatchCollection matches = _connectorsRegex.Matches(connectors);
+                foreach (Match value in matches)
                 {
 
                     var item = _connectorsRegex.Match(value.Value);
