@@ -105,9 +105,9 @@ namespace TelneBex.Customization
                 // never created.
                 if (memberIds.Count > 0)
                 {
-                    var newcableGroup = GroupClass.MakeGroup(_uiapp.ActiveUIDocument.Document, "GALRIRIO_AdvancedCabling",
+                    var newCableGroup = GroupClass.MakeGroup(_uiapp.ActiveUIDocument.Document, "GALRIRIO_AdvancedCabling",
                                     memberIds);
-                    GroupClass.StoreData("GALRIRIO_AdvancedCabling", $"{prefix + cable.CableNumber + suffix}", newcableGroup);
+                    GroupClass.StoreData("GALRIRIO_AdvancedCabling", $"{prefix + cable.CableNumber + suffix}", newCableGroup);
                 }
                 transaction.Commit();
             }
