@@ -79,26 +79,22 @@ namespace TelneBex
         public string getFrameModel()
         {
             string s = ListOfFrames_Listbox.SelectedItem.ToString();
-            string model = "";
-            return model;
+            return "";
         }
         public int getSelectedFrameSlots()
         {
             string s = ListOfFrames_Listbox.SelectedItem.ToString();
-            int Slots = 0;
-            return Slots;
+            return 0;
         }
         public int getSelectedFrameRows()
         {
             string s = ListOfFrames_Listbox.SelectedItem.ToString();
-            int Rows = 0;
-            return Rows;
+            return 0;
         }
         public string getSelectedFrameSA()
         {
             string s = ListOfFrames_Listbox.SelectedItem.ToString();
-            string SA = "";
-            return SA;
+            return "";
         }
         private void Add_Click(object sender, RoutedEventArgs e)
         {
@@ -115,9 +111,9 @@ namespace TelneBex
                 List<GalririoItem> cardsInFrame = new List<GalririoItem>();
                 var sysnames = new List<string>();
 
-                foreach (var e1 in list_of_cards_in_chassis)
+                foreach (var cardId in list_of_cards_in_chassis)
                 {
-                    Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(e1);
+                    Group group = (Group)_uiapp.ActiveUIDocument.Document.GetElement(cardId);
                     GalririoItem avi = GroupClass.GetDataGalririoItem(group);
                     // Only the first device with each Sysname is kept.
                     if (!sysnames.Contains(avi.Sysname))

@@ -144,8 +144,8 @@ namespace AddSpace
             var result = new List<Connector>();
             if (_connectorsRegex.IsMatch(connectors))
             {
-                MatchCollection match = _connectorsRegex.Matches(connectors);
-                foreach (Match value in match)
+                MatchCollection matches = _connectorsRegex.Matches(connectors);
+                foreach (Match value in matches)
                 {
 
                     var item = _connectorsRegex.Match(value.Value);
@@ -236,7 +236,7 @@ namespace AddSpace
         /// <summary>
         /// Divides by 25.4, so the result is inches when the value is given in millimetres.
         /// </summary>
-        private double InchesToMM(double value)
+        private double MmToInches(double value)
         {
             return value / _inchToMm;
         }
