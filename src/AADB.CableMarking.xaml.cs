@@ -327,7 +327,7 @@ namespace TelneBex
             e.Handled = !IsTextAllowed(e.Text);
         }
 
-        private void AddAdvancedBNT_Click(object sender, RoutedEventArgs e)
+        private void AddAdvancedBTN_Click(object sender, RoutedEventArgs e)
         {
 
         }
@@ -514,7 +514,7 @@ namespace TelneBex
         /// Works the same way as the feather handler but places Arrow markers. Pairing, numbering
         /// and duplicate skipping follow the same rules.
         /// </summary>
-        private void AddArrowsBTNBTN_Click(object sender, RoutedEventArgs e)
+        private void AddArrowsBTN_Click(object sender, RoutedEventArgs e)
         {
             Hide();
 

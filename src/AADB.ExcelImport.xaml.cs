@@ -327,7 +327,7 @@ namespace TelneBex
             ShowDialog();
         }
 
-        private void ExternalSourcesExcelSMTN_Click(object sender, RoutedEventArgs e)
+        private void ExternalSourcesExcelSMBTN_Click(object sender, RoutedEventArgs e)
         {
             Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
             dlg.DefaultExt = ".xlsx"; // Default file extension

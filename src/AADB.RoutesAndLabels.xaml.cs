@@ -386,7 +386,7 @@ namespace TelneBex
             Additional.Connectors.RemoveSelection(containerIds, _uiapp);
             ShowDialog();
         }
-        private void GetFirstAvailbaleButton_Click(object sender, RoutedEventArgs e)
+        private void GetFirstAvailableButton_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -461,7 +461,7 @@ namespace TelneBex
             Properties.Settings.Default.Save();
         }
 
-        private void ExternalSourcesExcelTN_Click(object sender, RoutedEventArgs e)
+        private void ExternalSourcesExcelBTN_Click(object sender, RoutedEventArgs e)
         {
             try
             {
