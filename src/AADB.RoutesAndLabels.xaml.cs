@@ -27,7 +27,7 @@ namespace TelneBex
     /// </summary>
     public partial class AADB : Window
     {
-        private void AbocBTN_Click(object sender, RoutedEventArgs e)
+        private void LinesAlongRouteBTN_Click(object sender, RoutedEventArgs e)
         {
             Hide();
             List<ElementId> containerIds = new List<ElementId>();
@@ -433,7 +433,7 @@ namespace TelneBex
 
 
         }
-        private void ChangeFiltersBTN_Copy_Click(object sender, RoutedEventArgs e)
+        private void ShowElementIdBTN_Click(object sender, RoutedEventArgs e)
         {
             try
             {
