@@ -181,38 +181,38 @@ namespace TelneBex
         {
             List<string> selectedTypes = new List<string>();
 
-            CheckBox vd = this.FindName(string.Format("VideoDigitalImport{0}CheckBox", pattern)) as CheckBox;
-            CheckBox va = this.FindName(string.Format("VideoAnalogImport{0}CheckBox", pattern)) as CheckBox;
-            CheckBox ad = this.FindName(string.Format("AudioDigitalImport{0}CheckBox", pattern)) as CheckBox;
-            CheckBox aa = this.FindName(string.Format("AudioAnalogImport{0}CheckBox", pattern)) as CheckBox;
-            CheckBox n = this.FindName(string.Format("NetworkImport{0}CheckBox", pattern)) as CheckBox;
-            CheckBox cp = this.FindName(string.Format("ControlImport{0}CheckBox", pattern)) as CheckBox;
-            CheckBox sy = this.FindName(string.Format("SyncImport{0}CheckBox", pattern)) as CheckBox;
-            CheckBox fv = this.FindName(string.Format("FibreImport{0}CheckBox", pattern)) as CheckBox;
-            CheckBox d = this.FindName(string.Format("DataImport{0}CheckBox", pattern)) as CheckBox;
-            CheckBox p = this.FindName(string.Format("PowerSupplyImport{0}CheckBox", pattern)) as CheckBox;
-            CheckBox pE = this.FindName(string.Format("PoeImport{0}CheckBox", pattern)) as CheckBox;
-            CheckBox r = this.FindName(string.Format("RfImport{0}CheckBox", pattern)) as CheckBox;
-            CheckBox hy = this.FindName(string.Format("HybridImport{0}CheckBox", pattern)) as CheckBox;
-            CheckBox i = this.FindName(string.Format("IntercomImport{0}CheckBox", pattern)) as CheckBox;
+            CheckBox videoDigital = this.FindName(string.Format("VideoDigitalImport{0}CheckBox", pattern)) as CheckBox;
+            CheckBox videoAnalog = this.FindName(string.Format("VideoAnalogImport{0}CheckBox", pattern)) as CheckBox;
+            CheckBox audioDigital = this.FindName(string.Format("AudioDigitalImport{0}CheckBox", pattern)) as CheckBox;
+            CheckBox audioAnalog = this.FindName(string.Format("AudioAnalogImport{0}CheckBox", pattern)) as CheckBox;
+            CheckBox network = this.FindName(string.Format("NetworkImport{0}CheckBox", pattern)) as CheckBox;
+            CheckBox control = this.FindName(string.Format("ControlImport{0}CheckBox", pattern)) as CheckBox;
+            CheckBox sync = this.FindName(string.Format("SyncImport{0}CheckBox", pattern)) as CheckBox;
+            CheckBox fibre = this.FindName(string.Format("FibreImport{0}CheckBox", pattern)) as CheckBox;
+            CheckBox data = this.FindName(string.Format("DataImport{0}CheckBox", pattern)) as CheckBox;
+            CheckBox powerSupply = this.FindName(string.Format("PowerSupplyImport{0}CheckBox", pattern)) as CheckBox;
+            CheckBox poe = this.FindName(string.Format("PoeImport{0}CheckBox", pattern)) as CheckBox;
+            CheckBox rf = this.FindName(string.Format("RfImport{0}CheckBox", pattern)) as CheckBox;
+            CheckBox hybrid = this.FindName(string.Format("HybridImport{0}CheckBox", pattern)) as CheckBox;
+            CheckBox intercom = this.FindName(string.Format("IntercomImport{0}CheckBox", pattern)) as CheckBox;
 
 
 
             // The order here sets the order of the signal-type list passed on to drawing.
-            if (vd.IsChecked == true) { selectedTypes.Add("VideoD"); }
-            if (va.IsChecked == true) { selectedTypes.Add("VideoA"); }
-            if (ad.IsChecked == true) { selectedTypes.Add("AudioD"); }
-            if (aa.IsChecked == true) { selectedTypes.Add("AudioA"); }
-            if (n.IsChecked == true) { selectedTypes.Add("LAN"); }
-            if (cp.IsChecked == true) { selectedTypes.Add("CTRL"); }
-            if (sy.IsChecked == true) { selectedTypes.Add("Sync"); }
-            if (fv.IsChecked == true) { selectedTypes.Add("Fibre"); }
-            if (d.IsChecked == true) { selectedTypes.Add("Data"); }
-            if (p.IsChecked == true) { selectedTypes.Add("PWR"); }
-            if (pE.IsChecked == true) { selectedTypes.Add("PoE"); }
-            if (r.IsChecked == true) { selectedTypes.Add("RF"); }
-            if (hy.IsChecked == true) { selectedTypes.Add("Hybrid"); }
-            if (i.IsChecked == true) { selectedTypes.Add("Intercom"); }
+            if (videoDigital.IsChecked == true) { selectedTypes.Add("VideoD"); }
+            if (videoAnalog.IsChecked == true) { selectedTypes.Add("VideoA"); }
+            if (audioDigital.IsChecked == true) { selectedTypes.Add("AudioD"); }
+            if (audioAnalog.IsChecked == true) { selectedTypes.Add("AudioA"); }
+            if (network.IsChecked == true) { selectedTypes.Add("LAN"); }
+            if (control.IsChecked == true) { selectedTypes.Add("CTRL"); }
+            if (sync.IsChecked == true) { selectedTypes.Add("Sync"); }
+            if (fibre.IsChecked == true) { selectedTypes.Add("Fibre"); }
+            if (data.IsChecked == true) { selectedTypes.Add("Data"); }
+            if (powerSupply.IsChecked == true) { selectedTypes.Add("PWR"); }
+            if (poe.IsChecked == true) { selectedTypes.Add("PoE"); }
+            if (rf.IsChecked == true) { selectedTypes.Add("RF"); }
+            if (hybrid.IsChecked == true) { selectedTypes.Add("Hybrid"); }
+            if (intercom.IsChecked == true) { selectedTypes.Add("Intercom"); }
             // The tab's own custom layers follow, as in GetSelectedTypes.
             foreach (CustomLayer cl in (pattern == "Excel" ? CustomLayerComboBox1 : CustomLayerComboBox2).Items)
             {
