@@ -271,26 +271,26 @@ public partial class AADB : Window
 
     private void FrontViewBTN_Click(object sender, RoutedEventArgs e)
     {
-        Rack r = new Rack();
-        r.Rackname = RackNameTextBox.Text;
-        r.Height = UnitsQuantityTextBox.Text;
-        r.Depth = RackDepthTextBox.Text;
-        r.View = "Front";
+        Rack rack = new Rack();
+        rack.Rackname = RackNameTextBox.Text;
+        rack.Height = UnitsQuantityTextBox.Text;
+        rack.Depth = RackDepthTextBox.Text;
+        rack.View = "Front";
         // Any non-empty custom width is used as typed. Only an empty box falls back to the 19-inch
         // or narrow preset from the radio buttons.
         if (CustomRackWidthTextBox.Text != "")
         {
-            r.Width = CustomRackWidthTextBox.Text;
+            rack.Width = CustomRackWidthTextBox.Text;
         }
         else
         {
             if (_19InchesRBTN.IsChecked == true)
             {
-                r.Width = "483";
+                rack.Width = "483";
             }
             else
             {
-                r.Width = "253";
+                rack.Width = "253";
             }
         }
         // The window is hidden while the rack is drawn in the model, then shown again as a modal
@@ -298,7 +298,7 @@ public partial class AADB : Window
         this.Hide();
         try
         {
-            DrawRack drawRack = new DrawRack(r, _uiapp.ActiveUIDocument, "Front");
+            DrawRack drawRack = new DrawRack(rack, _uiapp.ActiveUIDocument, "Front");
         }
         catch (Autodesk.Revit.Exceptions.OperationCanceledException)
         { }
@@ -311,30 +311,30 @@ public partial class AADB : Window
 
     private void SideViewBTN_Click(object sender, RoutedEventArgs e)
     {
-        Rack r = new Rack();
-        r.Rackname = RackNameTextBox.Text;
-        r.Height = UnitsQuantityTextBox.Text;
-        r.Depth = RackDepthTextBox.Text;
-        r.View = "Side";
+        Rack rack = new Rack();
+        rack.Rackname = RackNameTextBox.Text;
+        rack.Height = UnitsQuantityTextBox.Text;
+        rack.Depth = RackDepthTextBox.Text;
+        rack.View = "Side";
         if (CustomRackWidthTextBox.Text != "")
         {
-            r.Width = CustomRackWidthTextBox.Text;
+            rack.Width = CustomRackWidthTextBox.Text;
         }
         else
         {
             if (_19InchesRBTN.IsChecked == true)
             {
-                r.Width = "483";
+                rack.Width = "483";
             }
             else
             {
-                r.Width = "253";
+                rack.Width = "253";
             }
         }
         this.Hide();
         try
         {
-            DrawRack drawRack = new DrawRack(r, _uiapp.ActiveUIDocument, "Side");
+            DrawRack drawRack = new DrawRack(rack, _uiapp.ActiveUIDocument, "Side");
         }
         catch (Autodesk.Revit.Exceptions.OperationCanceledException)
         { }
@@ -347,30 +347,30 @@ public partial class AADB : Window
 
     private void RearViewBTN_Click(object sender, RoutedEventArgs e)
     {
-        Rack r = new Rack();
-        r.Rackname = RackNameTextBox.Text;
-        r.Height = UnitsQuantityTextBox.Text;
-        r.Depth = RackDepthTextBox.Text;
-        r.View = "Rear";
+        Rack rack = new Rack();
+        rack.Rackname = RackNameTextBox.Text;
+        rack.Height = UnitsQuantityTextBox.Text;
+        rack.Depth = RackDepthTextBox.Text;
+        rack.View = "Rear";
         if (CustomRackWidthTextBox.Text != "")
         {
-            r.Width = CustomRackWidthTextBox.Text;
+            rack.Width = CustomRackWidthTextBox.Text;
         }
         else
         {
             if (_19InchesRBTN.IsChecked == true)
             {
-                r.Width = "483";
+                rack.Width = "483";
             }
             else
             {
-                r.Width = "253";
+                rack.Width = "253";
             }
         }
         this.Hide();
         try
         {
-            DrawRack drawRack = new DrawRack(r, _uiapp.ActiveUIDocument, "Rear");
+            DrawRack drawRack = new DrawRack(rack, _uiapp.ActiveUIDocument, "Rear");
         }
         catch (Autodesk.Revit.Exceptions.OperationCanceledException)
         { }
@@ -522,7 +522,7 @@ public partial class AADB : Window
         SelectedConn_Listbox.Items.Add(AllConn_Listbox.SelectedItem);
         // The counter goes up by one per added item, down by one per removal, and is reset to 1 by
         // Clear.
-        i++;
+        _connectorCounter++;
     }
 
     private void UpdateMoveButtons()
@@ -569,7 +569,7 @@ public partial class AADB : Window
         if (SelectedConn_Listbox.SelectedIndex < 0)
             return;
         SelectedConn_Listbox.Items.RemoveAt(SelectedConn_Listbox.SelectedIndex);
-        i -= 1;
+        _connectorCounter -= 1;
         // Down is disabled after a removal, because the selection has gone and no item is selected
         // to move.
         Down_BTN.IsEnabled = false;
@@ -579,7 +579,7 @@ public partial class AADB : Window
     {
         // The counter restarts at 1, not 0, after the list is cleared.
         SelectedConn_Listbox.Items.Clear();
-        i = 1;
+        _connectorCounter = 1;
     }
 
     private List<string> GetSelectedConnectors()

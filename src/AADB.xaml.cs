@@ -49,7 +49,7 @@ namespace TelneBex
         private Dictionary<string, string> _searchEverywhere = new Dictionary<string, string>();
 
 
-        int i = 1;
+        int _connectorCounter = 1;
         string _excelFile = "";
         string _excelFileSM = "";
         const double _inchToMm = 25.4;
