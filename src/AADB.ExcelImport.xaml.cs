@@ -163,13 +163,13 @@ namespace TelneBex
                         // Any failure in the lookup, the dialogs or drawing stops the whole batch.
                         // The rows are reloaded from the file and the dialog comes back once, so
                         // devices drawn before the failure stay in the model.
-                        eivm.ExcelItemUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, _excelFile);
+                        _excelItemViewModel.ExcelItemUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, _excelFile);
                         ShowDialog();
                         return;
                     }
                 }
             }
-            eivm.ExcelItemUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, _excelFile);
+            _excelItemViewModel.ExcelItemUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, _excelFile);
             ShowDialog();
         }
         /// <summary>
@@ -317,13 +317,13 @@ namespace TelneBex
                     {
                         // On failure the rows are reloaded from the SM file once and the batch
                         // stops; devices drawn earlier stay in the model.
-                        seivm.ExcelItemUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, _excelFileSM);
+                        _smExcelItemViewModel.ExcelItemUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, _excelFileSM);
                         ShowDialog();
                         return;
                     }
                 }
             }
-            seivm.ExcelItemUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, _excelFileSM);
+            _smExcelItemViewModel.ExcelItemUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, _excelFileSM);
             ShowDialog();
         }
 
@@ -343,7 +343,7 @@ namespace TelneBex
                 filename = dlg.FileName;
                 // The path is remembered so later imports can reload rows from the same file.
                 _excelFileSM = filename;
-                seivm.ExcelItemUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, filename);
+                _smExcelItemViewModel.ExcelItemUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, filename);
             }
         }
         private void ExternalSourcesCheckExcelSMBTN_Click(object sender, RoutedEventArgs e)
@@ -351,7 +351,7 @@ namespace TelneBex
             // Compares the opened list with the drawing again.
             if (_excelFileSM != "")
             {
-                seivm.ExcelItemUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, _excelFileSM);
+                _smExcelItemViewModel.ExcelItemUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, _excelFileSM);
             }
         }
 

@@ -478,7 +478,7 @@ namespace TelneBex
                     // The path is kept before loading, so it stays set even if ExcelItemUpdate
                     // throws.
                     _excelFile = inputFile;
-                    this.eivm.ExcelItemUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, inputFile);
+                    this._excelItemViewModel.ExcelItemUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, inputFile);
                 }
             }
             catch (Exception ex)

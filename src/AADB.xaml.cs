@@ -43,8 +43,8 @@ namespace TelneBex
         private List<string> ConnectorList = new List<string>();
         private List<string> SelectedConn_List = new List<string>();
 
-        private ExcelItemViewModel eivm;
-        private SMExcelItemViewModel seivm;
+        private ExcelItemViewModel _excelItemViewModel;
+        private SMExcelItemViewModel _smExcelItemViewModel;
 
         private Dictionary<string, string> _searchEverywhere = new Dictionary<string, string>();
 
@@ -72,11 +72,11 @@ namespace TelneBex
 
             AllConn_Listbox.ItemsSource = Properties.Settings.Default.Connectors_collection.Cast<string>().ToList();
             CheckDuplicatesCablesCheckBox.IsChecked = Properties.Settings.Default.CheckTheDuplicatedCabels;
-            eivm = new ExcelItemViewModel();
-            ImportExcelDevicesDataGrid.DataContext = eivm;
+            _excelItemViewModel = new ExcelItemViewModel();
+            ImportExcelDevicesDataGrid.DataContext = _excelItemViewModel;
 
-            seivm = new SMExcelItemViewModel();
-            ImportExcelSMDevicesDataGrid.DataContext = seivm;
+            _smExcelItemViewModel = new SMExcelItemViewModel();
+            ImportExcelSMDevicesDataGrid.DataContext = _smExcelItemViewModel;
 
             List<ElementId> rackids = Additional.RalvazoItemsViewModel.GalririoItemsMethods.GetRacks(uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView);
 
