@@ -364,13 +364,13 @@ namespace TelneBex
                                     if (itemIn.Model == "IN")
                                     {
                                         point2.Index = 0;
-                                        Feather _feather = new Feather(_uiapp,
+                                        Feather feather = new Feather(_uiapp,
                                             point2, itemIn.Description, conn, conn2, itemIn.Model, item.Sysname);
                                     }
                                     else
                                     {
                                         point2.Index = 1;
-                                        Feather _feather = new Feather(_uiapp,
+                                        Feather feather = new Feather(_uiapp,
                                             point2, itemIn.Description, conn, conn2, itemIn.Model, item.Sysname);
                                     }
                                 }
@@ -385,14 +385,14 @@ namespace TelneBex
                                     {
                                         point2.Index = 0;
 
-                                        Feather _feather = new Feather(_uiapp,
+                                        Feather feather = new Feather(_uiapp,
                                             point2, itemOut.Description, conn, conn2, itemOut.Model, item.Sysname);
                                     }
                                     else
                                     {
                                         point2.Index = 1;
 
-                                        Feather _feather = new Feather(_uiapp,
+                                        Feather feather = new Feather(_uiapp,
                                             point2, itemOut.Description, conn, conn2, itemOut.Model, item.Sysname);
                                     }
                                 }
