@@ -920,18 +920,18 @@ namespace TelneBex
                                 {
                                     // This path is fixed, while the rack branch uses
                                     // _addressOfBases.
-                                    string queryWith = SQLiteMethods.ReturnValue(
+                                    string dimensions = SQLiteMethods.ReturnValue(
                                             @"Data Source=C:\Users\Public\SharedLibrary\" + row.Manufacturer + ".xml;Version=3",
                                             "SELECT Width || '?' || Height || '?' || Depth from Full_Table WHERE upper(Manufacturer) =  '" +
                                             row.Manufacturer.ToUpper().Replace("'", "''") + "' AND upper(Model) = '" +
                                             row.Model.ToUpper().Replace("'", "''") + "'");
-                                    string[] findedInfo = queryWith.Split('?');
+                                    string[] foundInfo = dimensions.Split('?');
 
-                                    double width = XmlConvert.ToDouble(findedInfo[0]);
-                                    double height = XmlConvert.ToDouble(findedInfo[1]);
-                                    double depth = XmlConvert.ToDouble(findedInfo[2]);
+                                    double width = XmlConvert.ToDouble(foundInfo[0]);
+                                    double height = XmlConvert.ToDouble(foundInfo[1]);
+                                    double depth = XmlConvert.ToDouble(foundInfo[2]);
                                     double slotValue = 0;
-                                    string queryWith2 = SQLiteMethods.ReturnValue(
+                                    string power = SQLiteMethods.ReturnValue(
                                             @"Data Source=C:\Users\Public\SharedLibrary\" + item.Manufacturer + ".xml;Version=3",
                                             "SELECT Power from Full_Table WHERE upper(Manufacturer) =  '" +
                                             item.Manufacturer.ToUpper().Replace("'", "''") + "' AND upper(Model) = '" +
