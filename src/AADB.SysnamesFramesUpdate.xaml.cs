@@ -342,7 +342,7 @@ namespace TelneBex
                     orientation = "H";
                 // DrawFrame does its drawing when constructed; its instance is not used after
                 // that.
-                var df = new DrawFrame(slots, rows, orientation, _dv, _uiapp, galririoItem);
+                var drawFrame = new DrawFrame(slots, rows, orientation, _dv, _uiapp, galririoItem);
             }
             catch (Autodesk.Revit.Exceptions.OperationCanceledException)
             {
