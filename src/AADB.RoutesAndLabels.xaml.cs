@@ -27,7 +27,7 @@ namespace TelneBex
     /// </summary>
     public partial class AADB : Window
     {
-        private void AbocBTN_Click(object sender, RoutedEventArgs e)
+        private void LinesAlongRouteBTN_Click(object sender, RoutedEventArgs e)
         {
             Hide();
             List<ElementId> containerIds = new List<ElementId>();
@@ -386,7 +386,7 @@ namespace TelneBex
             Additional.Connectors.RemoveSelection(containerIds, _uiapp);
             ShowDialog();
         }
-        private void GetFirstAvailbaleButton_Click(object sender, RoutedEventArgs e)
+        private void GetFirstAvailableButton_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -433,7 +433,7 @@ namespace TelneBex
 
 
         }
-        private void ChangeFiltersBTN_Copy_Click(object sender, RoutedEventArgs e)
+        private void ShowElementIdBTN_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -461,7 +461,7 @@ namespace TelneBex
             Properties.Settings.Default.Save();
         }
 
-        private void ExternalSourcesExcelTN_Click(object sender, RoutedEventArgs e)
+        private void ExternalSourcesExcelBTN_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -478,7 +478,7 @@ namespace TelneBex
                     // The path is kept before loading, so it stays set even if ExcelItemUpdate
                     // throws.
                     _excelFile = inputFile;
-                    this.eivm.ExcelItemUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, inputFile);
+                    this._excelItemViewModel.ExcelItemUpdate(_uiapp.ActiveUIDocument.Document, _uiapp.ActiveUIDocument.ActiveView, inputFile);
                 }
             }
             catch (Exception ex)
